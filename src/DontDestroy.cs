@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+public class DontDestroy : MonoBehaviour
+{
+   void Awake() 
+   {
+       // Unity only keeps root objects across scene loads.
+       DontDestroyOnLoad(gameObject);
+   }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DontDestroyGameObject : MonoBehaviour
+{
+    void Awake()
+    {
+        DontDestroyOnLoad(this.gameObject);
+    }
+}

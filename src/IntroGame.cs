@@ -1,0 +1,12 @@
+using UnityEngine;
+using welvalin.welvalin.core;
+using welvalin.welvalin.game;
+
+/// <summary>
+/// All behaviour comes from IntroSequences. This type only gives a separate component for the game
+/// intro.
+/// </summary>
+public class IntroGame : IntroSequences
+{
+
+}

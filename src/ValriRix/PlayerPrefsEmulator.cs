@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ValriRix
+{
+    [System.Serializable]
+    [ExecuteInEditMode]
+    public class PlayerPrefsEmulator : MonoBehaviour
+    {
+
+    }
+}

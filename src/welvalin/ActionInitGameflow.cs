@@ -1,0 +1,74 @@
+using System;
+using UnityEngine;
+using welvalin.welvalin.core;
+using welvalin.welvalin.data;
+using welvalin.welvalin.game;
+using welvalin.welvalin.util;
+
+namespace welvalin
+{
+	//#####-----------------------------------------------------------
+	[Serializable]
+	public class ActionInitGameflow : EG_BootAction
+	{
+		//----------------------------------------------------------
+		protected override void DoStart()
+		{
+			Setup();
+
+			// This 0.1 second completion timer runs independently of the retries, so the step may
+			// complete before Init has run.
+			EG_Singleton<EG_Core>.GetInstance().StartTimer(0.1F, this, delegate(EG_Timer cacheAction){
+				(cacheAction.Context as ActionInitGameflow).Wait();
+			});
+		}
+
+		//----------------------------------------------------------
+		private void Setup()
+		{
+			this.CheckGameplayController();
+		}
+
+		//----------------------------------------------------------
+		private void CheckGameplayController()
+		{
+			GameplayScene gs = EG_Singleton<EG_Core>.GetInstance().CurrentScene as GameplayScene;
+			// When the controller or its flow controller is still null, it searches the scene
+			// again and retries every 0.2 seconds with no limit; Init runs only once both exist.
+			if(gs.GameplayController==null)
+			{	
+				GameplayController gc = UnityEngine.Object.FindObjectOfType<GameplayController>();
+				gs.GameplayController = gc;
+
+				EG_Singleton<EG_Core>.GetInstance().StartTimer(0.2F, this, delegate(EG_Timer cacheAction){
+					(cacheAction.Context as ActionInitGameflow).CheckGameplayController();
+				});
+
+				return;
+			}
+
+			if(gs.GameplayController.GetGameplayFlowController==null)
+			{
+				GameplayController gc = UnityEngine.Object.FindObjectOfType<GameplayController>();
+				gs.GameplayController = gc;
+
+				EG_Singleton<EG_Core>.GetInstance().StartTimer(0.2F, this, delegate(EG_Timer cacheAction){
+					(cacheAction.Context as ActionInitGameflow).CheckGameplayController();
+				});
+
+				return;
+			}
+
+			gs.GameplayController.GetGameplayFlowController.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetLevelNumber, GameEnums.GameFlow.Intro);
+		}
+
+		//----------------------------------------------------------
+
+		private void Wait()
+		{
+			this.Complete();
+		}
+	
+		//----------------------------------------------------------
+	}
+}

@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.Globalization;
+using welvalin.welvalin.game;
+using welvalin.welvalin.util;
+
+namespace welvalin.welvalin.data
+{
+    /// <summary>
+    /// Runs after mines spawn. It waits TimeToWait, then stops the warning effect, restarts the hit
+    /// component, closes the doors and restarts the state machine on the branch for the destroyed
+    /// part.
+    /// </summary>
+    [System.Serializable]
+    public class AiDecisionBossFinalLogicAfterSpawnMine : AiBaseDecision
+    {
+        private readonly float timeToWait;
+        private int partBossDestroyedId;
+        private uint timerId;
+
+        private bool returningToStateAfterSpawnEnemies;
+        private int handlerEffectId;
+
+        private FinalBossHitComponent hitBossComponent;
+        private AiDecisionBossFinalDecision aiDecisionBossFinalDecision;
+
+        private EG_MessageStopFX messageStopFX = new EG_MessageStopFX();
+        private EG_MessageCloseDoorsBossSpawner messageCloseDoors = new EG_MessageCloseDoorsBossSpawner();
+        
+        #region AiDecision Methods
+
+        public AiDecisionBossFinalLogicAfterSpawnMine()
+        {
+        }
+
+        public AiDecisionBossFinalLogicAfterSpawnMine(List<string> parameters) : base(parameters)
+        {
+            messageCloseDoors.SetData((uint) BossChannel.IN_GAME_BOSS);
+            timeToWait = float.Parse(this.parameters["TimeToWait"].ToString(), CultureInfo.InvariantCulture);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
+        }
+
+        public override void OnEnterState()
+        {
+            base.OnEnterState();
+            selectedTransition = SelectedTransition.Default;
+
+            if (hitBossComponent == null)
+            {
+                for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetIComponents.Count; i++)
+                {
+                    if (aiState.EntityBehaviour.GetEntity.GetIComponents[i] is FinalBossHitComponent)
+                    {
+                        hitBossComponent = aiState.EntityBehaviour.GetEntity.GetIComponents[i] as FinalBossHitComponent;
+                    }
+                }
+            }
+            if (aiDecisionBossFinalDecision == null)
+            {
+                // Looks up the shared decision by state and type name. It must exist, or reading
+                // GetHandlerId below throws.
+                aiDecisionBossFinalDecision = aiState.EntityBehaviour.GetDecision("TakeAction", "AiDecisionBossFinalDecision") as AiDecisionBossFinalDecision;
+            }
+            // The handle is re-read on every entry, so the latest effect set on the shared
+            // decision is the one stopped.
+            handlerEffectId = aiDecisionBossFinalDecision.GetHandlerId;
+            
+            // This flag stops a second timer from being started if the state is re-entered while
+            // one is pending. The flag is cleared only when the callback runs.
+            if (!returningToStateAfterSpawnEnemies)
+            {
+                returningToStateAfterSpawnEnemies = true;
+                timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(timeToWait, this,
+                    cacheAction => { (cacheAction.Context as AiDecisionBossFinalLogicAfterSpawnMine).DoActionAfterSpawnEnemies(); });
+            }
+        }
+
+        public override void OnExitState()
+        {
+            selectedTransition = SelectedTransition.Default;
+            // Stopping the timer here leaves the flag set, so a later entry will not start a new
+            // timer.
+            EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
+            base.OnExitState();
+        }
+
+        public override void OnDestroy()
+        {
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
+            base.OnDestroy();
+        }
+
+        public override void Check()
+        {
+            
+        }
+        
+        #endregion
+
+        #region Private Methods
+
+        private void DoActionAfterSpawnEnemies()
+        {
+            // The message object is reused, and its data is set just before each post.
+            messageStopFX.SetData((int) EffectUIGame.MINI_BOSS_WARNING, handlerEffectId);
+            EG_MessagesController<EG_MessageStopFX>.Post(EG_MessageEvent.STOP_SPECIFIC_EFFECT, messageStopFX);
+            hitBossComponent.IStart();
+            returningToStateAfterSpawnEnemies = false;
+            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.Post(EG_MessageEvent.CLOSE_DOORS, messageCloseDoors);
+            // With no recorded part, the selection stays Default, and the state machine is still
+            // restarted with it.
+            switch (partBossDestroyedId)
+            {
+                case (int) FinalBossDestructibleParts.BODY:
+                    selectedTransition = SelectedTransition.Action1;
+                    break;
+                case (int) FinalBossDestructibleParts.LEFT_GRIPPER:
+                    selectedTransition = SelectedTransition.Action2;
+                    break;
+                case (int) FinalBossDestructibleParts.RIGHT_GRIPPER:
+                    selectedTransition = SelectedTransition.Action3;
+                    break;
+            }
+            aiState.EntityBehaviour.StartWithState(GetNextStateToTransition);
+        }
+        #endregion
+        #region Message Receivers
+        private void OnPartBossDestroyedReceived(EG_MessagePartBossDestroyed message)
+        {
+            if (aiState.EntityBehaviour.GetEntity.IGetId != message.TargetId) return;
+            partBossDestroyedId = message.PartId;
+        }
+        #endregion
+    }
+}

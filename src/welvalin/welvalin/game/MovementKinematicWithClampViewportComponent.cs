@@ -1,0 +1,139 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+namespace welvalin.welvalin.game
+{
+    /// <summary>
+    /// Kinematic movement kept inside the camera viewport. The direction comes from SetDirection.
+    /// </summary>
+    public class MovementKinematicWithClampViewportComponent : MovementBaseComponent
+    {
+	    private Vector3 moveAxisDirection;
+	    private Transform cameraTransform;
+	    private Camera gameCamera;
+
+        public MovementKinematicWithClampViewportComponent() { }
+
+        /// <summary>
+        /// Transform and Camera are reference types, so a clone shares them with its source.
+        /// </summary>
+        public MovementKinematicWithClampViewportComponent(MovementKinematicWithClampViewportComponent data) : base((MovementBaseComponent) data)
+        {
+	        moveAxisDirection = data.moveAxisDirection;
+	        cameraTransform = data.cameraTransform;
+	        gameCamera = data.gameCamera;
+        }
+
+        public override MovementBaseComponent Clone()
+        {
+            return new MovementKinematicWithClampViewportComponent(this);
+        }
+
+        public override void InitComponent(Transform transform, EntityData data, List<BaseComponent> components, params object[] args)
+        {
+        }
+
+        /// <summary>
+        /// Parsing is matched by type, as in the character component. The Camera and Transform
+        /// branches never overlap because a Camera is not a Transform.
+        /// </summary>
+        public override void ISetData(params object[] args)
+        {
+	        Transform cameraTransform = null;
+	        Rigidbody rb = null;
+
+	        for (int i = 0; i < args.Length; i++)
+	        {
+		        if (args[i] is uint)
+		        {
+			        entityId = (uint) args[i];
+			        continue;
+		        }
+
+		        if (args[i] is Transform)
+		        {
+			        if ((args[i] as Transform).name.Contains("Camera"))
+			        {
+				        this.cameraTransform = args[i] as Transform;
+				        continue;
+			        }
+			        else
+			        {
+				        cameraTransform = args[i] as Transform;
+				        continue;
+			        }
+		        }
+
+		        if (args[i] is Rigidbody)
+		        {
+			        rb = args[i] as Rigidbody;
+			        continue;
+		        }
+
+		        if (args[i] is Camera)
+		        {
+			        gameCamera = args[i] as Camera;
+			        continue;
+		        }
+
+		        if (args[i] is float)
+		        {
+			        if (moveSpeed == 0)
+			        {
+				        moveSpeed = (float) args[i];
+				        continue;
+			        }
+
+			        if (rotateSpeed == 0)
+			        {
+				        rotateSpeed = (float) args[i];
+				        continue;
+			        }
+
+			        if (maxSpeed == 0)
+			        {
+				        maxSpeed = (float) args[i];
+			        }
+		        }
+	        }
+
+	        // For example, MaxSpeed 500 gives maxSpeedClamped 5.
+	        maxSpeedClamped = MaxSpeed / 100;
+	        SetInitialParameters(cameraTransform, rb);
+        }
+
+        public void SetDirection(Vector3 direction)
+        {
+	        moveAxisDirection = direction;
+        }
+
+        /// <summary>
+        /// Only toggles the execution flag. Pause is tracked separately and checked first in
+        /// IUpdate.
+        /// </summary>
+        public override void IStart()
+        {
+			canExecuteComponent = true;
+        }
+
+        public override void IStop()
+        {
+			canExecuteComponent = false;
+        }
+
+        public override void IUpdate(float time = 0)
+        {
+			// Both the pause state and the execution flag must allow movement.
+			if(gameIsPaused){
+				return;
+			}
+
+			if(!canExecuteComponent){
+				return;
+			}
+
+	        MoveKinematicWithinClampToViewPort(moveAxisDirection.x, moveAxisDirection.z, cameraTransform, gameCamera, 1f);
+        }
+    }
+}

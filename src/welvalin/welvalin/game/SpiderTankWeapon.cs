@@ -1,0 +1,89 @@
+using welvalin.welvalin.data;
+using System;
+using UnityEngine;
+
+namespace welvalin.welvalin.game
+{
+    ///-<summary>
+    /// Controls the flow of the spidertank weapon
+    ///-</summary>
+    [Serializable]
+    public class SpiderTankWeapon : BaseWeapon
+    {
+        /// <summary>
+        /// One message object is reused for every shot, and clones share it.
+        /// </summary>
+        private EG_MessageShoot message = new EG_MessageShoot();
+
+        //Constructor with default class parameters
+        public SpiderTankWeapon() : base()
+        {
+
+        }
+        //Constructor with parameters
+        public SpiderTankWeapon(SpiderTankWeapon data) : base(data)
+        {
+            message = data.message;
+        }
+
+        //Clone the actual object
+        public override BaseWeapon Clone()
+        {
+            return new SpiderTankWeapon(this);
+        }
+
+        //Destroy the current object
+        public override void Destroy()
+        {
+            message = null;
+            base.Destroy();
+        }
+
+        /// <summary>
+        /// Initialization parameters of the current weapon
+        /// </summary>
+        /// <param name="characterUniqueId">Character Unique identificator</param>
+        public override void Init(uint characterUniqueId)
+        {
+            characterId = characterUniqueId;
+        }
+
+        /// <summary>
+        /// Attack with the current weapon
+        /// </summary>
+        /// <param name="camera">The camera reference</param>
+        /// <param name="objToAvoid">The object to be avoided when the projectile is shooted</param>
+        /// <returns>true if an attack has been performed, otherwise false</returns>
+        public override bool Attack(Camera camera, Transform objToAvoid = null, Transform target = null)
+        {
+            isAttacking = true;
+
+            for (int i = 0; i < WeaponGO.GetAttackPoints.Length; i++)
+            {
+                WeaponGO.Attack();
+                // With no target, the direction is left as it was from the last set.
+                if (target != null)
+                {
+                    // The aim point is 0.8 units above the target's position.
+                    Vector3 pointToApontate = new Vector3(target.position.x, target.position.y + 0.8f, target.position.z);
+                    // The aim is taken separately from each attack point. If a point coincides
+                    // with the aim point, the result is a zero vector.
+                    Vector3 direction = (pointToApontate - WeaponGO.GetAttackPoints[i].position).normalized;
+                    SetDirection(direction);
+                }
+                message.SetData(this.GetCharacterId, i, objToAvoid, this, camera,
+                    AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
+                EG_MessagesController<EG_MessageShoot>.Post((uint)MessageID.SHOOT, message);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Stop the attack with the curent weapon
+        /// </summary>
+        public override void StopAttack()
+        {
+            isAttacking = false;
+        }
+    }
+}

@@ -1,0 +1,461 @@
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace welvalin.welvalin.ui
+{
+  /// <summary>
+  /// Concrete navigation item that drives whichever Unity UI or TextMeshPro control sits on the
+  /// same GameObject. Each method checks for Button, Toggle, Slider, TMP_Dropdown and
+  /// TMP_InputField in turn and acts on the first one found.
+  /// </summary>
+  public class UINavItemTMPro : EG_NavigationItem
+  {
+    [Tooltip("If none set, the object itself will be the pivot")]
+    public Transform pivotTransform;
+    [Tooltip("The object that acts as selection item")]
+    public Transform itemSelectionTR;
+
+    /// <summary>
+    /// Scale the selection marker tweens to when this item gets selected; RestoreScale puts it back
+    /// to one once the tween finishes.
+    /// </summary>
+    private Vector3 _pressed = new Vector3(1.3f, 1.3f, 1.3f);
+
+    private int NumberOfSubItems { get; set; }
+
+    private RectTransform widget;
+
+    /// <summary>
+    /// Parks the marker off screen first, so an item that starts out unselected never shows a
+    /// highlight. Init must run before any other override here, because they all read widget.
+    /// </summary>
+    public override void Init()
+    {
+      MoveSelectionAway();
+
+      widget = GetComponent<RectTransform>();
+
+      // Without a pivot, SelectItem would read the position of a null transform, so the item's own
+      // transform is the fallback.
+      if (pivotTransform == null)
+      {
+        //no pivot set
+        //get the transform of this object
+        pivotTransform = transform;
+      }
+    }
+
+    /// <summary>
+    /// Called by the EG_Navigation for INTERNAL purposes
+    /// </summary>
+    public override void UpdateObjectStats(int totalNavPoints, EG_NavigationItem.Navigation navigationType)
+    {
+      // The values set below change only the parameters, which are copies, so the caller never
+      // sees totalNavPoints or navigationType. The lasting effects are NumberOfSubItems and, for
+      // sliders, the pivot.
+      if (widget.GetComponent<Slider>() != null)
+      {
+        Slider comp = widget.GetComponent<Slider>();
+        // Cast truncates, so a slider whose maxValue is 4.7 gives 4 sub-items.
+        this.NumberOfSubItems = (int) comp.maxValue;
+        // The highlight follows the slider handle rather than the whole widget.
+        if (comp.handleRect != null)
+          this.pivotTransform = comp.handleRect.transform;
+        if (comp.direction == Slider.Direction.RightToLeft || comp.direction == Slider.Direction.LeftToRight)
+          navigationType = EG_NavigationItem.Navigation.Horizontal;
+        else
+          navigationType = EG_NavigationItem.Navigation.Vertical;
+        totalNavPoints = (int) comp.maxValue;
+      }
+      else if (widget.GetComponent<GridLayoutGroup>() != null)
+      {
+        GridLayoutGroup comp = widget.GetComponent<GridLayoutGroup>();
+        // Counts the columns or rows of the constraint, not the cells. For example, a 3-column
+        // grid holding 9 children gives 3.
+        this.NumberOfSubItems = comp.constraintCount;
+        navigationType = EG_NavigationItem.Navigation.Grid;
+        totalNavPoints = comp.transform.childCount;
+      }
+      else if (widget.GetComponent<TMP_Dropdown>() != null)
+      {
+        TMP_Dropdown comp = widget.GetComponent<TMP_Dropdown>();
+        this.NumberOfSubItems = comp.options.Count;
+        navigationType = EG_NavigationItem.Navigation.None;
+        totalNavPoints = comp.options.Count;
+      }
+    }
+
+    /// <summary>
+    /// Called by the EG_Navigation for INTERNAL purposes
+    /// </summary>
+    public override void SelectItem()
+    {
+      MoveSelectionItem();
+    }
+
+    public override void UnSelectItem()
+    {
+      MoveSelectionAway();
+    }
+
+    /// <summary>
+    /// Picks the control from the runtime type of the value: bool goes to a Toggle, float to a
+    /// Slider, int to a TMP_Dropdown, string to a TMP_InputField. Any other type, or a value whose
+    /// matching control is not on the widget, is ignored. An int never reaches a Slider, so pass 5f
+    /// rather than 5.
+    /// </summary>
+    public override void SetItemValue<T>(T _value)
+    {
+      if (_value is bool)
+      {
+        Toggle comp = widget.GetComponent<Toggle>();
+        if (comp != null)
+        {
+          try
+          {
+            bool flag = System.Convert.ToBoolean((object) _value);
+            // Setting isOn fires onValueChanged, so a listener added by SetListener reports this
+            // change as a user action.
+            comp.isOn = flag;
+          }
+          catch (System.FormatException)
+          {
+            comp.isOn = false;
+          }
+        }
+      }
+      else if (_value is float)
+      {
+        Slider comp = widget.GetComponent<Slider>();
+        if (comp != null)
+        {
+          try
+          {
+            float single = System.Convert.ToSingle((object) _value);
+            // Unity clamps this to the slider's min and max range, and it also fires
+            // onValueChanged.
+            comp.value = single;
+          }
+          catch (System.FormatException)
+          {
+            comp.value = 0.0f;
+          }
+        }
+      }
+      else if (_value is int)
+      {
+        TMP_Dropdown comp = widget.GetComponent<TMP_Dropdown>();
+        if (comp != null)
+        {
+          try
+          {
+            int int32 = System.Convert.ToInt32((object) _value);
+            comp.value = int32;
+          }
+          catch (System.FormatException)
+          {
+            comp.value = 0;
+          }
+        }
+      }
+      else
+      {
+        if (!(_value is string))
+          return;
+        TMP_InputField comp = widget.GetComponent<TMP_InputField>();
+        if (comp != null)
+        {
+          try
+          {
+            string str = System.Convert.ToString((object) _value);
+            comp.text = str;
+          }
+          catch (System.FormatException)
+          {
+            comp.text = "";
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// t type needed. only works for basic types
+    /// </summary>
+    public override T GetValue<T>()
+    {
+      Slider comp1 = widget.GetComponent<Slider>();
+      if (comp1 != null)
+        return (T) System.Convert.ChangeType(comp1.value, typeof (T));
+      Toggle comp2 = widget.GetComponent<Toggle>();
+      if (comp2 != null)
+        return (T) System.Convert.ChangeType(comp2.isOn, typeof (T));
+      TMP_Dropdown comp3 = widget.GetComponent<TMP_Dropdown>();
+      if (comp3 != null)
+        return (T) System.Convert.ChangeType(comp3.value, typeof (T));
+      TMP_InputField comp4 = widget.GetComponent<TMP_InputField>();
+      return comp4 != null ? (T) System.Convert.ChangeType(comp4.text, typeof (T)) : default (T);
+    }
+
+    public override Vector3 GetPivotPosition()
+    {
+      GridLayoutGroup comp = widget.GetComponent<GridLayoutGroup>();
+      // For a grid, the first cell stands in for the pivot, and an empty grid throws here.
+      return comp != null ? comp.transform.GetChild(0).position : this.pivotTransform.position;
+    }
+
+    public override Transform GetPivotTransform(int index)
+    {
+      GridLayoutGroup comp = widget.GetComponent<GridLayoutGroup>();
+      // GetChild throws when index is outside the child range. Non-grid items always return null.
+      return comp != null ? comp.transform.GetChild(index) : null;
+    }
+
+    public override int GetNumberOfSubItems()
+    {
+      return this.NumberOfSubItems;
+    }
+
+    public override string GetName()
+    {
+      return this.widget.name;
+    }
+
+    /// <summary>
+    /// The action id is stored so later listener callbacks report it. A button reports at once. A
+    /// toggle flips, and the report comes through its onValueChanged listener when one is set.
+    /// </summary>
+    public override void DoAction(int idAction)
+    {
+      this.idAction = idAction;
+      Button comp1 = widget.GetComponent<Button>();
+      if (comp1 != null)
+      {
+        comp1.Select();
+        this.OnClickDefault();
+      }
+      else
+      {
+        Toggle comp2 = widget.GetComponent<Toggle>();
+        if (comp2 != null)
+        {
+          comp2.Select();
+          comp2.isOn = !comp2.isOn;
+        }
+        else
+        {
+          Slider comp3 = widget.GetComponent<Slider>();
+          if (comp3 != null)
+          {
+            comp3.Select();
+            // Reports 0 rather than the slider's current value.
+            this.OnSliderChangeValue(0.0f);
+          }
+          else
+          {
+            TMP_Dropdown comp4 = widget.GetComponent<TMP_Dropdown>();
+            if (comp4 != null)
+            {
+              comp4.Select();
+              comp4.Show();
+              // Reports the current selection right after opening the list, before the user picks
+              // anything.
+              this.OnDropdownChangeValue(comp4.value);
+            }
+            else
+            {
+              TMP_InputField comp5 = widget.GetComponent<TMP_InputField>();
+              if (comp5 == null)
+                return;
+              comp5.Select();
+              comp5.ActivateInputField();
+              // Reports the current text on activation. The edited text is reported later through
+              // onEndEdit.
+              this.OnInputfieldChangeValue(comp5.text);
+            }
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Clears the listeners first, so calling this again never registers the same callback twice.
+    /// This also removes every other listener on that event.
+    /// </summary>
+    public override void SetListener()
+    {
+      if (this.widget == null)
+      {
+        Debug.LogError("widget is null in SetListener");
+      }
+      else
+      {
+        Button comp1 = widget.GetComponent<Button>();
+        if (comp1 != null)
+        {
+          comp1.onClick.RemoveAllListeners();
+          comp1.onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClickDefault));
+        }
+        else
+        {
+          Toggle comp2 = widget.GetComponent<Toggle>();
+          if (comp2 != null)
+          {
+            comp2.onValueChanged.RemoveAllListeners();
+            comp2.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<bool>(this.OnSetToggleValue));
+          }
+          else
+          {
+            Slider comp3 = widget.GetComponent<Slider>();
+            if (comp3 != null)
+            {
+              comp3.onValueChanged.RemoveAllListeners();
+              comp3.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<float>(this.OnSliderChangeValue));
+            }
+            else
+            {
+              TMP_Dropdown comp4 = widget.GetComponent<TMP_Dropdown>();
+              if (comp4 != null)
+              {
+                comp4.onValueChanged.RemoveAllListeners();
+                comp4.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<int>(this.OnDropdownChangeValue));
+              }
+              else
+              {
+                TMP_InputField comp5 = widget.GetComponent<TMP_InputField>();
+                if (comp5 == null)
+                  return;
+                comp5.onEndEdit.RemoveAllListeners();
+                comp5.onEndEdit.AddListener(new UnityEngine.Events.UnityAction<string>(this.OnInputfieldChangeValue));
+              }
+            }
+          }
+        }
+      }
+    }
+
+    public override void RemoveListener()
+    {
+      if (this.widget == null)
+      {
+        Debug.LogError("widget is null in RemoveListener");
+      }
+      else
+      {
+        Button comp1 = widget.GetComponent<Button>();
+        if (comp1 != null)
+        {
+          comp1.onClick.RemoveAllListeners();
+        }
+        else
+        {
+          Toggle comp2 = widget.GetComponent<Toggle>();
+          if (comp2 != null)
+          {
+            comp2.onValueChanged.RemoveAllListeners();
+          }
+          else
+          {
+            Slider comp3 = widget.GetComponent<Slider>();
+            if (comp3 != null)
+            {
+              comp3.onValueChanged.RemoveAllListeners();
+            }
+            else
+            {
+              TMP_Dropdown comp4 = widget.GetComponent<TMP_Dropdown>();
+              if (comp4 != null)
+              {
+                comp4.onValueChanged.RemoveAllListeners();
+              }
+              else
+              {
+                TMP_InputField comp5 = widget.GetComponent<TMP_InputField>();
+                if (comp5 == null)
+                  return;
+                comp5.onEndEdit.RemoveAllListeners();
+              }
+            }
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// All callbacks pass this item's id, the last action id and the control value, if there is
+    /// one, to the owning EG_Navigation.
+    /// </summary>
+    private void OnClickDefault()
+    {
+      if (this.onActionDone == null)
+        return;
+      this.onActionDone(this.NavigationItemId, this.idAction, null);
+    }
+
+    private void OnSetToggleValue(bool _isOn)
+    {
+      if (this.onActionDone == null)
+        return;
+      this.onActionDone(this.NavigationItemId, this.idAction, new object[1]
+      {
+        _isOn
+      });
+    }
+
+    private void OnSliderChangeValue(float _value)
+    {
+      if (this.onActionDone == null)
+        return;
+      this.onActionDone(this.NavigationItemId, this.idAction, new object[1]
+      {
+        _value
+      });
+    }
+
+    private void OnDropdownChangeValue(int _idPositionInList)
+    {
+      if (this.onActionDone == null)
+        return;
+      this.onActionDone(this.NavigationItemId, this.idAction, new object[1]
+      {
+        _idPositionInList
+      });
+    }
+
+    private void OnInputfieldChangeValue(string _value)
+    {
+      if (this.onActionDone == null)
+        return;
+      this.onActionDone(this.NavigationItemId, this.idAction, new object[1]
+      {
+        _value
+      });
+    }
+
+    private void MoveSelectionAway()
+    {
+      if (this.itemSelectionTR == null)
+        return;
+      // Hides the marker by moving it far off screen instead of deactivating it.
+      this.itemSelectionTR.position = new Vector3(9000f, 9000f, 0.0f);
+    }
+
+    private void MoveSelectionItem()
+    {
+      if (this.itemSelectionTR == null)
+        return;
+      this.itemSelectionTR.position = this.pivotTransform.position;
+      // Brief pulse: the marker scales up to _pressed over 0.1 seconds and then snaps back to one.
+      // There is no scale-down tween.
+      this.itemSelectionTR.DOScale(this._pressed, 0.1f).SetEase(Ease.Linear).OnComplete(new TweenCallback(this.RestoreScale));
+    }
+
+    private void RestoreScale()
+    {
+      if (this.itemSelectionTR == null)
+        return;
+      this.itemSelectionTR.localScale = Vector3.one;
+    }
+  }
+}
