@@ -4,7 +4,7 @@ using welvalin.welvalin.audio;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
 using welvalin.welvalin.util;
-using GameEnums;
+using static GameEnums;
 
 /// <summary>
 /// Hit data passed along when shots land, for ray hits and for area hits.

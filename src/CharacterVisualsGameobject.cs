@@ -5,7 +5,7 @@ using welvalin;
 using welvalin.welvalin.audio;
 using welvalin.welvalin.data;
 using welvalin.welvalin.util;
-using GameEnums;
+using static GameEnums;
 
 /// <summary>
 /// Visual and audio front end for one character: forwards HUD, shield, trail and effect requests to

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using welvalin.welvalin.core;
 using welvalin.welvalin.util;
+using welvalin;
 using UnityEngine;
 
 /// <summary>

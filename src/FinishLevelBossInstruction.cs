@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using welvalin.welvalin.core;
 using welvalin.welvalin.game;
+using welvalin.welvalin.data;
 using welvalin.welvalin.util;
+using welvalin;
 
 /// <summary>
 /// Shows the reward screen after a boss stage, adds the earned credits and returns to the menu.

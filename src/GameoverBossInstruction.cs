@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using welvalin.welvalin.core;
 using welvalin.welvalin.ui;
 using welvalin.welvalin.util;
+using welvalin;
 
 /// <summary>
 /// On game over, offers to retry; yes restarts behind a loading fade and no exits to the menu.

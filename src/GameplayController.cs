@@ -6,7 +6,6 @@ using welvalin.welvalin.audio;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
-using welvalin.welvalin.mobilecontrols;
 using welvalin.welvalin.util;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using UnityEngine;
 using welvalin;
 using welvalin.welvalin.core;
 using welvalin.welvalin.util;
-using welvalin.welvalin.controller.slide;
 
 public static class OnChangeUser
 {

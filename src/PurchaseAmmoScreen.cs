@@ -1,8 +1,8 @@
-using welvalin.welvalin.ui.tween;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using welvalin.welvalin;
+using welvalin;
 using welvalin.welvalin.game;
 using System.Collections.ObjectModel;
 using welvalin.welvalin.data;
@@ -10,7 +10,6 @@ using welvalin.welvalin.util;
 using welvalin.welvalin.ui;
 using welvalin.welvalin.audio;
 using DG.Tweening;
-using welvalin.welvalin.mode;
 
 /// <summary>
 /// Shop screen for special ammo packs. Slot 0 is never a purchase target: the selected slot is kept

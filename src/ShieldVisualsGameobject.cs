@@ -4,7 +4,7 @@ using welvalin.welvalin.audio;
 using welvalin.welvalin.util;
 using System;
 using welvalin.welvalin.data;
-using GameEnums;
+using static GameEnums;
 using UnityEngine;
 
 /// <summary>

@@ -5,7 +5,6 @@ using welvalin;
 using welvalin.welvalin.audio;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;
-using welvalin.welvalin.generic;
 using welvalin.welvalin.game;
 using welvalin.welvalin.util;
 

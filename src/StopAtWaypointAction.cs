@@ -1,6 +1,5 @@
 using welvalin;
 using welvalin.welvalin.game;
-using welvalin.welvalin.interfaces;
 using UnityEngine;
 using welvalin.welvalin.core;
 using welvalin.welvalin.util;

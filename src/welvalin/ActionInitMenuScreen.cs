@@ -1,6 +1,5 @@
 namespace welvalin {
-	using core;
-	using util;
+	using global::welvalin.welvalin.core;
 
     /// <summary>
     /// Boot step that initialises the menu screen before the boot continues.

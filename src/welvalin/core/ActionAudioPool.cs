@@ -1,6 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
-using welvalin.util;
+using welvalin.welvalin.util;
+using welvalin.welvalin.core;
 
 namespace welvalin.core
 {

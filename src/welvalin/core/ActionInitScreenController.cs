@@ -1,7 +1,8 @@
 using UnityEngine;
 
-using welvalin.ui;
-using welvalin.util;
+using welvalin.welvalin.ui;
+using welvalin.welvalin.util;
+using welvalin.welvalin.core;
 
 namespace welvalin.core
 {

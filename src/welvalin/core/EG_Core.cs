@@ -4,11 +4,12 @@ using DG.Tweening;
 using PathCreation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using welvalin.ui;
-using welvalin.util;
-using welvalin.audio;
+using welvalin.welvalin.ui;
+using welvalin.welvalin.util;
+using welvalin.welvalin.audio;
+using welvalin.welvalin.core;
 
-namespace welvalin.core
+namespace welvalin
 {
   public class EG_Core : EG_Singleton<EG_Core>
   {

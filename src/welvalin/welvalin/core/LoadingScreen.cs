@@ -28,7 +28,7 @@ namespace welvalin.welvalin.core
         public virtual void UpdateProgress(float progress) { }
         public virtual void ShowWithMesssage(string message) { }
         public virtual void ShowWithCallback(string message, System.Action onFinish = null) { }
-        public virtual void OpenWithDefaults(string message, System.Action onFinish = null) { }
+        public virtual void OpenWithDefaults(string message = "", System.Action onFinish = null) { }
         public virtual void Open(string message, System.Action onFinish, float duration = 0.0f, float delay = 0.0f) { }
         public virtual void Close(System.Action onFinish, float duration = 0.0f, float delay =  0.0f) { }
         

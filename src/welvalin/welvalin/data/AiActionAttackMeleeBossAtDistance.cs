@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
-using welvalin.welvalin.constants;
 using welvalin.welvalin.core;
 using welvalin.welvalin.game;
 using welvalin.welvalin.parsedata;

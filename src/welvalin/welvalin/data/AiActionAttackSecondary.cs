@@ -1,4 +1,3 @@
-using _APPS._COMMON.Scripts.Game;
 using System.Collections.Generic;
 using UnityEngine;
 

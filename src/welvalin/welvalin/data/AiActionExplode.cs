@@ -1,5 +1,3 @@
-using _APPS._COMMON.Scripts.Game;
-using _APPS._COMMON.Scripts.Visuals;
 using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine;

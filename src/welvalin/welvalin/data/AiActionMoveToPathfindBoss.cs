@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using welvalin.AI;
 using welvalin.welvalin.AI;
 using welvalin.welvalin.game;
 using welvalin.welvalin.util;

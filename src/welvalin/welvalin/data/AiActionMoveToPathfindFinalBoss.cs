@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using welvalin.AI;
 using welvalin.welvalin.AI;
 using welvalin.welvalin.game;
 using welvalin.welvalin.util;

@@ -1,11 +1,11 @@
 namespace welvalin.welvalin.data
 {
     using UnityEngine;
-    using welvalin.welvalin.util;
+    using global::welvalin.welvalin.util;
     using System.Collections.Generic;
     using System.Globalization;
 	using System;
-	using welvalin.welvalin.core;
+	using global::welvalin.welvalin.core;
 	
 	/// <summary>
 	/// Arena step for the final boss: opens the gate on its side, queues a wave of timed spawns and

@@ -1,14 +1,14 @@
 namespace welvalin.welvalin.data
 {
     using UnityEngine;
-    using welvalin.welvalin.util;
+    using global::welvalin.welvalin.util;
     using System.Collections.Generic;
     using System.Globalization;
     using System;
     using UnityEngine.AI;
-    using welvalin.welvalin.game;
-    using welvalin.welvalin;
-    using welvalin.welvalin.core;
+    using global::welvalin.welvalin.game;
+    using global::welvalin.welvalin;
+    using global::welvalin.welvalin.core;
 
     /// <summary>
     /// Tank boss spawn step: stops moving, summons helpers around itself with more of them at lower

@@ -1,7 +1,7 @@
 namespace welvalin.welvalin.data
 {
     using System.Collections.Generic;
-    using welvalin.welvalin.game;
+    using global::welvalin.welvalin.game;
 
     /// <summary>
     /// Base class for AI decisions: reads parameters from "key, value" strings and selects which

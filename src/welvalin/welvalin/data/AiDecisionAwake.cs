@@ -1,8 +1,8 @@
 namespace welvalin.welvalin.data
 {
     using System.Collections.Generic;
-    using welvalin.welvalin.util;
-    using welvalin.welvalin.core;
+    using global::welvalin.welvalin.util;
+    using global::welvalin.welvalin.core;
 
     [System.Serializable]
     public class AiDecisionAwake : AiBaseDecision

@@ -1,9 +1,9 @@
 namespace welvalin.welvalin.data
 {
     using System.Collections.Generic;
-    using welvalin.welvalin.parsedata;
-    using welvalin.welvalin.game;
-    using welvalin.welvalin.util;
+    using global::welvalin.welvalin.parsedata;
+    using global::welvalin.welvalin.game;
+    using global::welvalin.welvalin.util;
 
     [System.Serializable]
     public class AiDecisionAwakeAnimated : AiBaseDecision

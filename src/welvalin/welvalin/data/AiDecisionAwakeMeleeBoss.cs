@@ -1,9 +1,9 @@
 namespace welvalin.welvalin.data
 {
-    using welvalin.welvalin.core;
-    using welvalin.welvalin.game;
-    using welvalin.welvalin.parsedata;
-    using welvalin.welvalin.util;
+    using global::welvalin.welvalin.core;
+    using global::welvalin.welvalin.game;
+    using global::welvalin.welvalin.parsedata;
+    using global::welvalin.welvalin.util;
     using System;
     using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 namespace welvalin.welvalin.data
 {
-    using welvalin.welvalin.game;
+    using global::welvalin.welvalin.game;
     using System;
     using System.Collections.Generic;
 

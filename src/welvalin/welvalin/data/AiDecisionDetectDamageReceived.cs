@@ -1,7 +1,7 @@
 namespace welvalin.welvalin.data
 {
     using System.Collections.Generic;
-    using welvalin.welvalin.util;
+    using global::welvalin.welvalin.util;
     using static GameEnums;
 
     [System.Serializable]

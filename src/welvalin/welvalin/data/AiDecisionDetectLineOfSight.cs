@@ -1,7 +1,7 @@
 namespace welvalin.welvalin.data
 {
     using UnityEngine;
-    using welvalin.welvalin.util;
+    using global::welvalin.welvalin.util;
     using System.Collections.Generic;
 
     [System.Serializable]

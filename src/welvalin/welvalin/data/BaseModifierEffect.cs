@@ -1,6 +1,5 @@
 using System;
 using welvalin.welvalin.game;
-using welvalin.welvalin.interfaces;
 using UnityEngine;
 
 namespace welvalin.welvalin.data

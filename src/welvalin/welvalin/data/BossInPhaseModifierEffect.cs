@@ -1,7 +1,6 @@
 using System;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
-using welvalin.welvalin.menus;
 using welvalin.welvalin.parsedata;
 using UnityEngine;
 

@@ -6,8 +6,6 @@ using UnityEngine;
 
 namespace welvalin.welvalin.data
 {
-    using menus;
-    using system;
     [Serializable]
     public class GameDataOptions
     {

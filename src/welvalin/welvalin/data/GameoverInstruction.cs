@@ -2,8 +2,6 @@ namespace welvalin.welvalin.data
 {
 
 	using System.Collections.Generic;
-	using MessagingSystem;
-	using messages;
 	using util;
 	using ui;
 	using core;

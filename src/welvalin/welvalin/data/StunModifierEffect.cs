@@ -7,7 +7,6 @@ using UnityEngine;
 
 namespace welvalin.welvalin.data
 {
-    using menus;
     [Serializable]
     public class StunModifierEffect : BaseModifierEffect
     {

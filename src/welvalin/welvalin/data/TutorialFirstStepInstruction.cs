@@ -6,7 +6,7 @@ using welvalin.welvalin.util;
 
 namespace welvalin.welvalin.data
 {
-	using welvalin.welvalin.core;
+	using global::welvalin.welvalin.core;
 	using System;
 	
 	/// <summary>

@@ -4,7 +4,7 @@ using welvalin.welvalin.util;
 namespace welvalin.welvalin.data
 {
 	using System.Globalization;
-	using welvalin.welvalin.core;
+	using global::welvalin.welvalin.core;
 	using System;
 	
 	/// <summary>

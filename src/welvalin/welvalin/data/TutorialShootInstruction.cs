@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using welvalin.welvalin.util;
 using welvalin.welvalin.core;
-using welvalin.welvalin.messages;
 using UnityEngine;
 
 namespace welvalin.welvalin.data {

@@ -1,5 +1,4 @@
 using System;
-using welvalin.welvalin.core.managers;
 using welvalin.welvalin.game;
 using welvalin.welvalin.util;
 using ValriRix;

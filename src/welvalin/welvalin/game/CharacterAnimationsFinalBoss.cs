@@ -6,10 +6,9 @@ namespace welvalin.welvalin.game
 
     using UnityEngine;
 
-    using welvalin.welvalin.core;
-    using welvalin.welvalin.parsedata;
-    using welvalin.welvalin.util;
-    using welvalin.welvalin.managers;
+    using global::welvalin.welvalin.core;
+    using global::welvalin.welvalin.parsedata;
+    using global::welvalin.welvalin.util;
 
     using DG.Tweening;
     using Debug = UnityEngine.Debug;

@@ -1,11 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Constants;
-using AnimationsControllers;
+using static Constants;
 using DG.Tweening;
-using Projectile;
-using Items;
 using welvalin.welvalin.core;
 using welvalin.welvalin.util;
 using welvalin.welvalin.parsedata;

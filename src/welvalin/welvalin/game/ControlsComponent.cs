@@ -310,7 +310,7 @@ namespace welvalin.welvalin.game
 
                 // Callbacks are matched by their C# method name against the button's entry in
                 // ButtonNames, so renaming a callback method unlinks it from its button.
-                if (onActionsReceivedToLinkButtonPressed[i].Method.Name.Equals(EG_Gamepad.ButtonNames[aController.button]))
+                if (onActionsReceivedToLinkButtonPressed[i].Method.Name.Equals(EG_Gamepad.ButtonNames[(int)aController.button]))
                 {
                     onActionsReceivedToLinkButtonPressed[i].Invoke(aController);
                     break;
@@ -326,7 +326,7 @@ namespace welvalin.welvalin.game
                 if (onActionsContinousReceivedToLinkButtonPressed[i] == null)
                     continue;
 
-                if (onActionsContinousReceivedToLinkButtonPressed[i].Method.Name.Equals(EG_Gamepad.ButtonNames[aController.button]))
+                if (onActionsContinousReceivedToLinkButtonPressed[i].Method.Name.Equals(EG_Gamepad.ButtonNames[(int)aController.button]))
                 {
                     onActionsContinousReceivedToLinkButtonPressed[i].Invoke(aController);
                     break;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;
-using welvalin.welvalin.managers;
 using welvalin.welvalin.util;
 using System.Collections.Generic;
 

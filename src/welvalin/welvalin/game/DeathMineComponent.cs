@@ -2,7 +2,6 @@ using UnityEngine;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;
 using welvalin.welvalin.util;
-using welvalin.welvalin.managers;
 using System.Collections.Generic;
 
 namespace welvalin.welvalin.game

@@ -4,7 +4,6 @@ using UnityEngine;
 using welvalin.welvalin.data;
 using welvalin.welvalin.core;
 using welvalin.welvalin.util;
-using welvalin.welvalin.generic;
 
 namespace welvalin.welvalin.game{
     /// <summary>

@@ -4,7 +4,7 @@ using welvalin.welvalin.data;
 using welvalin.welvalin.parsedata;
 using welvalin.welvalin.util;
 using UnityEngine;
-using static welvalin.welvalin.data.Constants;
+using static Constants;
 
 namespace welvalin.welvalin.game
 {

@@ -1,9 +1,9 @@
 namespace welvalin.welvalin.game 
 {
 	using UnityEngine;
-	using welvalin.welvalin.data;
-    using welvalin.welvalin.util;
-	using welvalin.welvalin.core;
+	using global::welvalin.welvalin.data;
+    using global::welvalin.welvalin.util;
+	using global::welvalin.welvalin.core;
 
 	/// <summary>
 	/// Pooled mine: it flies on a rigidbody, arms 2.3 seconds after Shoot, then polls every 0.1

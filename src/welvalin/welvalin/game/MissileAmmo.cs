@@ -1,8 +1,8 @@
 namespace welvalin.welvalin.game 
 {
 	using UnityEngine;
-	using welvalin.welvalin.data;
-    using welvalin.welvalin.util;
+	using global::welvalin.welvalin.data;
+    using global::welvalin.welvalin.util;
 
 	/// <summary>
 	/// Pooled straight missile moved by position, not physics; each frame it sphere-casts the path

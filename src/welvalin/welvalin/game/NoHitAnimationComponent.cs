@@ -152,7 +152,7 @@ namespace welvalin.welvalin.game
                     // Makes a fresh effect instance, found by type name in the data namespace, so
                     // it does not share state with the effect already running. The name must match
                     // a type there.
-                    modifierEffect = ValriRix.Helpers.CreateInstance<BaseModifierEffect>("welvalin.welvalin.data.", message.Modifier.GetModifierEffect.Name);
+                    modifierEffect = Helpers.CreateInstance<BaseModifierEffect>("welvalin.welvalin.data.", message.Modifier.GetModifierEffect.Name);
                     modifierEffect.Init(entityController);
                     modifierEffect.SetParameters(message.Modifier.GetData.Value, message.SenderId, message.LayerMaskValue, message.Radius);
 

@@ -1,9 +1,9 @@
 namespace welvalin.welvalin.game 
 {
 	using UnityEngine;
-	using welvalin.welvalin.data;
-    using welvalin.welvalin.util;
-	using welvalin.welvalin.core;
+	using global::welvalin.welvalin.data;
+    using global::welvalin.welvalin.util;
+	using global::welvalin.welvalin.core;
 
 	/// <summary>
 	/// Pooled ground slam: moves on a rigidbody for its lifetime in seconds measured from Shoot,

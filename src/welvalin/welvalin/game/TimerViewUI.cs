@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Text;
 
 using welvalin.welvalin.core;
-using welvalin.welvalin.generic;
 using welvalin.welvalin.util;
 
 namespace welvalin.welvalin.game

@@ -1,8 +1,8 @@
 namespace welvalin.welvalin.ui
 {
     using DG.Tweening;
-    using welvalin.welvalin.core;
-    using welvalin.welvalin.util;
+    using global::welvalin.welvalin.core;
+    using global::welvalin.welvalin.util;
     using System;
     using UnityEngine;
 

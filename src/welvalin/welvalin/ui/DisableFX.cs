@@ -1,7 +1,7 @@
 namespace welvalin.welvalin.ui
 {
-    using welvalin.welvalin.core;
-    using welvalin.welvalin.util;
+    using global::welvalin.welvalin.core;
+    using global::welvalin.welvalin.util;
     using System;
     using UnityEngine;
 

@@ -19,7 +19,6 @@ namespace welvalin.welvalin.ui
     private Action<int, object[]> onActionDoneByItem;
     private Action<int> onSelectedItem;
 
-    [SerializeField]
     public enum Buttons
     {
       UP = 0,

@@ -2,8 +2,8 @@ namespace welvalin.welvalin.ui
 {
     using DG.Tweening;
     using System;
-    using welvalin.welvalin.core;
-    using welvalin.welvalin.util;
+    using global::welvalin.welvalin.core;
+    using global::welvalin.welvalin.util;
     using UnityEngine;
 
     /// <summary>

@@ -19,6 +19,8 @@ namespace welvalin.welvalin.util
 
         protected bool initialized { get; set; }
 
+        public static T Instance { get { return GetInstance(); } }
+
         public static T GetInstance()
         {
             if (isAppClosing)

@@ -1,0 +1,20 @@
+// Stand-in for NGUI's UIPanel: alpha and depth kept as state.
+using UnityEngine;
+
+public class UIPanel : UIRect
+{
+    [SerializeField] private float mAlpha = 1f;
+    [SerializeField] private int mDepth;
+
+    public override float alpha
+    {
+        get { return mAlpha; }
+        set { mAlpha = Mathf.Clamp01(value); }
+    }
+
+    public int depth
+    {
+        get { return mDepth; }
+        set { mDepth = value; }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's Light: light settings kept, nothing is lit.
+namespace UnityEngine
+{
+    public class Light : Behaviour
+    {
+        public float intensity { get; set; } = 1f;
+        public Color color { get; set; } = Color.white;
+        public float range { get; set; } = 10f;
+    }
+}

@@ -1,0 +1,177 @@
+// Stand-in for Unity's ParticleSystem: play state and main-module settings kept; no particles; a non-looping system ends after duration plus lifetime.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ParticleSystemCurveMode
+    {
+        Constant = 0,
+        Curve = 1,
+        TwoCurves = 2,
+        TwoConstants = 3
+    }
+
+    public class ParticleSystem : Component
+    {
+        [Serializable]
+        public struct MinMaxCurve
+        {
+            public ParticleSystemCurveMode mode;
+            public float constantMin;
+            public float constantMax;
+            public float curveMultiplier;
+
+            public MinMaxCurve(float constant)
+            {
+                mode = ParticleSystemCurveMode.Constant;
+                constantMin = 0f;
+                constantMax = constant;
+                curveMultiplier = 1f;
+            }
+
+            public MinMaxCurve(float min, float max)
+            {
+                mode = ParticleSystemCurveMode.TwoConstants;
+                constantMin = min;
+                constantMax = max;
+                curveMultiplier = 1f;
+            }
+
+            public float constant
+            {
+                get { return constantMax; }
+                set { constantMax = value; }
+            }
+
+            internal float Multiplier
+            {
+                get { return mode == ParticleSystemCurveMode.Constant || mode == ParticleSystemCurveMode.TwoConstants ? constantMax : curveMultiplier; }
+                set
+                {
+                    if (mode == ParticleSystemCurveMode.TwoConstants)
+                    {
+                        constantMin = constantMax == 0f ? value : constantMin * value / constantMax;
+                        constantMax = value;
+                    }
+                    else if (mode == ParticleSystemCurveMode.Constant)
+                        constantMax = value;
+                    else
+                        curveMultiplier = value;
+                }
+            }
+
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
+        public struct MainModule
+        {
+            private readonly ParticleSystem system;
+
+            internal MainModule(ParticleSystem system)
+            {
+                this.system = system;
+            }
+
+            public float duration
+            {
+                get { return system.duration; }
+                set { system.duration = Math.Max(0.05f, value); }
+            }
+
+            public bool loop { get { return system.loop; } set { system.loop = value; } }
+            public int maxParticles { get { return system.maxParticles; } set { system.maxParticles = Math.Max(0, value); } }
+            public MinMaxCurve startDelay { get { return system.startDelay; } set { system.startDelay = value; } }
+            public float startDelayMultiplier { get { return system.startDelay.Multiplier; } set { system.startDelay.Multiplier = value; } }
+            public MinMaxCurve startLifetime { get { return system.startLifetime; } set { system.startLifetime = value; } }
+            public float startLifetimeMultiplier { get { return system.startLifetime.Multiplier; } set { system.startLifetime.Multiplier = value; } }
+            public MinMaxCurve startSize { get { return system.startSize; } set { system.startSize = value; } }
+            public float startSizeMultiplier { get { return system.startSize.Multiplier; } set { system.startSize.Multiplier = value; } }
+        }
+
+        private float duration = 5f;
+        private bool loop = true;
+        private int maxParticles = 1000;
+        private MinMaxCurve startDelay = 0f;
+        private MinMaxCurve startLifetime = 5f;
+        private MinMaxCurve startSize = 1f;
+
+        private bool playing;
+        private float playedTime;
+        private float lastClock;
+
+        public MainModule main => new MainModule(this);
+
+        private void Advance()
+        {
+            float now = Time.time;
+            if (playing)
+            {
+                playedTime += Math.Max(0f, now - lastClock);
+                if (!loop && playedTime >= startDelay.constantMax + duration + startLifetime.constantMax)
+                    playing = false;
+            }
+            lastClock = now;
+        }
+
+        public bool isPlaying
+        {
+            get
+            {
+                Advance();
+                return playing;
+            }
+        }
+
+        public bool isStopped => !isPlaying;
+
+        private IEnumerable<ParticleSystem> Targets(bool withChildren)
+        {
+            if (!withChildren || owner == null)
+                return new[] { this };
+            return GetComponentsInChildren<ParticleSystem>(true);
+        }
+
+        public void Play() => Play(true);
+
+        public void Play(bool withChildren)
+        {
+            foreach (ParticleSystem ps in Targets(withChildren))
+            {
+                ps.Advance();
+                if (!ps.playing)
+                    ps.playedTime = 0f;
+                ps.playing = true;
+            }
+        }
+
+        public void Stop() => Stop(true);
+
+        public void Stop(bool withChildren)
+        {
+            foreach (ParticleSystem ps in Targets(withChildren))
+            {
+                ps.playing = false;
+                ps.playedTime = 0f;
+            }
+        }
+
+        public void Clear() => Clear(true);
+
+        public void Clear(bool withChildren)
+        {
+        }
+
+        public bool IsAlive() => IsAlive(true);
+
+        public bool IsAlive(bool withChildren)
+        {
+            foreach (ParticleSystem ps in Targets(withChildren))
+            {
+                if (ps.isPlaying)
+                    return true;
+            }
+            return false;
+        }
+    }
+}

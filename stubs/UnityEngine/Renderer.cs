@@ -1,0 +1,98 @@
+// Stand-in for Unity's renderers (Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer, TrailRenderer): state only, nothing is drawn.
+using System;
+using UnityEngine.Rendering;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        [SerializeField] private Material shared;
+        [NonSerialized] private bool owned;
+
+        public bool enabled { get; set; } = true;
+        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
+        public bool receiveShadows { get; set; } = true;
+
+        public Material sharedMaterial
+        {
+            get { return shared; }
+            set
+            {
+                shared = value;
+                owned = false;
+            }
+        }
+
+        public Material material
+        {
+            get
+            {
+                if (!owned || shared == null)
+                {
+                    shared = shared == null ? new Material((Shader)null) : new Material(shared) { name = shared.name + " (Instance)" };
+                    owned = true;
+                }
+                return shared;
+            }
+            set
+            {
+                shared = value;
+                owned = true;
+            }
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        [field: SerializeField] public Mesh sharedMesh { get; set; }
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        [field: SerializeField] public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class LineRenderer : Renderer
+    {
+        [SerializeField] private Vector3[] points = new Vector3[2];
+
+        public float startWidth { get; set; } = 1f;
+        public float endWidth { get; set; } = 1f;
+
+        public int positionCount
+        {
+            get { return points.Length; }
+            set { Array.Resize(ref points, Math.Max(0, value)); }
+        }
+
+        public void SetPosition(int index, Vector3 position)
+        {
+            if (index < 0 || index >= points.Length)
+            {
+                Debug.LogError("LineRenderer.SetPosition index out of bounds!");
+                return;
+            }
+            points[index] = position;
+        }
+
+        public Vector3 GetPosition(int index)
+        {
+            return index >= 0 && index < points.Length ? points[index] : Vector3.zero;
+        }
+    }
+
+    public class TrailRenderer : Renderer
+    {
+        public float time { get; set; } = 5f;
+        public bool emitting { get; set; } = true;
+
+        public void Clear()
+        {
+        }
+    }
+}

@@ -1,0 +1,63 @@
+// Stand-in for Unity's Scene handle and LoadSceneMode.
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode
+    {
+        Single = 0,
+        Additive = 1
+    }
+
+    public struct Scene
+    {
+        internal readonly int handle;
+        readonly string sceneName;
+        readonly int index;
+
+        internal Scene(int handle, string name, int buildIndex)
+        {
+            this.handle = handle;
+            sceneName = name;
+            index = buildIndex;
+        }
+
+        public string name
+        {
+            get { return sceneName; }
+        }
+
+        public int buildIndex
+        {
+            get { return handle == 0 ? -1 : index; }
+        }
+
+        public bool isLoaded
+        {
+            get { return handle != 0 && SceneManager.IsLoaded(handle); }
+        }
+
+        public bool IsValid()
+        {
+            return handle != 0;
+        }
+
+        public static bool operator ==(Scene a, Scene b)
+        {
+            return a.handle == b.handle;
+        }
+
+        public static bool operator !=(Scene a, Scene b)
+        {
+            return a.handle != b.handle;
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Scene s && s.handle == handle;
+        }
+
+        public override int GetHashCode()
+        {
+            return handle;
+        }
+    }
+}
