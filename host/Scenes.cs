@@ -16,6 +16,7 @@ namespace Host
             Directory.CreateDirectory(persistentDataPath);
             StandInEngine.PersistentDataPath = persistentDataPath;
             SceneManager.sceneLoaded += OnSceneLoaded;
+            LogoScene.RegisterPrefabs();
             BuildFirstScene();
         }
 
@@ -36,6 +37,15 @@ namespace Host
 
         private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
+            switch (scene.name)
+            {
+                case LogoScene.Name:
+                    LogoScene.Build();
+                    break;
+                default:
+                    Console.WriteLine("[host] scene " + scene.name + " is not built by the host");
+                    return;
+            }
             Console.WriteLine("[host] scene " + scene.name + " built");
         }
 
@@ -49,6 +59,23 @@ namespace Host
             {
                 go.AddComponent(type);
             }
+            return go;
+        }
+
+        // A child of a scene object being built: active itself, so it wakes when its root is activated.
+        public static GameObject NewChild(GameObject parent, string name, params Type[] components)
+        {
+            GameObject go = NewObject(name, components);
+            go.transform.SetParent(parent.transform, false);
+            go.SetActive(true);
+            return go;
+        }
+
+        // A prefab that Resources.Load returns: built like a scene object, then kept as an asset.
+        public static GameObject NewPrefab(string resourcesPath, string name, params Type[] components)
+        {
+            GameObject go = NewObject(name, components);
+            StandInEngine.RegisterPrefab(resourcesPath, go);
             return go;
         }
     }

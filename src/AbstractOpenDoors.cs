@@ -261,6 +261,6 @@ public abstract class  AbstractOpenDoors : MonoBehaviour, IRestart
         // One message instance is reused for every post.
         messageDoor.SetData(0, roomId);
         
-        EG_MessagesController<EG_MessageDoorContent>.Post(MessageType.DoorOpenStart, messageDoor);
+        EG_MessagesController<EG_MessageDoorContent>.Post((int)GameEnums.MessageTypes.OpenDoorContents, messageDoor);
     }
 }

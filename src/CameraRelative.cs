@@ -82,19 +82,19 @@ public class CameraRelative : MonoBehaviour
     private void Start()
     {
         welvalin.EG_MessagesController<EG_MessageCameraShakeForcedEffect>.
-                    AddObserver((int)eEG_Messages.CameraShakeForcedEffect, OnCameraShakeMessageReceived);
+                    AddObserver((int)GameEnums.MessageTypes.CameraShakeEffect, OnCameraShakeMessageReceived);
 
         welvalin.EG_MessagesController<EG_MessageCameraShakeForcedEffect>.
-                    AddObserver((int)eEG_Messages.CameraShakeForcedEffectForced, OnCameraShakeMessageReceivedForce);
+                    AddObserver((int)GameEnums.MessageTypes.CameraShakeEffectForced, OnCameraShakeMessageReceivedForce);
     }
 
     void OnDestroy()
     {
         welvalin.EG_MessagesController<EG_MessageCameraShakeForcedEffect>.
-            RemoveObserver((int)eEG_Messages.CameraShakeForcedEffectForced, OnCameraShakeMessageReceivedForce);
+            RemoveObserver((int)GameEnums.MessageTypes.CameraShakeEffectForced, OnCameraShakeMessageReceivedForce);
 
         welvalin.EG_MessagesController<EG_MessageCameraShakeForcedEffect>.
-             RemoveObserver((int)eEG_Messages.CameraShakeForcedEffect, OnCameraShakeMessageReceived);
+             RemoveObserver((int)GameEnums.MessageTypes.CameraShakeEffect, OnCameraShakeMessageReceived);
 
         targets.Clear();
     }

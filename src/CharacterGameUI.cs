@@ -42,7 +42,7 @@ public class CharacterGameUI : MonoBehaviour
         barSpr.enabled = true;
     }
 
-    public void ResetToValue(float value)
+    public void ResetToValue(float value = 1f)
     {
         onAnimationEnded = null;
         isAnimating = false;

@@ -59,7 +59,7 @@ public class CharacterSelectionBossRushScreen : welvalin.welvalin.ui.EG_ScreenGa
 			.GetCharactersData.Count; i++)
 		{
 			if (welvalin.welvalin.util.EG_Singleton<DataDDBB>.GetInstance()
-				.GetCharactersData[i].GetGroupType == Constants.Groups.HEROES)
+				.GetCharactersData[i].GetGroupType == GameEnums.GroupTypes.Players)
 			{
 				characters.Add(welvalin.welvalin.util.EG_Singleton<DataDDBB>.GetInstance()
 					.GetCharactersData[i]);

@@ -55,7 +55,7 @@ public class CharacterSelectionScreen : welvalin.welvalin.ui.EG_ScreenGamepad
 		for (int i = 0; i < welvalin.welvalin.util.EG_Singleton<DataDDBB>.GetInstance().GetCharactersData.Count; i++)
 		{
 			if (welvalin.welvalin.util.EG_Singleton<DataDDBB>.GetInstance()
-				.GetCharactersData[i].GetGroupType == Constants.Groups.HEROES)
+				.GetCharactersData[i].GetGroupType == GameEnums.GroupTypes.Players)
 			{
 				characters.Add(welvalin.welvalin.util.EG_Singleton<DataDDBB>.GetInstance()
 					.GetCharactersData[i]);

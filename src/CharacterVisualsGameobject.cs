@@ -28,17 +28,17 @@ public class CharacterVisualsGameobject : MonoBehaviour, IUpdateTimedSystems {
 
 	[Tooltip("Check id in GameEnums"), SerializeField]
 
-	private MessageTypes DeathEffectId = MessageTypes.NONE;
+	private MessageTypes DeathEffectId = MessageTypes.Empty;
 
 	[Tooltip("Check id in GameEnums, what specific effect is this, for example explosionGrenadeFX"),
 	 SerializeField]
-	private MessageTypes effectTypeId = MessageTypes.NONE;
+	private MessageTypes effectTypeId = MessageTypes.Empty;
 
 	[Tooltip("Check id in GameEnums, what group belongs this, for example explosionFX"), SerializeField]
-	private MessageTypes effectGroupTypeId = MessageTypes.NONE;
+	private MessageTypes effectGroupTypeId = MessageTypes.Empty;
 
 	[Tooltip("Check id in GameEnums"), SerializeField]
-	private MessageTypes electricChargeEffectId = MessageTypes.NONE;
+	private MessageTypes electricChargeEffectId = MessageTypes.Empty;
 
 	[Header("Shield effect")] [SerializeField]
 	private ShieldVisualsGameobject shieldVisualsGameobject = null;
@@ -199,7 +199,7 @@ public class CharacterVisualsGameobject : MonoBehaviour, IUpdateTimedSystems {
 		hudViewUI.UseStamina(timerDeplete, timerRefill, onfinished);
 	}
 
-	public void SetHealthValue(int value, int maxvalue, bool withAnimation, Action onfinished = null) {
+	public void SetHealthValue(int value, int maxvalue, bool withAnimation = true, Action onfinished = null) {
 		if (hudViewUI == null)
 			return;
 

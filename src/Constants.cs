@@ -30,6 +30,11 @@ public class Constants
 		public const string Dead = "Dead";
 	}
 
+	public class Finalboss
+	{
+		public enum SecondaryType { H1Left, H1Right }
+	}
+
 	/// <summary>
 	/// Icon paths for controller buttons. L3 and R3 share the stick icons, so those entries point
 	/// at the same asset.
@@ -188,6 +193,9 @@ public class Constants
 		public static string AnimationIntro3 = "Intro3";
 		public static string AnimationRestart1 = "Restart1";
 		public static string AnimationRestart2 = "Restart2";
+		public static string AnimationMovement = "Movement";
+		public static string AnimationMovementMultiplier = "MovementMultiplier";
+		public static string AnimationRotation = "Rotation";
 
 		/// <summary>
 		/// "Empty" and "None" are literal words used as keys, not empty strings.

@@ -69,12 +69,12 @@ public class DestructableObject : MonoBehaviour, IHitableCharacter, IRestart, II
         characterVisualsAttachedGO.HideHudViewUI();
 
         // Removed again in OnDestroy, which IDestroy also calls.
-        EG_MessagesController<EG_MessageHitCharacters>.AddObserver(MessageType.HitCharacter, OnHitReceivedDestructableObj);
+        EG_MessagesController<EG_MessageHitCharacters>.AddObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceivedDestructableObj);
     }
 
     private void OnDestroy()
     {
-        EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver(MessageType.HitCharacter, OnHitReceivedDestructableObj);
+        EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceivedDestructableObj);
 
         getHitComponent.IDestroy();
         deathComponent.IDestroy();

@@ -150,7 +150,7 @@ public class DestructableSpawner : MonoBehaviour, IHitableCharacter, IRestart
     /// </summary>
     protected virtual void OnDestroy()
     {
-        EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver(EG_MESSAGE_TYPE.PLAYER_HIT, OnHitReceived);
+        EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceived);
 
         if (EG_Core.GetInstance() != null)
         {
@@ -220,7 +220,7 @@ public class DestructableSpawner : MonoBehaviour, IHitableCharacter, IRestart
 
     public void StartSpawner()
     {
-        EG_MessagesController<EG_MessageHitCharacters>.AddObserver(EG_MESSAGE_TYPE.PLAYER_HIT, OnHitReceived);
+        EG_MessagesController<EG_MessageHitCharacters>.AddObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceived);
     }
 
     /// <summary>
@@ -352,8 +352,8 @@ public class DestructableSpawner : MonoBehaviour, IHitableCharacter, IRestart
     {
         // The spawn effect is placed 1.8 units above the spawn point. The enemy itself appears 0.6
         // seconds later.
-        messageSpawnFX.SetData(EG_MESSAGE_TYPE.SPAWN_FX, new Vector3(position.x, position.y + 1.8f, position.z));
-        EG_MessagesController<EG_MessageFX>.Post(EG_MESSAGE_TYPE.SPAWN_FX, messageSpawnFX);
+        messageSpawnFX.SetData((int)GameEnums.MessageTypes.SpawnFX, new Vector3(position.x, position.y + 1.8f, position.z));
+        EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
 
         // Only the latest effect timer id is kept, so StopTimers can cancel only the last pending
         // spawn.
@@ -384,7 +384,7 @@ public class DestructableSpawner : MonoBehaviour, IHitableCharacter, IRestart
            );
         ++totalEnemiesSpawnedGlobally;
 
-        EG_MessagesController<EG_MessageSpawnEnemy>.Post(EG_MESSAGE_TYPE.SPAWN_ENEMY, messageSpawn);
+        EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessageTypes.SpawnEnemy, messageSpawn);
     }
 
     #endregion
@@ -475,7 +475,7 @@ public class DestructableSpawner : MonoBehaviour, IHitableCharacter, IRestart
         if (getHitComponent.IGetIsDead)
         {
             //I'm dead!! you killed me!
-            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver(EG_MESSAGE_TYPE.PLAYER_HIT, OnHitReceived);
+            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceived);
             colliderGO.enabled = false;
             SetIsDead(message.SenderId);
         }

@@ -42,6 +42,6 @@ public class DestructableSpawnerAchievement : DestructableSpawner
                 return;
         }
 
-        EG_MessagesController<EG_MessageAchievementUnlocked>.Post(Constants.EG_MESSAGE_TYPE.ACHIEVEMENT_UNLOCKED, messageAchievementUnlocked);
+        EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked);
     }
 }

@@ -7,6 +7,7 @@ using welvalin.welvalin.data;
 using welvalin.welvalin.game;
 using welvalin.welvalin.parsedata;
 using welvalin.welvalin.util;
+using welvalin.welvalin.factory;
 using UnityEngine;
 
 /// <summary>
@@ -795,7 +796,7 @@ public class EntityController : MonoBehaviour, IEntity, ITarget, IHitableCharact
   /// </summary>
   private void EnableMessages()
   {
-    EG_MessagesController<EG_MessageSetBoostMovement>.AddObserver((int)GameEnums.GameMessageTypes.SetBoostMovement, OnSetBoostMovement);
+    EG_MessagesController<EG_MessageSetBoostMovement>.AddObserver((int)GameEnums.MessageTypes.SetRollingBoostSpeed, OnSetBoostMovement);
   }
 
   /// <summary>
@@ -803,7 +804,7 @@ public class EntityController : MonoBehaviour, IEntity, ITarget, IHitableCharact
   /// </summary>
   private void DisableMessages()
   {
-    EG_MessagesController<EG_MessageSetBoostMovement>.RemoveObserver((int)GameEnums.GameMessageTypes.SetBoostMovement, OnSetBoostMovement);
+    EG_MessagesController<EG_MessageSetBoostMovement>.RemoveObserver((int)GameEnums.MessageTypes.SetRollingBoostSpeed, OnSetBoostMovement);
   }
 
   /// <summary>

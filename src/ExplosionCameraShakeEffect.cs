@@ -115,7 +115,7 @@ public class ExplosionCameraShakeEffect : BaseFX
         particles.Play(true);
 
         messageCameraShakeForcedEffect.SetData(projectileShakeDuration, projectileShakeAmount, decreaseShakeAmount, 0);
-        EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(welvalin.welvalin.data.MessageTypes.CAMERA_SHAKE_FORCED, messageCameraShakeForcedEffect);
+        EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post((int)GameEnums.MessageTypes.CameraShakeEffectForced, messageCameraShakeForcedEffect);
 
         welvalin.welvalin.util.EG_Singleton<InspectorStorage>.GetInstance().GetPostprocessingEffect.DoBlurEffect(blurValue, blurDuration, EG_DepthOfFieldV2Unity.BlurScreenTarget.Background);
 

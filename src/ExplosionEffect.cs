@@ -87,7 +87,7 @@ public class ExplosionEffect : BaseFX
 
         particles.Play(true);
         messageCameraShakeForcedEffect.SetData(ProjectileShakeDuration, ProjectileShakeAmount, decreaseShakeAmount, 0);
-        EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(welvalin.welvalin.data.MessageTypes.CAMERA_SHAKE_FORCED, messageCameraShakeForcedEffect);
+        EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post((int)GameEnums.MessageTypes.CameraShakeEffectForced, messageCameraShakeForcedEffect);
 
         // A blurValue of zero or less skips the depth of field blur entirely.
         if (blurValue > 0) { welvalin.welvalin.util.EG_Singleton<InspectorStorage>.GetInstance().GetPostprocessingEffect.DoBlurEffect(blurValue, blurDuration, EG_DepthOfFieldV2Unity.BlurScreenTarget.Background); }

@@ -111,7 +111,7 @@ public class ExplosionWithHitableParentEffect : BaseFX
 
         particles.Play(true);
         messageCameraShakeForcedEffect.SetData(ProjectileShakeDuration, ProjectileShakeAmount, decreaseShakeAmount, 0);
-        EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(welvalin.welvalin.data.MessageTypes.CAMERA_SHAKE_FORCED, messageCameraShakeForcedEffect);
+        EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post((int)GameEnums.MessageTypes.CameraShakeEffectForced, messageCameraShakeForcedEffect);
 
         if (blurValue > 0) { welvalin.welvalin.util.EG_Singleton<InspectorStorage>.GetInstance().GetPostprocessingEffect.DoBlurEffect(blurValue, blurDuration, EG_DepthOfFieldV2Unity.BlurScreenTarget.Background); }
 

@@ -26,7 +26,7 @@ public class FadeItemUI : MonoBehaviour {
     /// <summary>
     /// Throws if no IOpenCloseEffects was found in Awake or after Destroy has cleared it.
     /// </summary>
-    public void Show(System.Action onopenFinished)
+    public void Show(System.Action onopenFinished = null)
     {
         this.openCloseEffect.DoOpenEffect(onopenFinished);
     }

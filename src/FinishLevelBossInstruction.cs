@@ -110,7 +110,7 @@ public class FinishLevelBossInstruction : Instruction
 	{
 		EG_MessageLevelComplete msgLevelComplete = new EG_MessageLevelComplete();
 		msgLevelComplete.SetData(0);
-		EG_MessagesController<EG_MessageLevelComplete>.Post((int)MessageEvents.LEVEL_COMPLETE, msgLevelComplete);
+		EG_MessagesController<EG_MessageLevelComplete>.Post((int)GameEnums.MessageTypes.LevelComplete, msgLevelComplete);
 
 		// Timers are stopped so none started in this level fires after leaving to the menu.
 		EG_Core.GetInstance().StopAllTimers();

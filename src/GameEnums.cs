@@ -60,6 +60,7 @@ public class GameEnums
 		RemoveEnemyFromScene,
 		BossDead,
 
+		Fx = 107,
 		SpawnFXSilent = 108,
 		StopFx,
 		SlowDownFX,
@@ -97,6 +98,7 @@ public class GameEnums
 		ElectricChargeFX,
 		DestroyedPartFX,
 		BuildUpCharge,
+		CharacterTeleportFX,
 
 		DeathFX = 180,
 		DeathRobotsFX,

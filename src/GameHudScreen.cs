@@ -271,16 +271,16 @@ public class GameHudScreen : EG_ScreenGamepad
     {
         switch (message.Value)
         {
-            case (int)ObjectType.ClearGas:
+            case (int)GameEnums.MessageTypes.ClearGas:
                 gameMessagesUI.Show(EG_Singleton<EG_Core>.GetInstance().GetString(Constants.NakedStrings.ClearGas), message.Time);
                 break;
-            case (int)ObjectType.LowerBridge:
+            case (int)GameEnums.MessageTypes.LowerBridge:
                 gameMessagesUI.Show(EG_Singleton<EG_Core>.GetInstance().GetString(Constants.NakedStrings.LowerBridge), message.Time);
                 break;
-            case (int)ObjectType.Grenade:
+            case (int)GameEnums.MessageTypes.UsedExplosive:
                 gameMessagesUI.Show(EG_Singleton<EG_Core>.GetInstance().GetString(Constants.NakedStrings.UseExplosive), message.Time);
                 break;
-            case (int)ObjectType.Hack:
+            case (int)GameEnums.MessageTypes.HackedComputerUI:
                 gameMessagesUI.Show(EG_Singleton<EG_Core>.GetInstance().GetString(Constants.NakedStrings.HackingTerminal), message.Time);
                 break;
         }
@@ -581,33 +581,33 @@ public class GameHudScreen : EG_ScreenGamepad
     void EnableMessages()
     {
         //HUD
-        EG_MessagesController<EG_MessageUpdateAmmoHud>.AddObserver(Constants.MessagesInstances.UpdateAmmoHud, OnUpdateAmmo);
-        EG_MessagesController<EG_MessageUpdateAmmoHud>.AddObserver(Constants.MessagesInstances.UpdateSecondaryAmmoHud, OnUpdateSecondaryAmmo);
-        EG_MessagesController<EG_MessageUpdateAmmoTypeHud>.AddObserver(Constants.MessagesInstances.UpdateAmmoTypeHud, OnUpdateAmmoType);
-        EG_MessagesController<EG_MessageUpdateAmmoHud>.AddObserver(Constants.MessagesInstances.ReloadAmmo, OnReloadAmmo);
-        EG_MessagesController<EG_MessageChangeWeaponUI>.AddObserver(Constants.MessagesInstances.ChangeWeaponUI, OnChangeWeapon);
+        EG_MessagesController<EG_MessageUpdateAmmoHud>.AddObserver((int)GameEnums.MessageTypes.UpdateAmmoUI, OnUpdateAmmo);
+        EG_MessagesController<EG_MessageUpdateAmmoHud>.AddObserver((int)GameEnums.MessageTypes.UpdateSecondaryAmmoUI, OnUpdateSecondaryAmmo);
+        EG_MessagesController<EG_MessageUpdateAmmoTypeHud>.AddObserver((int)GameEnums.MessageTypes.UpdateAmmoTypeUI, OnUpdateAmmoType);
+        EG_MessagesController<EG_MessageUpdateAmmoHud>.AddObserver((int)GameEnums.MessageTypes.ReloadAmmoUI, OnReloadAmmo);
+        EG_MessagesController<EG_MessageChangeWeaponUI>.AddObserver((int)GameEnums.MessageTypes.ChangeWeaponUI, OnChangeWeapon);
 
         //PICKED UP OBJECTS
-        EG_MessagesController<EG_MessagePickedUpKey>.AddObserver(Constants.MessagesInstances.PickedUpKey, OnPickedUpKey);
-        EG_MessagesController<EG_MessagePickedUpObject>.AddObserver(Constants.MessagesInstances.PickedUpObject, OnPickedUpObject);
-        EG_MessagesController<EG_MessageObjectUsed>.AddObserver(Constants.MessagesInstances.UsedKey, OnUsedKey);
-        EG_MessagesController<EG_MessageObjectUsed>.AddObserver(Constants.MessagesInstances.UsedPanelSwitch, OnUsedPanelSwitch);
-        EG_MessagesController<EG_MessageObjectUsed>.AddObserver(Constants.MessagesInstances.GenericHudMessage, OnGenericUsedObject);
+        EG_MessagesController<EG_MessagePickedUpKey>.AddObserver((int)GameEnums.MessageTypes.PickedUpKeyUI, OnPickedUpKey);
+        EG_MessagesController<EG_MessagePickedUpObject>.AddObserver((int)GameEnums.MessageTypes.PickedUpObjectUI, OnPickedUpObject);
+        EG_MessagesController<EG_MessageObjectUsed>.AddObserver((int)GameEnums.MessageTypes.UsedKeyUI, OnUsedKey);
+        EG_MessagesController<EG_MessageObjectUsed>.AddObserver((int)GameEnums.MessageTypes.OpenPanelDoorUI, OnUsedPanelSwitch);
+        EG_MessagesController<EG_MessageObjectUsed>.AddObserver((int)GameEnums.MessageTypes.GenericObjectUsed, OnGenericUsedObject);
 
         //ARMORY
-        EG_MessagesController<EG_MessageOpenCloseArmory>.AddObserver(Constants.MessagesInstances.OpenArmory, OnOpenArmory);
+        EG_MessagesController<EG_MessageOpenCloseArmory>.AddObserver((int)GameEnums.MessageTypes.OpenArmoryUI, OnOpenArmory);
 
         //BOSS
-        EG_MessagesController<EG_MessageUpdateBossHealthUI>.AddObserver(Constants.MessagesInstances.UpdateBossHealthUI, OnUpdateBossUI);
-        EG_MessagesController<EG_MessageUpdateBossShieldUI>.AddObserver(Constants.MessagesInstances.UpdateBossShieldUI, OnUpdateBossShieldUI);
-        EG_MessagesController<EG_MessageOpenCloseBossUI>.AddObserver(Constants.MessagesInstances.OpenCloseBossUI, OnOpenCloseBossUI);
-        EG_MessagesController<EG_MessageSetBossUI>.AddObserver(Constants.MessagesInstances.SetBossUI, OnSetBossUI);
+        EG_MessagesController<EG_MessageUpdateBossHealthUI>.AddObserver((int)GameEnums.MessageTypes.UpdateBossHealthUI, OnUpdateBossUI);
+        EG_MessagesController<EG_MessageUpdateBossShieldUI>.AddObserver((int)GameEnums.MessageTypes.UpdateBossShieldUI, OnUpdateBossShieldUI);
+        EG_MessagesController<EG_MessageOpenCloseBossUI>.AddObserver((int)GameEnums.MessageTypes.OpenCloseBossUI, OnOpenCloseBossUI);
+        EG_MessagesController<EG_MessageSetBossUI>.AddObserver((int)GameEnums.MessageTypes.SetBossUI, OnSetBossUI);
 
         //HEALTH STATION
-        EG_MessagesController<EG_MessageUpdateHealthHud>.AddObserver(Constants.MessagesInstances.UpdateHealthHud, OnUpdateHealthPack);
+        EG_MessagesController<EG_MessageUpdateHealthHud>.AddObserver((int)GameEnums.MessageTypes.UpdateHealthPack, OnUpdateHealthPack);
 
         //GAMEPAD
-        EG_MessagesController<EG_MessageControllerChangedState>.AddObserver(Constants.MessagesInstances.ControllerChangedState, OnControllerChangeState);
+        EG_MessagesController<EG_MessageControllerChangedState>.AddObserver((int)GameEnums.MessageTypes.ControllerStateChanged, OnControllerChangeState);
     }
 
     /// <summary>
@@ -617,32 +617,32 @@ public class GameHudScreen : EG_ScreenGamepad
     void DisableMessages()
     {
         //HUD
-        EG_MessagesController<EG_MessageUpdateAmmoHud>.RemoveObserver(Constants.MessagesInstances.UpdateAmmoHud, OnUpdateAmmo);
-        EG_MessagesController<EG_MessageUpdateAmmoHud>.RemoveObserver(Constants.MessagesInstances.UpdateSecondaryAmmoHud, OnUpdateSecondaryAmmo);
-        EG_MessagesController<EG_MessageUpdateAmmoHud>.RemoveObserver(Constants.MessagesInstances.ReloadAmmo, OnReloadAmmo);
-        EG_MessagesController<EG_MessageUpdateAmmoTypeHud>.RemoveObserver(Constants.MessagesInstances.UpdateAmmoTypeHud, OnUpdateAmmoType);
-        EG_MessagesController<EG_MessageChangeWeaponUI>.RemoveObserver(Constants.MessagesInstances.ChangeWeaponUI, OnChangeWeapon);
+        EG_MessagesController<EG_MessageUpdateAmmoHud>.RemoveObserver((int)GameEnums.MessageTypes.UpdateAmmoUI, OnUpdateAmmo);
+        EG_MessagesController<EG_MessageUpdateAmmoHud>.RemoveObserver((int)GameEnums.MessageTypes.UpdateSecondaryAmmoUI, OnUpdateSecondaryAmmo);
+        EG_MessagesController<EG_MessageUpdateAmmoHud>.RemoveObserver((int)GameEnums.MessageTypes.ReloadAmmoUI, OnReloadAmmo);
+        EG_MessagesController<EG_MessageUpdateAmmoTypeHud>.RemoveObserver((int)GameEnums.MessageTypes.UpdateAmmoTypeUI, OnUpdateAmmoType);
+        EG_MessagesController<EG_MessageChangeWeaponUI>.RemoveObserver((int)GameEnums.MessageTypes.ChangeWeaponUI, OnChangeWeapon);
 
         //PICKED UP OBJECTS
-        EG_MessagesController<EG_MessagePickedUpKey>.RemoveObserver(Constants.MessagesInstances.PickedUpKey, OnPickedUpKey);
-        EG_MessagesController<EG_MessagePickedUpObject>.RemoveObserver(Constants.MessagesInstances.PickedUpObject, OnPickedUpObject);
-        EG_MessagesController<EG_MessageObjectUsed>.RemoveObserver(Constants.MessagesInstances.UsedKey, OnUsedKey);
-        EG_MessagesController<EG_MessageObjectUsed>.RemoveObserver(Constants.MessagesInstances.UsedPanelSwitch, OnUsedPanelSwitch);
-        EG_MessagesController<EG_MessageObjectUsed>.RemoveObserver(Constants.MessagesInstances.GenericHudMessage, OnGenericUsedObject);
+        EG_MessagesController<EG_MessagePickedUpKey>.RemoveObserver((int)GameEnums.MessageTypes.PickedUpKeyUI, OnPickedUpKey);
+        EG_MessagesController<EG_MessagePickedUpObject>.RemoveObserver((int)GameEnums.MessageTypes.PickedUpObjectUI, OnPickedUpObject);
+        EG_MessagesController<EG_MessageObjectUsed>.RemoveObserver((int)GameEnums.MessageTypes.UsedKeyUI, OnUsedKey);
+        EG_MessagesController<EG_MessageObjectUsed>.RemoveObserver((int)GameEnums.MessageTypes.OpenPanelDoorUI, OnUsedPanelSwitch);
+        EG_MessagesController<EG_MessageObjectUsed>.RemoveObserver((int)GameEnums.MessageTypes.GenericObjectUsed, OnGenericUsedObject);
 
         //ARMORY
-        EG_MessagesController<EG_MessageOpenCloseArmory>.RemoveObserver(Constants.MessagesInstances.OpenArmory, OnOpenArmory);
+        EG_MessagesController<EG_MessageOpenCloseArmory>.RemoveObserver((int)GameEnums.MessageTypes.OpenArmoryUI, OnOpenArmory);
 
         //BOSS
-        EG_MessagesController<EG_MessageUpdateBossHealthUI>.RemoveObserver(Constants.MessagesInstances.UpdateBossHealthUI, OnUpdateBossUI);
-        EG_MessagesController<EG_MessageUpdateBossShieldUI>.RemoveObserver(Constants.MessagesInstances.UpdateBossShieldUI, OnUpdateBossShieldUI);
-        EG_MessagesController<EG_MessageOpenCloseBossUI>.RemoveObserver(Constants.MessagesInstances.OpenCloseBossUI, OnOpenCloseBossUI);
-        EG_MessagesController<EG_MessageSetBossUI>.RemoveObserver(Constants.MessagesInstances.SetBossUI, OnSetBossUI);
+        EG_MessagesController<EG_MessageUpdateBossHealthUI>.RemoveObserver((int)GameEnums.MessageTypes.UpdateBossHealthUI, OnUpdateBossUI);
+        EG_MessagesController<EG_MessageUpdateBossShieldUI>.RemoveObserver((int)GameEnums.MessageTypes.UpdateBossShieldUI, OnUpdateBossShieldUI);
+        EG_MessagesController<EG_MessageOpenCloseBossUI>.RemoveObserver((int)GameEnums.MessageTypes.OpenCloseBossUI, OnOpenCloseBossUI);
+        EG_MessagesController<EG_MessageSetBossUI>.RemoveObserver((int)GameEnums.MessageTypes.SetBossUI, OnSetBossUI);
 
         //HEALTH STATION
-        EG_MessagesController<EG_MessageUpdateHealthHud>.RemoveObserver(Constants.MessagesInstances.UpdateHealthHud, OnUpdateHealthPack);
+        EG_MessagesController<EG_MessageUpdateHealthHud>.RemoveObserver((int)GameEnums.MessageTypes.UpdateHealthPack, OnUpdateHealthPack);
 
         //GAMEPAD
-        EG_MessagesController<EG_MessageControllerChangedState>.RemoveObserver(Constants.MessagesInstances.ControllerChangedState, OnControllerChangeState);
+        EG_MessagesController<EG_MessageControllerChangedState>.RemoveObserver((int)GameEnums.MessageTypes.ControllerStateChanged, OnControllerChangeState);
     }
 }

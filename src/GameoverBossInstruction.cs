@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using welvalin.welvalin.core;
+using welvalin.welvalin.data;
 using welvalin.welvalin.ui;
 using welvalin.welvalin.util;
 using welvalin;

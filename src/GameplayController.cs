@@ -354,7 +354,7 @@ public class GameplayController : MonoBehaviour
     }
 
 
-    public void Configure(int value, int level)
+    public void Configure(int value, int level = -1)
     {
         cameraGameplay = FindObjectOfType<CameraRelative>();
         gameHudScreen = EG_Singleton<EG_Core>.GetInstance().GetScreen<GameHudScreen>();

@@ -44,7 +44,7 @@ public class HideRoom : MonoBehaviour, welvalin.IRestart
         // The colour read at Start is kept so a restart can put the plane back exactly as placed.
         initialColor = planeColor;
 
-        EG_MessagesController<EG_MessageDoorContent>.AddObserver((int)EG_MessagesController.MessageEventType.DOOR_OPENED,
+        EG_MessagesController<EG_MessageDoorContent>.AddObserver((int)GameEnums.MessageTypes.OpenDoorContents,
             OnDoorMessage);
 
         // Lights start off and are only switched on by a matching door message.
@@ -53,7 +53,7 @@ public class HideRoom : MonoBehaviour, welvalin.IRestart
 
     private void OnDestroy()
     {
-        EG_MessagesController<EG_MessageDoorContent>.RemoveObserver((int)EG_MessagesController.MessageEventType.DOOR_OPENED,
+        EG_MessagesController<EG_MessageDoorContent>.RemoveObserver((int)GameEnums.MessageTypes.OpenDoorContents,
             OnDoorMessage);
     }
 

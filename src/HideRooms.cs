@@ -43,13 +43,13 @@ public class HideRooms : MonoBehaviour, welvalin.IRestart
         planeColor = planeRenderer[0].material.color;
         initialColor = planeColor;
 
-        EG_MessagesController<EG_MessageDoorContent>.AddObserver((int)EG_MessagesController.MessageEventType.DOOR_OPENED,
+        EG_MessagesController<EG_MessageDoorContent>.AddObserver((int)GameEnums.MessageTypes.OpenDoorContents,
             OnDoorMessage);
     }
 
     private void OnDestroy()
     {
-        EG_MessagesController<EG_MessageDoorContent>.RemoveObserver((int)EG_MessagesController.MessageEventType.DOOR_OPENED,
+        EG_MessagesController<EG_MessageDoorContent>.RemoveObserver((int)GameEnums.MessageTypes.OpenDoorContents,
             OnDoorMessage);
     }
 

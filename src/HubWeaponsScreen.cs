@@ -90,8 +90,8 @@ public class HubWeaponsScreen : EG_ScreenGamepad
 		
 		// Observers added here are removed in both Destroy and DisableScreen, so every Init must
 		// be balanced by one of them.
-		EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.AddObserver((int) StandardMessages.UPDATE_STORE_CURRENCY_DESKTOP, OnUpdateUI);
-		EG_MessagesController<EG_MessageDisableControlsUI>.AddObserver((int) StandardMessages.DISABLE_CONTROLS_UI, OnDisableControlsUI);
+		EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.AddObserver((int) GameEnums.MessageTypes.UpdateCoinsUI, OnUpdateUI);
+		EG_MessagesController<EG_MessageDisableControlsUI>.AddObserver((int) GameEnums.MessageTypes.DisableControlsUI, OnDisableControlsUI);
 		
 		// Read once on open; later changes arrive through the store currency message handled in
 		// OnUpdateUI.
@@ -104,8 +104,8 @@ public class HubWeaponsScreen : EG_ScreenGamepad
 		entityController = null;
 		onScreenCloseDoneCustomAction = null;
 		
-		EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.RemoveObserver((int) StandardMessages.UPDATE_STORE_CURRENCY_DESKTOP, OnUpdateUI);
-		EG_MessagesController<EG_MessageDisableControlsUI>.RemoveObserver((int) StandardMessages.DISABLE_CONTROLS_UI, OnDisableControlsUI);
+		EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.RemoveObserver((int) GameEnums.MessageTypes.UpdateCoinsUI, OnUpdateUI);
+		EG_MessagesController<EG_MessageDisableControlsUI>.RemoveObserver((int) GameEnums.MessageTypes.DisableControlsUI, OnDisableControlsUI);
 		
 		updateWeaponScreen = null;
 		purchaseAmmoScreen = null;
@@ -130,8 +130,8 @@ public class HubWeaponsScreen : EG_ScreenGamepad
 		
 		onScreenCloseDoneCustomAction = null;
 		
-		EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.RemoveObserver((int) StandardMessages.UPDATE_STORE_CURRENCY_DESKTOP, OnUpdateUI);
-		EG_MessagesController<EG_MessageDisableControlsUI>.RemoveObserver((int) StandardMessages.DISABLE_CONTROLS_UI, OnDisableControlsUI);
+		EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.RemoveObserver((int) GameEnums.MessageTypes.UpdateCoinsUI, OnUpdateUI);
+		EG_MessagesController<EG_MessageDisableControlsUI>.RemoveObserver((int) GameEnums.MessageTypes.DisableControlsUI, OnDisableControlsUI);
 		
 		updateWeaponScreen = null;
 		purchaseAmmoScreen = null;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using welvalin.welvalin.core;
+using welvalin.welvalin.data;
 using welvalin.welvalin.util;
 using welvalin;
 using UnityEngine;

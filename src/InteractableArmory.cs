@@ -35,7 +35,7 @@ public class InteractableArmory : Interactable
         EG_Singleton<EG_Core>.GetInstance().SetId(interactionSound);
         // Init must be matched by IDestroy, which removes this observer; calling Init twice adds
         // it twice.
-        EG_MessagesController<EG_MessageOpenCloseArmory>.AddObserver((int)EG_MessagesController.MessageEventType.OPEN_CLOSE_ARMORY,
+        EG_MessagesController<EG_MessageOpenCloseArmory>.AddObserver((int)GameEnums.MessageTypes.CloseArmoryUI,
             OnCloseArmory);
     }
     #endregion
@@ -62,7 +62,7 @@ public class InteractableArmory : Interactable
 
     public override void IDestroy()
     {
-        EG_MessagesController<EG_MessageOpenCloseArmory>.RemoveObserver((int)EG_MessagesController.MessageEventType.OPEN_CLOSE_ARMORY,
+        EG_MessagesController<EG_MessageOpenCloseArmory>.RemoveObserver((int)GameEnums.MessageTypes.CloseArmoryUI,
             OnCloseArmory);
 
         base.IDestroy();
@@ -135,7 +135,7 @@ public class InteractableArmory : Interactable
         messageOpenCloseArmory.SetData(0);
         // Posts the open request; the answer on OPEN_CLOSE_ARMORY ends the interaction through
         // OnCloseArmory.
-        EG_MessagesController<EG_MessageOpenCloseArmory>.Post((int)EG_MessagesController.MessageEventType.INTERACTABLE_OPEN_CLOSE_ARMORY, messageOpenCloseArmory);
+        EG_MessagesController<EG_MessageOpenCloseArmory>.Post((int)GameEnums.MessageTypes.OpenArmoryUI, messageOpenCloseArmory);
     }
 
     protected override void OnEndInteraction()

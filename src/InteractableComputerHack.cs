@@ -163,7 +163,7 @@ public class InteractableComputerHack : Interactable
         // Send a message to the ui to show a specific text image and synchronizate with the ui progress bar.
         messageObjectUsed.SetData(0, 314, targetId, showMessageTime);
         // The message carries showMessageTime so the UI text stays in step with the progress bar.
-        EG_MessagesController<EG_MessageObjectUsed>.Post((int)EG_MessagesController.MessageEventType.INTERACTABLE_OBJECT_USED, messageObjectUsed);
+        EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.GenericObjectUsed, messageObjectUsed);
 
 
         DisableVisualIndicator();
@@ -229,7 +229,7 @@ public class InteractableComputerHack : Interactable
         messageItemActivated.SetData(0, objectId);
         // Posted once per completed use, after all visuals finish or straight away when there are
         // none.
-        EG_MessagesController<EG_MessageItemActivated>.Post((int)EG_MessagesController.MessageEventType.ITEM_ACTIVATED, messageItemActivated);
+        EG_MessagesController<EG_MessageItemActivated>.Post((int)GameEnums.MessageTypes.ItemActivatedUI, messageItemActivated);
     }
     #endregion
 }

@@ -166,7 +166,7 @@ public class InteractableForAnyObjectAchievement : Interactable
         messageObjectUsed.SetData(0, (uint)uiMessageId, targetId, showMessageTime);
         // uiMessageId picks the UI text, and showMessageTime keeps it in step with the progress
         // bar.
-        EG_MessagesController<EG_MessageObjectUsed>.Post((int)EG_MessagesController.MessageEventType.INTERACTABLE_OBJECT_USED, messageObjectUsed);
+        EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.GenericObjectUsed, messageObjectUsed);
 
 
         DisableVisualIndicator();
@@ -186,7 +186,7 @@ public class InteractableForAnyObjectAchievement : Interactable
         PlayEndInteractionSound();
 
         // Send all generators achievement.
-        EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)EG_MessagesController.MessageEventType.ACHIEVEMENT_UNLOCKED, messageAchievementUnlocked);
+        EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked);
 
         // Visuals.
         if (objectVisuals.Length > 0)
@@ -246,7 +246,7 @@ public class InteractableForAnyObjectAchievement : Interactable
         messageItemActivated.SetData(0, objectId);
         // Posted once per completed use, after all visuals finish or straight away when there are
         // none.
-        EG_MessagesController<EG_MessageItemActivated>.Post((int)EG_MessagesController.MessageEventType.ITEM_ACTIVATED, messageItemActivated);
+        EG_MessagesController<EG_MessageItemActivated>.Post((int)GameEnums.MessageTypes.ItemActivatedUI, messageItemActivated);
     }
     #endregion
 }

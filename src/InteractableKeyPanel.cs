@@ -137,7 +137,7 @@ public class InteractableKeyPanel : Interactable
         hudView.UpdateProgressBar(interactionTime, OnEndInteraction);
         
         messageObjectUsed.SetData(0, connectedDoor.GetKeyId, targetId, disableMessagesTime);
-        EG_MessagesController<EG_MessageObjectUsed>.Post(MessageId.OBJECT_USED_INTERACTABLE, messageObjectUsed);
+        EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.UsedKeyUI, messageObjectUsed);
         DisableVisualIndicator();
 
         PlayInteractionSound();

@@ -140,7 +140,7 @@ public class InteractableSwitchForDoors : Interactable
         // The message uses the first door's key id, so connectedDoor must contain at least one
         // element.
         messageObjectUsed.SetData(0, connectedDoor[0].GetKeyId, targetId, disableMessagesTime);
-        EG_MessagesController<EG_MessageObjectUsed>.Post(MessageId.OBJECT_USED_INTERACTABLE_DOORS, messageObjectUsed);
+        EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.OpenPanelDoorUI, messageObjectUsed);
         DisableVisualIndicator();
 
         PlayInteractionSound();

@@ -126,7 +126,7 @@ public class InteractableSwitchMultiple : Interactable
         
         // Passes 0 as the key id because this switch is not tied to a door.
         messageObjectUsed.SetData(0, 0, targetId, showMessageTime);
-        EG_MessagesController<EG_MessageObjectUsed>.Post(MessageId.OBJECT_USED_INTERACTABLE_GROUP, messageObjectUsed);
+        EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.OpenPanelDoorUI, messageObjectUsed);
     }
 
     protected override void OnEndInteraction()
@@ -191,6 +191,6 @@ public class InteractableSwitchMultiple : Interactable
     {
         messageItemActivated.SetData(0, objectId);
         
-        EG_MessagesController<EG_MessageItemActivated>.Post(MessageId.ITEM_ACTIVATED, messageItemActivated);
+        EG_MessagesController<EG_MessageItemActivated>.Post((int)GameEnums.MessageTypes.ItemActivatedUI, messageItemActivated);
     }
 }

@@ -157,7 +157,7 @@ public class InteractableSwitchMultipleForDoors : Interactable
         DisableVisualIndicator();
         
         messageObjectUsed.SetData(0, 0, targetId, showMessageTime);
-        EG_MessagesController<EG_MessageObjectUsed>.Post(MessageId.OBJECT_USED_INTERACTABLE_GROUP, messageObjectUsed);
+        EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.OpenPanelDoorUI, messageObjectUsed);
     }
 
     /// <summary>
@@ -269,7 +269,7 @@ public class InteractableSwitchMultipleForDoors : Interactable
     {
         messageItemActivated.SetData(0, objectId);
         
-        EG_MessagesController<EG_MessageItemActivated>.Post(MessageId.ITEM_ACTIVATED, messageItemActivated);
+        EG_MessagesController<EG_MessageItemActivated>.Post((int)GameEnums.MessageTypes.ItemActivatedUI, messageItemActivated);
     }
     
 }

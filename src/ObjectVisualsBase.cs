@@ -43,12 +43,12 @@ public abstract class ObjectVisualsBase : MonoBehaviour
     /// <summary>
     /// Overrides must call the base so the callback is stored before any timer can complete.
     /// </summary>
-    public virtual void Use(Action onCompleteUse)
+    public virtual void Use(Action onCompleteUse = null)
     {
         onCompleteUseBase = onCompleteUse;
     }
 
-    public virtual void Finish(Action onFinished)
+    public virtual void Finish(Action onFinished = null)
     {
         onFinishedBase = onFinished;
     }

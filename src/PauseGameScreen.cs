@@ -73,10 +73,10 @@ public class PauseGameScreen : EG_ScreenGamepad
 		//------------------------------------------------------------
 		if (minimap == null)
 		{
-			EG_MessagesController<EG_MessageMissionObjectiveAdded>.AddObserver((int) StandardMessages.MISSIONOBJECTIVE_ADDED, OnObjectiveReceived);
-			EG_MessagesController<EG_MessageMissionObjectiveCompleted>.AddObserver((int) StandardMessages.MISSIONOBJECTIVE_COMPLETED, OnObjectiveCompleted);
+			EG_MessagesController<EG_MessageMissionObjectiveAdded>.AddObserver((int) GameEnums.MessageTypes.MissionObjectiveAdded, OnObjectiveReceived);
+			EG_MessagesController<EG_MessageMissionObjectiveCompleted>.AddObserver((int) GameEnums.MessageTypes.MissionObjectiveCompleted, OnObjectiveCompleted);
 			
-			EG_MessagesController<EG_MessageLevelComplete>.AddObserver((int) StandardMessages.LEVEL_COMPLETE, OnNewLevelLoaded);
+			EG_MessagesController<EG_MessageLevelComplete>.AddObserver((int) GameEnums.MessageTypes.LevelComplete, OnNewLevelLoaded);
 			
 			int currentLevel 			 = gameplayController.GetCurrentLevelNumber;
 			GameObject levelMapPrefab	 = EG_Singleton<InspectorStorage>.GetInstance().GetMapPrefab(currentLevel);
@@ -91,9 +91,9 @@ public class PauseGameScreen : EG_ScreenGamepad
 	
 	public override void Destroy()
 	{
-		EG_MessagesController<EG_MessageMissionObjectiveAdded>.RemoveObserver((int) StandardMessages.MISSIONOBJECTIVE_ADDED, OnObjectiveReceived);
-		EG_MessagesController<EG_MessageMissionObjectiveCompleted>.RemoveObserver((int) StandardMessages.MISSIONOBJECTIVE_COMPLETED, OnObjectiveCompleted);
-		EG_MessagesController<EG_MessageLevelComplete>.RemoveObserver((int) StandardMessages.LEVEL_COMPLETE, OnNewLevelLoaded);
+		EG_MessagesController<EG_MessageMissionObjectiveAdded>.RemoveObserver((int) GameEnums.MessageTypes.MissionObjectiveAdded, OnObjectiveReceived);
+		EG_MessagesController<EG_MessageMissionObjectiveCompleted>.RemoveObserver((int) GameEnums.MessageTypes.MissionObjectiveCompleted, OnObjectiveCompleted);
+		EG_MessagesController<EG_MessageLevelComplete>.RemoveObserver((int) GameEnums.MessageTypes.LevelComplete, OnNewLevelLoaded);
 		
 		onScreenCloseDoneTmp = null;
 		onScreenCloseDoneCustomAction = null;
@@ -287,9 +287,9 @@ public class PauseGameScreen : EG_ScreenGamepad
 		Destroy(minimap.gameObject);
 		minimap = null;
 			
-		EG_MessagesController<EG_MessageMissionObjectiveAdded>.RemoveObserver((int) StandardMessages.MISSIONOBJECTIVE_ADDED, OnObjectiveReceived);
-		EG_MessagesController<EG_MessageMissionObjectiveCompleted>.RemoveObserver((int) StandardMessages.MISSIONOBJECTIVE_COMPLETED, OnObjectiveCompleted);
-		EG_MessagesController<EG_MessageLevelComplete>.RemoveObserver((int) StandardMessages.LEVEL_COMPLETE, OnNewLevelLoaded);
+		EG_MessagesController<EG_MessageMissionObjectiveAdded>.RemoveObserver((int) GameEnums.MessageTypes.MissionObjectiveAdded, OnObjectiveReceived);
+		EG_MessagesController<EG_MessageMissionObjectiveCompleted>.RemoveObserver((int) GameEnums.MessageTypes.MissionObjectiveCompleted, OnObjectiveCompleted);
+		EG_MessagesController<EG_MessageLevelComplete>.RemoveObserver((int) GameEnums.MessageTypes.LevelComplete, OnNewLevelLoaded);
 	}
 	
 	private void OnObjectiveReceived(EG_MessageMissionObjectiveAdded message)

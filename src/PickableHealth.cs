@@ -49,7 +49,7 @@ public class PickableHealth : Pickable
         base.OnEndPickup();
 
         messagePickup.SetData(0, customId, nameObject);
-        EG_MessagesController<EG_MessagePickedUpObject>.Post((int)MessageQueue.GameplayPickedUpObject, messagePickup);
+        EG_MessagesController<EG_MessagePickedUpObject>.Post((int)GameEnums.MessageTypes.PickedUpObjectUI, messagePickup);
 
         PlayEndInteractionSound();
 
@@ -62,6 +62,6 @@ public class PickableHealth : Pickable
 
         // Posted last, after the finish callback has run.
         messagePickupHealth.SetData(targetId, 1);
-        EG_MessagesController<EG_MessageUpdateHealthHud>.Post((int)MessageQueue.GameplayPickedUpHealthObject, messagePickupHealth);
+        EG_MessagesController<EG_MessageUpdateHealthHud>.Post((int)GameEnums.MessageTypes.UpdateHealthPack, messagePickupHealth);
     }
 }

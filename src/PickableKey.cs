@@ -54,7 +54,7 @@ public class PickableKey : Pickable
 
         // Unlike the object pickup, the third field is the collector's targetId, not a name.
         messagePickup.SetData(0, customId, targetId);
-        EG_MessagesController<EG_MessagePickedUpKey>.Post((int)MessageQueue.GameplayGetKeyItem, messagePickup);
+        EG_MessagesController<EG_MessagePickedUpKey>.Post((int)GameEnums.MessageTypes.PickedUpKeyUI, messagePickup);
 
         PlayEndInteractionSound();
 

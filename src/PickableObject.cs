@@ -36,7 +36,7 @@ public class PickableObject : Pickable
 
         // Reused message instance, overwritten on each pickup.
         messagePickup.SetData(0, customId, nameObject);
-        EG_MessagesController<EG_MessagePickedUpObject>.Post((int)MessageQueue.GameplayPickedUpObject, messagePickup);
+        EG_MessagesController<EG_MessagePickedUpObject>.Post((int)GameEnums.MessageTypes.PickedUpObjectUI, messagePickup);
 
         PlayEndInteractionSound();
 

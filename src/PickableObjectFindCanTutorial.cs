@@ -32,8 +32,8 @@ public class PickableObjectFindCanTutorial : PickableObject
         }
         else
         {
-            EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)MessageQueue.AchievementUnlocked, messageAchievementUnlocked);
-            EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)MessageQueue.AchievementUnlocked, messageAchievementUnlocked2);
+            EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked);
+            EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked2);
         }
     }
 
@@ -61,8 +61,8 @@ public class PickableObjectFindCanTutorial : PickableObject
     /// </summary>
     void RestoreGame()
     {
-        EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)MessageQueue.AchievementUnlocked, messageAchievementUnlocked);
-        EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)MessageQueue.AchievementUnlocked, messageAchievementUnlocked2);
+        EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked);
+        EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked2);
 
         EG_Core.GetInstance().GamePaused = false;
     }

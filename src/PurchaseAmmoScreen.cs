@@ -319,7 +319,7 @@ public class PurchaseAmmoScreen : EG_ScreenGamepad
 
         int maxAmmoInWeapon = combatComp.GetCurrentAmmoFromWeapon();
         messageUpdateAmmo.SetData(entity.IGetId, (uint)maxAmmoInWeapon, combatComp.GetMaxAmmoAmountFromWeapon(), (uint)combatComp.GetCurrentWeaponId);
-        EG_MessagesController<EG_MessageUpdateAmmoHud>.Post((int)EG_MessageId.UpdateAmmoHudMessage, messageUpdateAmmo);
+        EG_MessagesController<EG_MessageUpdateAmmoHud>.Post((int)GameEnums.MessageTypes.UpdateAmmoUI, messageUpdateAmmo);
     }
 
     protected override void Button_A(bool ispressed, int controllerId)
@@ -537,7 +537,7 @@ public class PurchaseAmmoScreen : EG_ScreenGamepad
                 // `AnimateLabelsBackCompleted` or `NoButton`.
                 DisableControls();
                 messageDisableControlsUi.SetData(0, false);
-                EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)EG_MessageId.DisableMainMenuButtonFromOtherScreen, messageDisableControlsUi);
+                EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)GameEnums.MessageTypes.DisableControlsUI, messageDisableControlsUi);
                 if (DoOverwritePurchase(index) == false)
                 {
                     DoPurchase(index);
@@ -549,7 +549,7 @@ public class PurchaseAmmoScreen : EG_ScreenGamepad
             {
                 DisableControls();
                 messageDisableControlsUi.SetData(0, false);
-                EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)EG_MessageId.DisableMainMenuButtonFromOtherScreen, messageDisableControlsUi);
+                EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)GameEnums.MessageTypes.DisableControlsUI, messageDisableControlsUi);
                 if (DoOverwritePurchase(index) == false)
                 {
                     DoPurchase(index);
@@ -596,13 +596,13 @@ public class PurchaseAmmoScreen : EG_ScreenGamepad
         AnimateAmmo(index);
         combatComp.AddAmmoPack(ammopacksForStoreTmp[index], currentSlotSelected);
         EG_Core.GetInstance().PlaySound(buttonActionTrue, buttonActionTrue.GetVolume());
-        EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)EG_MessageId.TriggerAchievementMessage, messageAchievementUnlocked);
+        EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked);
     }
 
     private void ShowPopupScreen(int characterIdForGamepad, string aTitle, string aMessage, float delay, UISprite icon, Action[] onpopupClosed)
     {
         messageDisableControlsUi.SetData(0, false);
-        EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)EG_MessageId.DisableMainMenuButtonFromOtherScreen, messageDisableControlsUi);
+        EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)GameEnums.MessageTypes.DisableControlsUI, messageDisableControlsUi);
         popupScreen.Init(true, characterIdForGamepad);
         popupScreen.Configure(characterIdForGamepad, aTitle, aMessage, icon, delay, true, onpopupClosed);
         popupScreen.OpenScreen(null);
@@ -621,7 +621,7 @@ public class PurchaseAmmoScreen : EG_ScreenGamepad
 
         messageUpdateAmmoType.SetData(entity.IGetId, (uint)currentAmmoFromSelectedWeapon, (uint)combatComp.GetMaxAmmoAmountFromWeapon(), combatComp.GetAmmopackName(), 
             combatComp.GetAmmoIsInfinite(), 0);
-        EG_MessagesController<EG_MessageUpdateAmmoTypeHud>.Post((int)EG_MessageId.UpdateAmmoTypeHudMessage, messageUpdateAmmoType);
+        EG_MessagesController<EG_MessageUpdateAmmoTypeHud>.Post((int)GameEnums.MessageTypes.UpdateAmmoTypeUI, messageUpdateAmmoType);
     }
 
     /// <summary>
@@ -632,7 +632,7 @@ public class PurchaseAmmoScreen : EG_ScreenGamepad
     {
         EnableControls();
         messageDisableControlsUi.SetData(0, true);
-        EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)EG_MessageId.DisableMainMenuButtonFromOtherScreen, messageDisableControlsUi);
+        EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)GameEnums.MessageTypes.DisableControlsUI, messageDisableControlsUi);
     }
     #endregion
 
@@ -669,7 +669,7 @@ public class PurchaseAmmoScreen : EG_ScreenGamepad
     private void AnimateLabelsCompleted()
     {
         messageUpdateUI.SetData(0, ammopacksForStoreTmp[ammoPurchaseSelectedId].Cost);
-        EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.Post((int)EG_MessageId.UpdateStoreCurrencyUIMessage, messageUpdateUI);
+        EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.Post((int)GameEnums.MessageTypes.UpdateCoinsUI, messageUpdateUI);
 
         slotItemsUI[currentSlotSelected].SetSlotIcon(ammopacksForStoreTmp[ammoPurchaseSelectedId].ClassName);
 
@@ -694,7 +694,7 @@ public class PurchaseAmmoScreen : EG_ScreenGamepad
     {
         EnableControls();
         messageDisableControlsUi.SetData(0, true);
-        EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)EG_MessageId.DisableMainMenuButtonFromOtherScreen, messageDisableControlsUi);
+        EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)GameEnums.MessageTypes.DisableControlsUI, messageDisableControlsUi);
     }
     #endregion
 }

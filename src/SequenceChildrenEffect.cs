@@ -187,6 +187,6 @@ public class SequenceChildrenEffect : BaseFX
 
         EG_MessageBossShieldAttackDone messageBossShieldAttackDone = new EG_MessageBossShieldAttackDone();
         messageBossShieldAttackDone.SetData(finishedId);
-        EG_MessagesController<EG_MessageBossShieldAttackDone>.Post(welvalin.welvalin.data.MessageTypes.BOSS_SHIELD_ATTACK_DONE, messageBossShieldAttackDone);
+        EG_MessagesController<EG_MessageBossShieldAttackDone>.Post((int)GameEnums.MessageTypes.ShieldAttackDone, messageBossShieldAttackDone);
     }
 }

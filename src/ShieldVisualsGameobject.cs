@@ -14,10 +14,10 @@ using UnityEngine;
 public class ShieldVisualsGameobject : MonoBehaviour {
 	[Tooltip("Check id in GameEnums, what specific effect is this, for example explosionGrenadeFX"),
 	 SerializeField]
-	private MessageTypes effectTypeId = MessageTypes.NONE;
+	private MessageTypes effectTypeId = MessageTypes.Empty;
 
 	[Tooltip("Check id in GameEnums, what group belongs this, for example explosionFX"), SerializeField]
-	private MessageTypes effectGroupTypeId = MessageTypes.NONE;
+	private MessageTypes effectGroupTypeId = MessageTypes.Empty;
 
 	[Serializable]
 	private class DestructableParts {

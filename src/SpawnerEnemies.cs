@@ -258,8 +258,8 @@ public class SpawnerEnemies : MonoBehaviour, IRestart
 
         if(spawnWithFX)
         {
-            messageSpawnFX.SetData(EG_MESSAGE_TYPE.SPAWN_FX, new Vector3(pos.x, pos.y + 1.8f, pos.z));
-            EG_MessagesController<EG_MessageFX>.Post(EG_MESSAGE_TYPE.SPAWN_FX, messageSpawnFX);
+            messageSpawnFX.SetData((int)GameEnums.MessageTypes.SpawnFX, new Vector3(pos.x, pos.y + 1.8f, pos.z));
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
 
             // pos is a local variable captured per call, so each delayed spawn keeps its own exit
             // point.
@@ -284,7 +284,7 @@ public class SpawnerEnemies : MonoBehaviour, IRestart
            true
            );
 
-            EG_MessagesController<EG_MessageSpawnEnemy>.Post(EG_MESSAGE_TYPE.SPAWN_ENEMY, messageSpawn);
+            EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessageTypes.SpawnEnemy, messageSpawn);
         }
     }
 
@@ -302,7 +302,7 @@ public class SpawnerEnemies : MonoBehaviour, IRestart
             true
           );
 
-         EG_MessagesController<EG_MessageSpawnEnemy>.Post(EG_MESSAGE_TYPE.SPAWN_ENEMY, messageSpawn);
+         EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessageTypes.SpawnEnemy, messageSpawn);
     }
 
     private void Reactivate()

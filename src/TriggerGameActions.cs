@@ -54,7 +54,7 @@ public class TriggerGameActions : BaseTrigger, IInit
         }
 
         messageTrigger.SetData(0, missionObjectId);
-        EG_MessagesController<EG_MessageTriggerGameAction>.Post((int)MessageQueue.GameplayTriggerGameAction, messageTrigger);
+        EG_MessagesController<EG_MessageTriggerGameAction>.Post((int)GameEnums.MessageTypes.TriggerGameAction, messageTrigger);
 
         // Pausing is blocked while the game is held paused, until OnFinishedTriggerActions.
         gameplayController.SetGameCannotBePaused(true);

@@ -56,7 +56,7 @@ public class TriggerGasTrap : BaseTrigger, IInit
                 GameEnums.GroupTypes.MixedPlEne,
                 GameEnums.BulletNameType.Atlas);
 
-            EG_MessagesController<EG_MessageHitCharacters>.Post((int)MessageQueue.GameplayHitCharacters, messageHitCharacters);
+            EG_MessagesController<EG_MessageHitCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterReceived, messageHitCharacters);
         }
 
         // Rearms through IOnRestart, which stops the previous timer and re-enables the collider.

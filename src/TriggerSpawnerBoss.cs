@@ -102,7 +102,7 @@ public class TriggerSpawnerBoss : BaseTrigger, IInit
             bossIds[i] = bossEntityControllers[i].IGetId;
         }
 
-        EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver(EG_MessageType.GameDataChanges_RemoveEnemy, OnRemoveEnemyClbck);
+        EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyClbck);
 
         for (int i = 0; i < connectedDoors.Length; i++)
         {
@@ -149,7 +149,7 @@ public class TriggerSpawnerBoss : BaseTrigger, IInit
             // The retry path hides the HUD here, standing in for PlayIntroTrigger;
             // EnableCameraTrigger shows it again.
             messageEnableDisableObjects.SetData(0, false);
-            EG_MessagesController<EG_MessageEnableDisableControls>.Post(EG_MessageType.Gameplay_ChangeToHud, messageEnableDisableObjects);
+            EG_MessagesController<EG_MessageEnableDisableControls>.Post((int)GameEnums.MessageTypes.EnableDisableObjects, messageEnableDisableObjects);
 
             OnDialogBossClosed();
         }
@@ -162,7 +162,7 @@ public class TriggerSpawnerBoss : BaseTrigger, IInit
         base.IDestroy();
         // Unregisters after base.IDestroy, so the callback stays registered while base teardown
         // runs.
-        EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver(EG_MessageType.GameDataChanges_RemoveEnemy, OnRemoveEnemyClbck);
+        EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyClbck);
 
         // The core singleton may already be gone during scene teardown, so music and timer cleanup
         // is skipped then.
@@ -203,7 +203,7 @@ public class TriggerSpawnerBoss : BaseTrigger, IInit
         // Re-arms the collider that TriggerEnter disabled so the encounter can start again.
         detection.EnableCollider();
 
-        EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver(EG_MessageType.GameDataChanges_RemoveEnemy, OnRemoveEnemyClbck);
+        EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyClbck);
 
         EG_Core.GetInstance().StopTimerWithID(timerStartId);
     }
@@ -211,7 +211,7 @@ public class TriggerSpawnerBoss : BaseTrigger, IInit
     void PlayIntroTrigger()
     {
         messageEnableDisableObjects.SetData(0,false);
-        EG_MessagesController<EG_MessageEnableDisableControls>.Post(EG_MessageType.Gameplay_ChangeToHud, messageEnableDisableObjects);
+        EG_MessagesController<EG_MessageEnableDisableControls>.Post((int)GameEnums.MessageTypes.EnableDisableObjects, messageEnableDisableObjects);
 
         InspectorStorage.GetInstance().GetPostprocessingEffect.DoAlarmEffect(alarmColorTexture);
         hudScreen.HidePlayersUI();
@@ -288,13 +288,13 @@ public class TriggerSpawnerBoss : BaseTrigger, IInit
 
         EG_MessageSetBossUI messageSetBoss = new EG_MessageSetBossUI();
         messageSetBoss.SetData(bossNumber, 0, bossNumber, bossIds);
-        EG_MessagesController<EG_MessageSetBossUI>.Post(EG_MessageType.Gameplay_SetBossUI, messageSetBoss);
+        EG_MessagesController<EG_MessageSetBossUI>.Post((int)GameEnums.MessageTypes.SetBossUI, messageSetBoss);
 
         EG_MessageBossActivate message = new EG_MessageBossActivate();
-        EG_MessagesController<EG_MessageBossActivate>.Post(EG_MessageType.Gameplay_BossFightActivated, message);
+        EG_MessagesController<EG_MessageBossActivate>.Post((int)GameEnums.MessageTypes.BossActivate, message);
 
         messageEnableDisableObjects.SetData(0, true);
-        EG_MessagesController<EG_MessageEnableDisableControls>.Post(EG_MessageType.Gameplay_ChangeToHud, messageEnableDisableObjects);
+        EG_MessagesController<EG_MessageEnableDisableControls>.Post((int)GameEnums.MessageTypes.EnableDisableObjects, messageEnableDisableObjects);
     }
 
     protected override void TriggerEnter(Transform tr)
@@ -320,7 +320,7 @@ public class TriggerSpawnerBoss : BaseTrigger, IInit
         {
             // Unregisters first so messages during the 3.2 s wait cannot trigger EndBossFight
             // again.
-            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver(EG_MessageType.GameDataChanges_RemoveEnemy, OnRemoveEnemyClbck);
+            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyClbck);
             switch (bossNumber)
             {
                 case 1:
@@ -351,7 +351,7 @@ public class TriggerSpawnerBoss : BaseTrigger, IInit
     {
         EG_MessageOpenCloseBossUI message = new EG_MessageOpenCloseBossUI();
         message.SetData(0, false, "", "");
-        EG_MessagesController<EG_MessageOpenCloseBossUI>.Post(EG_MessageType.Gameplay_OpenCloseFinalBoss, message);
+        EG_MessagesController<EG_MessageOpenCloseBossUI>.Post((int)GameEnums.MessageTypes.OpenCloseBossUI, message);
 
         for (int i = 0; i < connectedDoors.Length; i++)
         {

@@ -88,7 +88,7 @@ public class TriggerSpawners : BaseTrigger, IInit
     {
         onObjectFinishedInteraction = null;
         base.IDestroy();
-        EG_MessagesController<EG_MessageRemoveEnemyFromScene>.RemoveObserver(EG_MessageType.GameDataChanges_RemoveEnemyFromScene, OnRemoveEnemyClbck);
+        EG_MessagesController<EG_MessageRemoveEnemyFromScene>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemyFromScene, OnRemoveEnemyClbck);
 
         if (EG_Core.GetInstance() != null)
         {
@@ -106,7 +106,7 @@ public class TriggerSpawners : BaseTrigger, IInit
 
         totalEnemiesKilled = 0;
 
-        EG_MessagesController<EG_MessageRemoveEnemyFromScene>.RemoveObserver(EG_MessageType.GameDataChanges_RemoveEnemyFromScene, OnRemoveEnemyClbck);
+        EG_MessagesController<EG_MessageRemoveEnemyFromScene>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemyFromScene, OnRemoveEnemyClbck);
 
         EG_Core.GetInstance().StopTimerWithID(timerStartId);
     }
@@ -137,7 +137,7 @@ public class TriggerSpawners : BaseTrigger, IInit
     {
         // The observer is added only when spawning starts, so removals during the delay are not
         // counted.
-        EG_MessagesController<EG_MessageRemoveEnemyFromScene>.AddObserver(EG_MessageType.GameDataChanges_RemoveEnemyFromScene, OnRemoveEnemyClbck);
+        EG_MessagesController<EG_MessageRemoveEnemyFromScene>.AddObserver((int)GameEnums.MessageTypes.RemoveEnemyFromScene, OnRemoveEnemyClbck);
 
         for (int i=0;i< spawners.Length;i++)
         {
@@ -186,7 +186,7 @@ public class TriggerSpawners : BaseTrigger, IInit
 
             cameraAnimationTrigger.Stop();
 
-            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.RemoveObserver(EG_MessageType.GameDataChanges_RemoveEnemyFromScene, OnRemoveEnemyClbck);
+            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemyFromScene, OnRemoveEnemyClbck);
         }
     }
 }

@@ -35,7 +35,7 @@ public class TriggerTutorial : BaseTrigger, IInit
         }
 
         messageSkipTutorialStep.SetData(0, tipNumber);
-        EG_MessagesController<EG_MessageSkipTutorialStep>.Post(EG_MessageType.Input_SkipTutorialStep, messageSkipTutorialStep);
+        EG_MessagesController<EG_MessageSkipTutorialStep>.Post((int)GameEnums.MessageTypes.SkipTutorialStep, messageSkipTutorialStep);
 
         gameplayController.GetGameplayFlowController.ChangeFlow(GameEnums.GameFlow.Tutorial);
     }

@@ -851,7 +851,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 
 		for(int i = 0; i < this.statsUI.Length; i++)
 		{
-			if(this.statsUI[i].GetName == GameEnums.AttributeType.PowerAttr)
+			if(this.statsUI[i].GetName == GameEnums.AttributeType.AttackPowerAttr)
 			{
 				// Same checks as attack rate, but stat number 1 is upgraded.
 				if(this.statsUI[i].CheckIfCanUpdate && this.currentWeapon.CanUpdate(i))

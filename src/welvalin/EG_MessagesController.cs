@@ -77,5 +77,20 @@ namespace welvalin{
 		{
 			messageTable.Clear();
 		}
+
+		public static void AddObserver(uint messageType, Action<U> handler)
+		{
+			AddObserver((int)messageType, handler);
+		}
+
+		public static void RemoveObserver(uint messageType, Action<U> handler)
+		{
+			RemoveObserver((int)messageType, handler);
+		}
+
+		public static void Post(uint messageType, U param)
+		{
+			Post((int)messageType, param);
+		}
 	}
 }

@@ -229,8 +229,8 @@ namespace welvalin
 
         private void SubscribeEvents()
         {
-            EG_MessagesController<EG_MessageHitFX>.AddObserver((int)GameEnums.MessageTypes.HitEffectBullet, OnBulletHitEffectFXReceived);
-            EG_MessagesController<EG_MessageGotHitFX>.AddObserver((int)GameEnums.MessageTypes.GotHitEffect, OnGotHitFXReceived);
+            EG_MessagesController<EG_MessageHitFX>.AddObserver((int)GameEnums.MessageTypes.HitFX, OnBulletHitEffectFXReceived);
+            EG_MessagesController<EG_MessageGotHitFX>.AddObserver((int)GameEnums.MessageTypes.CharacterGotHitFX, OnGotHitFXReceived);
             EG_MessagesController<EG_MessageStopFX>.AddObserver((int)GameEnums.MessageTypes.StopFx, OnStopFX);
             // The shared Fx channel resolves the pool from message.FXId, while the per-type
             // channels added in InitPools use the same handler.
@@ -239,8 +239,8 @@ namespace welvalin
         
         private void UnsubscribeEvents()
         {
-            EG_MessagesController<EG_MessageHitFX>.RemoveObserver((int)GameEnums.MessageTypes.HitEffectBullet, OnBulletHitEffectFXReceived);
-            EG_MessagesController<EG_MessageGotHitFX>.RemoveObserver((int)GameEnums.MessageTypes.GotHitEffect, OnGotHitFXReceived);
+            EG_MessagesController<EG_MessageHitFX>.RemoveObserver((int)GameEnums.MessageTypes.HitFX, OnBulletHitEffectFXReceived);
+            EG_MessagesController<EG_MessageGotHitFX>.RemoveObserver((int)GameEnums.MessageTypes.CharacterGotHitFX, OnGotHitFXReceived);
             EG_MessagesController<EG_MessageStopFX>.RemoveObserver((int)GameEnums.MessageTypes.StopFx, OnStopFX);
             EG_MessagesController<EG_MessageFX>.RemoveObserver((int)GameEnums.MessageTypes.Fx, OnFXReceived);
 

@@ -7,6 +7,10 @@ public class MobilePostProcessing : MonoBehaviour
     {
     }
 
+    public void DoBlurEffect(float blurAmount, float duration, EG_DepthOfFieldV2Unity.BlurScreenTarget target)
+    {
+    }
+
     public void DoAlarmEffect(Texture alarmTexture)
     {
     }

@@ -58,7 +58,7 @@ namespace welvalin.game {
 			explosiveCallback.Position = new Vector3(this.tr.position.x, this.tr.position.y + 0.6f, this.tr.position.z);
 
 			messageExplosive.SetData(0, explosiveCallback);
-			EG_MessagesController<EG_MessageExplosiveModifier>.Post((int)GameEnums.ExecutorType.ExplosiveSystem, messageExplosive);
+			EG_MessagesController<EG_MessageExplosiveModifier>.Post((int)GameEnums.MessageTypes.ExplosiveModifier, messageExplosive);
 		}
 	}
 }

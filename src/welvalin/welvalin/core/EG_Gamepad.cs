@@ -15,6 +15,36 @@ namespace welvalin.welvalin.core
         public const float DEADZONEMOUSE = 0.01f;
 
         public const int keyboardId = 99;
+        public const int MAXCONTROLLERS = 3;
+        public const int CONTROLLERMOUSEID = keyboardId;
+
+        public const int PC_LAxisX = RewiredConsts.Action.Horizontal;
+        public const int PC_LAxisY = RewiredConsts.Action.Vertical;
+        public const int PC_RAxisX = RewiredConsts.Action.HorizontalRight;
+        public const int PC_RAxisY = RewiredConsts.Action.VerticalRight;
+        public const int PC_Up = RewiredConsts.Action.Up;
+        public const int PC_Down = RewiredConsts.Action.Down;
+        public const int PC_Left = RewiredConsts.Action.Left;
+        public const int PC_Right = RewiredConsts.Action.Right;
+        public const int PC_DPadUp = RewiredConsts.Action.DpadUp;
+        public const int PC_DPadDown = RewiredConsts.Action.DpadDown;
+        public const int PC_DPadLeft = RewiredConsts.Action.DpadLeft;
+        public const int PC_DPadRight = RewiredConsts.Action.DpadRight;
+        public const int PC_ButtonA = RewiredConsts.Action.ButtonA;
+        public const int PC_ButtonB = RewiredConsts.Action.ButtonB;
+        public const int PC_ButtonX = RewiredConsts.Action.ButtonX;
+        public const int PC_ButtonY = RewiredConsts.Action.ButtonY;
+        public const int PC_R1 = RewiredConsts.Action.ButtonRB;
+        public const int PC_L1 = RewiredConsts.Action.ButtonLB;
+        public const int PC_R2 = RewiredConsts.Action.ButtonRT;
+        public const int PC_L2 = RewiredConsts.Action.ButtonLT;
+        public const int PC_R3 = RewiredConsts.Action.ButtonR3;
+        public const int PC_L3 = RewiredConsts.Action.ButtonL3;
+        public const int PC_GlobalStart = RewiredConsts.Action.JoinGame;
+
+        // Start and Select take the two action ids that RewiredConsts.Action leaves free.
+        public const int PC_Start = 12;
+        public const int PC_Select = 13;
 
         /// <summary>
         /// The values are explicit, so stored or serialized ints stay the same if members are
@@ -261,7 +291,7 @@ namespace welvalin.welvalin.core
         {
         }
 
-        public virtual void EnableMapCategory(string mapName, int playerid, bool isActive, bool isKeyboard = false)
+        public virtual void EnableMapCategory(string mapName, int playerid, bool isActive = true, bool isKeyboard = false)
         {
         }
 

@@ -180,7 +180,7 @@ namespace welvalin.welvalin.data
                 // The counter is reset so the next entry starts a full sequence again.
                 currentAttack = 0;
                 msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterShootGun");
-                EG_MessagesController<EG_MessageChangeAiState>.Post(GameEnums.MessageNames.MESSAGE_CHANGE_AI_STATE, msgChangeState);
+                EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
             }
             else ActionInProgress = false;
         }

@@ -138,8 +138,8 @@ namespace welvalin.welvalin.data
             // message is sent only while it may still be playing.
             if (handlerId != -1)
             {
-                messageStopFX.SetData(GameEnums.FX.CharacterTeleport, handlerId);
-                EG_MessagesController<EG_MessageStopFX>.Post(GameEnums.MessageNames.MESSAGE_STOP_FX, messageStopFX);
+                messageStopFX.SetData((int)GameEnums.MessageTypes.CharacterTeleportFX, handlerId);
+                EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
 
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
@@ -236,7 +236,7 @@ namespace welvalin.welvalin.data
             pushDirectionMove = (aiState.EntityBehaviour.GetTarget.position - aiState.EntityBehaviour.GetEntity.IGetTransform.position).normalized;
             pushDirectionMove.y = 0.0f;
             messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, dashForce);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post(GameEnums.MessageNames.MESSAGE_MISC_EVENT_SET_BOOST_MOVEMENT, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
 
             for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; ++i)
             {
@@ -251,8 +251,8 @@ namespace welvalin.welvalin.data
 
             // The effect is placed one unit in front of the boss and 2.1 units above its position.
             Vector3 posForePelican = new Vector3(aiState.EntityBehaviour.GetEntity.IGetTransform.position.x + aiState.EntityBehaviour.GetEntity.IGetTransform.forward.x, aiState.EntityBehaviour.GetEntity.IGetTransform.position.y + 2.1f, aiState.EntityBehaviour.GetEntity.IGetTransform.position.z + aiState.EntityBehaviour.GetEntity.IGetTransform.forward.z);
-            messageFX.SetData(GameEnums.FX.CharacterTeleport, posForePelican, aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
-            EG_MessagesController<EG_MessageFX>.Post(GameEnums.MessageNames.MESSAGE_PLAY_FX, messageFX);
+            messageFX.SetData((int)GameEnums.MessageTypes.CharacterTeleportFX, posForePelican, aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.Fx, messageFX);
         }
 
         private void OnAnimationEnded(int hash)
@@ -272,8 +272,8 @@ namespace welvalin.welvalin.data
         private void AttackAfterAnimation()
         {
             // Stop effect of box, disable delay
-            messageStopFX.SetData(GameEnums.FX.CharacterTeleport, handlerId);
-            EG_MessagesController<EG_MessageStopFX>.Post(GameEnums.MessageNames.MESSAGE_STOP_FX, messageStopFX);
+            messageStopFX.SetData((int)GameEnums.MessageTypes.CharacterTeleportFX, handlerId);
+            EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             handlerId = -1;
 
             attackPushGoing = true;
@@ -306,7 +306,7 @@ namespace welvalin.welvalin.data
 
             // A boost of 1.0 restores normal speed after the dash force.
             messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1.0f);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post(GameEnums.MessageNames.MESSAGE_MISC_EVENT_SET_BOOST_MOVEMENT, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
 
             for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; ++i)
             {
@@ -328,7 +328,7 @@ namespace welvalin.welvalin.data
             if (!CanExecute) return;
             if (aiState.EntityBehaviour.GetEntity.IGetIsDead) return;
 
-            EG_MessagesController<EG_MessageChangeAiState>.Post(GameEnums.MessageNames.MESSAGE_CHANGE_AI_STATE, msgChangeState);
+            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
         }
     }
 }

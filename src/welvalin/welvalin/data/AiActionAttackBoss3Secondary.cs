@@ -43,7 +43,7 @@ namespace welvalin.welvalin.data
         /// </summary>
         public AiActionAttackBoss3Secondary(List<string> parameters) : base(parameters)
         {
-            attackDuration = float.Parse(this.parameters[Constants.NakedStrings.TimeToShow].ToString(), CultureInfo.InvariantCulture);
+            attackDuration = float.Parse(this.parameters[Constants.ParametersToParse.TimeToShow].ToString(), CultureInfo.InvariantCulture);
         }
         public override void Execute()
         {
@@ -117,7 +117,7 @@ namespace welvalin.welvalin.data
             {
                 // A fresh id tags the cast effect so OnAttackFinish can stop this exact instance.
                 handlerId = IdGenerator.GetNewId();
-                messageHitFX.SetData(Constants.WarriorParticles.SecondaryAttackCast, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
+                messageHitFX.SetData((int)GameEnums.MessageTypes.BossInPhaseFX, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
                 EG_MessagesController<EG_MessageFX>.Post(118, messageHitFX);
 
                 canAttack = false;
@@ -160,13 +160,13 @@ namespace welvalin.welvalin.data
             canAttack = false;
             combatComponent.DoStopAttack();
             characterAnimationsBase.StopAllAnimationsParameters();
-            messageStopFX.SetData(Constants.WarriorParticles.SecondaryAttackCast, this.handlerId);
-            EG_MessagesController<EG_MessageStopFX>.Post(Constants.Messages.FX_STOP, messageStopFX);
+            messageStopFX.SetData((int)GameEnums.MessageTypes.BossInPhaseFX, this.handlerId);
+            EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             characterAnimationsBase.AnimIsBlocking = false;
             msgSecondaryFinished.SetData(aiState.EntityBehaviour.GetEntity.IGetId);
-            EG_MessagesController<EG_MessageBossSecondaryAttackFinished>.Post(Constants.Messages.ON_BOSS_SECONDARY_ATTACK_FINISHED, msgSecondaryFinished);
-            msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, Constants.NakedStrings.LogicAfterSecondaryAttack);
-            EG_MessagesController<EG_MessageChangeAiState>.Post(Constants.Messages.ON_CHANGE_AI_STATE, msgChangeState);
+            EG_MessagesController<EG_MessageBossSecondaryAttackFinished>.Post((int)GameEnums.MessageTypes.BossSecondaryAttackDone, msgSecondaryFinished);
+            msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, Constants.AiStates.LogicAfterSecondaryAttack);
+            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
         }
     }
 }

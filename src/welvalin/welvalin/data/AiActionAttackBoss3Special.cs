@@ -50,10 +50,10 @@ namespace welvalin.welvalin.data
         }
         public AiActionAttackBoss3Special(List<string> parameters) : base(parameters)
         {
-            attackDuration = float.Parse(this.parameters[Constants.NakedStrings.TimeToShow].ToString(), CultureInfo.InvariantCulture);
+            attackDuration = float.Parse(this.parameters[Constants.ParametersToParse.TimeToShow].ToString(), CultureInfo.InvariantCulture);
             // Name of a scene object looked up with GameObject.Find when the state is first
             // entered.
-            pointName = this.parameters[Constants.NakedStrings.PointName].ToString();
+            pointName = this.parameters[Constants.ParametersToParse.PointName].ToString();
         }
         public override void Execute()
         {
@@ -206,13 +206,13 @@ namespace welvalin.welvalin.data
             // restarts.
             movePositionAndBackFX.DoDisableEffect(null);
             combatComponent.DoStopAttack();
-            messageStopFX.SetData(Constants.WarriorParticles.SecondaryAttackCast, this.handlerEffectId);
-            EG_MessagesController<EG_MessageStopFX>.Post(Constants.Messages.FX_STOP, messageStopFX);
+            messageStopFX.SetData((int)GameEnums.MessageTypes.BossInPhaseFX, this.handlerEffectId);
+            EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             animationsAi.AnimIsBlocking = false;
 
             hitBossComponent.IStart();
-            msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, Constants.NakedStrings.LogicAfterSpecialAttack);
-            EG_MessagesController<EG_MessageChangeAiState>.Post(Constants.Messages.ON_CHANGE_AI_STATE, msgChangeState);
+            msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, Constants.AiStates.LogicAfterSpecialAttack);
+            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
         }
     }
 }

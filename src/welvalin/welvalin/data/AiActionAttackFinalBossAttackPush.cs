@@ -50,14 +50,14 @@ namespace welvalin.welvalin.data
             // Observers are registered in the constructor, not OnEnterState, so they stay active
             // across state entries and are removed only in OnDestroy. The handlers therefore check
             // CanExecute themselves.
-            EG_MessagesController<EG_MessagePartBossDestroyedStunned>.AddObserver(Constants.Messages.ON_PART_BOSS_DESTROYED_STUNNED, OnPartBossDestroyedReceivedStunned);
-            EG_MessagesController<EG_MessagePartBossRestored>.AddObserver(Constants.Messages.ON_PART_BOSS_RESTORED, OnPartBossRestored);
+            EG_MessagesController<EG_MessagePartBossDestroyedStunned>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyedStunned, OnPartBossDestroyedReceivedStunned);
+            EG_MessagesController<EG_MessagePartBossRestored>.AddObserver((int)GameEnums.MessageTypes.PartBossRestored, OnPartBossRestored);
 
-            attackDuration = float.Parse(this.parameters[Constants.NakedStrings.AttackDuration].ToString(), CultureInfo.InvariantCulture);
-            dashForce = float.Parse(this.parameters[Constants.NakedStrings.DashForce].ToString(), CultureInfo.InvariantCulture);
-            delayToAttack = float.Parse(this.parameters[Constants.NakedStrings.DelayToAttack].ToString(), CultureInfo.InvariantCulture);
-            timeOutAfterAttack = float.Parse(this.parameters[Constants.NakedStrings.TimeoutAfterAttack].ToString(), CultureInfo.InvariantCulture);
-            timeToWait = float.Parse(this.parameters[Constants.NakedStrings.TimeToWait].ToString(), CultureInfo.InvariantCulture);
+            attackDuration = float.Parse(this.parameters[Constants.ParametersToParse.AttackDuration].ToString(), CultureInfo.InvariantCulture);
+            dashForce = float.Parse(this.parameters[Constants.ParametersToParse.DashForce].ToString(), CultureInfo.InvariantCulture);
+            delayToAttack = float.Parse(this.parameters[Constants.ParametersToParse.DelayToAttack].ToString(), CultureInfo.InvariantCulture);
+            timeOutAfterAttack = float.Parse(this.parameters[Constants.ParametersToParse.TimeoutAfterAttack].ToString(), CultureInfo.InvariantCulture);
+            timeToWait = float.Parse(this.parameters[Constants.ParametersToParse.TimeToWait].ToString(), CultureInfo.InvariantCulture);
         }
         public override void Execute()
         {
@@ -126,7 +126,7 @@ namespace welvalin.welvalin.data
             characterAnimations.onAnimationEnded += OnAnimationEnded;
             attackPushGoing = false;
             // The next state is stored now and is posted only when EndAttackDelayed runs.
-            msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, Constants.NakedStrings.LogicAfterChargePushAttack);
+            msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, Constants.AiStates.LogicAfterChargePushAttack);
             combatComponent.ChangeToWeapon(1);
         }
         public override void OnExitState()
@@ -149,8 +149,8 @@ namespace welvalin.welvalin.data
         }
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessagePartBossDestroyedStunned>.RemoveObserver(Constants.Messages.ON_PART_BOSS_DESTROYED_STUNNED, OnPartBossDestroyedReceivedStunned);
-            EG_MessagesController<EG_MessagePartBossRestored>.RemoveObserver(Constants.Messages.ON_PART_BOSS_RESTORED, OnPartBossRestored);
+            EG_MessagesController<EG_MessagePartBossDestroyedStunned>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyedStunned, OnPartBossDestroyedReceivedStunned);
+            EG_MessagesController<EG_MessagePartBossRestored>.RemoveObserver((int)GameEnums.MessageTypes.PartBossRestored, OnPartBossRestored);
             if (characterAnimations != null)
             {
                 characterAnimations.onAnimationEnded -= OnAnimationEnded;
@@ -226,7 +226,7 @@ namespace welvalin.welvalin.data
             pushDirectionMove = (aiState.EntityBehaviour.GetTarget.position - aiState.EntityBehaviour.GetEntity.IGetTransform.position).normalized;
             pushDirectionMove.y = 0;
             messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, dashForce);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post(Constants.Messages.ON_CHANGE_MOVEMENT_BOOST, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
             for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; i++)
             {
                 aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails[i].enabled = true;
@@ -270,7 +270,7 @@ namespace welvalin.welvalin.data
             characterAnimations.SetBool(Constants.NakedStrings.AnimationNoMovement, false);
             // A boost of 1 puts movement back to normal speed after the dashForce boost.
             messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1f);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post(Constants.Messages.ON_CHANGE_MOVEMENT_BOOST, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
 
             for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; i++)
             {
@@ -287,7 +287,7 @@ namespace welvalin.welvalin.data
         private void EndAttackDelayed()
         {
             if (!CanExecute) { return; }
-            EG_MessagesController<EG_MessageChangeAiState>.Post(Constants.Messages.ON_CHANGE_AI_STATE, msgChangeState);
+            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
         }
         
         /// <summary>
@@ -311,7 +311,7 @@ namespace welvalin.welvalin.data
             characterAnimations.ResetTrigger(Constants.NakedStrings.AnimationEndShoot2);
 
             messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1f);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post(Constants.Messages.ON_CHANGE_MOVEMENT_BOOST, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
             for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; i++)
             {
                 aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails[i].enabled = false;

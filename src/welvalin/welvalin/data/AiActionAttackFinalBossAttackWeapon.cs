@@ -181,7 +181,7 @@ namespace welvalin.welvalin.data
 				currentAttack = 0;
 
 				msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterShootGun");
-				EG_MessagesController<EG_MessageChangeAiState>.Post(Constants.MessageId.ChangeAiState, msgChangeState);
+				EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
 				return;
 			}
 

@@ -77,8 +77,8 @@ namespace welvalin.welvalin.data
 			// A fresh handler id on each entry ties this FX to the later stop message in
 			// OnAttackFinish.
 			handlerId = IdGenerator.GetNewId();
-			messageHitFX.SetData(Constants.MessageId.ShowFXAnim, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
-			EG_MessagesController<EG_MessageFX>.Post(Constants.MessageId.ShowFXAnim, messageHitFX);
+			messageHitFX.SetData((int)GameEnums.MessageTypes.BossInPhaseFX, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
+			EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BossInPhaseFX, messageHitFX);
 		}
 
 		public override void OnExitState()
@@ -165,11 +165,11 @@ namespace welvalin.welvalin.data
 			combatComponent.DoStopAttack();
 			animationsBoss.StopAllAnimationsParameters();
 
-			messageStopFX.SetData(Constants.MessageId.ShowFXAnim, handlerId);
-			EG_MessagesController<EG_MessageStopFX>.Post(Constants.MessageId.StopFXAnim, messageStopFX);
+			messageStopFX.SetData((int)GameEnums.MessageTypes.BossInPhaseFX, handlerId);
+			EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
 			animationsBoss.AnimIsBlocking = false;
 			msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterSecondaryAttack");
-			EG_MessagesController<EG_MessageChangeAiState>.Post(Constants.MessageId.ChangeAiState, msgChangeState);
+			EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
 		}
 	}
 }

@@ -36,7 +36,7 @@ namespace welvalin.welvalin.data
 		{
 			// The observer is added here and not on entry, so it stays registered until OnDestroy,
 			// and the handler must check CanExecute.
-			EG_MessagesController<EG_MessagePartBossDestroyedStunned>.AddObserver(Constants.MessageId.IABattleSpecialAttackPushEnd, new System.Action<EG_MessagePartBossDestroyedStunned>(OnPartBossDestroyedReceivedStunned));
+			EG_MessagesController<EG_MessagePartBossDestroyedStunned>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyedStunned, new System.Action<EG_MessagePartBossDestroyedStunned>(OnPartBossDestroyedReceivedStunned));
 			attackDuration = float.Parse(this.parameters["AttackDuration"].ToString(), CultureInfo.InvariantCulture);
 			delayToAttack = float.Parse(this.parameters["DelayToAttack"].ToString(), CultureInfo.InvariantCulture);
 			timeOutAfterAttack = float.Parse(this.parameters["TimeoutAfterAttack"].ToString(), CultureInfo.InvariantCulture);
@@ -104,7 +104,7 @@ namespace welvalin.welvalin.data
 		}
 		public override void OnDestroy()
 		{
-			EG_MessagesController<EG_MessagePartBossDestroyedStunned>.RemoveObserver(Constants.MessageId.IABattleSpecialAttackPushEnd, new System.Action<EG_MessagePartBossDestroyedStunned>(OnPartBossDestroyedReceivedStunned));
+			EG_MessagesController<EG_MessagePartBossDestroyedStunned>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyedStunned, new System.Action<EG_MessagePartBossDestroyedStunned>(OnPartBossDestroyedReceivedStunned));
 
 			if (characterAnimationsBase != null)
 			{
@@ -164,7 +164,7 @@ namespace welvalin.welvalin.data
 		void DoAttackMovement()
 		{
 			messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1.3f);
-			EG_MessagesController<EG_MessageSetBoostMovement>.Post(Constants.MessageId.IABattleSpecialAttackPushSetBoostMovement, messageSetBoostMovement);
+			EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
 			movementBase.SetData(pushDirectionMove);
 
 			movementBase.IStart();
@@ -175,7 +175,7 @@ namespace welvalin.welvalin.data
 			// The boost goes back to 1 before the hit, so the hit is not affected by the charge
 			// speed.
 			messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1f);
-			EG_MessagesController<EG_MessageSetBoostMovement>.Post(Constants.MessageId.IABattleSpecialAttackPushSetBoostMovement, messageSetBoostMovement);
+			EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
 			movementBase.IStop();
 			combatComponent.DoAttackWithTarget(aiState.EntityBehaviour.GetTarget);
 		}
@@ -202,7 +202,7 @@ namespace welvalin.welvalin.data
 			characterAnimationsBase.AnimIsBlocking = false;
 
 			msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterSmashAttack");
-			EG_MessagesController<EG_MessageChangeAiState>.Post(Constants.MessageId.ChangeAiState, msgChangeState);
+			EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
 		}
 		void OnPartBossDestroyedReceivedStunned(EG_MessagePartBossDestroyedStunned message)
 		{
@@ -223,7 +223,7 @@ namespace welvalin.welvalin.data
 			EG_Core.GetInstance().StopTimerWithID(timerId);
 			characterAnimationsBase.AnimIsBlocking = false;
 			messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1f);
-			EG_MessagesController<EG_MessageSetBoostMovement>.Post(Constants.MessageId.IABattleSpecialAttackPushSetBoostMovement, messageSetBoostMovement);
+			EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
 		}
 
 	}

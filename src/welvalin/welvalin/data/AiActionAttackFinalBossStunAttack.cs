@@ -56,12 +56,12 @@ namespace welvalin.welvalin.data
         public AiActionAttackFinalBossStunAttack(List<string> parameters) : base(parameters)
         {
             this.timeToShow =
-                float.Parse(this.parameters[Enums.ActionParams.TimeToShow.ToString()].ToString(),
+                float.Parse(this.parameters[Constants.ParametersToParse.TimeToShow].ToString(),
                     CultureInfo.InvariantCulture.NumberFormat);
             this.radiusToCheck =
-                float.Parse(this.parameters[Enums.ActionParams.RadiusToCheck.ToString()].ToString(),
+                float.Parse(this.parameters[Constants.ParametersToParse.RadiusToCheck].ToString(),
                     CultureInfo.InvariantCulture.NumberFormat);
-            string destTargetLayer = this.parameters[Enums.ActionParams.TargetLayer.ToString()].ToString();
+            string destTargetLayer = this.parameters[Constants.ParametersToParse.TargetLayer].ToString();
             this.targetLayerMask = InspectorStorage.Instance.GetLayer(destTargetLayer);
         }
 
@@ -85,7 +85,7 @@ namespace welvalin.welvalin.data
             // during the first timeToShow seconds.
             canAttack = false;
 
-            EG_MessagesController<EG_MessageBossShieldAttackDone>.AddObserver((int) EG_MessagesController.MessageId.BossShieldAttackDone, OnAttackEnded);
+            EG_MessagesController<EG_MessageBossShieldAttackDone>.AddObserver((int) GameEnums.MessageTypes.ShieldAttackDone, OnAttackEnded);
 
             // Component lookup and the stun modifier are built once, on the first entry; later
             // entries reuse them because movementBase is then set.
@@ -157,7 +157,7 @@ namespace welvalin.welvalin.data
             // Timers are stopped on exit so a pending callback cannot fire RaiseShield or a state
             // change after the action has left.
             this.animationsBoss.ResetAllAnimationParameters();
-            EG_MessagesController<EG_MessageBossShieldAttackDone>.RemoveObserver((int) EG_MessagesController.MessageId.BossShieldAttackDone, OnAttackEnded);
+            EG_MessagesController<EG_MessageBossShieldAttackDone>.RemoveObserver((int) GameEnums.MessageTypes.ShieldAttackDone, OnAttackEnded);
 
             EG_Core.Instance.StopTimerWithID(timerAttackId);
             EG_Core.Instance.StopTimerWithID(timerStartId);
@@ -170,7 +170,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessageBossShieldAttackDone>.RemoveObserver((int) EG_MessagesController.MessageId.BossShieldAttackDone, OnAttackEnded);
+            EG_MessagesController<EG_MessageBossShieldAttackDone>.RemoveObserver((int) GameEnums.MessageTypes.ShieldAttackDone, OnAttackEnded);
 
             if (animationsBoss != null)
             {
@@ -228,11 +228,11 @@ namespace welvalin.welvalin.data
             // The effect handler id is a fixed value rather than a generated one, so every stun
             // effect posts with the same handler id.
             handlerId = 99999999;
-            messageHitFX.SetData((int) EG_MessagesController.MessageId.BeginFXFinalBossStun,
+            messageHitFX.SetData((int) GameEnums.MessageTypes.BuildUpCharge,
                 this.aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition,
                 this.aiState.EntityBehaviour.GetEntity.IGetTransform,
                 handlerId);
-            EG_MessagesController<EG_MessageFX>.Post((int) EG_MessagesController.MessageId.BeginFXFinalBossStun, messageHitFX);
+            EG_MessagesController<EG_MessageFX>.Post((int) GameEnums.MessageTypes.BuildUpCharge, messageHitFX);
             // Cleared before playing the animation so the effect and animation start once per
             // shield phase.
             canAttack = false;
@@ -315,8 +315,8 @@ namespace welvalin.welvalin.data
         private void OnChangeStateAfterAttack()
         {
             this.msgChangeState.SetData(this.aiState.EntityBehaviour.GetEntity.IGetId,
-                AiBaseState.StateId.LogicAfterStunAttack.ToString());
-            EG_MessagesController<EG_MessageChangeAiState>.Post((int)EG_MessagesController.MessageId.OnChangeAiState, this.msgChangeState);
+                Constants.AiStates.LogicAfterStunAttack);
+            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, this.msgChangeState);
         }
 
         #endregion

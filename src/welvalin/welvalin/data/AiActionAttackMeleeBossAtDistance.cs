@@ -50,7 +50,7 @@ namespace welvalin.welvalin.data
         {
             // Reads the TimeToShow parameter, but the shown code never uses timeToStart.
             this.timeToStart =
-                float.Parse(this.parameters[Enums.ActionParams.TimeToShow.ToString()].ToString(),
+                float.Parse(this.parameters[Constants.ParametersToParse.TimeToShow].ToString(),
                     CultureInfo.InvariantCulture.NumberFormat);
         }
 
@@ -76,7 +76,7 @@ namespace welvalin.welvalin.data
             // in Attack holds it back.
             this.canAttack = true;
 
-            EG_MessagesController<EG_MessageShootSecondaryDone>.AddObserver((int)EG_MessagesController.MessageId.ShootSecondaryDone, OnAttackEnded);
+            EG_MessagesController<EG_MessageShootSecondaryDone>.AddObserver((int)GameEnums.MessageTypes.SecondaryShootDone, OnAttackEnded);
 
             if (this.movementBase == null)
             {
@@ -150,7 +150,7 @@ namespace welvalin.welvalin.data
             // Resets the sprite facing so later states start unflipped.
             this.animationsMeleeBoss.SetRotationValue(0);
             this.animationsMeleeBoss.onAnimationEnded -= OnAnimationHashEnded;
-            EG_MessagesController<EG_MessageShootSecondaryDone>.RemoveObserver((int)EG_MessagesController.MessageId.ShootSecondaryDone, OnAttackEnded);
+            EG_MessagesController<EG_MessageShootSecondaryDone>.RemoveObserver((int)GameEnums.MessageTypes.SecondaryShootDone, OnAttackEnded);
             EG_Core.Instance.StopTimerWithID(timerAttackId);
             EG_Core.Instance.StopTimerWithID(timerStartId);
             this.combatComponent.DoStopAttack();
@@ -161,7 +161,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessageShootSecondaryDone>.RemoveObserver((int)EG_MessagesController.MessageId.ShootSecondaryDone, OnAttackEnded);
+            EG_MessagesController<EG_MessageShootSecondaryDone>.RemoveObserver((int)GameEnums.MessageTypes.SecondaryShootDone, OnAttackEnded);
 
             if (animationsMeleeBoss != null)
             {
@@ -206,11 +206,11 @@ namespace welvalin.welvalin.data
             this.hitBossMeleeComponent.IStop();
             // A new handler id per shield lets OnAttackEnded stop exactly this effect instance.
             handlerId = IdGenerator.GetNewId();
-            this.messageHitFX.SetData((int) EG_MessagesController.MessageId.BeginFX,
+            this.messageHitFX.SetData((int) GameEnums.MessageTypes.BuildUpCharge,
                 this.aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition,
                 this.aiState.EntityBehaviour.GetEntity.IGetTransform,
                 handlerId);
-            EG_MessagesController<EG_MessageFX>.Post((int)EG_MessagesController.MessageId.BeginFX, this.messageHitFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BuildUpCharge, this.messageHitFX);
         }
 
         private void Attack()
@@ -312,14 +312,14 @@ namespace welvalin.welvalin.data
             canAttack = false;
 
             // Uses the handler id from RaiseShield so that shield effect is the one ended.
-            this.messageStopFX.SetData((int)EG_MessagesController.MessageId.BeginFX, handlerId);
-            EG_MessagesController<EG_MessageStopFX>.Post((int) EG_MessagesController.MessageId.EndFX, messageStopFX);
+            this.messageStopFX.SetData((int)GameEnums.MessageTypes.BuildUpCharge, handlerId);
+            EG_MessagesController<EG_MessageStopFX>.Post((int) GameEnums.MessageTypes.StopFx, messageStopFX);
             
             this.hitBossMeleeComponent.IStart();
 
             this.msgChangeState.SetData(this.aiState.EntityBehaviour.GetEntity.IGetId,
-                AiBaseState.StateId.LogicAfterAttackAtDistance.ToString());
-            EG_MessagesController<EG_MessageChangeAiState>.Post((int)EG_MessagesController.MessageId.OnChangeAiState, this.msgChangeState);
+                Constants.AiStates.LogicAfterAttackAtDistance);
+            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, this.msgChangeState);
         }
 
         #endregion

@@ -53,8 +53,8 @@ namespace welvalin.welvalin.data
         /// </summary>
         public AiActionAttackMeleeBossAttackPush(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessagePartBossDestroyedStunned>.AddObserver((int)EG_Enums.MessagingSystemEvents.BOSS_PART_DESTROYED_STUNNED, OnPartBossDestroyedReceivedStunned);
-            EG_MessagesController<EG_MessagePartBossRestored>.AddObserver((int)EG_Enums.MessagingSystemEvents.BOSS_PART_RESTORED, OnPartBossRestored);
+            EG_MessagesController<EG_MessagePartBossDestroyedStunned>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyedStunned, OnPartBossDestroyedReceivedStunned);
+            EG_MessagesController<EG_MessagePartBossRestored>.AddObserver((int)GameEnums.MessageTypes.PartBossRestored, OnPartBossRestored);
 
             // Parsed with the invariant culture so "1.5" reads the same on every system locale; a
             // missing key or a bad number throws here.
@@ -174,8 +174,8 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessagePartBossRestored>.RemoveObserver((int)EG_Enums.MessagingSystemEvents.BOSS_PART_RESTORED, OnPartBossRestored);
-            EG_MessagesController<EG_MessagePartBossDestroyedStunned>.RemoveObserver((int)EG_Enums.MessagingSystemEvents.BOSS_PART_DESTROYED_STUNNED, OnPartBossDestroyedReceivedStunned);
+            EG_MessagesController<EG_MessagePartBossRestored>.RemoveObserver((int)GameEnums.MessageTypes.PartBossRestored, OnPartBossRestored);
+            EG_MessagesController<EG_MessagePartBossDestroyedStunned>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyedStunned, OnPartBossDestroyedReceivedStunned);
             if (characterAnimations != null)
                 characterAnimations.onAnimationEnded -= OnAnimationEnded;
             movementBase = null;
@@ -275,7 +275,7 @@ namespace welvalin.welvalin.data
 
             messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, dashForce);
 
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)EG_Enums.MessagingSystemEvents.PLAYER_SET_BOOST_MOVEMENT, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
 
             for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; i++)
             {
@@ -335,7 +335,7 @@ namespace welvalin.welvalin.data
             characterAnimations.SetTrigger(Constants.NakedStrings.AnimationEndShoot2);
             characterAnimations.SetBool(Constants.NakedStrings.AnimationNoMovement, false);
             messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)EG_Enums.MessagingSystemEvents.PLAYER_SET_BOOST_MOVEMENT, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
 
             for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; i++)
             {
@@ -355,7 +355,7 @@ namespace welvalin.welvalin.data
             {
                 return;
             }
-            EG_MessagesController<EG_MessageChangeAiState>.Post((int)EG_Enums.MessagingSystemEvents.CHARACTER_CHANGE_STATE, msgChangeState);
+            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
         }
 
         /// <summary>
@@ -387,7 +387,7 @@ namespace welvalin.welvalin.data
             characterAnimations.SetBool(Constants.NakedStrings.AnimationNoMovement, false);
             characterAnimations.ResetTrigger(Constants.NakedStrings.AnimationEndShoot2);
             messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)EG_Enums.MessagingSystemEvents.PLAYER_SET_BOOST_MOVEMENT, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
             for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; i++)
             {
                 aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails[i].enabled = false;

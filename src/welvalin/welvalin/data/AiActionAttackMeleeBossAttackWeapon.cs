@@ -195,7 +195,7 @@ namespace welvalin.welvalin.data
             {
                 currentAttack = 0;
                 msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterShootGun");
-                EG_MessagesController<EG_MessageChangeAiState>.Post((int)EG_Enums.MessagingSystemEvents.CHARACTER_CHANGE_STATE, msgChangeState);
+                EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
                 return;
             }
            

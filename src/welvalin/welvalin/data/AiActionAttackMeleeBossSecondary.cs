@@ -52,7 +52,7 @@ namespace welvalin.welvalin.data
             canAttack = true;
             // Observer lives only while the state is active; OnExitState and OnDestroy both remove
             // it.
-            EG_MessagesController<EG_MessageShootSecondaryDone>.AddObserver((int)EG_Enums.MessagingSystemEvents.SHOOT_SECONDARY_DONE, OnAttackEnded);
+            EG_MessagesController<EG_MessageShootSecondaryDone>.AddObserver((int)GameEnums.MessageTypes.SecondaryShootDone, OnAttackEnded);
             if (movementBase == null)
             {
                 for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetIComponents.Count; i++)
@@ -86,13 +86,13 @@ namespace welvalin.welvalin.data
             // A fresh id ties this charging effect to the later stop message, so only this spawn
             // is stopped.
             handlerId = IdGenerator.GetNewId();
-            messageHitFX.SetData((int)EG_Enums.ParticleFXContainerType.CHARGING_BOSS, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
-            EG_MessagesController<EG_MessageFX>.Post((int)EG_Enums.MessagingSystemEvents.SPAWN_FX, messageHitFX);
+            messageHitFX.SetData((int)GameEnums.MessageTypes.BuildUpCharge, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.Fx, messageHitFX);
         }
 
         public override void OnExitState()
         {
-            EG_MessagesController<EG_MessageShootSecondaryDone>.RemoveObserver((int)EG_Enums.MessagingSystemEvents.SHOOT_SECONDARY_DONE, OnAttackEnded);
+            EG_MessagesController<EG_MessageShootSecondaryDone>.RemoveObserver((int)GameEnums.MessageTypes.SecondaryShootDone, OnAttackEnded);
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerAttackId);
             timerAttackId = 0;
             combatComponent.DoStopAttack();
@@ -102,7 +102,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessageShootSecondaryDone>.RemoveObserver((int)EG_Enums.MessagingSystemEvents.SHOOT_SECONDARY_DONE, OnAttackEnded);
+            EG_MessagesController<EG_MessageShootSecondaryDone>.RemoveObserver((int)GameEnums.MessageTypes.SecondaryShootDone, OnAttackEnded);
             if (animationsMeleeBoss != null)
             {
                 animationsMeleeBoss.ResetAllAnimationParameters();
@@ -186,10 +186,10 @@ namespace welvalin.welvalin.data
             animationsMeleeBoss.ResetAllAnimationParameters();
             // Kept false so no new attack starts in the frames before the state change is applied.
             canAttack = false;
-            messageStopFX.SetData((int)EG_Enums.ParticleFXContainerType.CHARGING_BOSS, handlerId);
-            EG_MessagesController<EG_MessageStopFX>.Post((int)EG_Enums.MessagingSystemEvents.STOP_SPAWN_FX, messageStopFX);
+            messageStopFX.SetData((int)GameEnums.MessageTypes.BuildUpCharge, handlerId);
+            EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterSecondaryAttack");
-            EG_MessagesController<EG_MessageChangeAiState>.Post((int)EG_Enums.MessagingSystemEvents.CHARACTER_CHANGE_STATE, msgChangeState);
+            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
 
         }
     }

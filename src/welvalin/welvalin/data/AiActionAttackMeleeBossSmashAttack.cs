@@ -44,7 +44,7 @@ namespace welvalin.welvalin.data
 		{
 			// The stun observer is registered for the object's lifetime, not per state, so it is
 			// removed only in OnDestroy.
-			EG_MessagesController<EG_MessagePartBossDestroyedStunned>.AddObserver(EG_Messages.BossPartStunned, OnPartBossDestroyedReceivedStunned);
+			EG_MessagesController<EG_MessagePartBossDestroyedStunned>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyedStunned, OnPartBossDestroyedReceivedStunned);
 			_attackDuration = float.Parse(this.parameters["AttackDuration"].ToString(), CultureInfo.InvariantCulture);
 			_delayToAttack = float.Parse(this.parameters["DelayToAttack"].ToString(), CultureInfo.InvariantCulture);
 			_timeOutAfterAttack = float.Parse(this.parameters["TimeoutAfterAttack"].ToString(), CultureInfo.InvariantCulture);
@@ -124,7 +124,7 @@ namespace welvalin.welvalin.data
 
 		public override void OnDestroy()
 		{
-			EG_MessagesController<EG_MessagePartBossDestroyedStunned>.RemoveObserver(EG_Messages.BossPartStunned, OnPartBossDestroyedReceivedStunned);
+			EG_MessagesController<EG_MessagePartBossDestroyedStunned>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyedStunned, OnPartBossDestroyedReceivedStunned);
 			
 			if (_characterAnimationsBase != null)
 			{
@@ -193,7 +193,7 @@ namespace welvalin.welvalin.data
 			// Speed is boosted to 1.2 times for the charge and set back to 1 in
 			// StopAttackMovement.
 			_messageSetBoostMovement.SetData( aiState.EntityBehaviour.GetEntity.IGetId, 1.2f);
-			EG_MessagesController<EG_MessageSetBoostMovement>.Post(EG_Messages.SetBoostMovement, _messageSetBoostMovement);
+			EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, _messageSetBoostMovement);
 
 			_movementBase.SetData(_pushDirectionMove);
 			_movementBase.IStart();
@@ -207,7 +207,7 @@ namespace welvalin.welvalin.data
 		private void StopAttackMovement()
 		{
 			_messageSetBoostMovement.SetData( aiState.EntityBehaviour.GetEntity.IGetId, 1f);
-			EG_MessagesController<EG_MessageSetBoostMovement>.Post(EG_Messages.SetBoostMovement, _messageSetBoostMovement);
+			EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, _messageSetBoostMovement);
 			
 			_movementBase.IStop();
 			_combatComponent.DoAttackWithTarget(aiState.EntityBehaviour.GetTarget);
@@ -234,7 +234,7 @@ namespace welvalin.welvalin.data
 		{
 			_characterAnimationsBase.AnimIsBlocking = false;
 			_msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterSmashAttack");
-			EG_MessagesController<EG_MessageChangeAiState>.Post(EG_Messages.ChangeAiState, _msgChangeState);
+			EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, _msgChangeState);
 		}
 
 		/// <summary>
@@ -253,7 +253,7 @@ namespace welvalin.welvalin.data
 			_characterAnimationsBase.AnimIsBlocking = false;
 
 			_messageSetBoostMovement.SetData( aiState.EntityBehaviour.GetEntity.IGetId, 1f);
-			EG_MessagesController<EG_MessageSetBoostMovement>.Post(EG_Messages.SetBoostMovement, _messageSetBoostMovement);
+			EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, _messageSetBoostMovement);
 		}
 	}
 }

@@ -65,7 +65,7 @@ namespace welvalin.welvalin.data
 			
 			// Observer is tied to the state and removed in OnExitState; OnDestroy removes it again
 			// in case the state never exited.
-			EG_MessagesController<EG_MessageBossShieldAttackDone>.AddObserver(EG_Messages.ShieldMeleeAttackDone, OnAttackEnded);
+			EG_MessagesController<EG_MessageBossShieldAttackDone>.AddObserver((int)GameEnums.MessageTypes.ShieldAttackDone, OnAttackEnded);
 			
 			if (_movementBase == null)
 			{
@@ -120,7 +120,7 @@ namespace welvalin.welvalin.data
 		{
 			_animationsBoss.ResetAllAnimationParameters();
 			
-			EG_MessagesController<EG_MessageBossShieldAttackDone>.RemoveObserver(EG_Messages.ShieldMeleeAttackDone, OnAttackEnded);
+			EG_MessagesController<EG_MessageBossShieldAttackDone>.RemoveObserver((int)GameEnums.MessageTypes.ShieldAttackDone, OnAttackEnded);
 
 			EG_Core.GetInstance().StopTimerWithID(_timerAttackId);
 			EG_Core.GetInstance().StopTimerWithID(_timerStartId);
@@ -135,7 +135,7 @@ namespace welvalin.welvalin.data
 
 		public override void OnDestroy()
 		{
-			EG_MessagesController<EG_MessageBossShieldAttackDone>.RemoveObserver(EG_Messages.ShieldMeleeAttackDone, OnAttackEnded);
+			EG_MessagesController<EG_MessageBossShieldAttackDone>.RemoveObserver((int)GameEnums.MessageTypes.ShieldAttackDone, OnAttackEnded);
 			
 			if (_animationsBoss != null)
 			{
@@ -178,8 +178,8 @@ namespace welvalin.welvalin.data
 			if (!_canAttack) return;
 
 			_handlerId = 99999999;
-			_messageHitFx.SetData(EG_Messages.Shot, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, aiState.EntityBehaviour.GetEntity.IGetTransform, _handlerId);
-			EG_MessagesController<EG_MessageFX>.Post(EG_Messages.Shot, _messageHitFx);
+			_messageHitFx.SetData((int)GameEnums.MessageTypes.BuildUpCharge, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, aiState.EntityBehaviour.GetEntity.IGetTransform, _handlerId);
+			EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BuildUpCharge, _messageHitFx);
 			
 			_canAttack = false;
 			
@@ -251,7 +251,7 @@ namespace welvalin.welvalin.data
 		private void OnChangeStateAfterAttack()
 		{
 			_msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterStunAttack");
-			EG_MessagesController<EG_MessageChangeAiState>.Post(EG_Messages.ChangeAiState, _msgChangeState);
+			EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, _msgChangeState);
 		}
 	}
 }

@@ -168,7 +168,7 @@ namespace welvalin.welvalin.data
 			{
 				_currentAttack = 0;
 				_msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterShootGun");
-				EG_MessagesController<EG_MessageChangeAiState>.Post(EG_Messages.ChangeAiState, _msgChangeState);
+				EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, _msgChangeState);
 				return;
 			}
 			

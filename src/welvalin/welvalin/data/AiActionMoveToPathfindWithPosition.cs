@@ -13,7 +13,7 @@ namespace welvalin.welvalin.data
     /// </summary>
     public class AiActionMoveToPathfindWithPosition : AiBaseAction , IAvoidance
     {
-        private MovementRigidbodyComponent move;
+        private MovementRigidbodyToDirectionComponent move;
         /// <summary>
         /// Seconds between recomputes; an int, so the interval here is three seconds, not a
         /// fraction.
@@ -54,9 +54,9 @@ namespace welvalin.welvalin.data
             {
                 for (int a = 0; a < aiState.EntityBehaviour.GetEntity.GetIComponents.Count; a++)
                 {
-                    if (aiState.EntityBehaviour.GetEntity.GetIComponents[a] is MovementRigidbodyComponent)
+                    if (aiState.EntityBehaviour.GetEntity.GetIComponents[a] is MovementRigidbodyToDirectionComponent)
                     {
-                        move = aiState.EntityBehaviour.GetEntity.GetIComponents[a] as MovementRigidbodyComponent;
+                        move = aiState.EntityBehaviour.GetEntity.GetIComponents[a] as MovementRigidbodyToDirectionComponent;
                         break;
                     }
                 }

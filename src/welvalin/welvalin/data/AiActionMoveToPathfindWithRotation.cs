@@ -17,7 +17,7 @@ namespace welvalin.welvalin.data
         /// time in seconds to wait for update
         /// </summary>
         private readonly float frequencyUpdate;
-        private MovementRigidbodyComponent move;
+        private MovementRigidbodyToDirectionComponent move;
         private float lastUpdate;
 
         private AvoidanceSettings avoidance;
@@ -52,9 +52,9 @@ namespace welvalin.welvalin.data
             {
                 for (int a = 0; a < aiState.EntityBehaviour.GetEntity.GetIComponents.Count; a++)
                 {
-                    if (aiState.EntityBehaviour.GetEntity.GetIComponents[a] is MovementRigidbodyComponent)
+                    if (aiState.EntityBehaviour.GetEntity.GetIComponents[a] is MovementRigidbodyToDirectionComponent)
                     {
-                        move = aiState.EntityBehaviour.GetEntity.GetIComponents[a] as MovementRigidbodyComponent;
+                        move = aiState.EntityBehaviour.GetEntity.GetIComponents[a] as MovementRigidbodyToDirectionComponent;
                         break;
                     }
                 }

@@ -63,7 +63,7 @@ namespace welvalin.welvalin.data
 
             // Registered in the constructor rather than on entering the state, so gates can still
             // close while this state is inactive; the matching removal is in OnDestroy.
-            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.AddObserver((int)GameEnums.MessagesId.on_close_gates_boss_spawners, OnMessageCloseGates);
+            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.AddObserver((int)GameEnums.MessageTypes.CloseDoorsSpawner, OnMessageCloseGates);
         }
         public override void Execute()
         {
@@ -98,7 +98,7 @@ namespace welvalin.welvalin.data
         }
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.RemoveObserver((int)GameEnums.MessagesId.on_close_gates_boss_spawners, OnMessageCloseGates);
+            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.RemoveObserver((int)GameEnums.MessageTypes.CloseDoorsSpawner, OnMessageCloseGates);
 
             if (EG_Singleton<EG_Core>.GetInstance() != null)
             {
@@ -175,7 +175,7 @@ namespace welvalin.welvalin.data
                 Vector3 direction = aiState.EntityBehaviour.GetTarget.position - position;
 
                 messageSpawn.SetData(0, enemyType, aiTypes, 0.1f, position, direction);
-                EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessagesId.on_spawn_enemy, messageSpawn);
+                EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessageTypes.SpawnEnemy, messageSpawn);
             }
             else
             {
@@ -184,8 +184,8 @@ namespace welvalin.welvalin.data
 
                 // Effect is raised 1.8 units above the ground position where the enemy will
                 // appear.
-                messageSpawnFX.SetData((int)GameEnums.VisualEffectsId.on_spawn_enemy_FX, new Vector3(toPosition.x, toPosition.y + 1.8f, toPosition.z));
-                EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.VisualEffectsId.on_spawn_enemy_FX, messageSpawnFX);
+                messageSpawnFX.SetData((int)GameEnums.MessageTypes.SpawnFX, new Vector3(toPosition.x, toPosition.y + 1.8f, toPosition.z));
+                EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
 
                 // 0.7 seconds lets the effect play before the enemy appears at the same position.
                 timerSpawnAfterFXId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.7f, this, cacheAction => (cacheAction.Context as AiActionSpawnEnemiesFinalBossInPositionWithTimer).SpawnDelayed(toPosition));
@@ -199,7 +199,7 @@ namespace welvalin.welvalin.data
             Vector3 direction = aiState.EntityBehaviour.GetTarget.position - idKey;
 
             messageSpawn.SetData(0, enemyType, aiTypes, 0.1f, idKey, direction);
-            EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessagesId.on_spawn_enemy, messageSpawn);
+            EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessageTypes.SpawnEnemy, messageSpawn);
         }
         private Vector3 GetPosition(Vector3 pivotPosition)
         {

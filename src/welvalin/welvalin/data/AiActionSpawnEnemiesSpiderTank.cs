@@ -155,7 +155,7 @@ namespace welvalin.welvalin.data
         private void EndAction()
         {
             messageChangeAiState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterSpawnEnemies");
-            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessagesId.on_change_ai_state, messageChangeAiState);
+            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, messageChangeAiState);
         }
         private void SpawnEnemies()
         {
@@ -219,12 +219,12 @@ namespace welvalin.welvalin.data
         private void Spawn(Vector3 position)
         {
             totalSpawned++;
-            messageSpawnFX.SetData((int)GameEnums.VisualEffectsId.on_spawn_enemy_FX, new Vector3(position.x, position.y + 1.8f, position.z));
-            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.VisualEffectsId.on_spawn_enemy_FX, messageSpawnFX);
+            messageSpawnFX.SetData((int)GameEnums.MessageTypes.SpawnFX, new Vector3(position.x, position.y + 1.8f, position.z));
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
 
             Vector3 direction = aiState.EntityBehaviour.GetTarget.position - position;
             messageSpawn.SetData(0, enemyType, aiTypes, 0.1f, position, direction);
-            EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessagesId.on_spawn_enemy, messageSpawn);
+            EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessageTypes.SpawnEnemy, messageSpawn);
 
             // Counts spawns across the wave; EndAction runs once when the last queued spawn
             // arrives.

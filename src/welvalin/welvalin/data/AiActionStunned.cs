@@ -75,7 +75,7 @@ namespace welvalin.welvalin.data
             // active when the stun hit.
             EG_MessageSetBoostMovement messageSetBoostMovement = new EG_MessageSetBoostMovement();
             messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1.0f);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post(GameEnums.MessageNames.MESSAGE_MISC_EVENT_SET_BOOST_MOVEMENT, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
 
             // Stun animation, attack is blocked till recover of stun and animation finished
             characterAnimationsBase.AnimIsBlocking = true;

@@ -28,12 +28,12 @@ namespace welvalin.welvalin.data
             
             // Subscribed only while in this state; the exit removes the same handler so it does
             // not stay subscribed.
-            EG_MessagesController<EG_MessageBossActivate>.AddObserver((int)GameEnums.MessageType.BossActivated,OnBossActivate);
+            EG_MessagesController<EG_MessageBossActivate>.AddObserver((int)GameEnums.MessageTypes.BossActivate,OnBossActivate);
         }
         
         public override void OnExitState()
         {
-            EG_MessagesController<EG_MessageBossActivate>.RemoveObserver((int)GameEnums.MessageType.BossActivated,OnBossActivate);
+            EG_MessagesController<EG_MessageBossActivate>.RemoveObserver((int)GameEnums.MessageTypes.BossActivate,OnBossActivate);
             base.OnExitState();
         }
         

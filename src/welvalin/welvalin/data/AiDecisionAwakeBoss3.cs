@@ -110,14 +110,14 @@ namespace welvalin.welvalin.data
                     aiState.EntityBehaviour.GetEntity.StartComponents();
 
                     EG_MessageBossReady messageBossReady = new EG_MessageBossReady();
-                    EG_MessagesController<EG_MessageBossReady>.Post((int)GameEnums.MessageType.BossReady, messageBossReady);
+                    EG_MessagesController<EG_MessageBossReady>.Post((int)GameEnums.MessageTypes.BossReady, messageBossReady);
                     
                     // The name text is split on newlines and indexed by BossNumber; an index past
                     // the last line throws.
                     string[] split = EG_Singleton<EG_Core>.GetInstance().GetString(Constants.NakedStrings.BossName + "3").Split(new[]{'\n'});
                     EG_MessageOpenCloseBossUI messageNpcClose = new EG_MessageOpenCloseBossUI();
                     messageNpcClose.SetData(aiState.EntityBehaviour.GetEntity.IGetId,true,split[bossNumber],aiState.EntityBehaviour.GetEntity.GetData.GetPortraitName);
-                    EG_MessagesController<EG_MessageOpenCloseBossUI>.Post((int)GameEnums.MessageType.OpenCloseBossUI, messageNpcClose);
+                    EG_MessagesController<EG_MessageOpenCloseBossUI>.Post((int)GameEnums.MessageTypes.OpenCloseBossUI, messageNpcClose);
                     
                     break;
             }

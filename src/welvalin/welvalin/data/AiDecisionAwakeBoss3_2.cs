@@ -112,13 +112,13 @@ namespace welvalin.welvalin.data
                     aiState.EntityBehaviour.GetEntity.StartComponents();
 
                     EG_MessageBossReady messageBossReady = new EG_MessageBossReady();
-                    EG_MessagesController<EG_MessageBossReady>.Post((int)GameEnums.MessageType.BossReady, messageBossReady);
+                    EG_MessagesController<EG_MessageBossReady>.Post((int)GameEnums.MessageTypes.BossReady, messageBossReady);
                     
                     string[] split = EG_Singleton<EG_Core>.GetInstance().GetString(Constants.NakedStrings.BossName + "3").Split(new[]{'\n'});
                     EG_MessageOpenCloseBossUI messageNpcClose = new EG_MessageOpenCloseBossUI();
                     // Always shows line 1 of the boss-name text; BossNumber is not used here.
                     messageNpcClose.SetData(aiState.EntityBehaviour.GetEntity.IGetId,true,split[1],aiState.EntityBehaviour.GetEntity.GetData.GetPortraitName);
-                    EG_MessagesController<EG_MessageOpenCloseBossUI>.Post((int)GameEnums.MessageType.OpenCloseBossUI, messageNpcClose);
+                    EG_MessagesController<EG_MessageOpenCloseBossUI>.Post((int)GameEnums.MessageTypes.OpenCloseBossUI, messageNpcClose);
                     
                     break;
             }

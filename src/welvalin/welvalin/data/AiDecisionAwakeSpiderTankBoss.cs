@@ -122,10 +122,10 @@ namespace welvalin.welvalin.data
                     hasEnded = true;
                     aiState.EntityBehaviour.GetEntity.StartComponents();
                     EG_MessageBossReady eG_MessageBossReady = new EG_MessageBossReady();
-                    EG_MessagesController<EG_MessageBossReady>.Post(eMessageType.BOSS_READY, eG_MessageBossReady);
+                    EG_MessagesController<EG_MessageBossReady>.Post((int)GameEnums.MessageTypes.BossReady, eG_MessageBossReady);
                     EG_MessageOpenCloseBossUI eG_MessageOpenCloseBossUI = new EG_MessageOpenCloseBossUI();
                     eG_MessageOpenCloseBossUI.SetData(aiState.EntityBehaviour.GetEntity.IGetId, true, EG_Singleton<EG_Core>.GetInstance().GetString(Constants.NakedStrings.BossName + "2"), aiState.EntityBehaviour.GetEntity.GetData.GetPortraitName);
-                    EG_MessagesController<EG_MessageOpenCloseBossUI>.Post(eMessageType.OPEN_CLOSE_BOSS_UI, eG_MessageOpenCloseBossUI);
+                    EG_MessagesController<EG_MessageOpenCloseBossUI>.Post((int)GameEnums.MessageTypes.OpenCloseBossUI, eG_MessageOpenCloseBossUI);
                     break;
 
                 default:

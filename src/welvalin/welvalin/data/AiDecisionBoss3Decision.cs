@@ -19,8 +19,8 @@ namespace welvalin.welvalin.data
         {
             // Observers are added only by the parameter constructor; OnDestroy removes them, so
             // instances built without parameters never listen.
-            EG_MessagesController<EG_MessageStunned>.AddObserver(eMessageType.STUNNED, OnStunnedReceived);
-            EG_MessagesController<EG_MessageBossDoSecondaryAttack>.AddObserver(eMessageType.CHANGE_ATTACK_TO_SECONDARY, OnChangeAttackToSecondary);            
+            EG_MessagesController<EG_MessageStunned>.AddObserver((int)GameEnums.MessageTypes.Stunned, OnStunnedReceived);
+            EG_MessagesController<EG_MessageBossDoSecondaryAttack>.AddObserver((int)GameEnums.MessageTypes.BossSecondaryAttack, OnChangeAttackToSecondary);            
         }
 
         #endregion
@@ -41,8 +41,8 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessageStunned>.RemoveObserver(eMessageType.STUNNED, OnStunnedReceived);
-            EG_MessagesController<EG_MessageBossDoSecondaryAttack>.RemoveObserver(eMessageType.CHANGE_ATTACK_TO_SECONDARY, OnChangeAttackToSecondary);
+            EG_MessagesController<EG_MessageStunned>.RemoveObserver((int)GameEnums.MessageTypes.Stunned, OnStunnedReceived);
+            EG_MessagesController<EG_MessageBossDoSecondaryAttack>.RemoveObserver((int)GameEnums.MessageTypes.BossSecondaryAttack, OnChangeAttackToSecondary);
             base.OnDestroy();
         }
 

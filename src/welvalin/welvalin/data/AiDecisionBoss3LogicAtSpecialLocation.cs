@@ -29,8 +29,8 @@ namespace welvalin.welvalin.data
 
         public AiDecisionBoss3LogicAtSpecialLocation(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver(eMessageType.REMOVE_ENEMY, OnRemoveEnemyClbck);
-            EG_MessagesController<EG_MessageArrivedAtLocation>.AddObserver(eMessageType.ARRIVED_AT_LOCATION, OnArrivedToPosition);
+            EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyClbck);
+            EG_MessagesController<EG_MessageArrivedAtLocation>.AddObserver((int)GameEnums.MessageTypes.ArrivedAtLocation, OnArrivedToPosition);
             timeToWait = float.Parse(this.parameters["TimeToWait"].ToString(), CultureInfo.InvariantCulture);
         }
         #endregion
@@ -59,8 +59,8 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver(eMessageType.REMOVE_ENEMY, OnRemoveEnemyClbck);
-            EG_MessagesController<EG_MessageArrivedAtLocation>.RemoveObserver(eMessageType.ARRIVED_AT_LOCATION, OnArrivedToPosition);
+            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyClbck);
+            EG_MessagesController<EG_MessageArrivedAtLocation>.RemoveObserver((int)GameEnums.MessageTypes.ArrivedAtLocation, OnArrivedToPosition);
             base.OnDestroy();
         }
 
@@ -81,7 +81,7 @@ namespace welvalin.welvalin.data
             arrivedAtPosition = true;
             totalArrived++;
             messageArrivedAtLocation.SetData(aiState.EntityBehaviour.GetEntity.IGetId);
-            EG_MessagesController<EG_MessageArrivedAtLocation>.Post(eMessageType.ARRIVED_AT_LOCATION, messageArrivedAtLocation);
+            EG_MessagesController<EG_MessageArrivedAtLocation>.Post((int)GameEnums.MessageTypes.ArrivedAtLocation, messageArrivedAtLocation);
             if (totalBosses < 2)
             {
                 selectedTransition = SelectedTransition.Action1;

@@ -34,8 +34,8 @@ namespace welvalin.welvalin.data
         {
             // Observers are added only by the parameter constructor, so an instance built with the
             // empty constructor never hears these messages.
-            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
-            EG_MessagesController<EG_MessageStunned>.AddObserver(EG_MessageEvent.STUNNED_RECEIVED, OnStunnedByAmmoReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessageStunned>.AddObserver((int)GameEnums.MessageTypes.Stunned, OnStunnedByAmmoReceived);
         }
 
         public override void OnEnterState()
@@ -55,8 +55,8 @@ namespace welvalin.welvalin.data
         
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
-            EG_MessagesController<EG_MessageStunned>.RemoveObserver(EG_MessageEvent.STUNNED_RECEIVED, OnStunnedByAmmoReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessageStunned>.RemoveObserver((int)GameEnums.MessageTypes.Stunned, OnStunnedByAmmoReceived);
             base.OnDestroy();
         }
 

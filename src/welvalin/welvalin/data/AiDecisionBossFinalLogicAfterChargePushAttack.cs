@@ -30,7 +30,7 @@ namespace welvalin.welvalin.data
             // or text that cannot be parsed throws here.
             totalAttacksCharge = int.Parse(this.parameters["TotalAttacksCharge"].ToString());
             timeForNextAttack = float.Parse(this.parameters["TimeToWait"].ToString(), CultureInfo.InvariantCulture);
-            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
         }
 
         public override void OnEnterState()
@@ -48,7 +48,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
             base.OnDestroy();
         }
 

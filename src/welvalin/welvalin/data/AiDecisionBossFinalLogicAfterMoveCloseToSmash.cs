@@ -32,7 +32,7 @@ namespace welvalin.welvalin.data
             // ChanceForStun is compared against Random.value, which lies in [0,1]. Values of 1 or
             // more always pass through to the gripper branch.
             chanceForStun = float.Parse(this.parameters["ChanceForStun"].ToString(), CultureInfo.InvariantCulture);
-            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
         }
 
         public override void OnEnterState()
@@ -50,7 +50,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
             base.OnDestroy();
         }
 

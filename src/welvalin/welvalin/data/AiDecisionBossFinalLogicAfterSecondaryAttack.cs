@@ -23,10 +23,10 @@ namespace welvalin.welvalin.data
 
         public AiDecisionBossFinalLogicAfterSecondaryAttack(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
             // The door message is built once and reused on every entry, addressed to the in-game
             // boss channel.
-            messageCloseDoors.SetData((uint) BossChannel.IN_GAME_BOSS);
+            messageCloseDoors.SetData(Constants.EmptyId);
         }
         
         public override void OnEnterState()
@@ -46,7 +46,7 @@ namespace welvalin.welvalin.data
                 }
             }
             // Doors close on every entry, before the restore and before the branch is chosen.
-            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.Post(EG_MessageEvent.CLOSE_DOORS, messageCloseDoors);
+            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.Post((int)GameEnums.MessageTypes.CloseDoorsSpawner, messageCloseDoors);
             hitBossComponent.OnRestoreAfterDestroyedPart();
             // A destroyed body or no recorded part leaves the selection at Default.
             switch (partBossDestroyedId)
@@ -70,7 +70,7 @@ namespace welvalin.welvalin.data
         {
             messageCloseDoors = null;
             hitBossComponent = null;
-            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
             base.OnDestroy();
         }
 

@@ -25,14 +25,14 @@ namespace welvalin.welvalin.data
         public AiDecisionBossFinalLogicAfterShooting(List<string> parameters) : base(parameters)
         {
             numberToWait = float.Parse(this.parameters["TimeToWait"].ToString(), CultureInfo.InvariantCulture);
-            messageCloseDoors.SetData((uint) BossChannel.IN_GAME_BOSS);
+            messageCloseDoors.SetData(Constants.EmptyId);
         }
         
         public override void OnEnterState()
         {
             base.OnEnterState();
             selectedTransition = SelectedTransition.Default;
-            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.Post(EG_MessageEvent.CLOSE_DOORS, messageCloseDoors);
+            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.Post((int)GameEnums.MessageTypes.CloseDoorsSpawner, messageCloseDoors);
 
             // With TimeToWait = 2, entries give Action2, Action2, Action1, and the count then
             // restarts from 0.

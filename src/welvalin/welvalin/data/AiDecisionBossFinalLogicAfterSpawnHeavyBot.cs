@@ -34,9 +34,9 @@ namespace welvalin.welvalin.data
 
         public AiDecisionBossFinalLogicAfterSpawnHeavyBot(List<string> parameters) : base(parameters)
         {
-            messageCloseDoors.SetData((uint) BossChannel.IN_GAME_BOSS);
+            messageCloseDoors.SetData(Constants.EmptyId);
             timeToWait = float.Parse(this.parameters["TimeToWait"].ToString(), CultureInfo.InvariantCulture);
-            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
         }
 
         public override void OnEnterState()
@@ -85,7 +85,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(EG_MessageEvent.PART_BOSS_DESTROYED, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
             base.OnDestroy();
         }
 
@@ -101,11 +101,11 @@ namespace welvalin.welvalin.data
         private void DoActionAfterSpawnEnemies()
         {
             // The message object is reused, and its data is set just before each post.
-            messageStopFX.SetData((int) EffectUIGame.MINI_BOSS_WARNING, handlerEffectId);
-            EG_MessagesController<EG_MessageStopFX>.Post(EG_MessageEvent.STOP_SPECIFIC_EFFECT, messageStopFX);
+            messageStopFX.SetData((int) GameEnums.MessageTypes.BossInPhaseFX, handlerEffectId);
+            EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             hitBossComponent.IStart();
             returningToStateAfterSpawnEnemies = false;
-            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.Post(EG_MessageEvent.CLOSE_DOORS, messageCloseDoors);
+            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.Post((int)GameEnums.MessageTypes.CloseDoorsSpawner, messageCloseDoors);
             // With no recorded part, the selection stays Default, and the state machine is still
             // restarted with it.
             switch (partBossDestroyedId)

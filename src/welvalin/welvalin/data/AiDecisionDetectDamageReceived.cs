@@ -20,9 +20,9 @@ namespace welvalin.welvalin.data
         public override void OnEnterState()
         {
             base.OnEnterState();
-            EG_MessagesController<EG_MessageHitCharacters>.AddObserver((int)MessagesId.on_hit, OnHitReceived);
+            EG_MessagesController<EG_MessageHitCharacters>.AddObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceived);
 
-            EG_MessagesController<EG_MessageHitModifierCharacters>.AddObserver((int)MessagesId.on_hit_modifier, OnHitWithModifier);
+            EG_MessagesController<EG_MessageHitModifierCharacters>.AddObserver((int)GameEnums.MessageTypes.HitCharacterWithModifierReceived, OnHitWithModifier);
             // Reset on entry because a hit from an earlier visit would otherwise still select
             // Action1.
             selectedTransition = AiBaseDecision.SelectedTransition.Default;
@@ -30,8 +30,8 @@ namespace welvalin.welvalin.data
         public override void OnExitState()
         {
             base.OnExitState();
-            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver((int)MessagesId.on_hit, OnHitReceived);
-            EG_MessagesController<EG_MessageHitModifierCharacters>.RemoveObserver((int)MessagesId.on_hit_modifier, OnHitWithModifier);
+            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceived);
+            EG_MessagesController<EG_MessageHitModifierCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterWithModifierReceived, OnHitWithModifier);
         }
         /// <summary>
         /// Selection happens in the message handlers, so Check has nothing to do.
@@ -40,8 +40,8 @@ namespace welvalin.welvalin.data
         { }
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver((int)MessagesId.on_hit, OnHitReceived);
-            EG_MessagesController<EG_MessageHitModifierCharacters>.RemoveObserver((int)MessagesId.on_hit_modifier, OnHitWithModifier);
+            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceived);
+            EG_MessagesController<EG_MessageHitModifierCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterWithModifierReceived, OnHitWithModifier);
             base.OnDestroy();
         }
 

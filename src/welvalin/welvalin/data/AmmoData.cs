@@ -18,7 +18,7 @@ namespace welvalin.welvalin.data
         public AtlasData Atlas;
         public PhysicalData Physical;
         public GameEnums.BulletNameType Id = GameEnums.BulletNameType.Atlas;
-        public GameEnums.TypeMovementBullet TypeBullet = GameEnums.TypeMovementBullet.Default;
+        public GameEnums.TypeMovementBullet TypeBullet = GameEnums.TypeMovementBullet.Straight;
 
         public float EffectSpeed { get; private set; } = 0F;
         public float DirectionEffectSpeed { get; private set; } = 0F;

@@ -64,12 +64,12 @@ namespace welvalin.welvalin.data
         /// <summary>
         /// Get/set formula type to which this attribute will be applied.
         /// </summary>
-        public GameEnums.AttributeFormulas FormulaType { get; private set; } = GameEnums.AttributeFormulas.DefaultFormula;
+        public GameEnums.AttributeFormulas FormulaType { get; private set; } = GameEnums.AttributeFormulas.None;
 
         /// <summary>
         /// Get/set attribute type.
         /// </summary>
-        public GameEnums.AttributeType AttributeType { get; private set; } = GameEnums.AttributeType.DefaultAttr;
+        public GameEnums.AttributeType AttributeType { get; private set; } = GameEnums.AttributeType.Max;
 
         /// <summary>
         /// Get/set a list of levels. This contain information for a specific level (value by which is increased and the result of this update).

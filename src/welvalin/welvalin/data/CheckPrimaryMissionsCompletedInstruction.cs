@@ -53,7 +53,7 @@ namespace welvalin.welvalin.data
         public override void Destroy()
         {
             gameplayController = null;
-            EG_MessagesController<EG_MessageCompletedMission>.RemoveObserver((int)EG_Event.CompleteMission, OnMissionCompleted);
+            EG_MessagesController<EG_MessageCompletedMission>.RemoveObserver((int)GameEnums.MessageTypes.MissionCompletedUI, OnMissionCompleted);
             base.Destroy();
         }
 
@@ -78,7 +78,7 @@ namespace welvalin.welvalin.data
             {
                 return;
             }
-            EG_MessagesController<EG_MessageCompletedMission>.AddObserver((int)EG_Event.CompleteMission, OnMissionCompleted);
+            EG_MessagesController<EG_MessageCompletedMission>.AddObserver((int)GameEnums.MessageTypes.MissionCompletedUI, OnMissionCompleted);
             if (EG_Singleton<EG_Core>.GetInstance().CurrentScene is GameplayScene gameplayScene)
             {
                 gameplayController = gameplayScene.GameplayController;
@@ -87,7 +87,7 @@ namespace welvalin.welvalin.data
             {
                 gameplayController = UnityEngine.Object.FindObjectOfType<GameplayController>();
             }
-            EG_MessagesController<EG_MessageObjectives>.Post((int)EG_Event.HudObjectives, messageObjectives);
+            EG_MessagesController<EG_MessageObjectives>.Post((int)GameEnums.MessageTypes.Objectives, messageObjectives);
         }
 
         private void OnMissionCompleted(EG_MessageCompletedMission message)

@@ -1,5 +1,6 @@
 using welvalin.welvalin.parsedata;
 using welvalin.welvalin.util;
+using welvalin.welvalin.factory;
 using ValriRix;
 using Pixeye.Unity;
 using System;
@@ -183,7 +184,7 @@ namespace welvalin.welvalin.data
             List<EntityData> characters = new List<EntityData>();
             for (int i = 0; i < GetCharactersData.Count; i++)
             {
-                if (GetCharactersData[i].GetGroupType == GameEnums.GroupTypes.BASE)
+                if (GetCharactersData[i].GetGroupType == GameEnums.GroupTypes.Players)
                 {
                     characters.Add(EG_Singleton<DataDDBB>.GetInstance().GetCharactersData[i]);
                     break;

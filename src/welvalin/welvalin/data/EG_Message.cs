@@ -229,7 +229,7 @@ namespace welvalin.welvalin.data
         /// matched only by position, so passing amount and duration swapped compiles without
         /// warning.
         /// </summary>
-        public void SetData(float duration, float amount, float decrease, uint senderId)
+        public void SetData(float duration, float amount, float decrease, uint senderId = 0)
         {
             IsLocal = true;
             SenderId = senderId;

@@ -55,7 +55,7 @@ namespace welvalin.welvalin.data
 		/// <summary>
 		/// Reuses one message instance by overwriting every field, and always marks it local.
 		/// </summary>
-		public void SetData(uint senderId, string internalId, string extraData, bool useTimer)
+		public void SetData(uint senderId, string internalId, string extraData, bool useTimer = false)
 		{
 			IsLocal = true;
 			SenderId = senderId;

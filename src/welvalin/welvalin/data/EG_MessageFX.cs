@@ -37,7 +37,7 @@ namespace welvalin.welvalin.data
         /// <summary>
         /// SenderId is not set here and keeps its previous value.
         /// </summary>
-        public void SetData(int id, Vector3 position, Transform anchorPoint, int handlerId)
+        public void SetData(int id, Vector3 position, Transform anchorPoint = null, int handlerId = -1)
         {
             IsLocal = true;
             FXId = id;

@@ -46,7 +46,7 @@ namespace welvalin.welvalin.data
         /// <summary>
         /// Note the argument order: behaviour and responseTime come before position and direction.
         /// </summary>
-        public void SetData(uint senderId, string enemyName, GameEnums.BehaviourAITypes behaviour, float responseTime, Vector3 position, Vector3 direction, int pathid, bool isenabled, bool countThisEnemy)
+        public void SetData(uint senderId, string enemyName, GameEnums.BehaviourAITypes behaviour, float responseTime, Vector3 position, Vector3 direction, int pathid = -1, bool isenabled = true, bool countThisEnemy = true)
         {
             IsLocal = true;
             SenderId = senderId;

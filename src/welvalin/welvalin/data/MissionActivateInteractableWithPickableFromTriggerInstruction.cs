@@ -38,15 +38,15 @@ namespace welvalin.welvalin.data
         /// </summary>
         public MissionActivateInteractableWithPickableFromTriggerInstruction(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessageItemActivated>.AddObserver((uint)EG_Channel.OnScreenItemActivated, this.OnItemActivated);
-            EG_MessagesController<EG_MessageTriggerGameAction>.AddObserver((uint)EG_Channel.OnScreenTriggerAction, this.OnTriggerGameAction);
-            EG_MessagesController<EG_MessagePickup>.AddObserver((uint)EG_Channel.OnPickupItem, this.OnPickupItemClbck);
-            EG_MessagesController<EG_MessageObjectUsed>.AddObserver((uint)EG_Channel.OnObjectUsed, this.OnUsedObject);
+            EG_MessagesController<EG_MessageItemActivated>.AddObserver((uint)GameEnums.MessageTypes.ItemActivatedUI, this.OnItemActivated);
+            EG_MessagesController<EG_MessageTriggerGameAction>.AddObserver((uint)GameEnums.MessageTypes.TriggerGameAction, this.OnTriggerGameAction);
+            EG_MessagesController<EG_MessagePickup>.AddObserver((uint)GameEnums.MessageTypes.Pickup, this.OnPickupItemClbck);
+            EG_MessagesController<EG_MessageObjectUsed>.AddObserver((uint)GameEnums.MessageTypes.GenericObjectUsed, this.OnUsedObject);
 
-            id = uint.Parse(this.parameters[Constants.Mission.Id].ToString());
-            credits = uint.Parse(this.parameters[Constants.Mission.Credits].ToString());
-            totalItems = uint.Parse(this.parameters[Constants.Mission.TotalItems].ToString());
-            message = this.parameters[Constants.Mission.Mission].ToString();
+            id = uint.Parse(this.parameters[Constants.ParametersToParse.Id].ToString());
+            credits = uint.Parse(this.parameters[Constants.ParametersToParse.Credits].ToString());
+            totalItems = uint.Parse(this.parameters[Constants.ParametersToParse.TotalItems].ToString());
+            message = this.parameters[Constants.ParametersToParse.Mission].ToString();
             completed = false;
             
             // Ids come from parameters ObjId1..ObjIdN, with N from TotalItems; a missing key or
@@ -58,7 +58,7 @@ namespace welvalin.welvalin.data
             tmpPickable = null;
             for (int i = 0; i < totalItems; ++i)
             {
-                objectIds[i] = uint.Parse(this.parameters[string.Concat(Constants.Mission.ObjId, (i + 1))].ToString());
+                objectIds[i] = uint.Parse(this.parameters[string.Concat(Constants.ParametersToParse.ObjId, (i + 1))].ToString());
                 tmpObjectIds[i] = objectIds[i];
             }
         }
@@ -137,10 +137,10 @@ namespace welvalin.welvalin.data
         /// </summary>
         public override void Destroy()
         {
-            EG_MessagesController<EG_MessageItemActivated>.RemoveObserver((uint)EG_Channel.OnScreenItemActivated, this.OnItemActivated);
-            EG_MessagesController<EG_MessageTriggerGameAction>.RemoveObserver((uint)EG_Channel.OnScreenTriggerAction, this.OnTriggerGameAction);
-            EG_MessagesController<EG_MessagePickup>.RemoveObserver((uint)EG_Channel.OnPickupItem, this.OnPickupItemClbck);
-            EG_MessagesController<EG_MessageObjectUsed>.RemoveObserver((uint)EG_Channel.OnObjectUsed, this.OnUsedObject);
+            EG_MessagesController<EG_MessageItemActivated>.RemoveObserver((uint)GameEnums.MessageTypes.ItemActivatedUI, this.OnItemActivated);
+            EG_MessagesController<EG_MessageTriggerGameAction>.RemoveObserver((uint)GameEnums.MessageTypes.TriggerGameAction, this.OnTriggerGameAction);
+            EG_MessagesController<EG_MessagePickup>.RemoveObserver((uint)GameEnums.MessageTypes.Pickup, this.OnPickupItemClbck);
+            EG_MessagesController<EG_MessageObjectUsed>.RemoveObserver((uint)GameEnums.MessageTypes.GenericObjectUsed, this.OnUsedObject);
 
             messageCompletedMission = null;
             messageObjectiveCompleted = null;
@@ -174,7 +174,7 @@ namespace welvalin.welvalin.data
                 return;
 
             // Only the hacking device reacts; any other used object is ignored.
-            if (message.Value != (uint)Enums.ObjectsLookupId.HackingDevice)
+            if (message.Value != (uint)GameEnums.MessageTypes.HackedComputerUI)
                 return;
 
             // Nothing is shown until the matching pickable has been picked up.
@@ -201,7 +201,7 @@ namespace welvalin.welvalin.data
             tmpPickable = message.Item;
 
             messageObjectiveCompleted.SetData(0, objectIds[0]);
-            EG_MessagesController<EG_MessageMissionObjectiveCompleted>.Post((uint)EG_Channel.OnMissionObjectiveCompleted, messageObjectiveCompleted);
+            EG_MessagesController<EG_MessageMissionObjectiveCompleted>.Post((uint)GameEnums.MessageTypes.MissionObjectiveCompleted, messageObjectiveCompleted);
         }
 
         private void OnItemActivated(EG_MessageItemActivated message)
@@ -218,7 +218,7 @@ namespace welvalin.welvalin.data
                     totalItemsActivated++;
                     tmpObjectIds[i] = 0;
                     messageUpdateMission.SetData(0, id, totalItemsActivated);
-                    EG_MessagesController<EG_MessageUpdateMission>.Post((uint)EG_Channel.OnMissionUpdate, messageUpdateMission);                  
+                    EG_MessagesController<EG_MessageUpdateMission>.Post((uint)GameEnums.MessageTypes.MissionUpdateUI, messageUpdateMission);                  
                     break;
                 }
             } 
@@ -234,7 +234,7 @@ namespace welvalin.welvalin.data
             }
 
             messageCompletedMission.SetData(0, id, credits);
-            EG_MessagesController<EG_MessageCompletedMission>.Post((uint)EG_Channel.OnMissionCompleted, messageCompletedMission);
+            EG_MessagesController<EG_MessageCompletedMission>.Post((uint)GameEnums.MessageTypes.MissionCompletedUI, messageCompletedMission);
 
             this.completed = true;
 
@@ -267,7 +267,7 @@ namespace welvalin.welvalin.data
 
                 EG_MessageMissionObjectiveAdded messageToAddObjectives = new EG_MessageMissionObjectiveAdded();
                 messageToAddObjectives.SetData(0, objectIds[i]);
-                EG_MessagesController<EG_MessageMissionObjectiveAdded>.Post((uint)EG_Channel.OnMissionObjectiveAdded, messageToAddObjectives);
+                EG_MessagesController<EG_MessageMissionObjectiveAdded>.Post((uint)GameEnums.MessageTypes.MissionObjectiveAdded, messageToAddObjectives);
             }
 
             string tmpMessage = "[c][00ff00ff]" + EG_Singleton<EG_Core>.GetInstance().GetString(Constants.NakedStrings.NewObjective) + "[-][/c]";

@@ -31,13 +31,13 @@ namespace welvalin.welvalin.data
         /// </summary>
         public MissionDestroyBossInstruction(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessageBossDead>.AddObserver((uint)EG_Channel.BossDead, this.OnBossDead);
-            EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((uint)EG_Channel.RemoveEnemyFromScreen, this.OnRemoveEnemyBossDestroyedClbck);
-            id = uint.Parse(this.parameters[Constants.Mission.Id].ToString());
-            credits = uint.Parse(this.parameters[Constants.Mission.Credits].ToString());
+            EG_MessagesController<EG_MessageBossDead>.AddObserver((uint)GameEnums.MessageTypes.BossDead, this.OnBossDead);
+            EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((uint)GameEnums.MessageTypes.RemoveEnemy, this.OnRemoveEnemyBossDestroyedClbck);
+            id = uint.Parse(this.parameters[Constants.ParametersToParse.Id].ToString());
+            credits = uint.Parse(this.parameters[Constants.ParametersToParse.Credits].ToString());
 
-            totalBosses = int.Parse(this.parameters[Constants.Mission.TotalBosses].ToString());
-            message = this.parameters[Constants.Mission.Mission].ToString();
+            totalBosses = int.Parse(this.parameters[Constants.ParametersToParse.TotalBosses].ToString());
+            message = this.parameters[Constants.ParametersToParse.Mission].ToString();
         }
 
         public override bool CheckInstruction()
@@ -89,8 +89,8 @@ namespace welvalin.welvalin.data
         public override void Destroy()
         {
             completed = false;
-            EG_MessagesController<EG_MessageBossDead>.RemoveObserver((uint)EG_Channel.BossDead, this.OnBossDead);
-            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((uint)EG_Channel.RemoveEnemyFromScreen, this.OnRemoveEnemyBossDestroyedClbck);
+            EG_MessagesController<EG_MessageBossDead>.RemoveObserver((uint)GameEnums.MessageTypes.BossDead, this.OnBossDead);
+            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((uint)GameEnums.MessageTypes.RemoveEnemy, this.OnRemoveEnemyBossDestroyedClbck);
             base.Destroy();
         }
 
@@ -166,19 +166,19 @@ namespace welvalin.welvalin.data
                     messageUpdateMission.SetData(0, id, (uint)totalDead);
                 }
 
-                EG_MessagesController<EG_MessageUpdateMission>.Post((uint)EG_Channel.OnMissionUpdate, messageUpdateMission);
+                EG_MessagesController<EG_MessageUpdateMission>.Post((uint)GameEnums.MessageTypes.MissionUpdateUI, messageUpdateMission);
                 return;
             }
 
-            EG_MessagesController<EG_MessageUpdateMission>.Post((uint)EG_Channel.OnMissionUpdate, messageUpdateMission);
+            EG_MessagesController<EG_MessageUpdateMission>.Post((uint)GameEnums.MessageTypes.MissionUpdateUI, messageUpdateMission);
 
             // This observer is dropped on completion, so later removals cannot count again.
-            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((uint)EG_Channel.RemoveEnemyFromScreen, this.OnRemoveEnemyBossDestroyedClbck);
+            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((uint)GameEnums.MessageTypes.RemoveEnemy, this.OnRemoveEnemyBossDestroyedClbck);
 
             completed = true;
 
             messageCompletedMission.SetData(0, id, credits);
-            EG_MessagesController<EG_MessageCompletedMission>.Post((uint)EG_Channel.OnMissionCompleted, messageCompletedMission);
+            EG_MessagesController<EG_MessageCompletedMission>.Post((uint)GameEnums.MessageTypes.MissionCompletedUI, messageCompletedMission);
 
             // Pausing is blocked during the 2.5 s wait so the delayed boss-killed screen cannot
             // clash with a user pause.

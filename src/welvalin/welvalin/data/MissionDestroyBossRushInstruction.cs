@@ -38,7 +38,7 @@ namespace welvalin.welvalin.data
         /// </summary>
         public MissionDestroyBossRushInstruction(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((int)EG_Event.RemoveEnemy + ((int)GameEnums.RemoveEnemyType.BossDestroyed * 10), OnRemoveEnemyBossDestroyedClbck);
+            EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyBossDestroyedClbck);
 
             // Id, Credits and TotalBosses must be numeric; a missing key or a bad value throws
             // during construction.
@@ -97,7 +97,7 @@ namespace welvalin.welvalin.data
         public override void Destroy()
         {
             completed = false;
-            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((int)EG_Event.RemoveEnemy + ((int)GameEnums.RemoveEnemyType.BossDestroyed * 10), OnRemoveEnemyBossDestroyedClbck);
+            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyBossDestroyedClbck);
             base.Destroy();
         }
 
@@ -152,16 +152,16 @@ namespace welvalin.welvalin.data
                 {
                     messageUpdateMission.SetData(0, id, (uint)totalDead);
                 }
-                EG_MessagesController<EG_MessageUpdateMission>.Post((int)EG_Event.UpdateMission, messageUpdateMission);
+                EG_MessagesController<EG_MessageUpdateMission>.Post((int)GameEnums.MessageTypes.MissionUpdateUI, messageUpdateMission);
             }
             else
             {
                 // After completion the step stops listening, so later boss deaths no longer change
                 // the count.
-                EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((int)EG_Event.RemoveEnemy + ((int)GameEnums.RemoveEnemyType.BossDestroyed * 10), OnRemoveEnemyBossDestroyedClbck);
+                EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyBossDestroyedClbck);
                 completed = true;
                 messageCompletedMission.SetData(0, id, credits);
-                EG_MessagesController<EG_MessageCompletedMission>.Post((int)EG_Event.CompleteMission, messageCompletedMission);
+                EG_MessagesController<EG_MessageCompletedMission>.Post((int)GameEnums.MessageTypes.MissionCompletedUI, messageCompletedMission);
             }
         }
         #endregion

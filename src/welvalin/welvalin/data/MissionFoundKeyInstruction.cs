@@ -26,11 +26,11 @@ namespace welvalin.welvalin.data
 
         public MissionFoundKeyInstruction(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessagePickup>.AddObserver((uint)EG_Channel.OnPickupItem, this.OnPickupClbck);
-            keyId = uint.Parse(this.parameters[Constants.Mission.KeyId].ToString());
-            id = uint.Parse(this.parameters[Constants.Mission.Id].ToString());
-            credits = uint.Parse(this.parameters[Constants.Mission.Credits].ToString());
-            message = this.parameters[Constants.Mission.Mission].ToString();
+            EG_MessagesController<EG_MessagePickup>.AddObserver((uint)GameEnums.MessageTypes.Pickup, this.OnPickupClbck);
+            keyId = uint.Parse(this.parameters[Constants.ParametersToParse.KeyId].ToString());
+            id = uint.Parse(this.parameters[Constants.ParametersToParse.Id].ToString());
+            credits = uint.Parse(this.parameters[Constants.ParametersToParse.Credits].ToString());
+            message = this.parameters[Constants.ParametersToParse.Mission].ToString();
         }
 
         public override bool CheckInstruction()
@@ -58,7 +58,7 @@ namespace welvalin.welvalin.data
         public override void Destroy()
         {
             completed = false;
-            EG_MessagesController<EG_MessagePickup>.RemoveObserver((uint)EG_Channel.OnPickupItem, this.OnPickupClbck);
+            EG_MessagesController<EG_MessagePickup>.RemoveObserver((uint)GameEnums.MessageTypes.Pickup, this.OnPickupClbck);
             base.Destroy();
         }
 
@@ -120,7 +120,7 @@ namespace welvalin.welvalin.data
             completed = true;
 
             messageCompletedMission.SetData(0, id, credits);
-            EG_MessagesController<EG_MessageCompletedMission>.Post((uint)EG_Channel.OnMissionCompleted, messageCompletedMission);
+            EG_MessagesController<EG_MessageCompletedMission>.Post((uint)GameEnums.MessageTypes.MissionCompletedUI, messageCompletedMission);
 
          
         }

@@ -30,11 +30,11 @@ namespace welvalin.welvalin.data
         /// </summary>
         public MissionKillAllEnemiesInstruction(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessageNumberOfEnemiesInLevel>.AddObserver((uint)EG_Channel.EnemyInLevel, this.OnTotalEnemiesInLevel);
-            EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((uint)EG_Channel.RemoveEnemyFromScreen, this.OnRemoveEnemyClbck);
-            id = uint.Parse(this.parameters[Constants.Mission.Id].ToString());
-            credits = uint.Parse(this.parameters[Constants.Mission.Credits].ToString());
-            message = this.parameters[Constants.Mission.Mission].ToString();
+            EG_MessagesController<EG_MessageNumberOfEnemiesInLevel>.AddObserver((uint)GameEnums.MessageTypes.TotalEnemies, this.OnTotalEnemiesInLevel);
+            EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((uint)GameEnums.MessageTypes.RemoveEnemy, this.OnRemoveEnemyClbck);
+            id = uint.Parse(this.parameters[Constants.ParametersToParse.Id].ToString());
+            credits = uint.Parse(this.parameters[Constants.ParametersToParse.Credits].ToString());
+            message = this.parameters[Constants.ParametersToParse.Mission].ToString();
         }
 
         public override void Init()
@@ -77,8 +77,8 @@ namespace welvalin.welvalin.data
 
         public override void Destroy()
         {
-            EG_MessagesController<EG_MessageNumberOfEnemiesInLevel>.RemoveObserver((uint)EG_Channel.EnemyInLevel, this.OnTotalEnemiesInLevel);
-            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((uint)EG_Channel.RemoveEnemyFromScreen, this.OnRemoveEnemyClbck);
+            EG_MessagesController<EG_MessageNumberOfEnemiesInLevel>.RemoveObserver((uint)GameEnums.MessageTypes.TotalEnemies, this.OnTotalEnemiesInLevel);
+            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((uint)GameEnums.MessageTypes.RemoveEnemy, this.OnRemoveEnemyClbck);
             base.Destroy();
         }
 
@@ -119,7 +119,7 @@ namespace welvalin.welvalin.data
             if (this.totalEnemiesInLevel == this.totalEnemiesKilled)
             {
                 messageCompletedMission.SetData(0, id, credits);
-                EG_MessagesController<EG_MessageCompletedMission>.Post((uint)EG_Channel.OnMissionCompleted, messageCompletedMission);
+                EG_MessagesController<EG_MessageCompletedMission>.Post((uint)GameEnums.MessageTypes.MissionCompletedUI, messageCompletedMission);
 
                 completed = true;
             }

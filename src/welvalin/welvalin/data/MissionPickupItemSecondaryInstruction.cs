@@ -27,11 +27,11 @@ namespace welvalin.welvalin.data
         /// </summary>
         public MissionPickupItemSecondaryInstruction(List<string> parameters) : base(parameters)
         {
-            id = uint.Parse(this.parameters[Constants.Mission.Id].ToString());
-            objId = uint.Parse(this.parameters[Constants.Mission.ObjId].ToString());
-            credits = uint.Parse(this.parameters[Constants.Mission.Credits].ToString());
-            message = this.parameters[Constants.Mission.Mission].ToString();
-            EG_MessagesController<EG_MessagePickup>.AddObserver((uint)EG_Channel.OnPickupItem, this.OnPickupClbck);
+            id = uint.Parse(this.parameters[Constants.ParametersToParse.Id].ToString());
+            objId = uint.Parse(this.parameters[Constants.ParametersToParse.ObjId].ToString());
+            credits = uint.Parse(this.parameters[Constants.ParametersToParse.Credits].ToString());
+            message = this.parameters[Constants.ParametersToParse.Mission].ToString();
+            EG_MessagesController<EG_MessagePickup>.AddObserver((uint)GameEnums.MessageTypes.Pickup, this.OnPickupClbck);
         }
 
         public override bool CheckInstruction()
@@ -58,7 +58,7 @@ namespace welvalin.welvalin.data
 
         public override void Destroy()
         {
-            EG_MessagesController<EG_MessagePickup>.RemoveObserver((uint)EG_Channel.OnPickupItem, this.OnPickupClbck);
+            EG_MessagesController<EG_MessagePickup>.RemoveObserver((uint)GameEnums.MessageTypes.Pickup, this.OnPickupClbck);
             base.Destroy();
         }
 
@@ -118,7 +118,7 @@ namespace welvalin.welvalin.data
                 completed = true;
 
                 messageCompletedMission.SetData(0, id, credits);
-                EG_MessagesController<EG_MessageCompletedMission>.Post((uint)EG_Channel.OnSecondaryMissionCompleted, messageCompletedMission);                
+                EG_MessagesController<EG_MessageCompletedMission>.Post((uint)GameEnums.MessageTypes.MissionSecondaryCompletedUI, messageCompletedMission);                
             }
         }
     }

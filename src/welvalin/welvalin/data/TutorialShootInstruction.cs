@@ -57,7 +57,7 @@ namespace welvalin.welvalin.data {
       }
 
       // Each constructed instance stays subscribed until Destroy removes this same handler.
-      EG_MessagesController<EG_MessageSkipTutorialStep>.AddObserver(Message.SKIP_TUTORIAL_STEP, OnMessageTutorialReceived);
+      EG_MessagesController<EG_MessageSkipTutorialStep>.AddObserver((int)GameEnums.MessageTypes.SkipTutorialStep, OnMessageTutorialReceived);
     }
 
     public override bool CheckInstruction() {
@@ -97,7 +97,7 @@ namespace welvalin.welvalin.data {
     }
 
     public override void Destroy() {
-      EG_MessagesController<EG_MessageSkipTutorialStep>.RemoveObserver(Message.SKIP_TUTORIAL_STEP, OnMessageTutorialReceived);
+      EG_MessagesController<EG_MessageSkipTutorialStep>.RemoveObserver((int)GameEnums.MessageTypes.SkipTutorialStep, OnMessageTutorialReceived);
 
       tutorialMessages = null;
       gameplayController = null;

@@ -87,7 +87,7 @@ namespace welvalin.welvalin.game
                         }
                     }
                     break;
-                case GameEnums.PathPositionsType.MAX:
+                case GameEnums.PathPositionsType.Max:
                     break;
             }
         }
@@ -120,7 +120,7 @@ namespace welvalin.welvalin.game
                         }
                     }
                     break;
-                case GameEnums.PathPositionsType.MAX:
+                case GameEnums.PathPositionsType.Max:
                     break;
             }
         }

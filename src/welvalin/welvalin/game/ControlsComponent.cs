@@ -53,7 +53,7 @@ namespace welvalin.welvalin.game
                 GamepadControl.onJoystickConnected += JoystickConnected;
                 GamepadControl.onJoystickDisconnected += JoystickDisconnected;
                 // This always links controller 0 to Player1, whatever controllerId was passed in.
-                GamepadControl.AddControllerToPlayer((int)EG_Gamepad.PlayerID.Player1, 0);
+                GamepadControl.AddControllerToPlayer(RewiredConsts.Player.Player1, 0);
                 GamepadControl.EnableMapCategory("Default", IdHandlerGamepad);
             }
 
@@ -378,7 +378,7 @@ namespace welvalin.welvalin.game
         void SendMessageControllerChanged( int id )
         {
             messageControllerChangedState.SetData((uint)0, id);
-            EG_MessagesController<EG_MessageControllerChangedState>.Post((int)EG_MESSAGES.ON_CONTROLLER_CHANGED, messageControllerChangedState);
+            EG_MessagesController<EG_MessageControllerChangedState>.Post((int)GameEnums.MessageTypes.ControllerStateChanged, messageControllerChangedState);
         }
     }
 }

@@ -178,7 +178,7 @@ namespace welvalin.welvalin.game
             // The enemy is taken out of the scene right away, while its score report waits until
             // the death timers finish.
             messageRemoveEnemyFromScene.SetData(entity.IGetId, entity.IGetId);
-            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post((int)EG_MESSAGES.REMOVE_ENEMY_FROM_SCENE, messageRemoveEnemyFromScene);
+            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post((int)GameEnums.MessageTypes.RemoveEnemyFromScene, messageRemoveEnemyFromScene);
 
             characterAnimationsBase.SetBool(Constants.NakedStrings.AnimationEndShoot, true);
             characterAnimationsBase.PlayAnimation(animationDeath1Data);
@@ -206,7 +206,7 @@ namespace welvalin.welvalin.game
         private void DisableAfterTimer()
         {
             messageRemoveEnemy.SetData(entity.IGetId, entity.IGetId, killerId, entity.GetCharacterVisuals.GetScore, countThisEnemy);
-            EG_MessagesController<EG_MessageRemoveEnemy>.Post((int)EG_MESSAGES.REMOVE_ENEMY, messageRemoveEnemy);
+            EG_MessagesController<EG_MessageRemoveEnemy>.Post((int)GameEnums.MessageTypes.RemoveEnemy, messageRemoveEnemy);
         }
 
         private void OnAnimationHashEnded(int hash)

@@ -179,7 +179,7 @@ namespace welvalin.welvalin.game
         private void PlayDeathAnimation()
         {
             messageRemoveEnemyFromScene.SetData(entity.IGetId, entity.IGetId);
-            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post((int)EG_MESSAGES.REMOVE_ENEMY_FROM_SCENE, messageRemoveEnemyFromScene);
+            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post((int)GameEnums.MessageTypes.RemoveEnemyFromScene, messageRemoveEnemyFromScene);
 
             // A hit normal with positive z plays the second death clip; zero or negative z plays
             // the first.
@@ -199,7 +199,7 @@ namespace welvalin.welvalin.game
             // path into it first removes the animation handler.
             characterAnimationsBase.SetBool(Constants.NakedStrings.AnimationEndShoot, false);
             messageRemoveEnemy.SetData(entity.IGetId, entity.IGetId, killerId, entity.GetCharacterVisuals.GetScore, countThisEnemy);
-            EG_MessagesController<EG_MessageRemoveEnemy>.Post((int)EG_MESSAGES.REMOVE_ENEMY, messageRemoveEnemy);
+            EG_MessagesController<EG_MessageRemoveEnemy>.Post((int)GameEnums.MessageTypes.RemoveEnemy, messageRemoveEnemy);
 
             healthComponent.IReset();
         }

@@ -206,7 +206,7 @@ namespace welvalin.welvalin.game
 		{			
 			// The message object is reused, so its data is overwritten on every post.
 			this.messagePlayerDead.SetData(0, this.entity.IGetId);
-			EG_MessagesController<data.EG_MessagePlayerDead>.Post(Message_ID.PlayerDead, this.messagePlayerDead);
+			EG_MessagesController<data.EG_MessagePlayerDead>.Post((int)GameEnums.MessageTypes.PlayerDead, this.messagePlayerDead);
 		}
 		
 		
@@ -223,7 +223,7 @@ namespace welvalin.welvalin.game
 		private void GameOver()
 		{
 			this.messageGameOver.SetData(0, this.entity.IGetId);
-			EG_MessagesController<data.EG_MessageGameover>.Post(Message_ID.Messg_OnGameover, this.messageGameOver);
+			EG_MessagesController<data.EG_MessageGameover>.Post((int)GameEnums.MessageTypes.GameOver, this.messageGameOver);
 		}
 
 		

@@ -141,10 +141,10 @@ namespace welvalin.welvalin.game
 			// The id is passed twice, and the killer id comes from the base class. Both messages
 			// go out at once, before the 0.15 second move runs.
 			this.messageRemoveEnemy.SetData(this.id, this.id, this.killerId, this.score, false);
-			EG_MessagesController<data.EG_MessageRemoveEnemy>.Post(Message_ID.Messg_ReportDeath, this.messageRemoveEnemy);
+			EG_MessagesController<data.EG_MessageRemoveEnemy>.Post((int)GameEnums.MessageTypes.RemoveEnemy, this.messageRemoveEnemy);
 
 			this.messageRemoveEnemyFromScene.SetData(this.id, this.id);
-			EG_MessagesController<data.EG_MessageRemoveEnemyFromScene>.Post(Message_ID.Messg_DestroyGameObject, this.messageRemoveEnemyFromScene);
+			EG_MessagesController<data.EG_MessageRemoveEnemyFromScene>.Post((int)GameEnums.MessageTypes.RemoveEnemyFromScene, this.messageRemoveEnemyFromScene);
 		}
 
 		

@@ -101,12 +101,12 @@ namespace welvalin.welvalin.game
             this.obstacle = this.entityController.GetComponentInChildren<ObstacleAI>();
             this.obstacle.Init(this.entityController.IGetId);
 
-            EG_MessagesController<EG_MessageChangeAiState>.AddObserver((int)GameEnums.MessageType.ChangeAiState, this.OnChangeStateReceived);
+            EG_MessagesController<EG_MessageChangeAiState>.AddObserver((int)GameEnums.MessageTypes.ChangeAiState, this.OnChangeStateReceived);
         }
 
         public void Destroy()
         {
-            EG_MessagesController<EG_MessageChangeAiState>.RemoveObserver((int)GameEnums.MessageType.ChangeAiState, this.OnChangeStateReceived);
+            EG_MessagesController<EG_MessageChangeAiState>.RemoveObserver((int)GameEnums.MessageTypes.ChangeAiState, this.OnChangeStateReceived);
             this.pathfindComponent?.Destroy();
 
             this.raycastComponent = null;
@@ -226,7 +226,7 @@ namespace welvalin.welvalin.game
 
         private void CleanAllStates()
         {
-            EG_MessagesController<EG_MessageChangeAiState>.RemoveObserver((int)GameEnums.MessageType.ChangeAiState, this.OnChangeStateReceived);
+            EG_MessagesController<EG_MessageChangeAiState>.RemoveObserver((int)GameEnums.MessageTypes.ChangeAiState, this.OnChangeStateReceived);
             for (var i = this.states.Count - 1; i > -1; i--)
             {
                 this.states[i].Destroy();

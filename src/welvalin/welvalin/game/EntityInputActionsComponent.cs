@@ -529,7 +529,7 @@ namespace welvalin.welvalin.game{
         {
             if (shootAnimation.ICanExecute())
             {
-                EG_MessagesController<EG_MessagePlayerShoot>.Post((int)eMessages.AI_DETECTION_PLAYER_SHOOT, messagePlayerShoot);
+                EG_MessagesController<EG_MessagePlayerShoot>.Post((int)GameEnums.MessageTypes.PlayerShoot, messagePlayerShoot);
                 shootAnimation.IExecute();
             }
             else
@@ -611,11 +611,11 @@ namespace welvalin.welvalin.game{
             // ammo type arrives.
             messageChangeWeaponUi.SetData(entityId, combat.GetCurrentWeapon().WeaponName, (uint)combat.GetMaxAmmoAmountFromWeapon(),
                 combat.GetAmmoIsInfinite());
-            EG_MessagesController<EG_MessageChangeWeaponUI>.Post((int)eMessages.ON_CHANGE_WEAPON_UI, messageChangeWeaponUi);
+            EG_MessagesController<EG_MessageChangeWeaponUI>.Post((int)GameEnums.MessageTypes.ChangeWeaponUI, messageChangeWeaponUi);
 
             messageUpdateAmmoType.SetData(entityId, (uint)combat.GetCurrentAmmoFromWeapon(), (uint)combat.GetMaxAmmoAmountFromWeapon(),
                 combat.GetAmmopackName(), combat.GetAmmoIsInfinite(), 0);
-            EG_MessagesController<EG_MessageUpdateAmmoTypeHud>.Post((int)eMessages.ON_UPDATE_AMMO_TYPE, messageUpdateAmmoType);
+            EG_MessagesController<EG_MessageUpdateAmmoTypeHud>.Post((int)GameEnums.MessageTypes.UpdateAmmoTypeUI, messageUpdateAmmoType);
         }
 
         private void ChangeAmmoType(int direction)
@@ -630,7 +630,7 @@ namespace welvalin.welvalin.game{
             ForceReload();
 
             messageUpdateAmmoType.SetData(entityId, (uint)combat.GetCurrentAmmoFromWeapon(), (uint)combat.GetMaxAmmoAmountFromWeapon(), combat.GetAmmopackName(), combat.GetAmmoIsInfinite(), direction);
-            EG_MessagesController<EG_MessageUpdateAmmoTypeHud>.Post((int)eMessages.ON_UPDATE_AMMO_TYPE, messageUpdateAmmoType);
+            EG_MessagesController<EG_MessageUpdateAmmoTypeHud>.Post((int)GameEnums.MessageTypes.UpdateAmmoTypeUI, messageUpdateAmmoType);
         }
 
         private void HealPressed()
@@ -650,11 +650,11 @@ namespace welvalin.welvalin.game{
                     
                     // The -1 value is posted to the health HUD as it stands.
                     messageUpdateHealthHud.SetData(entityId, -1);
-                    EG_MessagesController<EG_MessageUpdateHealthHud>.Post((int)eMessages.ON_UPDATE_HEALTH_HUD, messageUpdateHealthHud);
+                    EG_MessagesController<EG_MessageUpdateHealthHud>.Post((int)GameEnums.MessageTypes.UpdateHealthPack, messageUpdateHealthHud);
                     // The used item is handed back to the inventory after its values have been
                     // read.
                     inventoryComponent.SetData(pickableHealth);
-                    EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)eMessages.ON_ACHIEVEMENT_UNLOCKED, messageAchievementUnlocked);
+                    EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked);
                     return;
                 }
             }
@@ -679,7 +679,7 @@ namespace welvalin.welvalin.game{
         {
             messageChangeWeaponUi.SetData(entityId, combat.GetCurrentWeapon().WeaponName, (uint)combat.GetMaxAmmoAmountFromWeapon(),
                 combat.GetAmmoIsInfinite());
-            EG_MessagesController<EG_MessageChangeWeaponUI>.Post((int)eMessages.ON_CHANGE_WEAPON_UI, messageChangeWeaponUi);
+            EG_MessagesController<EG_MessageChangeWeaponUI>.Post((int)GameEnums.MessageTypes.ChangeWeaponUI, messageChangeWeaponUi);
         }
 
         private void OnUpdateAmmo(EG_MessageUpdateAmmoHud message)

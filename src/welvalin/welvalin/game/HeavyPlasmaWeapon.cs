@@ -78,7 +78,7 @@ namespace welvalin.welvalin.game
                 // The message is overwritten and posted again for each attack point.
                 message.SetData(this.GetCharacterId, i, objToAvoid, this, camera,
                     AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
-                EG_MessagesController<EG_MessageShoot>.Post((uint)MessageID.SHOOT, message);
+                EG_MessagesController<EG_MessageShoot>.Post((uint)GameEnums.MessageTypes.Shoot, message);
             }
             return true;
         }

@@ -36,7 +36,7 @@ namespace welvalin.welvalin.game
         {
             this.entityId = data.GetUniqueId;
             this.entityController = transform.gameObject.GetComponent<EntityController>();
-            EG_MessagesController<EG_MessageInteraction>.AddObserver(EG_Enums.INTERACTION, OnInteractionClbck);
+            EG_MessagesController<EG_MessageInteraction>.AddObserver((int)GameEnums.MessageTypes.Interaction, OnInteractionClbck);
             isInteracting = false;
             canInteract = false;
             isInInteraction = 0;
@@ -62,7 +62,7 @@ namespace welvalin.welvalin.game
 
         public override void IDestroy()
         {
-            EG_MessagesController<EG_MessageInteraction>.RemoveObserver(EG_Enums.INTERACTION, OnInteractionClbck);
+            EG_MessagesController<EG_MessageInteraction>.RemoveObserver((int)GameEnums.MessageTypes.Interaction, OnInteractionClbck);
             if (EG_Singleton<EG_Core>.GetInstance() != null)
             {
                 EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerCooldownId);
@@ -153,9 +153,9 @@ namespace welvalin.welvalin.game
             // Disables controls and objects for this entity while interacting; OnCooldownFinished
             // enables them again.
             messageEnableDisableControls.SetData(this.entityId, false);
-            EG_MessagesController<EG_MessageEnableDisableControls>.Post(EG_Enums.ENABLE_DISABLE_CONTROLS_COMPONENTS, messageEnableDisableControls);
+            EG_MessagesController<EG_MessageEnableDisableControls>.Post((int)GameEnums.MessageTypes.EnableDisableControls, messageEnableDisableControls);
             messageEnableDisableObjects.SetData(this.entityId, false);
-            EG_MessagesController<EG_MessageEnableDisableControls>.Post(EG_Enums.ENABLE_DISABLE_CONTROLS_OBJECTS, messageEnableDisableObjects);
+            EG_MessagesController<EG_MessageEnableDisableControls>.Post((int)GameEnums.MessageTypes.EnableDisableObjects, messageEnableDisableObjects);
             isInteracting = true;
             canInteract = false;
             this.characterBaseAnimations.AnimIsBlocking = true;
@@ -197,9 +197,9 @@ namespace welvalin.welvalin.game
             this.characterBaseAnimations.SetTrigger(NakedStrings.AnimationEndInteraction);
             isInteracting = false;
             messageEnableDisableControls.SetData(this.entityId, true);
-            EG_MessagesController<EG_MessageEnableDisableControls>.Post(EG_Enums.ENABLE_DISABLE_CONTROLS_COMPONENTS, messageEnableDisableControls);
+            EG_MessagesController<EG_MessageEnableDisableControls>.Post((int)GameEnums.MessageTypes.EnableDisableControls, messageEnableDisableControls);
             messageEnableDisableObjects.SetData(this.entityId, true);
-            EG_MessagesController<EG_MessageEnableDisableControls>.Post(EG_Enums.ENABLE_DISABLE_CONTROLS_OBJECTS, messageEnableDisableObjects);
+            EG_MessagesController<EG_MessageEnableDisableControls>.Post((int)GameEnums.MessageTypes.EnableDisableObjects, messageEnableDisableObjects);
         }
 
 

@@ -23,12 +23,12 @@ namespace welvalin.welvalin.game
         public override void InitComponent(Transform transform, EntityData data, List<BaseComponent> components, params object[] args)
         {
             this.entityId = data.GetUniqueId;
-            EG_MessagesController<EG_MessagePickup>.AddObserver(EG_Enums.PICKUP, OnPickupClbck);
+            EG_MessagesController<EG_MessagePickup>.AddObserver((int)GameEnums.MessageTypes.Pickup, OnPickupClbck);
         }
 
         public override void IDestroy()
         {
-            EG_MessagesController<EG_MessagePickup>.RemoveObserver(EG_Enums.PICKUP, OnPickupClbck);
+            EG_MessagesController<EG_MessagePickup>.RemoveObserver((int)GameEnums.MessageTypes.Pickup, OnPickupClbck);
             pickableObjects.Clear();
         }
 

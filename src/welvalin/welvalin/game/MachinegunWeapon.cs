@@ -77,7 +77,7 @@ namespace welvalin.welvalin.game
                 // One shot per attack point, each with an independent spread roll.
                 message.SetData(this.GetCharacterId, i, objToAvoid, this, camera,
                     AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
-                EG_MessagesController<EG_MessageShoot>.Post((uint)MessageID.SHOOT, message);
+                EG_MessagesController<EG_MessageShoot>.Post((uint)GameEnums.MessageTypes.Shoot, message);
             }
             return true;
         }

@@ -74,7 +74,7 @@ namespace welvalin.welvalin.game
                 }
                 message.SetData(this.GetCharacterId, i, objToAvoid, this, camera,
                     AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
-                EG_MessagesController<EG_MessageShoot>.Post((uint)MessageID.SHOOT, message);
+                EG_MessagesController<EG_MessageShoot>.Post((uint)GameEnums.MessageTypes.Shoot, message);
             }
             return true;
         }

@@ -196,7 +196,7 @@ namespace welvalin.welvalin.game
 		{
 			if(tr != null) {
 				explosionMessage.SetData(121, tr.position, tr, 0);
-				EG_MessagesController<EG_MessageFX>.Post(EG_MessageID.PARTICLE_SYSTEM_FIRST_ON, explosionMessage);
+				EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.Fx, explosionMessage);
 			}
 		}
 	}

@@ -199,11 +199,11 @@ namespace welvalin.welvalin.game
 		private void ExplosionEffect()
 		{
 			if(tr != null) {
-				explosionMessage.SetData(ParticlesSpecificId.MISSILE_EXPLOSION, tr.position, tr, 0);
+				explosionMessage.SetData((int)GameEnums.MessageTypes.ExplosionNotGrounded, tr.position, tr, 0);
 			}
 			// Posted even without a transform, in which case the message keeps whatever data it
 			// held from the previous explosion.
-			EG_MessagesController<EG_MessageFX>.Post(EG_MessageID.PARTICLE_SYSTEM_FIRST_ON, explosionMessage);
+			EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.Fx, explosionMessage);
 		}
     }
 }

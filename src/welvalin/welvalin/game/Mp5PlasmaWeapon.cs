@@ -87,7 +87,7 @@ namespace welvalin.welvalin.game
                 // One shot per attack point, each with its own random offset.
                 message.SetData(this.GetCharacterId, i, objToAvoid, this, camera,
                     AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
-                EG_MessagesController<EG_MessageShoot>.Post((uint)MessageID.SHOOT, message);
+                EG_MessagesController<EG_MessageShoot>.Post((uint)GameEnums.MessageTypes.Shoot, message);
             }
             return true;
         }

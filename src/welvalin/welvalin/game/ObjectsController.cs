@@ -298,7 +298,7 @@ namespace welvalin.welvalin.game {
         /// </summary>
         void OnFinishedPickupPickableObjectClbck(uint id, Pickable item) {
             messagePickup.SetData(0,item, id);
-            EG_MessagesController<EG_MessagePickup>.Post((uint)EG_EMessages.ON_PICKUP_PICKABLE_OBJECT_CLBCK, messagePickup);
+            EG_MessagesController<EG_MessagePickup>.Post((uint)GameEnums.MessageTypes.Pickup, messagePickup);
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace welvalin.welvalin.game {
         /// </summary>
         void OnInteractableTargetNearbyClbck(uint target, bool canInteract, Interactable item) {
             messageInteraction.SetData(0,canInteract, target, item);
-            EG_MessagesController<EG_MessageInteraction>.Post((uint)EG_EMessages.ON_INTERACTABLE_NEARBY_CLBCK, messageInteraction);
+            EG_MessagesController<EG_MessageInteraction>.Post((uint)GameEnums.MessageTypes.Interaction, messageInteraction);
         }
     }
 }

@@ -267,9 +267,9 @@ namespace welvalin.welvalin.game {
                     this.stunEffect.Init(entityController);
 
                     this.handlerEffectId = IdGenerator.GetNewId();
-                    this.messageStunHitFX.SetData(EG_MessageType.StunHitFX, this.entityController.IGetTransform.position,
+                    this.messageStunHitFX.SetData((int)GameEnums.MessageTypes.StunFXHit, this.entityController.IGetTransform.position,
                         this.entityController.IGetTransform, this.handlerEffectId);
-                    EG_MessagesController<EG_MessageFX>.Post(EG_MessageType.StunHitFX, this.messageStunHitFX);
+                    EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.StunFXHit, this.messageStunHitFX);
 
                     this.entityController.GetCharacterVisuals.HideShield();
                 }
@@ -379,15 +379,15 @@ namespace welvalin.welvalin.game {
             // sent straight back is not missed. OnSecondaryAttackEnded removes it, which limits it
             // to one sequence.
             EG_MessagesController<EG_MessageBossSecondaryAttackFinished>.AddObserver(
-                EG_MessageType.BossSecondaryAttackEnded, this.OnSecondaryAttackEnded);
+                (int)GameEnums.MessageTypes.BossSecondaryAttackDone, this.OnSecondaryAttackEnded);
             this.messageBossDoSecondaryAttack.SetData(this.entityController.IGetId, true);
-            EG_MessagesController<EG_MessageBossDoSecondaryAttack>.Post(EG_MessageType.BossDoSecondaryAction,
+            EG_MessagesController<EG_MessageBossDoSecondaryAttack>.Post((int)GameEnums.MessageTypes.BossSecondaryAttack,
                 this.messageBossDoSecondaryAttack);
         }
 
         private void OnSecondaryAttackEnded(EG_MessageBossSecondaryAttackFinished message) {
             EG_MessagesController<EG_MessageBossSecondaryAttackFinished>.RemoveObserver(
-                EG_MessageType.BossSecondaryAttackEnded, this.OnSecondaryAttackEnded);
+                (int)GameEnums.MessageTypes.BossSecondaryAttackDone, this.OnSecondaryAttackEnded);
 
 
             // The boss accepts shield damage again only from this point on.
@@ -535,14 +535,14 @@ namespace welvalin.welvalin.game {
         private void ShowShieldBar(int value, int initialValue) {
             this.messageUpdateBossShieldUi.SetData(this.entityController.IGetId, value, initialValue);
 
-            EG_MessagesController<EG_MessageUpdateBossShieldUI>.Post(EG_MessageType.UpdateBossShieldUI,
+            EG_MessagesController<EG_MessageUpdateBossShieldUI>.Post((int)GameEnums.MessageTypes.UpdateBossShieldUI,
                 this.messageUpdateBossShieldUi);
         }
 
         private void ShowHealthBar(int health, int initialHealth, int hitvalue) {
             this.messageUpdateBossHealthUi.SetData(this.entityController.IGetId, health, initialHealth);
 
-            EG_MessagesController<EG_MessageUpdateBossHealthUI>.Post(EG_MessageType.UpdateBossHealthUI,
+            EG_MessagesController<EG_MessageUpdateBossHealthUI>.Post((int)GameEnums.MessageTypes.UpdateBossHealthUI,
                 this.messageUpdateBossHealthUi);
         }
 

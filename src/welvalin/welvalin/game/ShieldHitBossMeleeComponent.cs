@@ -351,9 +351,9 @@ namespace welvalin.welvalin.game
                         cacheAction => ((ShieldHitBossMeleeComponent)cacheAction.Context).LowerTheShield());
 
                     handlerEffectId = IdGenerator.GetNewId();
-                    messageFX.SetData((int)GameEnums.EntityEffects.ShieldDown, entityController.IGetTransform.position,
+                    messageFX.SetData((int)GameEnums.MessageTypes.StunFXHit, entityController.IGetTransform.position,
                         entityController.IGetTransform, handlerEffectId);
-                    EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.EntityEffects.ShieldDown, messageFX);
+                    EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.StunFXHit, messageFX);
 
                     //hide shields
                     entityController.GetCharacterVisuals.GetShieldVisuals.HideAllShield();
@@ -545,10 +545,10 @@ namespace welvalin.welvalin.game
             handlerEffectId = IdGenerator.GetNewId();
             Transform partDestroyedTransform =
                 entityController.GetCharacterVisuals.GetShieldVisuals.GetPivotPartDestroyed(id);
-            messageFX.SetData((int)GameEnums.EntityEffects.PartBossDestroyedCannon,
+            messageFX.SetData((int)GameEnums.MessageTypes.DestroyedPartFX,
                 partDestroyedTransform.position, partDestroyedTransform,
                 handlerEffectId);
-            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.EntityEffects.PartBossDestroyedCannon, messageFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.DestroyedPartFX, messageFX);
         }
 
         private void OnDestroyedPartFinished()
@@ -596,7 +596,7 @@ namespace welvalin.welvalin.game
             messagePartBossDestroyed.SetData(entityController.IGetId,
                 partNumberDestroyed, entityController.IGetId);
             EG_MessagesController<EG_MessagePartBossDestroyed>.Post(
-                (int)GameEnums.Messages.PartBossPhaseOneDestroyed, messagePartBossDestroyed);
+                (int)GameEnums.MessageTypes.PartBossDestroyed, messagePartBossDestroyed);
 
         }
 
@@ -689,7 +689,7 @@ namespace welvalin.welvalin.game
                 return;
 
             //If it has inmunity against this type of attack, we skip
-            if (message.Modifier.Id == GameEnums.ModifierID.BossInPhase
+            if (message.Modifier.Id == 2
                 || message.Modifier.Id == inmuneId)
                 return;
 
@@ -770,7 +770,7 @@ namespace welvalin.welvalin.game
         {
             messageUpdateBossShieldUi.SetData(entityController.IGetId, value, initialValue);
             EG_MessagesController<EG_MessageUpdateBossShieldUI>.Post(
-                (int)GameEnums.Messages.UpdateShieldBossPhaseOne, messageUpdateBossShieldUi);
+                (int)GameEnums.MessageTypes.UpdateBossShieldUI, messageUpdateBossShieldUi);
         }
 
         private void ShowHealthBar(int health, int initialHealth, int hitValue)
@@ -779,7 +779,7 @@ namespace welvalin.welvalin.game
 
             messageUpdateBossHealthUi.SetData(entityController.IGetId, health, initialHealth);
             EG_MessagesController<EG_MessageUpdateBossHealthUI>.Post(
-                (int)GameEnums.Messages.UpdateHealthBossPhaseOne, messageUpdateBossHealthUi);
+                (int)GameEnums.MessageTypes.UpdateBossHealthUI, messageUpdateBossHealthUi);
         }
 
         /// <summary>

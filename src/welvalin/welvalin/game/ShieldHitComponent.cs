@@ -262,8 +262,8 @@ namespace welvalin.welvalin.game
                     });
 
                     handlerEffectId = IdGenerator.GetNewId();
-                    this.messageStunHitFX.SetData(EG_Enums.CHARACTER_STUN_HIT, this.entityController.IGetTransform.position, this.entityController.IGetTransform, handlerEffectId);
-                    EG_MessagesController<EG_MessageFX>.Post(EG_Enums.CHARACTER_STUN_HIT, this.messageStunHitFX);
+                    this.messageStunHitFX.SetData((int)GameEnums.MessageTypes.StunFXHit, this.entityController.IGetTransform.position, this.entityController.IGetTransform, handlerEffectId);
+                    EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.StunFXHit, this.messageStunHitFX);
                     entityController.GetCharacterVisuals.HideShield();
                 }
                 else

@@ -100,7 +100,7 @@ namespace welvalin.welvalin.game
             // Only attack point 0 is used for the shot.
             message.SetData(this.GetCharacterId, 0, objToAvoid, this, camera,
                     AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
-            EG_MessagesController<EG_MessageShoot>.Post((uint)MessageID.SHOOT, message);
+            EG_MessagesController<EG_MessageShoot>.Post((uint)GameEnums.MessageTypes.Shoot, message);
             return true;
         }
 

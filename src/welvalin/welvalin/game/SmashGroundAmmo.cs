@@ -167,11 +167,11 @@ namespace welvalin.welvalin.game
 			
 			// The effect is pinned at height 0.02 under the slam so it sits just above a ground
 			// plane at y = 0 whatever the slam's own height.
-			explosionMessage.SetData(ParticlesSpecificId.SMASH_GROUND, new Vector3(tr.position.x , 0.02f, tr.position.z), tr, 0);
-			EG_MessagesController<EG_MessageFX>.Post(EG_MessageID.PARTICLE_SYSTEM_NO_EXPIRING_FIRST_ON, explosionMessage);
+			explosionMessage.SetData((int)GameEnums.MessageTypes.SmashGroundFX, new Vector3(tr.position.x , 0.02f, tr.position.z), tr, 0);
+			EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.Fx, explosionMessage);
 
 			messageCameraShakeForcedEffect.SetData(0.4f, 0.45f, 0.7f);
-			EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(EG_MessageID.ANIMATE_SHAKE_CAMERA_FORCED_EFFECT, messageCameraShakeForcedEffect);
+			EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post((int)GameEnums.MessageTypes.CameraShakeEffectForced, messageCameraShakeForcedEffect);
 
 			// Blur runs only when a post-processing effect is present in the inspector storage;
 			// without one the slam still damages and shakes the camera.

@@ -64,7 +64,7 @@ namespace welvalin.welvalin.ui
 		/// This methos is to link gamepad button event with custom callbacks
 		/// </summary>
 		/// <param name="onActionsReceivedButtonPressed">array of actions to link input button pressed to.</param>
-		public void SetButtonCallbacks(Action<bool, int>[] onActionsReceivedButtonPressed)
+		public void SetButtonCallbacks(params Action<bool, int>[] onActionsReceivedButtonPressed)
 		{
 			// Clearing the old array also clears it for any caller that still holds the same
 			// array.

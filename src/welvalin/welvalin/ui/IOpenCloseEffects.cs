@@ -12,9 +12,9 @@ namespace welvalin.welvalin.ui {
 
         void DoReset();
 
-        void DoOpenEffect(Action onOpenFXFinished);
+        void DoOpenEffect(Action onOpenFXFinished = null);
 
-        void DoCloseEffect(Action onCloseFXFinished);
+        void DoCloseEffect(Action onCloseFXFinished = null);
 
     }
 }

@@ -46,7 +46,7 @@ namespace welvalin.welvalin.ui
 		/// <summary>
 		/// Must run before Configure, since Configure uses the gamepad navigation created here.
 		/// </summary>
-		public void Init(bool setExclusive, int gamepadId)
+		public void Init(bool setExclusive, int gamepadId = 0)
 		{
 			WasInitiated = true;
 			table = pivotForButtons.GetComponent<UIGrid>();
