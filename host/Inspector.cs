@@ -8,10 +8,9 @@ namespace Host
     {
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        public static T Set<T>(T target, string fieldName, object value)
+        public static void Set(object target, string fieldName, object value)
         {
             FieldOf(target.GetType(), fieldName).SetValue(target, value);
-            return target;
         }
 
         public static object Get(object target, string fieldName)

@@ -42,6 +42,13 @@ namespace Host
                 case LogoScene.Name:
                     LogoScene.Build();
                     break;
+                case CoreScene.Name:
+                    CoreScene.Build();
+                    break;
+                // PublisherScene finds "UI_Root", kept from the core scene, and "LogoPC(Clone)", which
+                // the logo controller makes only when the logo video exists: nothing else to build.
+                case Constants.PUBLISHER_SCENE:
+                    break;
                 default:
                     Console.WriteLine("[host] scene " + scene.name + " is not built by the host");
                     return;

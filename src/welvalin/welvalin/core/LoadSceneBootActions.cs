@@ -161,6 +161,7 @@ namespace welvalin.welvalin.core
                         if (!entry.started && DependenciesCompleted(entry))
                         {
                             entry.started = true;
+                            Debug.Log("Boot action " + entry.name);
                             entry.action.StartAction(OnActionCompleted);
                         }
                         if (entry.waitForCompletion && !entry.completed)
