@@ -1,6 +1,10 @@
 // The host's scenes: what Unity's scene files would hold, built as objects when the game loads a scene by name.
 using System;
 using System.IO;
+using System.Reflection;
+using ValriRix;
+using welvalin;
+using welvalin.welvalin.data;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -13,6 +17,7 @@ namespace Host
         public static void Start(string persistentDataPath)
         {
             StandInEngine.Reset();
+            ForgetLastRun();
             Directory.CreateDirectory(persistentDataPath);
             StandInEngine.PersistentDataPath = persistentDataPath;
             SceneManager.sceneLoaded += OnSceneLoaded;
@@ -26,6 +31,22 @@ namespace Host
             {
                 StandInEngine.RunFrame(FrameTime);
             }
+        }
+
+        // A start after another one in the same process begins as a new player would: the statics the
+        // game keeps across scenes (message observers, the loaded-save flag, the intro flag, the language) start over.
+        private static void ForgetLastRun()
+        {
+            foreach (Type type in typeof(EG_Message).Assembly.GetTypes())
+            {
+                if (typeof(EG_Message).IsAssignableFrom(type) && !type.IsAbstract && !type.IsGenericType)
+                {
+                    typeof(EG_MessagesController<>).MakeGenericType(type).GetMethod("ClearMessageTable", Type.EmptyTypes).Invoke(null, null);
+                }
+            }
+            typeof(DataManager).GetField("saveDataLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            Constants.IntroGameWasPlayed = false;
+            CoreConstants.globalLanguageSelected = LanguageType.ENGLISH;
         }
 
         // Scene 0 of the build: it only holds NXInitScene, which loads the logo scene.
@@ -48,6 +69,11 @@ namespace Host
                 // PublisherScene finds "UI_Root", kept from the core scene, and "LogoPC(Clone)", which
                 // the logo controller makes only when the logo video exists: nothing else to build.
                 case Constants.PUBLISHER_SCENE:
+                    break;
+                case MenuScene.Name:
+                    MenuScene.Build();
+                    break;
+                case var level when LevelScene.Build(level):
                     break;
                 default:
                     Console.WriteLine("[host] scene " + scene.name + " is not built by the host");

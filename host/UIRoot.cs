@@ -43,6 +43,8 @@ namespace Host
         // The menu screens: build each one under the controller and add it to the list.
         static void AddScreens(GameObject controller, List<EG_ScreenBase> screens)
         {
+            MenuScreens.Add(controller, screens);
+            LevelScreens.Add(controller, screens);
         }
 
         // A loading screen: its panel fades with TweenAlpha through AlphaBlendNGUICanvasOpenCloseFX

@@ -1,0 +1,65 @@
+using Host;
+using UnityEngine;
+using welvalin.welvalin.ui;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class OpenCloseEffectTests
+    {
+        private readonly GameObject panelObject;
+        private readonly UIPanel panel;
+        private readonly AlphaBlendNGUICanvasOpenCloseFX fx;
+        private int opened;
+        private int closed;
+
+        // A loading-screen panel as the host builds it: 0.25 s delay, 0.5 s fades.
+        public OpenCloseEffectTests()
+        {
+            StandInEngine.Reset();
+            panelObject = Scenes.NewObject("Panel", typeof(UIPanel), typeof(TweenAlpha), typeof(AlphaBlendNGUICanvasOpenCloseFX));
+            panel = panelObject.GetComponent<UIPanel>();
+            panelObject.GetComponent<TweenAlpha>().enabled = false;
+            fx = panelObject.GetComponent<AlphaBlendNGUICanvasOpenCloseFX>();
+            Inspector.Set(fx, "canvasGroup", panel);
+            Inspector.Set(fx, "fadeInTime", 0.5f);
+            Inspector.Set(fx, "fadeOutTime", 0.5f);
+            Inspector.Set(fx, "delayTime", 0.25f);
+            panelObject.SetActive(true);
+        }
+
+        [Fact]
+        public void OpenAndCloseCallBackOnceAfterDelayAndFadeTime()
+        {
+            fx.DoOpenEffect(() => opened++);
+            TestCore.Frames(2, 0.25f);
+            Assert.Equal(0, opened);
+            Assert.InRange(panel.alpha, 0.01f, 0.99f);
+            TestCore.Frames(1, 0.25f);
+            Assert.Equal(1, opened);
+            Assert.Equal(1f, panel.alpha);
+
+            fx.DoCloseEffect(() => closed++);
+            TestCore.Frames(2, 0.25f);
+            Assert.Equal(0, closed);
+            Assert.True(panelObject.activeSelf);
+            TestCore.Frames(1, 0.25f);
+            Assert.Equal(1, closed);
+            Assert.Equal(0f, panel.alpha);
+            Assert.False(panelObject.activeSelf);
+
+            TestCore.Frames(4, 0.25f);
+            Assert.Equal(1, opened);
+            Assert.Equal(1, closed);
+        }
+
+        [Fact]
+        public void ClosingAHiddenPanelCallsBackAtOnce()
+        {
+            panel.alpha = 0f;
+            fx.DoCloseEffect(() => closed++);
+            Assert.Equal(1, closed);
+            Assert.False(panelObject.activeSelf);
+        }
+    }
+}
