@@ -5,6 +5,7 @@ using PathCreation.Examples;
 using UnityEngine;
 using welvalin.welvalin.audio;
 using welvalin.welvalin.ui;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -38,6 +39,25 @@ namespace Host
             intro.SetActive(true);
             menuIntro.SetActive(true);
             ships.SetActive(true);
+        }
+
+        // Starts the game with the given save folder and runs frames until the menu screen is open
+        // and takes input, as a player reaches it; null if it does not open in that time.
+        public static MenuScreen StartToMenu(string persistentDataPath, float maxSeconds = 60f)
+        {
+            Scenes.Start(persistentDataPath);
+            for (float time = 0f; time < maxSeconds && !StandInEngine.QuitRequested; time += Scenes.FrameTime)
+            {
+                StandInEngine.RunFrame(Scenes.FrameTime);
+                EG_ScreensController screens = Object.FindObjectOfType<EG_ScreensController>();
+                MenuScreen menu = screens == null ? null : screens.GetScreen<MenuScreen>();
+                if (menu != null && menu.IsOpen)
+                {
+                    Scenes.Run(2f * FadeTime);
+                    return menu;
+                }
+            }
+            return null;
         }
 
         // The intro: a fading layer with the caption, the black bars and the sequence layer with
