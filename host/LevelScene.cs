@@ -13,28 +13,25 @@ namespace Host
 {
     public static class LevelScene
     {
-        // HOST_START=level (or bossrush) starts level 1 (the first boss) when the Publisher hands
-        // over to the menu, in place of the menu's hero choice.
-        public const string StartVariable = "HOST_START";
+        static readonly Vector3 EntryPosition = new Vector3(0f, 0f, -6f);
 
-        // Builds the scene when the game is loading a level; otherwise it only watches for the
-        // Publisher's hand-over. Tells whether it built the scene.
+        // Builds the scene when the game is loading a level; tells whether it did.
         public static bool Build(string sceneName)
         {
             EG_Scene current = EG_Core.GetInstance().CurrentScene;
             if (!(current is GameplayScene) && !(current is BossRushScene))
             {
-                StartOnHandOver(current);
                 return false;
             }
             GameObject pool = NewPool();
             GameObject camera = NewCamera();
             GameObject spawnPoint = Scenes.NewObject("SpawnPoint");
+            spawnPoint.transform.position = EntryPosition;
             GameObject initPoint = NewInitLevelPoint();
             GameObject introCharacter = Scenes.NewObject("IntroLevelCharacter", typeof(IntroLevelCharacter));
             GameObject endPoint = NewEndLevelPoint();
 
-            GameObject level = Scenes.NewObject("GameplayController", typeof(GameplayController));
+            GameObject level = Scenes.NewObject("GameplayController", typeof(GameplayController), typeof(LevelFlowLog));
             GameplayController controller = level.GetComponent<GameplayController>();
             Inspector.Set(controller, "spawnPoint", spawnPoint);
             Inspector.Set(controller, "endLevelPoint", endPoint.GetComponent<EndLevelPoint>());
@@ -55,24 +52,32 @@ namespace Host
             return true;
         }
 
-        // The game's entry to a level without the menu: the profile that the Publisher loaded
-        // (or created) plays level 1, or the first boss of the boss rush.
-        static void StartOnHandOver(EG_Scene current)
+        // Plays the game up to the menu, as a player reaches it, then starts the level from there.
+        public static bool Start(string persistentDataPath, bool bossRush)
         {
-            string start = Environment.GetEnvironmentVariable(StartVariable);
-            if (string.IsNullOrEmpty(start) || !(current is MenuSceneFirstTime))
+            if (MenuScene.StartToMenu(persistentDataPath) == null)
             {
-                return;
+                return false;
             }
-            Console.WriteLine("[host] starting " + start + " after the Publisher's hand-over");
-            if (start == "bossrush")
+            Play(bossRush);
+            return true;
+        }
+
+        // The game's entry to a level without the menu's hero choice, once the profile exists: the
+        // profile's hero plays its level, or the first boss of the boss rush, loaded as the hero
+        // choice loads them.
+        public static void Play(bool bossRush)
+        {
+            EG_Core core = EG_Core.GetInstance();
+            core.FadeInLoadingScreen(core.GetString(Constants.NakedStrings.LoadingText), null, 0.6f, 0.1f);
+            if (bossRush)
             {
                 BossDataProgression bosses = DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetBossProgression;
                 bosses.Set(bosses.GetAllBosses()[0]);
-                EG_Core.GetInstance().LoadNewScene(new BossRushScene());
+                core.LoadNewScene(new BossRushScene());
                 return;
             }
-            EG_Core.GetInstance().LoadNewScene(new GameplayScene());
+            core.LoadNewScene(new GameplayScene());
         }
 
         // The core scene's InspectorStorage holds a minimap prefab for each level, by level number;
@@ -142,7 +147,7 @@ namespace Host
             return weapon;
         }
 
-        static Transform[] Pivots(GameObject parent, string name, int count)
+        public static Transform[] Pivots(GameObject parent, string name, int count)
         {
             Transform[] pivots = new Transform[count];
             for (int i = 0; i < count; i++)
@@ -161,7 +166,9 @@ namespace Host
             return rig;
         }
 
-        // Where the hero enters: a door that opens, the entry trigger, and the walk-in path.
+        // Where the hero enters: a door that opens, the entry trigger, and the walk-in path from the
+        // door (the spawn point) to the middle of the level; a straight path ends one point before
+        // its last, which only gives the way on.
         static GameObject NewInitLevelPoint()
         {
             GameObject go = Scenes.NewObject("InitLevelPoint", typeof(InitLevelPoint));
@@ -169,9 +176,22 @@ namespace Host
             OpenDoorsSlidingTrigger door = Scenes.NewChild(go, "Door", typeof(OpenDoorsSlidingTrigger)).GetComponent<OpenDoorsSlidingTrigger>();
             Inspector.Set(door, "visuals", Placeholders.NewPart<ObjectVisualsDisableObjects>(door.gameObject, "Visuals"));
             Inspector.Set(point, "door", Placeholders.Fill(door));
-            Inspector.Set(point, "path", Placeholders.NewPart<PathWaypoints>(go, "Path"));
+            PathWaypoints path = Placeholders.NewPart<PathWaypoints>(go, "Path");
+            path.PathType = GameEnums.WaypointsPathType.Straight;
+            path.WaypointsPath.Add(NewWaypoint(path.gameObject, 0, EntryPosition));
+            path.WaypointsPath.Add(NewWaypoint(path.gameObject, 1, Vector3.zero));
+            path.WaypointsPath.Add(NewWaypoint(path.gameObject, 2, -EntryPosition));
+            Inspector.Set(point, "path", path);
             Inspector.Set(point, "entryCollider", Scenes.NewChild(go, "EntryCollider", typeof(BoxCollider)).GetComponent<BoxCollider>());
             return go;
+        }
+
+        static Waypoint NewWaypoint(GameObject path, int number, Vector3 position)
+        {
+            Waypoint waypoint = Scenes.NewChild(path, "Point" + number, typeof(Waypoint)).GetComponent<Waypoint>();
+            waypoint.Number = number;
+            waypoint.transform.position = position;
+            return waypoint;
         }
 
         static GameObject NewEndLevelPoint()

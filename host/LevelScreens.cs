@@ -23,8 +23,47 @@ namespace Host
             Placeholders.FillUI(intro);
             Placeholders.FillUI(NewScreen<PauseGameScreen>(controller, screens));
             Placeholders.FillUI(NewScreen<HubWeaponsScreen>(controller, screens));
-            Placeholders.FillUI(NewScreen<PurchaseAmmoScreen>(controller, screens));
-            Placeholders.FillUI(NewScreen<UpdateAndPurchaseWeaponScreen>(controller, screens));
+            AddStoreScreens(controller, screens);
+        }
+
+        // The store: the weapons (main weapon and the three to buy, two stats to upgrade, the main
+        // and secondary slots) and the four ammo packs for the three ammo slots.
+        static void AddStoreScreens(GameObject controller, List<EG_ScreenBase> screens)
+        {
+            UpdateAndPurchaseWeaponScreen weapons = NewScreen<UpdateAndPurchaseWeaponScreen>(controller, screens);
+            GameObject go = weapons.gameObject;
+            Inspector.Set(weapons, "weaponsUI", Placeholders.NewUIParts<WeaponItemUI>(go, "Weapon", 4));
+            Inspector.Set(weapons, "weaponsNavigation", NavigationItems(go, "WeaponItem", 4));
+            StatUIElement[] stats = Placeholders.NewUIParts<StatUIElement>(go, "Stat", 2);
+            Inspector.Set(stats[0], "statName", GameEnums.AttributeType.AttackRateAttr);
+            Inspector.Set(stats[1], "statName", GameEnums.AttributeType.AttackPowerAttr);
+            Inspector.Set(weapons, "statsUI", stats);
+            Inspector.Set(weapons, "statsNavigation", NavigationItems(go, "StatItem", 2));
+            Inspector.Set(weapons, "weaponSlotUis", Placeholders.NewUIParts<WeaponSlotUI>(go, "WeaponSlot", 2));
+            Placeholders.FillUI(weapons);
+
+            PurchaseAmmoScreen ammo = NewScreen<PurchaseAmmoScreen>(controller, screens);
+            go = ammo.gameObject;
+            Inspector.Set(ammo, "ammoItems", Placeholders.NewUIParts<AmmoItemUI>(go, "Ammo", 4));
+            SlotItemUI[] slots = new SlotItemUI[Constants.MaxAmmoSlots];
+            for (int i = 0; i < slots.Length; i++)
+            {
+                slots[i] = Placeholders.NewUIPart<SlotItemUI>(go, "Slot" + i, 3, typeof(UINavItemButtonNGUI), typeof(UIButton), typeof(ZoomAndBackFX));
+            }
+            Inspector.Set(ammo, "slotItemsUI", slots);
+            Inspector.Set(ammo, "pivotsAmmoAnimations", LevelScene.Pivots(go, "AmmoAnimationPivot", 4));
+            Placeholders.FillUI(ammo);
+        }
+
+        // Buttons that the gamepad moves through: each pulses when selected.
+        static EG_NavigationItem[] NavigationItems(GameObject parent, string name, int count)
+        {
+            EG_NavigationItem[] items = new EG_NavigationItem[count];
+            for (int i = 0; i < count; i++)
+            {
+                items[i] = Placeholders.NewUIPart<UINavItemButtonNGUI>(parent, name + i, 0, typeof(UIButton), typeof(ZoomAndBackFX));
+            }
+            return items;
         }
 
         // A screen is found by type (or by its object's name): it sits under the screens controller.

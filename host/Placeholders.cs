@@ -22,7 +22,7 @@ namespace Host
             return component;
         }
 
-        // The same for a part of the UI, whose blank objects are blank NGUI widgets.
+        // The same for a part of the UI, whose blank objects and parts sit on blank NGUI widgets.
         public static T FillUI<T>(T component, int depth = 3) where T : Component
         {
             Fill(component, depth, true);
@@ -79,11 +79,11 @@ namespace Host
             }
             if (type.IsArray)
             {
-                return Array.CreateInstance(type.GetElementType(), 0);
+                return Serializable(type.GetElementType()) ? Array.CreateInstance(type.GetElementType(), 0) : null;
             }
             if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType)
             {
-                return Activator.CreateInstance(type);
+                return Serializable(type.GetGenericArguments()[0]) ? Activator.CreateInstance(type) : null;
             }
             if (type == typeof(GameObject) || type == typeof(Transform))
             {
@@ -107,14 +107,27 @@ namespace Host
             {
                 go.AddComponent(other);
             }
-            Component part = go.GetComponent(type);
-            if (IsGamePart(type))
+            if (ui && go.GetComponent<UIRect>() == null)
             {
-                Fill(part, depth, ui);
+                go.AddComponent<UIWidget>();
             }
+            foreach (Component component in go.GetComponents<Component>())
+            {
+                if (IsGamePart(component.GetType()))
+                {
+                    Fill(component, depth, ui);
+                }
+            }
+            Component part = go.GetComponent(type);
             go.transform.SetParent(parent, false);
             go.SetActive(true);
             return part;
+        }
+
+        // Unity keeps no array or list of interfaces or of abstract plain classes.
+        static bool Serializable(Type element)
+        {
+            return !element.IsInterface && (!element.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(element));
         }
 
         static bool IsSerialized(FieldInfo field)

@@ -5,6 +5,7 @@ using System.Reflection;
 using ValriRix;
 using welvalin;
 using welvalin.welvalin.data;
+using welvalin.welvalin.util;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -42,6 +43,13 @@ namespace Host
                 if (typeof(EG_Message).IsAssignableFrom(type) && !type.IsAbstract && !type.IsGenericType)
                 {
                     typeof(EG_MessagesController<>).MakeGenericType(type).GetMethod("ClearMessageTable", Type.EmptyTypes).Invoke(null, null);
+                }
+                // A quit in the last run leaves each singleton type refusing new instances.
+                Type singleton = type.BaseType;
+                if (singleton != null && singleton.IsGenericType && !singleton.ContainsGenericParameters
+                    && (singleton.GetGenericTypeDefinition() == typeof(EG_Singleton<>) || singleton.GetGenericTypeDefinition() == typeof(Singleton<>)))
+                {
+                    singleton.GetField("isAppClosing", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
                 }
             }
             typeof(DataManager).GetField("saveDataLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);

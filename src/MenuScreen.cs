@@ -196,8 +196,7 @@ public class MenuScreen : EG_ScreenGamepad
             navigation.SelectFirstItem();
         }
 
-        // Cache the selected name now, because the close animation later dispatches on this string
-        // and no longer reads the navigation.
+        // Cache the selected name now; the close animation later dispatches on this string.
         buttonSelectedNameId = navigation.GetItemSelectedName(navigation.GetIndex());
 
         if (platformDone)
@@ -224,8 +223,9 @@ public class MenuScreen : EG_ScreenGamepad
         base.OnSubAnimationsCloseDone();
 
         // Actions run only once the close animation has finished. Every button that should lead
-        // somewhere calls PlaySubAnimationsClose, and this callback turns the cached button name
-        // into the next screen.
+        // somewhere calls PlaySubAnimationsClose, and this callback turns the selected button name
+        // into the next screen (a clicked item is selected without going through the d-pad cache).
+        buttonSelectedNameId = navigation.GetItemSelectedName();
         TakeActionBasedOnButton();
     }
 

@@ -80,9 +80,9 @@ namespace welvalin.welvalin.ui
         if ((UnityEngine.Object) item == (UnityEngine.Object) this.items[index])
         {
           this.items[index].Destroy();
-          // Later items keep their old ids, so after a removal an id no longer matches the list
-          // index until the items are re-initialised.
+          // The ids are renumbered so that each still matches its list index.
           this.items.RemoveAt(index);
+          this.UpdateWithNewItems();
           break;
         }
       }
