@@ -31,7 +31,7 @@ namespace Host
             Inspector.Set(inspectorStorage, "firstLoadingScreen", UIRoot.GetLoadingScreen(uiRoot, "FirstLoadIntroLoadingScreen"));
             Inspector.Set(inspectorStorage, "regularLoadingScreen", UIRoot.GetLoadingScreen(uiRoot, "LoadingScreen"));
             Inspector.Set(inspectorStorage, "customLoadingScreen", UIRoot.GetLoadingScreen(uiRoot, "CustomLoadingScreen"));
-            Inspector.Set(inspectorStorage, "mapPrefabs", new GameObject[0]);
+            Inspector.Set(inspectorStorage, "mapPrefabs", LevelScene.MapPrefabs());
             Inspector.Set(inspectorStorage, "collisionsMasks", masks);
 
             GameObject data = Scenes.NewObject("DataDDBB", typeof(DataDDBB));
