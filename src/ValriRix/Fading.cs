@@ -9,8 +9,6 @@ namespace ValriRix.Intro
         private float alpha = 1.0f;
         private int fadeDir = -1;
 
-        public float Alpha { get { return alpha; } }
-
         void Update()
         {
             alpha = Mathf.Clamp01(alpha + fadeDir * Time.deltaTime / fadeTime);
