@@ -3,17 +3,24 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using welvalin;
+using welvalin.AI;
 using welvalin.welvalin.audio;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
 using welvalin.welvalin.parsedata;
+using welvalin.welvalin.ui;
 
 namespace Host
 {
     public static class LevelScene
     {
-        static readonly Vector3 EntryPosition = new Vector3(0f, 0f, -6f);
+        // The project's layers (CoreScene registers them from layer 8 on).
+        const int PlayerLayer = 8;
+        const int EnemyLayer = 9;
+
+        // The door is a short walk from the middle: the heroes' data speeds walk them in slowly.
+        static readonly Vector3 EntryPosition = new Vector3(0f, 0f, -1f);
 
         // Builds the scene when the game is loading a level; tells whether it did.
         public static bool Build(string sceneName)
@@ -30,6 +37,9 @@ namespace Host
             GameObject initPoint = NewInitLevelPoint();
             GameObject introCharacter = Scenes.NewObject("IntroLevelCharacter", typeof(IntroLevelCharacter));
             GameObject endPoint = NewEndLevelPoint();
+            bool bossFight = current is BossRushScene;
+            GameObject spawner = bossFight ? NewSpawner("MeleeBoss", GameEnums.BehaviourAITypes.MeleeBoss) : NewSpawner("HeavyBot", GameEnums.BehaviourAITypes.PatrolCloseDistance);
+            GameObject bossTrigger = bossFight ? NewBossTrigger(camera.GetComponent<CameraRelative>()) : null;
 
             GameObject level = Scenes.NewObject("GameplayController", typeof(GameplayController), typeof(LevelFlowLog));
             GameplayController controller = level.GetComponent<GameplayController>();
@@ -48,27 +58,38 @@ namespace Host
             initPoint.SetActive(true);
             introCharacter.SetActive(true);
             endPoint.SetActive(true);
+            spawner.SetActive(true);
+            if (bossTrigger != null)
+            {
+                bossTrigger.SetActive(true);
+            }
             level.SetActive(true);
             return true;
         }
 
-        // Plays the game up to the menu, as a player reaches it, then starts the level from there.
+        // Plays the game up to the menu, as a player reaches it, then starts the level (or the first
+        // boss of the boss rush, beaten or not) from there.
         public static bool Start(string persistentDataPath, bool bossRush)
         {
-            if (MenuScene.StartToMenu(persistentDataPath) == null)
+            MenuScreen menu = MenuScene.StartToMenu(persistentDataPath);
+            if (menu == null)
             {
                 return false;
             }
-            Play(bossRush);
+            Play(menu, bossRush);
             return true;
         }
 
-        // The game's entry to a level without the menu's hero choice, once the profile exists: the
-        // profile's hero plays its level, or the first boss of the boss rush, loaded as the hero
-        // choice loads them.
-        public static void Play(bool bossRush)
+        // The game's entry to a level without the menu's choices, once the profile exists: the menu
+        // closes with no button chosen (closing runs the chosen one), then the profile's hero plays
+        // its level, or the first boss, loaded as the hero choice loads them.
+        static void Play(MenuScreen menu, bool bossRush)
         {
             EG_Core core = EG_Core.GetInstance();
+            ((EG_Navigation)Inspector.Get(menu, "navigation")).DeselectAllItems();
+            menu.DisableBackgrounds();
+            core.PopAllScreens();
+            core.SetLoadingScreen(bossRush ? InspectorStorage.GetInstance().GetLoadingScreen : InspectorStorage.GetInstance().GetCustomLoadingScreen);
             core.FadeInLoadingScreen(core.GetString(Constants.NakedStrings.LoadingText), null, 0.6f, 0.1f);
             if (bossRush)
             {
@@ -94,17 +115,19 @@ namespace Host
             return maps;
         }
 
-        // The pools: bullets and enemies are filled by the boot actions; the heroes' prefabs are
-        // built from the characters data, with the weapons' prefabs that their combat attaches.
+        // The pools: bullets and enemies are filled by the boot actions; the characters' prefabs
+        // (heroes and enemies) are built from the characters data, with the weapons' prefabs that
+        // their combat attaches.
         static GameObject NewPool()
         {
             GameObject go = Scenes.NewObject("PoolGameController", typeof(PoolGameController));
             List<PoolGameController.PrefabCharacters> characters = new List<PoolGameController.PrefabCharacters>();
             foreach (EntityData data in DataDDBB.GetInstance().GetCharactersData)
             {
-                if (data.GetGroupType == GameEnums.GroupTypes.Players)
+                if (!characters.Exists(character => character.NameType == data.GetPrefabName))
                 {
-                    characters.Add(new PoolGameController.PrefabCharacters { NameType = data.GetPrefabName, prefab = NewHeroPrefab(data.GetPrefabName) });
+                    GameObject prefab = NewCharacterPrefab(data.GetPrefabName, data.GetGroupType == GameEnums.GroupTypes.Players);
+                    characters.Add(new PoolGameController.PrefabCharacters { NameType = data.GetPrefabName, prefab = prefab });
                 }
             }
             List<GameObject> weapons = new List<GameObject>();
@@ -120,22 +143,31 @@ namespace Host
             return go;
         }
 
-        // A hero: the entity with its animator (no clips: missing art) and body on the root, its look (visuals
-        // and weapon pivots) on the attached child.
-        static GameObject NewHeroPrefab(string name)
+        // A character: the entity with its animator (no clips: missing art) and body on the root, its
+        // look (visuals with the body that dissolves on death, weapon pivots) on the attached child.
+        // A hero is on the Player layer that the level's triggers detect; an enemy's look holds the
+        // obstacle that the AI steers round. Prefabs are kept as assets, registered under host paths
+        // that the game never loads.
+        static GameObject NewCharacterPrefab(string name, bool isHero)
         {
-            GameObject hero = Scenes.NewObject(name, typeof(EntityController), typeof(Animator), typeof(Rigidbody), typeof(CapsuleCollider));
-            hero.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
-            GameObject look = Scenes.NewChild(hero, "Character", typeof(CharacterVisualsGameobject), typeof(CombatVisualConfigurations));
+            GameObject character = Scenes.NewObject(name, typeof(EntityController), typeof(Animator), typeof(Rigidbody), typeof(CapsuleCollider));
+            character.layer = isHero ? PlayerLayer : EnemyLayer;
+            character.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
+            GameObject look = Scenes.NewChild(character, "Character", typeof(CharacterVisualsGameobject), typeof(CombatVisualConfigurations));
+            if (!isHero)
+            {
+                look.AddComponent<ObstacleAI_Sphere>();
+            }
             Placeholders.Fill(look.GetComponent<CharacterVisualsGameobject>(), 0);
+            Inspector.Set(look.GetComponent<CharacterVisualsGameobject>(), "renderers", new Renderer[] { Scenes.NewChild(look, "Body", typeof(MeshRenderer)).GetComponent<MeshRenderer>() });
             CombatVisualConfigurations pivots = look.GetComponent<CombatVisualConfigurations>();
             Inspector.Set(pivots, "weaponPivot", Pivots(look, "WeaponPivot", 4));
             Inspector.Set(pivots, "weaponVisualsPivot", Pivots(look, "WeaponVisualsPivot", 4));
             Inspector.Set(pivots, "secondaryWeaponPivot", Pivots(look, "SecondaryWeaponPivot", 1));
             Inspector.Set(pivots, "secondaryWeaponVisualsPivot", Pivots(look, "SecondaryWeaponVisualsPivot", 1));
-            Inspector.Set(hero.GetComponent<EntityController>(), "characterAttachedGO", look);
-            StandInEngine.RegisterPrefab("Host/Characters/" + name, hero);
-            return hero;
+            Inspector.Set(character.GetComponent<EntityController>(), "characterAttachedGO", look);
+            StandInEngine.RegisterPrefab("Host/Characters/" + name, character);
+            return character;
         }
 
         static GameObject NewWeaponPrefab(string name)
@@ -157,11 +189,12 @@ namespace Host
             return pivots;
         }
 
-        // The gameplay camera: the rig follows the players, the camera sits on its child.
+        // The gameplay camera: the rig follows the players, the camera (with its screen effects) sits
+        // on its child.
         static GameObject NewCamera()
         {
             GameObject rig = Scenes.NewObject("CameraRelative", typeof(CameraRelative));
-            GameObject camera = Scenes.NewChild(rig, "Camera", typeof(Camera));
+            GameObject camera = Scenes.NewChild(rig, "Camera", typeof(Camera), typeof(MobilePostProcessing));
             Inspector.Set(rig.GetComponent<CameraRelative>(), "cameraTR", camera.transform);
             return rig;
         }
@@ -197,10 +230,64 @@ namespace Host
         static GameObject NewEndLevelPoint()
         {
             GameObject go = Scenes.NewObject("EndLevelPoint", typeof(EndLevelPoint));
-            GameObject detection = Scenes.NewChild(go, "Detection", typeof(DetectionComponentGO), typeof(BoxCollider));
-            Inspector.Set(go.GetComponent<EndLevelPoint>(), "detection", detection.GetComponent<DetectionComponentGO>());
+            go.transform.position = -EntryPosition;
+            Inspector.Set(go.GetComponent<EndLevelPoint>(), "detection", NewHeroTrigger(go));
             Inspector.Set(go.GetComponent<EndLevelPoint>(), "effectGO", Scenes.NewChild(go, "Effect"));
             return go;
+        }
+
+        // An enemy spawner ahead of the door: one enemy (a heavy bot, or the boss in a boss fight)
+        // comes out of its exit once a hero stays in its trigger.
+        static GameObject NewSpawner(string enemy, GameEnums.BehaviourAITypes behaviour)
+        {
+            GameObject go = Scenes.NewObject("SpawnerEnemies", typeof(SpawnerEnemies));
+            go.transform.position = new Vector3(0f, 0f, 4f);
+            SpawnerEnemies spawner = go.GetComponent<SpawnerEnemies>();
+            Inspector.Set(spawner, "enemyGroup", new SpawnerEnemies.EnemyGroup { enemyType = enemy, totalEnemies = 1, aiTypes = behaviour });
+            Inspector.Set(spawner, "exitPoints", Pivots(go, "ExitPoint", 1));
+            Inspector.Set(spawner, "detection", new[] { NewHeroTrigger(go) });
+            return go;
+        }
+
+        // The boss fight's trigger, past the spawner: it turns the camera on the boss, presents it,
+        // wakes it, and once the boss dies marks the boss being played (the boss progression's
+        // current one, numbered from 1 in the boss rush) as beaten.
+        static GameObject NewBossTrigger(CameraRelative camera)
+        {
+            GameObject go = Scenes.NewObject("TriggerSpawnerBoss", typeof(TriggerSpawnerBoss));
+            go.transform.position = new Vector3(0f, 0f, 2f);
+            TriggerSpawnerBoss trigger = go.GetComponent<TriggerSpawnerBoss>();
+            BossDataProgression bosses = DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetBossProgression;
+            int index = 0;
+            while (index < bosses.GetAllBosses().Count - 1 && bosses.GetAllBosses()[index].GetNumber != bosses.GetNumber)
+            {
+                index++;
+            }
+            Inspector.Set(trigger, "bossLevelId", bosses.GetNumber);
+            Inspector.Set(trigger, "bossNumber", index + 1);
+            Inspector.Set(trigger, "detection", NewHeroTrigger(go));
+            Inspector.Set(trigger, "connectedDoors", new AbstractOpenDoors[0]);
+            Inspector.Set(trigger, "cameraIntroTrigger", NewCameraTrigger(go, "CameraIntro", camera));
+            Inspector.Set(trigger, "cameraAnimationTrigger", NewCameraTrigger(go, "CameraFight", camera));
+            Inspector.Set(trigger, "triggerSound", Music("BossAlarm"));
+            Inspector.Set(trigger, "triggerSound2", Music("BossAlarm2"));
+            Inspector.Set(trigger, "triggerSoundEnd", Music("BossEnd"));
+            return go;
+        }
+
+        static CameraBaseTrigger NewCameraTrigger(GameObject parent, string name, CameraRelative camera)
+        {
+            CameraFovAnimationTrigger trigger = Scenes.NewChild(parent, name, typeof(CameraFovAnimationTrigger)).GetComponent<CameraFovAnimationTrigger>();
+            Inspector.Set(trigger, "camera3D", camera);
+            return trigger;
+        }
+
+        // A trigger that detects the heroes (the Player layer).
+        static DetectionComponentGO NewHeroTrigger(GameObject parent)
+        {
+            GameObject go = Scenes.NewChild(parent, "Detection", typeof(DetectionComponentGO), typeof(BoxCollider));
+            Inspector.Set(go.GetComponent<DetectionComponentGO>(), "collisionLayer1", (LayerMask)(1 << PlayerLayer));
+            return go.GetComponent<DetectionComponentGO>();
         }
 
         // The bullets are drawn as one mesh on the renderer's child.
@@ -208,6 +295,8 @@ namespace Host
         {
             BulletRenderer renderer = Scenes.NewChild(level, "BulletRenderer", typeof(BulletRenderer)).GetComponent<BulletRenderer>();
             Inspector.Set(renderer, "renderGO", Scenes.NewChild(renderer.gameObject, "Bullets", typeof(MeshFilter), typeof(MeshRenderer)));
+            // The bullet atlas has 3 x 3 cells: the bullet kinds use cells up to 4.
+            Inspector.Set(renderer, "textureColumns", 3);
             return renderer;
         }
 

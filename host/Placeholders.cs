@@ -87,15 +87,19 @@ namespace Host
             }
             if (type == typeof(GameObject) || type == typeof(Transform))
             {
-                GameObject blank = depth > 0 ? Scenes.NewChild(owner.gameObject, field.Name, ui ? new[] { typeof(UIWidget) } : Type.EmptyTypes) : null;
-                return blank == null ? null : type == typeof(Transform) ? blank.transform : blank;
+                if (depth == 0)
+                {
+                    return null;
+                }
+                GameObject blank = Scenes.NewChild(owner.gameObject, field.Name, ui ? new[] { typeof(UIWidget) } : Type.EmptyTypes);
+                return type == typeof(Transform) ? blank.transform : blank;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 bool part = depth > 0 && !type.IsAbstract && !typeof(EG_ScreenBase).IsAssignableFrom(type) && owner.GetComponent(type) == null;
                 return part ? NewPart(type, owner, field.Name, depth - 1, ui) : null;
             }
-            bool serializable = type.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+            bool serializable = type.IsClass && !type.IsAbstract && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
                 && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null;
             return serializable ? Activator.CreateInstance(type) : null;
         }

@@ -36,7 +36,7 @@ namespace Host
 
         // A start after another one in the same process begins as a new player would: the statics the
         // game keeps across scenes (message observers, the loaded-save flag, the intro flag, the language) start over.
-        private static void ForgetLastRun()
+        public static void ForgetLastRun()
         {
             foreach (Type type in typeof(EG_Message).Assembly.GetTypes())
             {

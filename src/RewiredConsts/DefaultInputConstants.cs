@@ -80,6 +80,12 @@ namespace RewiredConsts {
         [Rewired.Dev.ActionIdFieldInfo(categoryName = "Default", friendlyName = @"ButtonR3")]
         public const int ButtonR3 = 26;
 
+        [Rewired.Dev.ActionIdFieldInfo(categoryName = "Default", friendlyName = @"Start")]
+        public const int Start = 12;
+
+        [Rewired.Dev.ActionIdFieldInfo(categoryName = "Default", friendlyName = @"Select")]
+        public const int Select = 13;
+
         /// <summary>
         /// JoinGame, HorizontalRight and VerticalRight use 14 to 16 even though they are declared
         /// after higher ids.

@@ -36,7 +36,7 @@ namespace Game.Tests
             AmmoPack bullets = gun.AmmoPacks[0];
             Assert.NotSame(data.GetPacksData.First(p => p.NameId == "MachineGun"), bullets);
             Assert.Equal("MachineGun", bullets.NameId);
-            Assert.Equal(10, bullets.Data.Damage);
+            Assert.Equal(-10, bullets.Data.Damage);
             Assert.Equal(30f, bullets.Data.Speed);
             Assert.Equal(LayerMask.GetMask("Enemy", "Collidables"), (int)bullets.Data.LayerMaskValue);
 

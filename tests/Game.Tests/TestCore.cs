@@ -11,7 +11,7 @@ namespace Game.Tests
         {
             StandInEngine.Reset();
             Rewired.ReInput.Reset();
-            CoreConstants.globalLanguageSelected = LanguageType.ENGLISH;
+            Scenes.ForgetLastRun();
             CoreScene.Build();
             EG_Core core = EG_Core.GetInstance();
             Inspector.Set(core, "startInCoreScene", boot);

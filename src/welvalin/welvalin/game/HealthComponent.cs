@@ -6,7 +6,7 @@ namespace welvalin.welvalin.game
 {
     /// <summary>
     /// Health of an entity. SetData adds the value (damage comes negative, healing positive);
-    /// healing stops at the initial health, damage may take it below zero.
+    /// healing stops at the initial health, damage at zero.
     /// </summary>
     [Serializable]
     public class HealthComponent : BaseComponent
@@ -87,7 +87,11 @@ namespace welvalin.welvalin.game
         public void SetData(int value)
         {
             health += value;
-            if (value > 0 && health > initialHealth)
+            if (health < 0)
+            {
+                health = 0;
+            }
+            else if (value > 0 && health > initialHealth)
             {
                 health = initialHealth;
             }
