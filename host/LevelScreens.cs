@@ -48,6 +48,7 @@ namespace Host
             Items(pause, "ButtonContinue");
             Placeholders.FillUI(pause);
             Placeholders.FillUI(NewScreen<FinishLevelScreen>(controller, screens));
+            Placeholders.FillUI(NewScreen<TutorialScreen>(controller, screens));
             // The store's hub stays open under its two tabs: weapons and ammo.
             HubWeaponsScreen hub = NewScreen<HubWeaponsScreen>(controller, screens);
             Inspector.Set(hub, "cantBeClosed", true);

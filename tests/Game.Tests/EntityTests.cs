@@ -44,7 +44,6 @@ namespace Game.Tests
             Rewired.ReInput.Reset();
             joystick = Rewired.ReInput.ConnectJoystick("Pad");
             Assert.NotNull(Host.MenuScene.StartToMenu(dataPath));
-            AddTutorialScreen();
             SceneManager.sceneLoaded += BuildLevelObjects;
             Press(EG_Gamepad.PC_ButtonA);
             Run(1f);
@@ -306,15 +305,6 @@ namespace Game.Tests
         }
 
         // The level's tip screen, under the UI root's screens controller as the game's UI holds it.
-        private static void AddTutorialScreen()
-        {
-            EG_ScreensController screens = UnityEngine.Object.FindObjectOfType<EG_ScreensController>();
-            TutorialScreen tip = Scenes.NewChild(screens.gameObject, "TutorialScreen", typeof(TutorialScreen)).GetComponent<TutorialScreen>();
-            Placeholders.FillUI(tip);
-            ((List<EG_ScreenBase>)Inspector.Get(screens, "screensList")).Add(tip);
-            tip.InitDefault();
-        }
-
         // The level's objects that these tests use, built with the level scene.
         private void BuildLevelObjects(Scene scene, LoadSceneMode mode)
         {

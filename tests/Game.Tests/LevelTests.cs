@@ -58,6 +58,7 @@ namespace Game.Tests
             GameplayController level = Level();
             Assert.Equal("Level1", SceneManager.GetActiveScene().name);
             Assert.Equal(GameEnums.GameFlow.Intro, Stage(level));
+            Assert.Equal("Character2", DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetCharacterId);
             EntityController hero = Assert.Single(level.GetCharacters);
             Assert.Equal("Character2", hero.GetData.GetClassName);
             Assert.True(hero.gameObject.activeInHierarchy);

@@ -86,20 +86,6 @@ namespace Game.Tests
             Assert.Equal(2, DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetLevelNumber);
         }
 
-        [Fact]
-        public void ChoosingAHeroCreatesThatUserAndLoadsTheGame()
-        {
-            Click(menu, "ButtonPlay");
-            CharacterSelectionScreen selection = Screen<CharacterSelectionScreen>("CharacterSelectionScreen");
-            Assert.True(selection.IsOpen);
-
-            Click(selection, "CharacterPanel2Button");
-            Click(selection, "ButtonOkCharacter");
-
-            Assert.Equal("Character2", DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetCharacterId);
-            Assert.IsType<GameplayScene>(EG_Core.GetInstance().CurrentScene);
-        }
-
         // What the end of level 1 saves, written to disk as the next loading screen writes it; then
         // the game starts again on that profile.
         private MenuScreen FinishLevelOneAndStartAgain()
