@@ -36,7 +36,6 @@ namespace UnityEngine
         [field: SerializeField] public AudioClip clip { get; set; }
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
 
         public float volume
@@ -100,10 +99,6 @@ namespace UnityEngine
         {
             Advance();
             playing = clip != null;
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
         }
     }
 }

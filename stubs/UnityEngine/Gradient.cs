@@ -55,12 +55,6 @@ namespace UnityEngine
             set { m_AlphaKeys = Sorted(value, k => k.time); }
         }
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
         private static T[] Sorted<T>(T[] keys, Func<T, float> time)
         {
             T[] copy = keys == null ? new T[0] : (T[])keys.Clone();

@@ -18,20 +18,5 @@ namespace UnityEngine
         {
             get { return Vector3.zero; }
         }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return false;
-        }
-
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return false;
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return false;
-        }
     }
 }

@@ -74,12 +74,6 @@ namespace UnityEngine
             set { scales[MainTexId] = value; }
         }
 
-        public bool HasProperty(string name)
-        {
-            int id = Shader.PropertyToID(name);
-            return floats.ContainsKey(id) || colors.ContainsKey(id) || textures.ContainsKey(id);
-        }
-
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => floats[nameID] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));

@@ -39,8 +39,6 @@ namespace UnityEngine
             this.topology = topology;
         }
 
-        public int[] GetIndices(int submesh) => (int[])indices.Clone();
-
         public void RecalculateBounds()
         {
             Vector3[] v = vertices ?? new Vector3[0];

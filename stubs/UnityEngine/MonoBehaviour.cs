@@ -47,19 +47,9 @@ namespace UnityEngine
             CoroutineScheduler.Stop(this, null, null, methodName);
         }
 
-        public void StopAllCoroutines()
-        {
-            CoroutineScheduler.StopAll(this);
-        }
-
         public void Invoke(string methodName, float time)
         {
             InvokeScheduler.Add(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            InvokeScheduler.Add(this, methodName, time, repeatRate);
         }
 
         public void CancelInvoke()

@@ -84,9 +84,7 @@ namespace UnityEngine
             public MinMaxCurve startDelay { get { return system.startDelay; } set { system.startDelay = value; } }
             public float startDelayMultiplier { get { return system.startDelay.Multiplier; } set { system.startDelay.Multiplier = value; } }
             public MinMaxCurve startLifetime { get { return system.startLifetime; } set { system.startLifetime = value; } }
-            public float startLifetimeMultiplier { get { return system.startLifetime.Multiplier; } set { system.startLifetime.Multiplier = value; } }
             public MinMaxCurve startSize { get { return system.startSize; } set { system.startSize = value; } }
-            public float startSizeMultiplier { get { return system.startSize.Multiplier; } set { system.startSize.Multiplier = value; } }
         }
 
         private float duration = 5f;

@@ -64,12 +64,6 @@ namespace UnityEngine
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
 
-        public int positionCount
-        {
-            get { return points.Length; }
-            set { Array.Resize(ref points, Math.Max(0, value)); }
-        }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= points.Length)
@@ -89,7 +83,6 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
 
         public void Clear()
         {

@@ -73,8 +73,6 @@ namespace UnityEngine
             Array.Copy(colors, pixels, pixels.Length);
         }
 
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-
         public void Apply()
         {
         }

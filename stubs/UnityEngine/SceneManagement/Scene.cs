@@ -30,11 +30,6 @@ namespace UnityEngine.SceneManagement
             get { return handle == 0 ? -1 : index; }
         }
 
-        public bool isLoaded
-        {
-            get { return handle != 0 && SceneManager.IsLoaded(handle); }
-        }
-
         public bool IsValid()
         {
             return handle != 0;

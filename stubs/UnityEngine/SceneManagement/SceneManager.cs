@@ -106,18 +106,6 @@ namespace UnityEngine.SceneManagement
             pending.Add(new PendingLoad { name = sceneName, mode = mode, operation = op });
         }
 
-        internal static bool IsLoaded(int handle)
-        {
-            foreach (Scene s in loaded)
-            {
-                if (s.handle == handle)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         internal static void ProcessPending()
         {
             foreach (PendingLoad load in pending.ToArray())

@@ -10,8 +10,6 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
         [field: SerializeField] public Graphic targetGraphic { get; set; }
 
-        public virtual bool IsInteractable() => interactable;
-
         public virtual void Select()
         {
             EventSystem es = EventSystem.current;
