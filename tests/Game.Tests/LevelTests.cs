@@ -82,9 +82,7 @@ namespace Game.Tests
         [Fact]
         public void CompletingThePrimaryMissionsEndsTheLevelAddsTheCreditsAndSavesTheNextLevelUnlocked()
         {
-            GameplayController level = PlayLevelOne();
-            Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
+            GameplayController level = PlayLevelOnePastTheIntro();
             EntityController hero = level.GetCharacters[0];
 
             EntityController enemy = MeetEnemy(level);
@@ -110,9 +108,7 @@ namespace Game.Tests
         [Fact]
         public void TheHerosDeathLeadsToGameOverAndPlayAgainRestartsTheLevel()
         {
-            GameplayController level = PlayLevelOne();
-            Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
+            GameplayController level = PlayLevelOnePastTheIntro();
             EntityController hero = level.GetCharacters[0];
             EntityController enemy = MeetEnemy(level);
 
@@ -201,9 +197,7 @@ namespace Game.Tests
         [Fact]
         public void PauseStopsTheGameTimeAndContinueResumesIt()
         {
-            GameplayController level = PlayLevelOne();
-            Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
+            GameplayController level = PlayLevelOnePastTheIntro();
 
             Press(EG_Gamepad.PC_Start);
             uint paused = GameTime(level);
@@ -332,6 +326,15 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
             Run(1f);
             return Level();
+        }
+
+        // The intro-characters screen waits for A; after it the hero has its controls.
+        private GameplayController PlayLevelOnePastTheIntro()
+        {
+            GameplayController level = PlayLevelOne();
+            Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+            return level;
         }
 
         private static GameplayController Level()
