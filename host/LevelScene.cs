@@ -40,6 +40,7 @@ namespace Host
             bool bossFight = current is BossRushScene;
             GameObject spawner = bossFight ? NewSpawner("MeleeBoss", GameEnums.BehaviourAITypes.MeleeBoss) : NewSpawner("HeavyBot", GameEnums.BehaviourAITypes.PatrolCloseDistance);
             GameObject bossTrigger = bossFight ? NewBossTrigger(camera.GetComponent<CameraRelative>()) : null;
+            LevelObjects.Build(sceneName, camera.GetComponent<CameraRelative>());
 
             GameObject level = Scenes.NewObject("GameplayController", typeof(GameplayController), typeof(LevelFlowLog));
             GameplayController controller = level.GetComponent<GameplayController>();

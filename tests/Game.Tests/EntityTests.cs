@@ -44,7 +44,6 @@ namespace Game.Tests
             Rewired.ReInput.Reset();
             joystick = Rewired.ReInput.ConnectJoystick("Pad");
             Assert.NotNull(Host.MenuScene.StartToMenu(dataPath));
-            SceneManager.sceneLoaded += BuildLevelObjects;
             Press(EG_Gamepad.PC_ButtonA);
             Run(1f);
             Assert.True(EG_Core.GetInstance().GetScreen<CharacterSelectionScreen>().IsOpen);
@@ -67,11 +66,14 @@ namespace Game.Tests
             Run(0.5f);
             health = Component<HealthComponent>();
             combat = Component<CombatComponent>();
+            healthPack = UnityEngine.Object.FindObjectOfType<PickableHealth>();
+            ammoPack = UnityEngine.Object.FindObjectOfType<PickableAmmoPack>();
+            doorSwitch = UnityEngine.Object.FindObjectOfType<InteractableSwitchForDoors>();
+            door = (OpenDoorsSlidingTrigger)Inspector.Get(doorSwitch, "connectedDoor").GetType().GetMethod("GetValue", new[] { typeof(int) }).Invoke(Inspector.Get(doorSwitch, "connectedDoor"), new object[] { 0 });
         }
 
         public void Dispose()
         {
-            SceneManager.sceneLoaded -= BuildLevelObjects;
             StandInEngine.Reset();
             Rewired.ReInput.Reset();
             // The level's observers stay in the game's static message tables: the next test starts without them.
@@ -302,85 +304,6 @@ namespace Game.Tests
         private T Component<T>() where T : BaseComponent
         {
             return (T)hero.GetIComponents.First(component => component is T);
-        }
-
-        // The level's tip screen, under the UI root's screens controller as the game's UI holds it.
-        // The level's objects that these tests use, built with the level scene.
-        private void BuildLevelObjects(Scene scene, LoadSceneMode mode)
-        {
-            if (!(EG_Core.GetInstance().CurrentScene is GameplayScene))
-            {
-                return;
-            }
-            int playerLayer = InspectorStorage.GetInstance().GetLayerNumber(Constants.NakedStrings.PlayerLayer);
-
-            GameObject healthObject = NewPickable<PickableHealth>("HealthPack", 1, playerLayer, new Vector3(3f, 0f, 0f));
-            healthPack = healthObject.GetComponent<PickableHealth>();
-            GameObject ammoObject = NewPickable<PickableAmmoPack>("AmmoPack", 2, playerLayer, new Vector3(-3f, 0f, 0f));
-            ammoPack = ammoObject.GetComponent<PickableAmmoPack>();
-            Inspector.Set(ammoPack, "slotNum", DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetTotalSlots + 1);
-
-            GameObject doorObject = Scenes.NewObject("Door", typeof(OpenDoorsSlidingTrigger), typeof(BoxCollider));
-            doorObject.transform.position = new Vector3(0f, 0f, 8f);
-            door = doorObject.GetComponent<OpenDoorsSlidingTrigger>();
-            Inspector.Set(door, "keyId", DoorKey);
-            Inspector.Set(door, "doorTriggerCollider", doorObject.GetComponent<BoxCollider>());
-            Inspector.Set(door, "endPositionDoor1", new Vector3(-2f, 0f, 0f));
-            Inspector.Set(door, "endPositionDoor2", new Vector3(2f, 0f, 0f));
-            Inspector.Set(door, "visuals", Placeholders.NewPart<ObjectVisualsDisableObjects>(doorObject, "Visuals"));
-            Placeholders.Fill(door);
-
-            GameObject switchObject = Scenes.NewObject("DoorSwitch", typeof(InteractableSwitchForDoors));
-            switchObject.transform.position = new Vector3(2f, 0f, 6f);
-            doorSwitch = switchObject.GetComponent<InteractableSwitchForDoors>();
-            Inspector.Set(doorSwitch, "isActive", true);
-            Inspector.Set(doorSwitch, "interactionTime", 0.5f);
-            Inspector.Set(doorSwitch, "connectedDoor", new AbstractOpenDoors[] { door });
-            Inspector.Set(doorSwitch, "detection", NewDetection(switchObject, playerLayer));
-            Inspector.Set(doorSwitch, "objectVisuals", new ObjectVisualsBase[] { Placeholders.NewPart<ObjectVisualsDisableObjects>(switchObject, "Visuals") });
-            Inspector.Set(doorSwitch, "hudView", NewHudView(switchObject));
-            Placeholders.Fill(doorSwitch);
-
-            healthObject.SetActive(true);
-            ammoObject.SetActive(true);
-            doorObject.SetActive(true);
-            switchObject.SetActive(true);
-        }
-
-        private static GameObject NewPickable<T>(string name, uint id, int playerLayer, Vector3 position) where T : Pickable
-        {
-            GameObject go = Scenes.NewObject(name, typeof(T));
-            go.transform.position = position;
-            T pickable = go.GetComponent<T>();
-            Inspector.Set(pickable, "isActive", true);
-            Inspector.Set(pickable, "customId", id);
-            Inspector.Set(pickable, "detection", NewDetection(go, playerLayer));
-            Inspector.Set(pickable, "pickableUsage", new ObjectVisualsBase[] { Placeholders.NewPart<ObjectVisualsItem>(go, "Visuals") });
-            Placeholders.Fill(pickable);
-            return go;
-        }
-
-        private static DetectionComponentGO NewDetection(GameObject parent, int layer)
-        {
-            DetectionComponentGO detection = Placeholders.NewPart<DetectionComponentGO>(parent, "Detection", 0, typeof(SphereCollider));
-            Inspector.Set(detection, "collisionLayer1", (LayerMask)(1 << layer));
-            return detection;
-        }
-
-        // The prompt and progress bar over an interactable: their prefabs are kept as assets.
-        private static HUDObjectsViewUI NewHudView(GameObject parent)
-        {
-            HUDObjectsViewUI view = Placeholders.NewPart<HUDObjectsViewUI>(parent, "HudView", 0);
-            GameObject bar = Scenes.NewObject("ProgressBar", typeof(ProgressBarUI));
-            Placeholders.FillUI(bar.GetComponent<ProgressBarUI>());
-            GameObject prompt = Scenes.NewObject("InteractionPrompt");
-            Placeholders.FillUI(Scenes.NewChild(prompt, "Text", typeof(HUDTextImage)).GetComponent<HUDTextImage>());
-            bar.SetActive(true);
-            prompt.SetActive(true);
-            Inspector.Set(view, "progressBarGO", bar);
-            Inspector.Set(view, "hudTextInteractionGO", prompt);
-            Placeholders.Fill(view);
-            return view;
         }
     }
 }

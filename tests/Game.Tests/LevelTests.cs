@@ -76,7 +76,7 @@ namespace Game.Tests
 
             Assert.False(Screen<IntroCharactersScreen>().IsOpen);
             Assert.Equal(GameEnums.GameFlow.PrimaryObjectives, Stage(level));
-            Assert.Equal(new[] { EG_Core.GetInstance().GetString("MissionKillAllEnemies") }, Missions());
+            Assert.Equal(new[] { EG_Core.GetInstance().GetString("MissionKillAllEnemies"), EG_Core.GetInstance().GetString("MissionPickupItem") }, Missions());
         }
 
         [Fact]
@@ -127,7 +127,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.PrimaryObjectives, 10f));
             HealthComponent health = hero.GetIComponents.OfType<HealthComponent>().Single();
             Assert.Equal(health.GetInitialHealth, health.GetHealth);
-            Assert.Equal(new[] { EG_Core.GetInstance().GetString("MissionKillAllEnemies") }, Missions());
+            Assert.Equal(new[] { EG_Core.GetInstance().GetString("MissionKillAllEnemies"), EG_Core.GetInstance().GetString("MissionPickupItem") }, Missions());
         }
 
         [Fact]
