@@ -190,12 +190,14 @@ namespace Host
         }
 
         // The gameplay camera: the rig follows the players, the camera (with its screen effects) sits
-        // on its child.
+        // on its child, set up above and behind the rig and looking down on it.
         static GameObject NewCamera()
         {
             GameObject rig = Scenes.NewObject("CameraRelative", typeof(CameraRelative));
             GameObject camera = Scenes.NewChild(rig, "Camera", typeof(Camera), typeof(MobilePostProcessing));
+            camera.transform.localRotation = Quaternion.Euler(60f, 0f, 0f);
             Inspector.Set(rig.GetComponent<CameraRelative>(), "cameraTR", camera.transform);
+            Inspector.Set(rig.GetComponent<CameraRelative>(), "setupPosition", new Vector3(0f, 12f, 7f));
             return rig;
         }
 

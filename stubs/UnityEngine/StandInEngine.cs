@@ -24,6 +24,8 @@ namespace UnityEngine
         static readonly List<KeyValuePair<float, Object>> delayedDestroys = new List<KeyValuePair<float, Object>>();
         static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
         static string persistentDataPath = Path.Combine(Path.GetTempPath(), "StandInEngine", "persistent");
+        static readonly List<Collider> colliders = new List<Collider>();
+        static int collidersVersion = -1;
         static float fixedAccumulator;
         static bool quitting;
 
@@ -65,6 +67,7 @@ namespace UnityEngine
                 Time.deltaTime = frameDelta;
             }
             fixedAccumulator %= Math.Max(Time.fixedDeltaTime, 1e-6f);
+            Physics.SendTriggers();
             Dispatch(updaters, 0);
             InvokeScheduler.Run();
             CoroutineScheduler.RunFrame();
@@ -105,6 +108,9 @@ namespace UnityEngine
             destroyQueue.Clear();
             delayedDestroys.Clear();
             prefabs.Clear();
+            colliders.Clear();
+            collidersVersion = -1;
+            Physics.ClearContacts();
             CoroutineScheduler.Clear();
             InvokeScheduler.Clear();
             SceneManager.ResetScenes();
@@ -189,6 +195,30 @@ namespace UnityEngine
         {
             Compact();
             return gameObjects;
+        }
+
+        // The colliders of the active objects, kept until objects are added, activated or destroyed.
+        internal static List<Collider> ActiveColliders()
+        {
+            if (collidersVersion != structureVersion)
+            {
+                colliders.Clear();
+                foreach (GameObject go in LiveGameObjects())
+                {
+                    if (!go.destroyed && go.IsActiveChain())
+                    {
+                        foreach (Component c in go.components)
+                        {
+                            if (c is Collider collider)
+                            {
+                                colliders.Add(collider);
+                            }
+                        }
+                    }
+                }
+                collidersVersion = structureVersion;
+            }
+            return colliders;
         }
 
         internal static GameObject FindGameObject(string name)

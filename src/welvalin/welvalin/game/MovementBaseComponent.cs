@@ -6,12 +6,12 @@ namespace welvalin.welvalin.game
     /// <summary>
     /// Shared state and moves of the movement components: the body (rb, tr), speeds, the state read
     /// by the animations (movement, speeds, isMoving) and the pause flag checked by IUpdate. Speeds
-    /// come from the attributes; a per-frame step of 1 (60 fps) moves moveSpeed * 0.001 units.
+    /// come from the attributes, in units per second: a frame moves moveSpeed * extraMovementSpeed * Time.deltaTime,
+    /// as the rigidbody movement components do.
     /// </summary>
     [Serializable]
     public abstract class MovementBaseComponent : BaseComponent
     {
-        private const float SpeedToUnits = 0.001f;
         private const float ViewportMargin = 0.05f;
 
         protected Rigidbody rb;
@@ -357,7 +357,7 @@ namespace welvalin.welvalin.game
         {
             Vector3 move = CameraRelative(cameraTransform, moveX, moveZ);
             oldPosition = tr.position;
-            Vector3 target = ClampToViewport(tr.position + move * (moveSpeed * SpeedToUnits * extraMovementSpeed * Time.deltaTime * 60f), gameCamera);
+            Vector3 target = ClampToViewport(tr.position + move * (moveSpeed * extraMovementSpeed * Time.deltaTime), gameCamera);
             if (rb != null)
             {
                 rb.MovePosition(target);
@@ -373,14 +373,15 @@ namespace welvalin.welvalin.game
         {
             Vector3 move = CameraRelative(cameraTransform, moveX, moveZ);
             oldPosition = tr.position;
-            tr.position = ClampToViewport(tr.position + move * (moveSpeed * SpeedToUnits * extraMovementSpeed * Time.deltaTime * 60f), gameCamera);
+            tr.position = ClampToViewport(tr.position + move * (moveSpeed * extraMovementSpeed * Time.deltaTime), gameCamera);
             SetMovementState(move, tr.position - oldPosition);
         }
 
         private void MoveStep(Vector3 move, float time)
         {
             oldPosition = tr.position;
-            Vector3 delta = move * (moveSpeed * SpeedToUnits * time);
+            // time is EntityController's step: the movement boost times the frame counted in 60 fps frames.
+            Vector3 delta = move * (moveSpeed * time / 60f);
             if (rb != null)
             {
                 rb.MovePosition(rb.position + delta);

@@ -1,0 +1,112 @@
+// The player's side of the tests: one pad, its buttons and sticks, frames of game time, and what the screen shows.
+using System;
+using System.Collections;
+using System.Linq;
+using Host;
+using UnityEngine;
+using welvalin;
+using welvalin.welvalin.core;
+using welvalin.welvalin.game;
+using welvalin.welvalin.ui;
+
+namespace Game.Tests
+{
+    internal sealed class Pad
+    {
+        private readonly Rewired.Joystick joystick;
+
+        public Pad()
+        {
+            Rewired.ReInput.Reset();
+            joystick = Rewired.ReInput.ConnectJoystick("Pad");
+        }
+
+        // The pad reaches the Rewired players that hold it: the system player in the menu, the
+        // hero's player once the hero takes the pad.
+        public void Hold(int action, float value)
+        {
+            foreach (Rewired.Player player in new[] { Rewired.ReInput.players.GetSystemPlayer(), Rewired.ReInput.players.GetPlayer(0) })
+            {
+                if (player.controllers.Joysticks.Contains(joystick))
+                {
+                    player.SetAxis(action, value, joystick);
+                }
+            }
+        }
+
+        public void Press(int action)
+        {
+            Hold(action, 1f);
+            Run(0.1f);
+            Hold(action, 0f);
+            Run(0.1f);
+        }
+
+        // The left stick steers the hero to a point of the ground (the camera looks along +z), then
+        // is let go; tells whether the hero got there.
+        public bool WalkTo(EntityController hero, Vector3 target, float within = 0.3f, float maxSeconds = 10f)
+        {
+            bool there = RunUntil(() =>
+            {
+                Vector3 way = target - hero.transform.position;
+                way.y = 0f;
+                if (way.magnitude <= within)
+                {
+                    return true;
+                }
+                Vector3 stick = way.magnitude > 1f ? way.normalized : way;
+                Hold(EG_Gamepad.PC_LAxisX, stick.x);
+                Hold(EG_Gamepad.PC_LAxisY, stick.z);
+                return false;
+            }, maxSeconds);
+            Hold(EG_Gamepad.PC_LAxisX, 0f);
+            Hold(EG_Gamepad.PC_LAxisY, 0f);
+            Run(0.2f);
+            return there;
+        }
+
+        // A click on a navigation item's button.
+        public static void Click(EG_ScreenBase screen, string item)
+        {
+            EventDelegate.Execute(screen.GetComponentsInChildren<EG_NavigationItem>(true).First(i => i.name == item).GetComponent<UIButton>().onClick);
+            Run(1f);
+        }
+
+        public static T Screen<T>() where T : EG_ScreenBase
+        {
+            return EG_Core.GetInstance().GetScreen<T>();
+        }
+
+        public static GameplayController Level()
+        {
+            EG_Scene scene = EG_Core.GetInstance().CurrentScene;
+            return scene is BossRushScene bossRush ? bossRush.GameplayController : (scene as GameplayScene)?.GameplayController;
+        }
+
+        // The stage the level's flow is in.
+        public static GameEnums.GameFlow Stage(GameplayController level)
+        {
+            GameplayFlowController flow = level.GetGameplayFlowController;
+            int current = (int)Inspector.Get(flow, "currentStage");
+            return current < 0 ? GameEnums.GameFlow.None : (GameEnums.GameFlow)Inspector.Get(((IList)Inspector.Get(flow, "stages"))[current], "flow");
+        }
+
+        public static bool RunUntil(Func<bool> condition, float maxSeconds)
+        {
+            for (float time = 0f; time < maxSeconds; time += Scenes.FrameTime)
+            {
+                StandInEngine.RunFrame(Scenes.FrameTime);
+                if (condition())
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public static void Run(float seconds)
+        {
+            Scenes.Run(seconds);
+        }
+    }
+}
