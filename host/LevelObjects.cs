@@ -3,6 +3,7 @@ using System;
 using UnityEngine;
 using welvalin;
 using welvalin.game;
+using welvalin.welvalin.core;
 using welvalin.welvalin.game;
 
 namespace Host
@@ -20,39 +21,56 @@ namespace Host
         const int PlayerLayer = 8;
         const int CollidablesLayer = 10;
 
-        // Builds level 1's objects, off both sides of the hero's way in, each a few units from the
-        // next; the doors stand apart on the right.
+        // Level 1's objects stand round the middle of the level, where the hero's walk-in ends: each
+        // stands 7 units out, on its own bearing, away from the way in and the spawner ahead, so the
+        // hero walks to any of them from the middle without touching another. A door stands
+        // further out on the bearing of what opens it.
+        // Each level of the story holds the armory, where a player spends the coins of the levels
+        // played before.
         public static void Build(string sceneName, CameraRelative camera)
         {
+            if (EG_Core.GetInstance().CurrentScene is BossRushScene)
+            {
+                return;
+            }
+            GameObject armory = NewArmory(Around(120f, 7f));
+            armory.SetActive(true);
             if (sceneName != SceneName)
             {
                 return;
             }
-            GameObject keyDoor = NewDoor("KeyDoor", DoorKey, new Vector3(12f, 0f, 0f));
-            GameObject switchDoor = NewDoor("SwitchDoor", 8, new Vector3(12f, 0f, 4f));
-            GameObject hackDoor = NewDoor("HackDoor", 9, new Vector3(12f, 0f, -4f));
+            GameObject keyDoor = NewDoor("KeyDoor", DoorKey, Around(0f, 11f));
+            GameObject switchDoor = NewDoor("SwitchDoor", 8, Around(20f, 11f));
+            GameObject hackDoor = NewDoor("HackDoor", 9, Around(40f, 11f));
             GameObject[] objects =
             {
                 keyDoor, switchDoor, hackDoor,
-                NewArmory(new Vector3(-4f, 0f, 0f)),
-                NewPickable<PickableHealth, ObjectVisualsHealth>("HealthPack", 1, true, new Vector3(-4f, 0f, 4f)),
-                NewAmmoPack(new Vector3(-4f, 0f, -4f)),
-                NewPickable<PickableExplosives, ObjectVisualsItem>("Explosives", 3, true, new Vector3(-8f, 0f, 0f)),
-                NewPickable<PickableKey, ObjectVisualsKey>("Key", DoorKey, true, new Vector3(-8f, 0f, 4f)),
+                NewKeyPanel(keyDoor.GetComponent<AbstractOpenDoors>(), Around(0f, 7f)),
+                NewSwitch(switchDoor.GetComponent<AbstractOpenDoors>(), Around(20f, 7f)),
+                NewComputerHack(hackDoor.GetComponent<AbstractOpenDoors>(), camera, Around(40f, 7f)),
+                NewGenerator(Around(60f, 7f)),
+                NewPickable<PickableHealth, ObjectVisualsHealth>("HealthPack", 1, true, Around(140f, 7f)),
+                NewAmmoPack(Around(160f, 7f)),
+                NewPickable<PickableExplosives, ObjectVisualsItem>("Explosives", 3, true, Around(180f, 7f)),
+                NewPickable<PickableKey, ObjectVisualsKey>("Key", DoorKey, true, Around(200f, 7f)),
                 // Hidden until the secondary mission shows it.
-                NewPickable<PickableObject, ObjectVisualsItem>("MissionObject", MissionObject, false, new Vector3(-8f, 0f, -4f)),
-                NewKeyPanel(keyDoor.GetComponent<AbstractOpenDoors>(), new Vector3(4f, 0f, 0f)),
-                NewSwitch(switchDoor.GetComponent<AbstractOpenDoors>(), new Vector3(4f, 0f, 4f)),
-                NewComputerHack(hackDoor.GetComponent<AbstractOpenDoors>(), camera, new Vector3(4f, 0f, -4f)),
-                NewGenerator(new Vector3(8f, 0f, 0f)),
-                NewGasTrap(new Vector3(8f, 0f, 4f)),
-                NewBarrel(new Vector3(8f, 0f, -4f)),
-                NewTutorialTrigger(new Vector3(-12f, 0f, 0f)),
+                NewPickable<PickableObject, ObjectVisualsItem>("MissionObject", MissionObject, false, Around(220f, 7f)),
+                NewTutorialTrigger(Around(240f, 7f)),
+                NewGasTrap(Around(300f, 7f)),
+                NewBarrel(Around(320f, 7f)),
             };
             foreach (GameObject go in objects)
             {
                 go.SetActive(true);
             }
+        }
+
+        // A point of the ground at the given distance from the middle, on a bearing in degrees
+        // counted from +x towards +z.
+        static Vector3 Around(float degrees, float distance)
+        {
+            float radians = degrees * Mathf.Deg2Rad;
+            return new Vector3(Mathf.Cos(radians), 0f, Mathf.Sin(radians)) * distance;
         }
 
         // The store: using it opens the weapons hub.
@@ -174,6 +192,9 @@ namespace Host
             go.layer = CollidablesLayer;
             go.transform.position = position;
             CharacterVisualsGameobject look = Placeholders.NewPart<CharacterVisualsGameobject>(go, "Barrel", 0);
+            Inspector.Set(look, "DeathEffectId", GameEnums.MessageTypes.DeathPartFX);
+            Inspector.Set(look, "effectTypeId", GameEnums.MessageTypes.MetallicGotHitFX);
+            Inspector.Set(look, "effectGroupTypeId", GameEnums.MessageTypes.CharacterGotHitFX);
             Inspector.Set(look, "renderers", new Renderer[] { Scenes.NewChild(look.gameObject, "Body", typeof(MeshRenderer)).GetComponent<MeshRenderer>() });
             Inspector.Set(go.GetComponent<DestructableObject>(), "characterVisualsAttachedGO", look);
             Inspector.Set(go.GetComponent<DestructableObject>(), "health", 30);

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using welvalin;
 using welvalin.game;
 using welvalin.welvalin.core;
@@ -18,12 +16,10 @@ using Xunit;
 namespace Game.Tests
 {
     // The hero of level 1 as the game builds it (ActionInitPlayers from the characters data, with
-    // the play components the level intro gives it), driven through the pad, the hit messages and
-    // the triggers of the level's objects.
+    // the play components the level intro gives it), driven through the pad and the hit messages.
     public class EntityTests : IDisposable
     {
         private const float FrameTime = 0.04f;
-        private const uint DoorKey = 7;
 
         private readonly string dataPath = Path.Combine(Path.GetTempPath(), "entity-tests-" + Guid.NewGuid().ToString("N"));
         private readonly Rewired.Joystick joystick;
@@ -31,14 +27,8 @@ namespace Game.Tests
         private readonly HealthComponent health;
         private readonly CombatComponent combat;
 
-        private PickableHealth healthPack;
-        private PickableAmmoPack ammoPack;
-        private InteractableSwitchForDoors doorSwitch;
-        private OpenDoorsSlidingTrigger door;
-
-        // A player with a pad goes from the menu into level 1 (A on Play, A on the first hero), which
-        // holds a health pack, an ammo pack and a locked door with its switch; the intro plays to
-        // its end, the player pressing A on the intro screen.
+        // A player with a pad goes from the menu into level 1 (A on Play, A on the first hero); the
+        // intro plays to its end, the player pressing A on the intro screen.
         public EntityTests()
         {
             Rewired.ReInput.Reset();
@@ -66,10 +56,6 @@ namespace Game.Tests
             Run(0.5f);
             health = Component<HealthComponent>();
             combat = Component<CombatComponent>();
-            healthPack = UnityEngine.Object.FindObjectOfType<PickableHealth>();
-            ammoPack = UnityEngine.Object.FindObjectOfType<PickableAmmoPack>();
-            doorSwitch = UnityEngine.Object.FindObjectOfType<InteractableSwitchForDoors>();
-            door = (OpenDoorsSlidingTrigger)Inspector.Get(doorSwitch, "connectedDoor").GetType().GetMethod("GetValue", new[] { typeof(int) }).Invoke(Inspector.Get(doorSwitch, "connectedDoor"), new object[] { 0 });
         }
 
         public void Dispose()
@@ -114,57 +100,6 @@ namespace Game.Tests
             Assert.Equal(hero.IGetId, gameOver);
             Assert.True(hero.IGetIsDead);
             Assert.False(hero.IsAlive);
-        }
-
-        [Fact]
-        public void HealthPackPickedUpHealsByItsValueWhenThePlayerUsesIt()
-        {
-            Hit(-60);
-            int hurt = health.GetHealth;
-            Enter(healthPack.gameObject.GetComponentInChildren<DetectionComponentGO>().gameObject);
-            Run(0.2f);
-            Assert.Equal(hurt, health.GetHealth);
-
-            Press(EG_Gamepad.PC_ButtonX);
-            Assert.Equal(hurt + healthPack.GetHealthValue, health.GetHealth);
-        }
-
-        [Fact]
-        public void AmmoPackPickedUpUnlocksTheNextAmmoSlotOnceItsTipIsClosed()
-        {
-            int slots = combat.GetTotalSlots();
-            Enter(ammoPack.gameObject.GetComponentInChildren<DetectionComponentGO>().gameObject);
-            Run(2f);
-            TutorialScreen tip = EG_Core.GetInstance().GetScreen<TutorialScreen>();
-            Assert.True(tip.IsOpen);
-            Assert.Equal(slots, combat.GetTotalSlots());
-
-            Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
-            Assert.False(EG_Core.GetInstance().GamePaused);
-            Assert.Equal(slots + 1, combat.GetTotalSlots());
-            Assert.Equal(slots + 1, DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetTotalSlots);
-        }
-
-        [Fact]
-        public void SwitchUnlocksItsDoorWhichThenSlidesOpenForTheHero()
-        {
-            Transform leaf = ((GameObject)Inspector.Get(door, "door1GO")).transform;
-            Vector3 open = (Vector3)Inspector.Get(door, "endPositionDoor1");
-            Enter(door.gameObject);
-            Run(1.5f);
-            Assert.Equal(Vector3.zero, leaf.localPosition);
-            Exit(door.gameObject);
-
-            Enter(doorSwitch.gameObject.GetComponentInChildren<DetectionComponentGO>().gameObject);
-            Run(0.2f);
-            Press(EG_Gamepad.PC_ButtonA);
-            Run((float)Inspector.Get(doorSwitch, "interactionTime") + 0.5f);
-            Assert.Equal(0u, door.GetKeyId);
-
-            Enter(door.gameObject);
-            Run(1.5f);
-            Assert.Equal(open, leaf.localPosition);
         }
 
         [Fact]
@@ -233,34 +168,6 @@ namespace Game.Tests
                 EG_MessageHitModifierCharacters hitModifier = new EG_MessageHitModifierCharacters();
                 hitModifier.SetData(shooter, hero.IGetId, damage, modifier, GameEnums.GroupTypes.Enemies, 0, 0.2f);
                 EG_MessagesController<EG_MessageHitModifierCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterWithModifierReceived, hitModifier);
-            }
-        }
-
-        // The physics engine's part: the hero's collider entering or leaving a trigger.
-        private void Enter(GameObject trigger)
-        {
-            Trigger(trigger, "OnTriggerEnter");
-        }
-
-        private void Exit(GameObject trigger)
-        {
-            Trigger(trigger, "OnTriggerExit");
-        }
-
-        private void Trigger(GameObject trigger, string message)
-        {
-            Collider body = hero.GetComponent<Collider>();
-            foreach (MonoBehaviour behaviour in trigger.GetComponents<MonoBehaviour>())
-            {
-                for (Type type = behaviour.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-                {
-                    MethodInfo method = type.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { typeof(Collider) }, null);
-                    if (method != null)
-                    {
-                        method.Invoke(behaviour, new object[] { body });
-                        break;
-                    }
-                }
             }
         }
 

@@ -1,0 +1,330 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using ValriRix;
+using welvalin;
+using welvalin.game;
+using welvalin.welvalin.core;
+using welvalin.welvalin.data;
+using welvalin.welvalin.game;
+using welvalin.welvalin.ui;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Level 1's objects as a player uses them: the hero walks to each with the left stick from the
+    // middle of the level, where its walk-in ends, and uses it with the pad.
+    public class LevelObjectsTests : IDisposable
+    {
+        // Store prices (Data/Weapons, Data/Ammo/Store.json).
+        private const int PlasmaCost = 300;
+        private const int PlasmaUpdateCost = 150;
+        private const int ExplosiveCost = 120;
+
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "level-objects-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly Pad pad = new Pad();
+        private GameplayController level;
+        private EntityController hero;
+        private HealthComponent health;
+
+        public void Dispose()
+        {
+            StandInEngine.Reset();
+            Rewired.ReInput.Reset();
+            Directory.Delete(dataPath, true);
+        }
+
+        [Fact]
+        public void GasTrapHurtsTheHeroAndAPickedUpHealthPackHealsByItsValueOnX()
+        {
+            Play();
+            PickableHealth pack = UnityEngine.Object.FindObjectOfType<PickableHealth>();
+            Assert.True(Visit(pack));
+            Run(0.2f);
+            Assert.Equal(health.GetInitialHealth, health.GetHealth);
+
+            Assert.True(Visit(UnityEngine.Object.FindObjectOfType<TriggerGasTrap>(), 0.3f, () => health.GetHealth <= health.GetInitialHealth - pack.GetHealthValue));
+            Assert.True(pad.WalkTo(hero, Vector3.zero));
+            int hurt = health.GetHealth;
+            Assert.True(hurt <= health.GetInitialHealth - pack.GetHealthValue);
+
+            pad.Press(EG_Gamepad.PC_ButtonX);
+            Assert.Equal(hurt + pack.GetHealthValue, health.GetHealth);
+        }
+
+        [Fact]
+        public void AmmoPackPickedUpUnlocksTheNextAmmoSlotOnceItsTipIsClosed()
+        {
+            Play();
+            CombatComponent combat = hero.GetIComponents.OfType<CombatComponent>().Single();
+            int slots = combat.GetTotalSlots();
+            // Taking the pack pauses the game, which stops the hero.
+            Assert.False(Visit(UnityEngine.Object.FindObjectOfType<PickableAmmoPack>()));
+            Assert.True(RunUntil(() => Pad.Screen<TutorialScreen>().IsOpen, 3f));
+            Run(1f);
+            Assert.Equal(slots, combat.GetTotalSlots());
+
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+            Assert.False(EG_Core.GetInstance().GamePaused);
+            Assert.Equal(slots + 1, combat.GetTotalSlots());
+            Assert.Equal(slots + 1, DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetTotalSlots);
+        }
+
+        [Fact]
+        public void PickedUpKeyOpensTheKeyPanelsDoorWhichThenSlidesOpenForTheHero()
+        {
+            Play();
+            InteractableKeyPanel panel = UnityEngine.Object.FindObjectOfType<InteractableKeyPanel>();
+            OpenDoorsSlidingTrigger door = (OpenDoorsSlidingTrigger)Inspector.Get(panel, "connectedDoor");
+            Assert.True(Visit(panel));
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+            Assert.False(panel.GetIsInteracting);
+
+            Assert.True(Visit(UnityEngine.Object.FindObjectOfType<PickableKey>()));
+            Use(panel);
+            Assert.Equal(0u, door.GetKeyId);
+            AssertSlidesOpen(door);
+        }
+
+        [Fact]
+        public void SwitchUnlocksItsDoorWhichThenSlidesOpenForTheHero()
+        {
+            Play();
+            InteractableSwitchForDoors doorSwitch = UnityEngine.Object.FindObjectOfType<InteractableSwitchForDoors>();
+            OpenDoorsSlidingTrigger door = (OpenDoorsSlidingTrigger)((AbstractOpenDoors[])Inspector.Get(doorSwitch, "connectedDoor"))[0];
+            Assert.True(Visit(door));
+            Run(1.5f);
+            Assert.Equal(Vector3.zero, ((GameObject)Inspector.Get(door, "door1GO")).transform.localPosition);
+
+            Use(doorSwitch);
+            Assert.Equal(0u, door.GetKeyId);
+            AssertSlidesOpen(door);
+        }
+
+        // The hacked computer's screen goes off and its door opens; the generator's light turns on.
+        [Fact]
+        public void ComputerHackAndGeneratorRunTheirVisualsToTheEndOfTheirInteraction()
+        {
+            Play();
+            InteractableComputerHack hack = UnityEngine.Object.FindObjectOfType<InteractableComputerHack>();
+            ObjectVisualsComputer screen = hack.GetComponentInChildren<ObjectVisualsComputer>();
+            AbstractOpenDoors door = (AbstractOpenDoors)Inspector.Get(hack.GetComponentInChildren<ObjectVisualsDoorHack>(), "connectedDoor");
+            Use(hack);
+            Assert.False(((GameObject)Inspector.Get(screen, "currentGO")).activeSelf);
+            Assert.True(((GameObject)Inspector.Get(screen, "disabledGO")).activeSelf);
+            Assert.Equal(0u, door.GetKeyId);
+
+            InteractableHackGenerator generator = UnityEngine.Object.FindObjectOfType<InteractableHackGenerator>();
+            ObjectVisualsTurnOnGenerator light = generator.GetComponentInChildren<ObjectVisualsTurnOnGenerator>();
+            Use(generator);
+            Assert.Same(Inspector.Get(light, "activatedMaterial"), ((Renderer)Inspector.Get(light, "objectToUse")).sharedMaterial);
+        }
+
+        [Fact]
+        public void ShootingTheBarrelExplodesItAndHurtsTheHeroStandingNearIt()
+        {
+            Play();
+            DestructableObject barrel = UnityEngine.Object.FindObjectOfType<DestructableObject>();
+            Vector3 toBarrel = barrel.transform.position.normalized;
+            Assert.True(pad.WalkTo(hero, barrel.transform.position - toBarrel * 2.5f));
+            pad.Hold(EG_Gamepad.PC_RAxisX, toBarrel.x);
+            pad.Hold(EG_Gamepad.PC_RAxisY, toBarrel.z);
+            pad.Hold(EG_Gamepad.PC_R2, 1f);
+            Assert.True(RunUntil(() => !barrel.IsAlive, 5f));
+            pad.Hold(EG_Gamepad.PC_R2, 0f);
+            Run(0.5f);
+
+            Assert.Equal(health.GetInitialHealth + (int)Inspector.Get(barrel, "damage"), health.GetHealth);
+        }
+
+        [Fact]
+        public void TutorialTriggerShowsTheControlsThenItsTipAndAGoesBackToTheMissions()
+        {
+            Play();
+            // The tutorial takes the hero's controls, which stops it.
+            Assert.False(Visit(UnityEngine.Object.FindObjectOfType<TriggerTutorial>()));
+            TutorialScreen tutorial = Pad.Screen<TutorialScreen>();
+            for (int tips = 0; tips < 2; tips++)
+            {
+                Assert.True(RunUntil(() => tutorial.IsOpen, 3f));
+                Assert.Equal(GameEnums.GameFlow.Tutorial, Pad.Stage(level));
+                Run(1.5f);
+                pad.Press(EG_Gamepad.PC_ButtonA);
+                Run(1f);
+            }
+            Assert.False(tutorial.IsOpen);
+            Assert.Equal(GameEnums.GameFlow.PrimaryObjectives, Pad.Stage(level));
+        }
+
+        [Fact]
+        public void WithTutorialsDisabledTheTutorialTriggerShowsNothing()
+        {
+            Play(disableTutorial: true);
+            Assert.True(Visit(UnityEngine.Object.FindObjectOfType<TriggerTutorial>()));
+            Run(2f);
+            Assert.False(Pad.Screen<TutorialScreen>().IsOpen);
+            Assert.Equal(GameEnums.GameFlow.PrimaryObjectives, Pad.Stage(level));
+        }
+
+        [Fact]
+        public void PickingUpTheMissionObjectCompletesTheSecondaryMissionOnTheHud()
+        {
+            Play();
+            MissionItemUI mission = Pad.Screen<GameHudScreen>().GetComponentsInChildren<MissionItemUI>(true)
+                .Single(item => item.gameObject.activeSelf && ((UILabel)Inspector.Get(item, "textLbl")).text == EG_Core.GetInstance().GetString("MissionPickupItem"));
+            Assert.False(((GameObject)Inspector.Get(mission, "markerCompletedGO")).activeSelf);
+
+            Assert.True(Visit(UnityEngine.Object.FindObjectOfType<PickableObject>()));
+            Assert.True(RunUntil(() => ((GameObject)Inspector.Get(mission, "markerCompletedGO")).activeSelf, 3f));
+        }
+
+        [Fact]
+        public void ArmorySellsAndUpgradesAWeaponRefusesOneWhenCoinsAreShortAndSellsAmmo()
+        {
+            Play(500);
+            Use(UnityEngine.Object.FindObjectOfType<InteractableArmory>(), false);
+            Run(1f);
+            Assert.True(Pad.Screen<UpdateAndPurchaseWeaponScreen>().IsOpen);
+
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Run(3f);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+            Assert.Equal(500 - PlasmaCost, level.GetGameLogic.GetCoins);
+            Assert.False(StoredWeapon("Plasma").Locked);
+            Assert.True(StoredWeapon("HeavyPlasma").Locked);
+
+            pad.Press(EG_Gamepad.PC_DPadUp);
+            pad.Press(EG_Gamepad.PC_DPadUp);
+            pad.Press(EG_Gamepad.PC_DPadRight);
+            pad.Press(EG_Gamepad.PC_ButtonX);
+            Run(1f);
+            pad.Press(EG_Gamepad.PC_DPadLeft);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Run(2f);
+            pad.Press(EG_Gamepad.PC_ButtonB);
+            Run(2f);
+            Assert.Equal(500 - PlasmaCost - PlasmaUpdateCost, level.GetGameLogic.GetCoins);
+            Assert.Equal(1, StoredWeapon("Plasma").GetCurrentUpdateNumber(0));
+            Assert.True(StoredWeapon("Plasma").WasEquipped);
+            Assert.Equal("Plasma", hero.GetIComponents.OfType<CombatComponent>().Single().GetWeapon(1).WeaponName);
+            Assert.False(Pad.Screen<HubWeaponsScreen>().IsOpen);
+        }
+
+        [Fact]
+        public void ArmorySellsAnAmmoPackForTheHerosSlot()
+        {
+            Play(500);
+            CombatComponent combat = hero.GetIComponents.OfType<CombatComponent>().Single();
+            Use(UnityEngine.Object.FindObjectOfType<InteractableArmory>(), false);
+            Run(1f);
+            pad.Press(EG_Gamepad.PC_R1);
+            Run(1f);
+            Assert.True(Pad.Screen<PurchaseAmmoScreen>().IsOpen);
+
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Run(2f);
+            Assert.Equal("Explosive", combat.GetAmmopack(1).ClassName);
+            Assert.Equal(500 - ExplosiveCost, level.GetGameLogic.GetCoins);
+        }
+
+        // A player with a pad goes from the menu into level 1 (Play, A on the first hero) and presses
+        // A on the intro until the hero is in play. A player with coins has finished level 1 with
+        // them and the ammo slot found there, and continues in level 2; a player who turned
+        // tutorials off did so in the options.
+        private void Play(int coins = 0, bool disableTutorial = false)
+        {
+            MenuScreen menu = Host.MenuScene.StartToMenu(dataPath);
+            if (coins > 0)
+            {
+                GameLogic logic = new GameLogic(coins);
+                logic.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetCurrentLevel);
+                logic.UnlockLevel();
+                DataDDBB.GetInstance().GetCurrentUserData.GetUser.UnlockSlot();
+                DataDDBB.GetInstance().SaveData(logic);
+                Singleton<DataManager>.Instance.Save();
+                menu = Host.MenuScene.StartToMenu(dataPath);
+            }
+            if (disableTutorial)
+            {
+                // The tutorial row is the seventh of the options.
+                Pad.Click(menu, "ButtonOptions");
+                for (int row = 0; row < 6; row++)
+                {
+                    pad.Press(EG_Gamepad.PC_DPadDown);
+                }
+                pad.Press(EG_Gamepad.PC_ButtonA);
+                pad.Press(EG_Gamepad.PC_ButtonB);
+                Run(1f);
+                Assert.True(DataDDBB.GetInstance().GetDataOptions.DisableTutorial);
+            }
+            Pad.Click(menu, coins > 0 ? "ButtonContinue" : "ButtonPlay");
+            if (coins == 0)
+            {
+                pad.Press(EG_Gamepad.PC_ButtonA);
+            }
+            Assert.True(RunUntil(() =>
+            {
+                if (Pad.Screen<IntroCharactersScreen>().IsOpen)
+                {
+                    pad.Press(EG_Gamepad.PC_ButtonA);
+                }
+                level = Pad.Level();
+                hero = level?.GetCharacters.FirstOrDefault();
+                return hero != null && hero.GetIComponents.Any(component => component is EntityInputActionsComponent) && Pad.Stage(level) == GameEnums.GameFlow.PrimaryObjectives;
+            }, 60f));
+            Run(0.5f);
+            health = hero.GetIComponents.OfType<HealthComponent>().Single();
+        }
+
+        // The hero walks from the middle of the level to an object, and stays there until the
+        // condition holds (at once without one).
+        private bool Visit(Component target, float within = 0.3f, Func<bool> stay = null)
+        {
+            return pad.WalkTo(hero, Vector3.zero) && pad.WalkTo(hero, target.transform.position, within, 4f) && (stay == null || RunUntil(stay, 10f));
+        }
+
+        // The hero walks to an interactable, presses A beside it and waits out its interaction.
+        private void Use(Interactable interactable, bool toTheEnd = true)
+        {
+            Assert.True(Visit(interactable));
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Assert.True(interactable.GetIsInteracting);
+            if (toTheEnd)
+            {
+                Assert.True(RunUntil(() => !interactable.GetIsInteracting, 15f));
+                Run(0.5f);
+            }
+        }
+
+        // The unlocked door's leaves slide apart as the hero walks into it.
+        private void AssertSlidesOpen(OpenDoorsSlidingTrigger door)
+        {
+            Assert.True(pad.WalkTo(hero, door.transform.position));
+            Run(1.5f);
+            Assert.Equal((Vector3)Inspector.Get(door, "endPositionDoor1"), ((GameObject)Inspector.Get(door, "door1GO")).transform.localPosition);
+        }
+
+        private static WeaponStateStorage StoredWeapon(string name)
+        {
+            return DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetStoreData.GetWeaponsState.Single(weapon => weapon.Name == name);
+        }
+
+        private static bool RunUntil(Func<bool> condition, float maxSeconds)
+        {
+            return Pad.RunUntil(condition, maxSeconds);
+        }
+
+        private static void Run(float seconds)
+        {
+            Pad.Run(seconds);
+        }
+    }
+}
