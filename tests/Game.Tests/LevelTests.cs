@@ -13,6 +13,7 @@ using welvalin.welvalin.data;
 using welvalin.welvalin.game;
 using welvalin.welvalin.ui;
 using Xunit;
+using static Game.Tests.Pad;
 
 namespace Game.Tests
 {
@@ -30,14 +31,8 @@ namespace Game.Tests
         private const int ExplosiveCost = 120;
 
         private readonly string dataPath = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly Rewired.Joystick pad;
-
         // The player plays with a pad.
-        public LevelTests()
-        {
-            Rewired.ReInput.Reset();
-            pad = Rewired.ReInput.ConnectJoystick("Pad");
-        }
+        private readonly Pad pad = new Pad();
 
         public void Dispose()
         {
@@ -52,7 +47,7 @@ namespace Game.Tests
             MenuScreen menu = Host.MenuScene.StartToMenu(dataPath);
             Click(menu, "ButtonPlay");
             Click(Screen<CharacterSelectionScreen>(), "CharacterPanel2Button");
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_ButtonA);
 
             Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
             GameplayController level = Level();
@@ -71,7 +66,7 @@ namespace Game.Tests
             GameplayController level = PlayLevelOne();
             Assert.Empty(Missions());
 
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Run(1f);
 
             Assert.False(Screen<IntroCharactersScreen>().IsOpen);
@@ -80,22 +75,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CompletingThePrimaryMissionsEndsTheLevelAddsTheCreditsAndSavesTheNextLevelUnlocked()
+        public void TheHeroMeetsTheSpawnersEnemyShootsItDeadAndTheEndPointLeadsToLevelTwoSaved()
         {
             GameplayController level = PlayLevelOnePastTheIntro();
             EntityController hero = level.GetCharacters[0];
+            HealthComponent health = hero.GetIComponents.OfType<HealthComponent>().Single();
+            Vector3 start = hero.transform.position;
+            pad.Hold(EG_Gamepad.PC_LAxisX, 1f);
+            Run(1f);
+            pad.Hold(EG_Gamepad.PC_LAxisX, 0f);
+            Assert.InRange(Vector3.Distance(start, hero.transform.position), 3f, 7f);
 
             EntityController enemy = MeetEnemy(level);
-            while (!enemy.IGetIsDead)
-            {
-                Shoot(hero, enemy, MachineGunDamage);
-            }
+            Assert.True(RunUntil(() => health.GetHealth < health.GetInitialHealth, 10f));
+            ShootDead(hero, enemy);
             Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.EndLevel, 5f));
-            Touch(level.GetEndLevelPoint.GetDetection, hero);
+            Assert.Equal(1u, level.GetGameLogic.GetTotalEnemiesDead);
+            // The end point takes the hero over as it steps in.
+            pad.WalkTo(hero, level.GetEndLevelPoint.transform.position);
             Assert.True(RunUntil(() => Screen<FinishLevelScreen>().IsOpen, 5f));
             Run(1f);
-            Press(EG_Gamepad.PC_ButtonA);
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             // The next level loads; its loading screen writes the save, which the game started
             // again reads.
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Level2" && Screen<GameHudScreen>().IsOpen, 20f));
@@ -106,23 +107,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheHerosDeathLeadsToGameOverAndPlayAgainRestartsTheLevel()
+        public void TheHeroShotDeadByTheEnemyLeadsToGameOverAndPlayAgainRestartsTheLevel()
         {
             GameplayController level = PlayLevelOnePastTheIntro();
             EntityController hero = level.GetCharacters[0];
-            EntityController enemy = MeetEnemy(level);
-
-            while (!hero.IGetIsDead)
-            {
-                Shoot(enemy, hero, HeavyBotDamage);
-            }
+            MeetEnemy(level);
+            Assert.True(RunUntil(() => hero.IGetIsDead, 60f));
+            Assert.False(hero.IsAlive);
             PopupScreen popup = EG_Core.GetInstance().GetScreen<PopupScreen>("PopupScreen");
             Assert.True(RunUntil(() => popup.IsOpen, 10f));
             Assert.Equal(GameEnums.GameFlow.Gameover, Stage(level));
             Assert.Equal(EG_Core.GetInstance().GetString(Constants.NakedStrings.PlayAgain), Label(popup, "Description"));
 
             Run(0.5f);
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.Restart, 5f));
             Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.PrimaryObjectives, 10f));
             HealthComponent health = hero.GetIComponents.OfType<HealthComponent>().Single();
@@ -137,26 +135,26 @@ namespace Game.Tests
             OpenArmory();
             Assert.True(Screen<UpdateAndPurchaseWeaponScreen>().IsOpen);
 
-            Press(EG_Gamepad.PC_DPadDown);
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Run(3f);
-            Press(EG_Gamepad.PC_DPadDown);
-            Press(EG_Gamepad.PC_DPadDown);
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Run(1f);
             Assert.Equal(500 - PlasmaCost, level.GetGameLogic.GetCoins);
             Assert.False(StoredWeapon("Plasma").Locked);
             Assert.True(StoredWeapon("HeavyPlasma").Locked);
 
-            Press(EG_Gamepad.PC_DPadUp);
-            Press(EG_Gamepad.PC_DPadUp);
-            Press(EG_Gamepad.PC_DPadRight);
-            Press(EG_Gamepad.PC_ButtonX);
+            pad.Press(EG_Gamepad.PC_DPadUp);
+            pad.Press(EG_Gamepad.PC_DPadUp);
+            pad.Press(EG_Gamepad.PC_DPadRight);
+            pad.Press(EG_Gamepad.PC_ButtonX);
             Run(1f);
-            Press(EG_Gamepad.PC_DPadLeft);
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_DPadLeft);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Run(2f);
-            Press(EG_Gamepad.PC_ButtonB);
+            pad.Press(EG_Gamepad.PC_ButtonB);
             Run(2f);
 
             Assert.Equal(500 - PlasmaCost - PlasmaUpdateCost, level.GetGameLogic.GetCoins);
@@ -175,17 +173,17 @@ namespace Game.Tests
             pickup.SetData(0, 1);
             EG_MessagesController<EG_MessagePickupAmmo>.Post((int)GameEnums.MessageTypes.PickedUpAmmoPackage, pickup);
             OpenArmory();
-            Press(EG_Gamepad.PC_R1);
+            pad.Press(EG_Gamepad.PC_R1);
             Run(1f);
             Assert.True(Screen<PurchaseAmmoScreen>().IsOpen);
 
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Run(2f);
             Assert.Equal("Explosive", combat.GetAmmopack(1).ClassName);
             Assert.Equal(500 - ExplosiveCost, level.GetGameLogic.GetCoins);
 
-            Press(EG_Gamepad.PC_DPadDown);
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Run(1f);
             PopupScreen popup = EG_Core.GetInstance().GetScreen<PopupScreen>("PopupScreen");
             Assert.True(popup.IsOpen);
@@ -199,13 +197,13 @@ namespace Game.Tests
         {
             GameplayController level = PlayLevelOnePastTheIntro();
 
-            Press(EG_Gamepad.PC_Start);
+            pad.Press(EG_Gamepad.PC_Start);
             uint paused = GameTime(level);
             Run(2f);
             Assert.True(Screen<PauseGameScreen>().IsOpen);
             Assert.Equal(paused, GameTime(level));
 
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Run(2f);
             Assert.False(Screen<PauseGameScreen>().IsOpen);
             Assert.True(GameTime(level) > paused);
@@ -220,14 +218,14 @@ namespace Game.Tests
             Assert.Equal(FirstBoss().GetNumber, (int)Inspector.Get(level.GetGameplayFlowController, "flowId"));
             Assert.False(FirstBoss().GetIsCompleted);
             EntityController hero = level.GetCharacters[0];
-            EntityController boss = MeetEnemy(level);
+            EntityController boss = MeetBoss(level, hero);
 
             Touch(UnityEngine.Object.FindObjectOfType<TriggerSpawnerBoss>().GetComponentInChildren<DetectionComponentGO>(), hero);
             Assert.True(RunUntil(() => Screen<DialogsScreen>().IsOpen, 5f));
             for (int presses = 0; presses < 5 && Screen<DialogsScreen>().IsOpen; presses++)
             {
                 Run(1f);
-                Press(EG_Gamepad.PC_ButtonA);
+                pad.Press(EG_Gamepad.PC_ButtonA);
             }
             Assert.False(Screen<DialogsScreen>().IsOpen);
             while (!boss.IGetIsDead)
@@ -253,7 +251,7 @@ namespace Game.Tests
             Click(menu, "ButtonContinue");
             Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
             Run(1f);
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Run(1f);
             return Level();
         }
@@ -278,6 +276,41 @@ namespace Game.Tests
             return DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetStoreData.GetWeaponsState.Single(weapon => weapon.Name == name);
         }
 
+        // The hero walks into the trigger of the level's spawner, which sends out its enemy, and back.
+        private EntityController MeetEnemy(GameplayController level)
+        {
+            EntityController hero = level.GetCharacters[0];
+            Vector3 start = hero.transform.position;
+            Assert.True(pad.WalkTo(hero, UnityEngine.Object.FindObjectOfType<SpawnerEnemies>().transform.position));
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<EntityController>().Any(entity => entity != hero && entity.gameObject.activeInHierarchy), 2f));
+            pad.WalkTo(hero, start);
+            return UnityEngine.Object.FindObjectsOfType<EntityController>().Single(entity => entity != hero && entity.gameObject.activeInHierarchy);
+        }
+
+        // The right stick aims at the target while R2 is held, until the target is dead.
+        private void ShootDead(EntityController shooter, EntityController target)
+        {
+            Assert.True(RunUntil(() =>
+            {
+                Vector3 aim = (target.transform.position - shooter.transform.position).normalized;
+                pad.Hold(EG_Gamepad.PC_RAxisX, aim.x);
+                pad.Hold(EG_Gamepad.PC_RAxisY, aim.z);
+                pad.Hold(EG_Gamepad.PC_R2, 1f);
+                return target.IGetIsDead;
+            }, 30f));
+            pad.Hold(EG_Gamepad.PC_R2, 0f);
+            pad.Hold(EG_Gamepad.PC_RAxisX, 0f);
+            pad.Hold(EG_Gamepad.PC_RAxisY, 0f);
+        }
+
+        // Until the boss rush runs through the menu, its test stands in for the trigger and the hits.
+        private static EntityController MeetBoss(GameplayController level, EntityController hero)
+        {
+            Touch(UnityEngine.Object.FindObjectOfType<SpawnerEnemies>().GetComponentInChildren<DetectionComponentGO>(), hero);
+            Run(1f);
+            return UnityEngine.Object.FindObjectsOfType<EntityController>().Single(entity => entity != hero && entity.gameObject.activeInHierarchy);
+        }
+
         // The engine's physics telling a trigger that a hero is inside it (the stand-in simulates no
         // physics): Unity sends OnTriggerEnter, then OnTriggerStay, to the components of an enabled
         // trigger collider.
@@ -291,15 +324,6 @@ namespace Game.Tests
                     behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(behaviour, new object[] { hero.GetComponent<Collider>() });
                 }
             }
-        }
-
-        // The hero walks into the trigger of the level's spawner, which sends out its enemy.
-        private static EntityController MeetEnemy(GameplayController level)
-        {
-            EntityController hero = level.GetCharacters[0];
-            Touch(UnityEngine.Object.FindObjectOfType<SpawnerEnemies>().GetComponentInChildren<DetectionComponentGO>(), hero);
-            Run(1f);
-            return UnityEngine.Object.FindObjectsOfType<EntityController>().Single(entity => entity != hero && entity.gameObject.activeInHierarchy);
         }
 
         // A bullet of the shooter hitting the target, as the bullet controller reports it.
@@ -322,7 +346,7 @@ namespace Game.Tests
         {
             MenuScreen menu = Host.MenuScene.StartToMenu(dataPath);
             Click(menu, "ButtonPlay");
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
             Run(1f);
             return Level();
@@ -332,27 +356,9 @@ namespace Game.Tests
         private GameplayController PlayLevelOnePastTheIntro()
         {
             GameplayController level = PlayLevelOne();
-            Press(EG_Gamepad.PC_ButtonA);
+            pad.Press(EG_Gamepad.PC_ButtonA);
             Run(1f);
             return level;
-        }
-
-        private static GameplayController Level()
-        {
-            EG_Scene scene = EG_Core.GetInstance().CurrentScene;
-            return scene is BossRushScene bossRush ? bossRush.GameplayController : ((GameplayScene)scene).GameplayController;
-        }
-
-        // The stage the level's flow is in, as the host's level log reads it.
-        private static GameEnums.GameFlow Stage(GameplayController level)
-        {
-            GameplayFlowController flow = level.GetGameplayFlowController;
-            int current = (int)Inspector.Get(flow, "currentStage");
-            if (current < 0)
-            {
-                return GameEnums.GameFlow.None;
-            }
-            return (GameEnums.GameFlow)Inspector.Get(((IList)Inspector.Get(flow, "stages"))[current], "flow");
         }
 
         // The units of game time that the level's clock has counted.
@@ -366,47 +372,6 @@ namespace Game.Tests
         {
             return Screen<GameHudScreen>().GetComponentsInChildren<MissionItemUI>(true).Where(mission => mission.gameObject.activeSelf)
                 .Select(mission => ((UILabel)Inspector.Get(mission, "textLbl")).text).ToArray();
-        }
-
-        private static T Screen<T>() where T : EG_ScreenBase
-        {
-            return EG_Core.GetInstance().GetScreen<T>();
-        }
-
-        // A click on a navigation item's button.
-        private static void Click(EG_ScreenBase screen, string item)
-        {
-            EventDelegate.Execute(screen.GetComponentsInChildren<EG_NavigationItem>(true).First(i => i.name == item).GetComponent<UIButton>().onClick);
-            Run(1f);
-        }
-
-        // A press and release of a button of the pad, which the system player holds until the hero's
-        // controls give it to player 0.
-        private void Press(int action)
-        {
-            Rewired.Player player = Rewired.ReInput.players.GetPlayer(0).controllers.Joysticks.Contains(pad) ? Rewired.ReInput.players.GetPlayer(0) : Rewired.ReInput.players.GetSystemPlayer();
-            player.SetButton(action, true, pad);
-            Run(0.1f);
-            player.SetButton(action, false, pad);
-            Run(0.1f);
-        }
-
-        private static bool RunUntil(Func<bool> condition, float maxSeconds)
-        {
-            for (float time = 0f; time < maxSeconds; time += Scenes.FrameTime)
-            {
-                StandInEngine.RunFrame(Scenes.FrameTime);
-                if (condition())
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        private static void Run(float seconds)
-        {
-            Scenes.Run(seconds);
         }
     }
 }
