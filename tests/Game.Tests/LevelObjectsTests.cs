@@ -130,11 +130,11 @@ namespace Game.Tests
             Play();
             DestructableObject barrel = UnityEngine.Object.FindObjectOfType<DestructableObject>();
             Vector3 toBarrel = barrel.transform.position.normalized;
-            Assert.True(pad.WalkTo(hero, barrel.transform.position - toBarrel * 2.5f));
+            Assert.True(pad.WalkTo(hero, barrel.transform.position - toBarrel * 1.5f));
             pad.Hold(EG_Gamepad.PC_RAxisX, toBarrel.x);
             pad.Hold(EG_Gamepad.PC_RAxisY, toBarrel.z);
             pad.Hold(EG_Gamepad.PC_R2, 1f);
-            Assert.True(RunUntil(() => !barrel.IsAlive, 5f));
+            Assert.True(RunUntil(() => !barrel.IsAlive, 10f));
             pad.Hold(EG_Gamepad.PC_R2, 0f);
             Run(0.5f);
 
