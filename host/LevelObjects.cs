@@ -1,5 +1,4 @@
-// The host's level objects: what level 1 holds for the player to use (the armory, pick-ups, doors with their key panel, switch and hack, generator, traps, barrel and tutorial trigger).
-using System;
+// The host's level objects: what a level holds for the player to use (the armory; in level 1 also pick-ups, doors with their key panel, switch and hack, generator, gas trap, barrel and tutorial trigger).
 using UnityEngine;
 using welvalin;
 using welvalin.game;
@@ -10,23 +9,22 @@ namespace Host
 {
     public static class LevelObjects
     {
-        public const string SceneName = "Level1";
+        const string SceneName = "Level1";
 
         // The key that opens the key panel's door, and the id of the object that the level's
         // secondary mission asks for (Data/Flows/Level1.json).
-        public const uint DoorKey = 7;
-        public const uint MissionObject = 5;
+        const uint DoorKey = 7;
+        const uint MissionObject = 5;
 
         // The project's layers (CoreScene registers them from layer 8 on).
         const int PlayerLayer = 8;
         const int CollidablesLayer = 10;
 
-        // Level 1's objects stand round the middle of the level, where the hero's walk-in ends: each
-        // stands 7 units out, on its own bearing, away from the way in and the spawner ahead, so the
-        // hero walks to any of them from the middle without touching another. A door stands
-        // further out on the bearing of what opens it.
         // Each level of the story holds the armory, where a player spends the coins of the levels
-        // played before.
+        // played before. Level 1's objects stand round the middle of the level, where the hero's
+        // walk-in ends: each 7 units out, on its own bearing, away from the way in and the spawner
+        // ahead, so the hero walks to any of them from the middle without touching another. A door
+        // stands further out on the bearing of what opens it.
         public static void Build(string sceneName, CameraRelative camera)
         {
             if (EG_Core.GetInstance().CurrentScene is BossRushScene)
@@ -229,8 +227,8 @@ namespace Host
             Placeholders.FillUI(bar.GetComponent<ProgressBarUI>());
             GameObject prompt = Scenes.NewObject("InteractionPrompt");
             Placeholders.FillUI(Scenes.NewChild(prompt, "Text", typeof(HUDTextImage)).GetComponent<HUDTextImage>());
-            bar.SetActive(true);
-            prompt.SetActive(true);
+            StandInEngine.RegisterPrefab("Host/UI/ProgressBar", bar);
+            StandInEngine.RegisterPrefab("Host/UI/InteractionPrompt", prompt);
             Inspector.Set(view, "progressBarGO", bar);
             Inspector.Set(view, "hudTextInteractionGO", prompt);
             Placeholders.Fill(view);

@@ -22,7 +22,7 @@ namespace Game.Tests
         private const float FrameTime = 0.04f;
 
         private readonly string dataPath = Path.Combine(Path.GetTempPath(), "entity-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly Rewired.Joystick joystick;
+        private readonly Pad pad = new Pad();
         private readonly EntityController hero;
         private readonly HealthComponent health;
         private readonly CombatComponent combat;
@@ -31,8 +31,6 @@ namespace Game.Tests
         // intro plays to its end, the player pressing A on the intro screen.
         public EntityTests()
         {
-            Rewired.ReInput.Reset();
-            joystick = Rewired.ReInput.ConnectJoystick("Pad");
             Assert.NotNull(Host.MenuScene.StartToMenu(dataPath));
             Press(EG_Gamepad.PC_ButtonA);
             Run(1f);
@@ -84,20 +82,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HitTakingHealthToZeroRunsTheDeathAndPostsPlayerDeadThenGameOver()
+        public void StayingInTheGasTrapTakesHealthToZeroRunsTheDeathAndPostsPlayerDeadThenGameOver()
         {
             uint dead = uint.MaxValue;
             uint gameOver = uint.MaxValue;
             EG_MessagesController<EG_MessagePlayerDead>.AddObserver((int)GameEnums.MessageTypes.PlayerDead, message => dead = message.PlayerId);
             EG_MessagesController<EG_MessageGameover>.AddObserver((int)GameEnums.MessageTypes.GameOver, message => gameOver = message.PlayerId);
 
-            Hit(-(health.GetHealth + 20));
-            Run(0.2f);
+            pad.WalkTo(hero, UnityEngine.Object.FindObjectOfType<TriggerGasTrap>().transform.position, 0.3f, 5f);
+            Assert.True(Pad.RunUntil(() => dead != uint.MaxValue, 5f));
             Assert.Equal(hero.IGetId, dead);
             Assert.Equal(uint.MaxValue, gameOver);
             Run(0.5f);
 
             Assert.Equal(hero.IGetId, gameOver);
+            Assert.Equal(0, health.GetHealth);
             Assert.True(hero.IGetIsDead);
             Assert.False(hero.IsAlive);
         }
@@ -181,18 +180,7 @@ namespace Game.Tests
 
         private void Hold(int action, float value)
         {
-            foreach (Rewired.Player player in Holders())
-            {
-                player.SetAxis(action, value, joystick);
-            }
-        }
-
-        // The pad's buttons reach the Rewired players that hold it: the system player in the menu,
-        // the hero's player once the hero takes the pad.
-        private IEnumerable<Rewired.Player> Holders()
-        {
-            Rewired.Player[] players = { Rewired.ReInput.players.GetSystemPlayer(), Rewired.ReInput.players.GetPlayer(0) };
-            return players.Where(player => player.controllers.Joysticks.Contains(joystick));
+            pad.Hold(action, value);
         }
 
         private static void Run(float seconds)
