@@ -41,7 +41,7 @@ namespace Host
             GameObject spawner = bossFight ? NewSpawner("MeleeBoss", GameEnums.BehaviourAITypes.MeleeBoss) : NewSpawner("HeavyBot", GameEnums.BehaviourAITypes.PatrolCloseDistance);
             GameObject bossTrigger = bossFight ? NewBossTrigger(camera.GetComponent<CameraRelative>()) : null;
 
-            GameObject level = Scenes.NewObject("GameplayController", typeof(GameplayController), typeof(LevelFlowLog));
+            GameObject level = Scenes.NewObject("GameplayController", typeof(GameplayController));
             GameplayController controller = level.GetComponent<GameplayController>();
             Inspector.Set(controller, "spawnPoint", spawnPoint);
             Inspector.Set(controller, "endLevelPoint", endPoint.GetComponent<EndLevelPoint>());

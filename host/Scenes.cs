@@ -1,11 +1,7 @@
 // The host's scenes: what Unity's scene files would hold, built as objects when the game loads a scene by name.
 using System;
 using System.IO;
-using System.Reflection;
-using ValriRix;
 using welvalin;
-using welvalin.welvalin.data;
-using welvalin.welvalin.util;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -18,7 +14,6 @@ namespace Host
         public static void Start(string persistentDataPath)
         {
             StandInEngine.Reset();
-            ForgetLastRun();
             Directory.CreateDirectory(persistentDataPath);
             StandInEngine.PersistentDataPath = persistentDataPath;
             SceneManager.sceneLoaded += OnSceneLoaded;
@@ -32,29 +27,6 @@ namespace Host
             {
                 StandInEngine.RunFrame(FrameTime);
             }
-        }
-
-        // A start after another one in the same process begins as a new player would: the statics the
-        // game keeps across scenes (message observers, the loaded-save flag, the intro flag, the language) start over.
-        public static void ForgetLastRun()
-        {
-            foreach (Type type in typeof(EG_Message).Assembly.GetTypes())
-            {
-                if (typeof(EG_Message).IsAssignableFrom(type) && !type.IsAbstract && !type.IsGenericType)
-                {
-                    typeof(EG_MessagesController<>).MakeGenericType(type).GetMethod("ClearMessageTable", Type.EmptyTypes).Invoke(null, null);
-                }
-                // A quit in the last run leaves each singleton type refusing new instances.
-                Type singleton = type.BaseType;
-                if (singleton != null && singleton.IsGenericType && !singleton.ContainsGenericParameters
-                    && (singleton.GetGenericTypeDefinition() == typeof(EG_Singleton<>) || singleton.GetGenericTypeDefinition() == typeof(Singleton<>)))
-                {
-                    singleton.GetField("isAppClosing", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-                }
-            }
-            typeof(DataManager).GetField("saveDataLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            Constants.IntroGameWasPlayed = false;
-            CoreConstants.globalLanguageSelected = LanguageType.ENGLISH;
         }
 
         // Scene 0 of the build: it only holds NXInitScene, which loads the logo scene.

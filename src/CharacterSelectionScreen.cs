@@ -50,7 +50,7 @@ public class CharacterSelectionScreen : welvalin.welvalin.ui.EG_ScreenGamepad
 		// Rebuilt on every Init so repeated opens do not add the heroes twice.
 		characters.Clear();
 
-		// Keeps only the HEROES group, in data order. At least two heroes must exist, since panel
+		// Keeps only the Players group, in data order. At least two heroes must exist, since panel
 		// indices 0 and 1 are used.
 		for (int i = 0; i < welvalin.welvalin.util.EG_Singleton<DataDDBB>.GetInstance().GetCharactersData.Count; i++)
 		{

@@ -11,18 +11,6 @@ namespace welvalin
         private bool isCompleted;
         #endregion
 
-        #region PROPERTIES
-        public bool GetIsStarted
-        {
-            get { return isStarted; }
-        }
-
-        public bool GetIsCompleted
-        {
-            get { return isCompleted; }
-        }
-        #endregion
-
         #region METHODS
         public void StartAction(Action<EG_BootAction> onActionCompleted)
         {

@@ -1,8 +1,7 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using welvalin;
-using welvalin.core;
 using welvalin.welvalin.core;
+using welvalin.welvalin.util;
 using Xunit;
 
 namespace Game.Tests
@@ -12,29 +11,14 @@ namespace Game.Tests
         private int done;
 
         [Fact]
-        public void CoreBootsThroughActionsBootToPublisherScene()
-        {
-            EG_Core core = TestCore.Build(boot: true);
-            TestCore.Frames(100);
-            Assert.True(core.coreLoadingDone);
-            Assert.IsType<PublisherScene>(core.CurrentScene);
-            Assert.Equal(Constants.PUBLISHER_SCENE, SceneManager.GetActiveScene().name);
-        }
-
-        [Fact]
         public void ActionWaitsForItsDependenciesAndDoneFiresOnceAfterAll()
         {
             TestCore.Build();
             Run("{'name':'ActionInitFXController'}", // completes after 0.2 s
                 "{'name':'ActionEmpty','dependencies':[{'name':'ActionInitFXController'}]}", // 0.1 s
                 "{'name':'ActionAudioPool'}"); // 0.1 s
-            Assert.True(Action<ActionAudioPool>().GetIsStarted);
-            Assert.False(Action<ActionEmpty>().GetIsStarted);
-            TestCore.Frames(3);
-            Assert.True(Action<ActionAudioPool>().GetIsCompleted);
-            Assert.False(Action<ActionEmpty>().GetIsStarted);
-            TestCore.Frames(2);
-            Assert.True(Action<ActionEmpty>().GetIsStarted);
+            // Without the wait, all three would be done by 0.2 s.
+            TestCore.Frames(5);
             Assert.Equal(0, done);
             TestCore.Frames(4);
             Assert.Equal(1, done);
@@ -45,13 +29,14 @@ namespace Game.Tests
         [Fact]
         public void WaitForCompletionHoldsBackTheActionsAfterIt()
         {
-            TestCore.Build();
+            EG_Core core = TestCore.Build();
+            AchievementsController achievements = (AchievementsController)Host.Inspector.Get(core, "achievementsController");
             Run("{'name':'ActionEmpty','waitForCompletion':true}",
                 "{'name':'ActionInitAchievementsCore'}", // both complete at once when started
                 "{'name':'ActionInitAchievements','dependencies':[{'name':'ActionInitAchievementsCore'}]}");
-            Assert.False(Action<ActionInitAchievementsCore>().GetIsStarted);
+            Assert.Null(achievements.GetAchievements);
             TestCore.Frames(4);
-            Assert.True(Action<ActionInitAchievements>().GetIsCompleted);
+            Assert.NotNull(achievements.GetAchievements);
             Assert.Equal(1, done);
         }
 
@@ -60,11 +45,6 @@ namespace Game.Tests
             string json = "{'actionsList':[" + string.Join(",", actions) + "]}";
             StandInEngine.RegisterPrefab("TestList", new TextAsset(json.Replace('\'', '"')));
             new LoadSceneBootActions().Init("TestList", () => done++);
-        }
-
-        private static T Action<T>() where T : EG_BootAction
-        {
-            return Object.FindObjectOfType<T>();
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Game.Tests
         {
             Rewired.ReInput.Reset();
             joystick = Rewired.ReInput.ConnectJoystick("Pad");
-            Assert.NotNull(Host.MenuScene.StartToMenu(dataPath));
+            Assert.NotNull(TestCore.StartToMenu(dataPath));
             SceneManager.sceneLoaded += BuildLevelObjects;
             Press(EG_Gamepad.PC_ButtonA);
             Run(1f);

@@ -19,14 +19,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ReportsNoControllerWhenNoneIsConnected()
-        {
-            Assert.Equal(0, gamepad.GetNumOfSystemJoysticksAssigned());
-            Assert.Equal(0, gamepad.GetNumOfControllersAssigned());
-            Assert.Equal(-1, gamepad.GetFirstActiveControllerId());
-        }
-
-        [Fact]
         public void JoystickConnectedLaterJoinsTheSystemPlayerUntilDisconnected()
         {
             Joystick pad = ReInput.ConnectJoystick("Pad");

@@ -44,7 +44,7 @@ namespace Game.Tests
         [Fact]
         public void ChoosingAHeroLoadsLevelOneAndItsFlowReachesTheIntroWithTheHeroInTheLevel()
         {
-            MenuScreen menu = Host.MenuScene.StartToMenu(dataPath);
+            MenuScreen menu = TestCore.StartToMenu(dataPath);
             Click(menu, "ButtonPlay");
             Click(Screen<CharacterSelectionScreen>(), "CharacterPanel2Button");
             pad.Press(EG_Gamepad.PC_ButtonA);
@@ -100,7 +100,7 @@ namespace Game.Tests
             // The next level loads; its loading screen writes the save, which the game started
             // again reads.
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Level2" && Screen<GameHudScreen>().IsOpen, 20f));
-            Assert.NotNull(Host.MenuScene.StartToMenu(dataPath));
+            Assert.NotNull(TestCore.StartToMenu(dataPath));
             UserProfile user = DataDDBB.GetInstance().GetCurrentUserData.GetUser;
             Assert.Equal(2, user.GetLevel.GetLevelNumber);
             Assert.Equal(LevelOneCredits + MissionCredits, user.GetCoins);
@@ -212,6 +212,7 @@ namespace Game.Tests
         [Fact]
         public void ABossRushRunStartsTheBossFlowAndBeatingTheBossMarksItCompleted()
         {
+            TestCore.ForgetLastRun();
             Assert.True(LevelScene.Start(dataPath, true));
             Assert.True(RunUntil(() => EG_Core.GetInstance().CurrentScene is BossRushScene && Level() != null && Stage(Level()) == GameEnums.GameFlow.PrimaryObjectives, 30f));
             GameplayController level = Level();
@@ -241,13 +242,13 @@ namespace Game.Tests
         // saves it: the game starts again on it, and Continue loads level 2 up to its gameplay.
         private GameplayController ContinueWithCoins(int coins)
         {
-            Assert.NotNull(Host.MenuScene.StartToMenu(dataPath));
+            Assert.NotNull(TestCore.StartToMenu(dataPath));
             GameLogic logic = new GameLogic(coins);
             logic.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetCurrentLevel);
             logic.UnlockLevel();
             DataDDBB.GetInstance().SaveData(logic);
             Singleton<DataManager>.Instance.Save();
-            MenuScreen menu = Host.MenuScene.StartToMenu(dataPath);
+            MenuScreen menu = TestCore.StartToMenu(dataPath);
             Click(menu, "ButtonContinue");
             Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
             Run(1f);
@@ -344,7 +345,7 @@ namespace Game.Tests
         // intro characters screen, which takes A once its dialog is shown.
         private GameplayController PlayLevelOne()
         {
-            MenuScreen menu = Host.MenuScene.StartToMenu(dataPath);
+            MenuScreen menu = TestCore.StartToMenu(dataPath);
             Click(menu, "ButtonPlay");
             pad.Press(EG_Gamepad.PC_ButtonA);
             Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));

@@ -18,7 +18,7 @@ namespace Game.Tests
 
         public MenuTests()
         {
-            menu = Host.MenuScene.StartToMenu(dataPath);
+            menu = TestCore.StartToMenu(dataPath);
             Assert.NotNull(menu);
         }
 
@@ -95,7 +95,7 @@ namespace Game.Tests
             logic.UnlockLevel();
             DataDDBB.GetInstance().SaveData(logic);
             Singleton<DataManager>.Instance.Save();
-            MenuScreen next = Host.MenuScene.StartToMenu(dataPath);
+            MenuScreen next = TestCore.StartToMenu(dataPath);
             Assert.NotNull(next);
             return next;
         }

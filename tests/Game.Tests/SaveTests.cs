@@ -1,10 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using Host;
 using UnityEngine;
-using ValriRix;
 using welvalin;
 using welvalin.welvalin.data;
 using Xunit;
@@ -59,29 +56,12 @@ namespace Game.Tests
             Assert.Equal(250, data.GetCurrentUserData.GetUser.GetCoins);
         }
 
-        // A start of the program up to PublisherScene's sign-in: core, boot data, then the user load.
+        // A start of the program up to the main menu: the publisher scene signs the user in and
+        // loads the profile and the preferences from the save folder.
         private DataDDBB StartAndLoadUser()
         {
-            EG_Core core = TestCore.Build();
-            // DataManager reads the save once per process; a new start of the program reads it again.
-            typeof(DataManager).GetField("saveDataLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            LogoScene.RegisterPrefabs();
-            Directory.CreateDirectory(folder);
-            StandInEngine.PersistentDataPath = folder;
-            TestCore.Frames(1);
-
-            DataDDBB data = DataDDBB.GetInstance();
-            data.BaseInit();
-            bool loaded = false;
-            core.InitUser(0, "0_UID", "User");
-            core.InitSave();
-            data.LoadSavedPreferences(0, () => loaded = true);
-            for (int i = 0; i < 100 && !loaded; i++)
-            {
-                TestCore.Frames(1);
-            }
-            Assert.True(loaded);
-            return data;
+            Assert.NotNull(TestCore.StartToMenu(folder));
+            return DataDDBB.GetInstance();
         }
 
         // The options screen and the weapon store change and save; the next loading screen writes the file.

@@ -23,6 +23,7 @@ namespace Game.Tests
         [Fact]
         public void CoreBootWaitsUntilTheSaveDataIsReady()
         {
+            TestCore.ForgetLastRun();
             Scenes.Start(NewSaveFolder());
             // Without its save container DataManager never initialises, so the logo scene must hold.
             StandInEngine.RegisterPrefab("SaveDataDefinition", null);
@@ -34,6 +35,7 @@ namespace Game.Tests
         [Fact]
         public void CoreBootStartsAfterTheSaveDataIsReady()
         {
+            TestCore.ForgetLastRun();
             Scenes.Start(NewSaveFolder());
             bool dataReadyAtCore = false;
             SceneManager.sceneLoaded += (scene, mode) =>

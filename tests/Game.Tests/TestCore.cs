@@ -1,7 +1,12 @@
-// The host's core scene for tests: EG_Core with its serialized parts, held back from booting unless asked.
+// The host's core scene for tests: EG_Core with its serialized parts, held back from booting unless asked; and new starts of the program in one test process.
+using System;
+using System.Reflection;
 using Host;
 using UnityEngine;
+using ValriRix;
 using welvalin;
+using welvalin.welvalin.data;
+using welvalin.welvalin.util;
 
 namespace Game.Tests
 {
@@ -11,11 +16,41 @@ namespace Game.Tests
         {
             StandInEngine.Reset();
             Rewired.ReInput.Reset();
-            Scenes.ForgetLastRun();
+            ForgetLastRun();
             CoreScene.Build();
             EG_Core core = EG_Core.GetInstance();
             Inspector.Set(core, "startInCoreScene", boot);
             return core;
+        }
+
+        // The program started from its first scene up to the main menu, as a new start of it.
+        public static MenuScreen StartToMenu(string persistentDataPath)
+        {
+            ForgetLastRun();
+            return MenuScene.StartToMenu(persistentDataPath);
+        }
+
+        // A start after another one in the same process begins as a new player would: the statics the
+        // game keeps across scenes (message observers, the loaded-save flag, the intro flag, the language) start over.
+        public static void ForgetLastRun()
+        {
+            foreach (Type type in typeof(EG_Message).Assembly.GetTypes())
+            {
+                if (typeof(EG_Message).IsAssignableFrom(type) && !type.IsAbstract && !type.IsGenericType)
+                {
+                    typeof(EG_MessagesController<>).MakeGenericType(type).GetMethod("ClearMessageTable", Type.EmptyTypes).Invoke(null, null);
+                }
+                // A quit in the last run leaves each singleton type refusing new instances.
+                Type singleton = type.BaseType;
+                if (singleton != null && singleton.IsGenericType && !singleton.ContainsGenericParameters
+                    && (singleton.GetGenericTypeDefinition() == typeof(EG_Singleton<>) || singleton.GetGenericTypeDefinition() == typeof(Singleton<>)))
+                {
+                    singleton.GetField("isAppClosing", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+                }
+            }
+            typeof(DataManager).GetField("saveDataLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            Constants.IntroGameWasPlayed = false;
+            CoreConstants.globalLanguageSelected = LanguageType.ENGLISH;
         }
 
         public static void Frames(int count, float deltaTime = 0.05f)

@@ -42,9 +42,8 @@ namespace welvalin.welvalin.core
         public const int PC_L3 = RewiredConsts.Action.ButtonL3;
         public const int PC_GlobalStart = RewiredConsts.Action.JoinGame;
 
-        // Start and Select take the two action ids that RewiredConsts.Action leaves free.
-        public const int PC_Start = 12;
-        public const int PC_Select = 13;
+        public const int PC_Start = RewiredConsts.Action.Start;
+        public const int PC_Select = RewiredConsts.Action.Select;
 
         /// <summary>
         /// The values are explicit, so stored or serialized ints stay the same if members are

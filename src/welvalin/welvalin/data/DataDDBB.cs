@@ -172,7 +172,7 @@ namespace welvalin.welvalin.data
         }
         /// <summary>
         /// true means a saved user was loaded and nothing more is done. On false a new user is
-        /// created from the first BASE-group character.
+        /// created from the first Players-group character.
         /// </summary>
         void OnUsersLoaded(bool value)
         {
@@ -190,7 +190,7 @@ namespace welvalin.welvalin.data
                     break;
                 }
             }
-            // This throws if no character has the BASE group type, since the list is then empty.
+            // This throws if no character has the Players group type, since the list is then empty.
             CreateUser(characters[0]);
         }
         
