@@ -238,17 +238,11 @@ namespace Game.Tests
             Assert.Equal(GameEnums.GameFlow.EndLevel, Stage(level));
         }
 
-        // Plays on from a profile that finished level 1 with the given coins, as the end of level 1
-        // saves it: the game starts again on it, and Continue loads level 2 up to its gameplay.
+        // Plays on from a profile that finished level 1 with the given coins: Continue loads level 2
+        // up to its gameplay.
         private GameplayController ContinueWithCoins(int coins)
         {
-            Assert.NotNull(TestCore.StartToMenu(dataPath));
-            GameLogic logic = new GameLogic(coins);
-            logic.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetCurrentLevel);
-            logic.UnlockLevel();
-            DataDDBB.GetInstance().SaveData(logic);
-            Singleton<DataManager>.Instance.Save();
-            MenuScreen menu = TestCore.StartToMenu(dataPath);
+            MenuScreen menu = TestCore.FinishLevelOneAndStartAgain(dataPath, coins);
             Click(menu, "ButtonContinue");
             Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
             Run(1f);

@@ -8,12 +8,14 @@ using welvalin.welvalin.core;
 using welvalin.welvalin.data;
 using welvalin.welvalin.ui;
 using Xunit;
+using static Game.Tests.Pad;
 
 namespace Game.Tests
 {
     public class MenuTests : IDisposable
     {
         private readonly string dataPath = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly Pad pad = new Pad();
         private readonly MenuScreen menu;
 
         public MenuTests()
@@ -38,12 +40,12 @@ namespace Game.Tests
             Assert.True(options.IsOpen);
 
             // The language row is selected on opening; the music volume is three rows below it.
-            Press(EG_Gamepad.PC_DPadRight);
-            Press(EG_Gamepad.PC_DPadDown);
-            Press(EG_Gamepad.PC_DPadDown);
-            Press(EG_Gamepad.PC_DPadDown);
-            Press(EG_Gamepad.PC_DPadLeft);
-            Press(EG_Gamepad.PC_ButtonB);
+            pad.Press(EG_Gamepad.PC_DPadRight);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_DPadLeft);
+            pad.Press(EG_Gamepad.PC_ButtonB);
             Run(1f);
 
             GameDataPreferences saved = JsonUtility.FromJson<GameDataPreferences>(SavedGame().preferencesDataJson);
@@ -58,7 +60,7 @@ namespace Game.Tests
         {
             Assert.False(Item(menu, "ButtonContinue").activeSelf);
 
-            MenuScreen next = FinishLevelOneAndStartAgain();
+            MenuScreen next = TestCore.FinishLevelOneAndStartAgain(dataPath, 0);
 
             Assert.True(Item(next, "ButtonContinue").activeSelf);
         }
@@ -75,7 +77,7 @@ namespace Game.Tests
         [Fact]
         public void PlayOnAProfileWithProgressAsksBeforeOverwriting()
         {
-            MenuScreen next = FinishLevelOneAndStartAgain();
+            MenuScreen next = TestCore.FinishLevelOneAndStartAgain(dataPath, 0);
 
             Click(next, "ButtonPlay");
 
@@ -84,20 +86,6 @@ namespace Game.Tests
             Assert.Equal(EG_Core.GetInstance().GetString("OverwriteGameDescription"), popup.GetComponentsInChildren<UILabel>().First(label => label.name == "Description").text);
             Assert.False(Screen<CharacterSelectionScreen>("CharacterSelectionScreen").IsOpen);
             Assert.Equal(2, DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetLevelNumber);
-        }
-
-        // What the end of level 1 saves, written to disk as the next loading screen writes it; then
-        // the game starts again on that profile.
-        private MenuScreen FinishLevelOneAndStartAgain()
-        {
-            GameLogic logic = new GameLogic(0);
-            logic.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetCurrentLevel);
-            logic.UnlockLevel();
-            DataDDBB.GetInstance().SaveData(logic);
-            Singleton<DataManager>.Instance.Save();
-            MenuScreen next = TestCore.StartToMenu(dataPath);
-            Assert.NotNull(next);
-            return next;
         }
 
         private static T Screen<T>(string name) where T : EG_ScreenBase
@@ -110,31 +98,9 @@ namespace Game.Tests
             return screen.GetComponentsInChildren<EG_NavigationItem>(true).First(item => item.name == name).gameObject;
         }
 
-        // A click on a navigation item's button.
-        private static void Click(EG_ScreenBase screen, string item)
-        {
-            EventDelegate.Execute(Item(screen, item).GetComponent<UIButton>().onClick);
-            Run(1f);
-        }
-
-        // A press and release of a pad or keyboard button.
-        private static void Press(int action)
-        {
-            Rewired.Player player = Rewired.ReInput.players.GetSystemPlayer();
-            player.SetButton(action, true);
-            Run(0.1f);
-            player.SetButton(action, false);
-            Run(0.1f);
-        }
-
         private static ValriRixGameData SavedGame()
         {
             return Singleton<DataManager>.Instance.m_data.GetComponent<ValriRixSaveData>().allData.gameData;
-        }
-
-        private static void Run(float seconds)
-        {
-            Host.Scenes.Run(seconds);
         }
     }
 }

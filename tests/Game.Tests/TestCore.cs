@@ -7,6 +7,7 @@ using ValriRix;
 using welvalin;
 using welvalin.welvalin.data;
 using welvalin.welvalin.util;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -21,6 +22,21 @@ namespace Game.Tests
             EG_Core core = EG_Core.GetInstance();
             Inspector.Set(core, "startInCoreScene", boot);
             return core;
+        }
+
+        // What the end of level 1 saves, with the given coins, written to disk as the next loading
+        // screen writes it; then the game starts again on that profile.
+        public static MenuScreen FinishLevelOneAndStartAgain(string persistentDataPath, int coins)
+        {
+            Assert.NotNull(StartToMenu(persistentDataPath));
+            GameLogic logic = new GameLogic(coins);
+            logic.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetCurrentLevel);
+            logic.UnlockLevel();
+            DataDDBB.GetInstance().SaveData(logic);
+            Singleton<DataManager>.Instance.Save();
+            MenuScreen menu = StartToMenu(persistentDataPath);
+            Assert.NotNull(menu);
+            return menu;
         }
 
         // The program started from its first scene up to the main menu, as a new start of it.
