@@ -117,7 +117,7 @@ namespace Host
 
         // The pools: bullets and enemies are filled by the boot actions; the characters' prefabs
         // (heroes and enemies) are built from the characters data, with the weapons' prefabs that
-        // their combat attaches.
+        // their combat attaches and the prefabs of the ammo that flies as a body (grenades).
         static GameObject NewPool()
         {
             GameObject go = Scenes.NewObject("PoolGameController", typeof(PoolGameController));
@@ -131,15 +131,21 @@ namespace Host
                 }
             }
             List<GameObject> weapons = new List<GameObject>();
+            List<GameObject> bodies = new List<GameObject>();
             foreach (BaseWeapon weapon in DataDDBB.GetInstance().GetWeaponsData)
             {
                 weapons.Add(NewWeaponPrefab(weapon.WeaponStats.PrefabName));
+                PhysicalData body = weapon.AmmoPacks[weapon.CurrentPackSlot].Data.Physical;
+                if (body != null && !bodies.Exists(prefab => prefab.name == body.PrefabName))
+                {
+                    bodies.Add(NewAmmoPrefab(body.PrefabName));
+                }
             }
             PoolGameController pool = go.GetComponent<PoolGameController>();
             Inspector.Set(pool, "poolSpawnPoint", Scenes.NewChild(go, "PoolSpawnPoint").transform);
             Inspector.Set(pool, "characterPrefabs", characters.ToArray());
             Inspector.Set(pool, "prefabWeapons", weapons.ToArray());
-            Inspector.Set(pool, "secondaryAmmoPrefabs", new GameObject[0]);
+            Inspector.Set(pool, "secondaryAmmoPrefabs", bodies.ToArray());
             return go;
         }
 
@@ -177,6 +183,14 @@ namespace Host
             Inspector.Set(weapon.GetComponent<WeaponGameobject>(), "attackPointTR", Pivots(weapon, "AttackPoint", 1));
             StandInEngine.RegisterPrefab("Host/Weapons/" + name, weapon);
             return weapon;
+        }
+
+        // A thrown grenade is a body that the ammo moves by its velocity.
+        static GameObject NewAmmoPrefab(string name)
+        {
+            GameObject ammo = Scenes.NewObject(name, typeof(Rigidbody));
+            StandInEngine.RegisterPrefab("Host/Ammo/" + name, ammo);
+            return ammo;
         }
 
         public static Transform[] Pivots(GameObject parent, string name, int count)
