@@ -26,6 +26,10 @@ namespace Host
             LayerMask[] masks = RegisterLayers();
             GameObject uiRoot = UIRoot.Build();
 
+            // The cheat code is read from the pad in the menus (system player) and in the levels
+            // (player 0), so its listener is kept across scenes with UI_Root.
+            Placeholders.Fill(Scenes.NewChild(uiRoot, "EltadexMode", typeof(EltadexModeController)).GetComponent<EltadexModeController>(), 0);
+
             GameObject storage = Scenes.NewObject("InspectorStorage", typeof(InspectorStorage));
             InspectorStorage inspectorStorage = storage.GetComponent<InspectorStorage>();
             Inspector.Set(inspectorStorage, "firstLoadingScreen", UIRoot.GetLoadingScreen(uiRoot, "FirstLoadIntroLoadingScreen"));

@@ -149,8 +149,8 @@ namespace Host
             return go;
         }
 
-        // A character: the entity with its animator (no clips: missing art) and body on the root, its
-        // look (visuals with the body that dissolves on death, weapon pivots) on the attached child.
+        // A character: the entity with its animator (blank clips: missing art) and body on the root, its
+        // look (visuals with the body that dissolves on death, bars, weapon pivots) on the attached child.
         // A hero is on the Player layer that the level's triggers detect; an enemy's look holds the
         // obstacle that the AI steers round. Prefabs are kept as assets, registered under host paths
         // that the game never loads.
@@ -158,12 +158,18 @@ namespace Host
         {
             GameObject character = Scenes.NewObject(name, typeof(EntityController), typeof(Animator), typeof(Rigidbody), typeof(CapsuleCollider));
             character.layer = isHero ? PlayerLayer : EnemyLayer;
-            character.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
+            RuntimeAnimatorController animations = new RuntimeAnimatorController();
+            if (isHero)
+            {
+                animations.animationClips = new[] { BlankClip("Roll", 1f) };
+            }
+            character.GetComponent<Animator>().runtimeAnimatorController = animations;
             GameObject look = Scenes.NewChild(character, "Character", typeof(CharacterVisualsGameobject), typeof(CombatVisualConfigurations));
             if (!isHero)
             {
                 look.AddComponent<ObstacleAI_Sphere>();
             }
+            Inspector.Set(look.GetComponent<CharacterVisualsGameobject>(), "hudViewUI", NewHudView(look));
             Placeholders.Fill(look.GetComponent<CharacterVisualsGameobject>(), 0);
             Inspector.Set(look.GetComponent<CharacterVisualsGameobject>(), "renderers", new Renderer[] { Scenes.NewChild(look, "Body", typeof(MeshRenderer)).GetComponent<MeshRenderer>() });
             CombatVisualConfigurations pivots = look.GetComponent<CombatVisualConfigurations>();
@@ -174,6 +180,17 @@ namespace Host
             Inspector.Set(character.GetComponent<EntityController>(), "characterAttachedGO", look);
             StandInEngine.RegisterPrefab("Host/Characters/" + name, character);
             return character;
+        }
+
+        // The bars over a character: its health, and the stamina that a roll spends and refills.
+        static HUDViewUI NewHudView(GameObject look)
+        {
+            HUDViewUI hud = Scenes.NewChild(look, "HUDViewUI", typeof(HUDViewUI)).GetComponent<HUDViewUI>();
+            Inspector.Set(hud, "characterGameUI", Placeholders.NewUIPart<CharacterGameUI>(hud.gameObject, "HealthBar"));
+            GameObject stamina = Scenes.NewChild(hud.gameObject, "StaminaBar", typeof(UISprite));
+            Inspector.Set(hud, "staminaBarGO", stamina);
+            Inspector.Set(hud, "staminaBarSpr", stamina.GetComponent<UISprite>());
+            return hud;
         }
 
         static GameObject NewWeaponPrefab(string name)
@@ -314,6 +331,15 @@ namespace Host
             // The bullet atlas has 3 x 3 cells: the bullet kinds use cells up to 4.
             Inspector.Set(renderer, "textureColumns", 3);
             return renderer;
+        }
+
+        // Missing art: an animation that only carries its name and length (a hero's roll lasts as
+        // long as its clip, and its stamina bar refills over the rest of it).
+        static AnimationClip BlankClip(string name, float length)
+        {
+            AnimationClip clip = new AnimationClip { name = name };
+            clip.SetCurve("", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0f, 0f, length, 0f));
+            return clip;
         }
 
         // Missing art: a silent clip that only carries the music's name.

@@ -45,7 +45,7 @@ namespace Host
             }
             Placeholders.FillUI(dialogs);
             PauseGameScreen pause = NewScreen<PauseGameScreen>(controller, screens);
-            Items(pause, "ButtonContinue");
+            Items(pause, "ButtonContinue", "ButtonOptions", "ButtonExit");
             Placeholders.FillUI(pause);
             Placeholders.FillUI(NewScreen<FinishLevelScreen>(controller, screens));
             Placeholders.FillUI(NewScreen<TutorialScreen>(controller, screens));
@@ -174,13 +174,16 @@ namespace Host
         }
 
         // The HUD's panel for one player, kept as an asset outside the scene: its weapon arrows
-        // pulse when the weapon changes.
+        // pulse when the weapon changes; its keys panel lays out a slot per key held.
         static GameObject NewPlayerUIPrefab()
         {
             GameObject go = Scenes.NewObject("PlayerUI", typeof(PlayerUI));
             PlayerUI panel = go.GetComponent<PlayerUI>();
             Inspector.Set(panel, "leftArrowSpr", Placeholders.NewUIPart<UISprite>(go, "LeftArrow", 0, typeof(ZoomAndBackFX)));
             Inspector.Set(panel, "rightArrowSpr", Placeholders.NewUIPart<UISprite>(go, "RightArrow", 0, typeof(ZoomAndBackFX)));
+            UITable keys = Scenes.NewChild(go, "KeysLayout", typeof(UITable)).GetComponent<UITable>();
+            Inspector.Set(panel, "keysLayout", keys);
+            Inspector.Set(panel, "keysPlayerUis", Placeholders.NewUIParts<KeysPlayerUI>(keys.gameObject, "Key", 4));
             Placeholders.FillUI(panel);
             StandInEngine.RegisterPrefab("Host/UI/PlayerUI", go);
             return go;

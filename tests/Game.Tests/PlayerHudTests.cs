@@ -1,0 +1,152 @@
+// The hero's own means in level 1, played with the pad: grenades, the bars over the hero, the pause menu and cheat mode.
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using ValriRix;
+using welvalin;
+using welvalin.welvalin.core;
+using welvalin.welvalin.game;
+using welvalin.welvalin.ui;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlayerHudTests : IDisposable
+    {
+        // A grenade's damage (Data/Ammo/Grenade.json) grows by a quarter when thrown.
+        private const int GrenadeDamage = -25;
+
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hud-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly Pad pad = new Pad();
+
+        public void Dispose()
+        {
+            StandInEngine.Reset();
+            Rewired.ReInput.Reset();
+            Directory.Delete(dataPath, true);
+        }
+
+        [Fact]
+        public void LtThrowsAGrenadeThatExplodesAndDamagesTheEnemyNearTheHero()
+        {
+            EntityController hero = PlayLevelOne().GetCharacters[0];
+            HealthComponent enemy = Health(MeetEnemy(hero));
+
+            pad.Press(EG_Gamepad.PC_L2);
+
+            Assert.Equal(2, hero.GetIComponents.OfType<CombatComponent>().Single().GetCurrentAmmoFromSecondaryWeapon());
+            Assert.Equal(enemy.GetInitialHealth, enemy.GetHealth);
+            Assert.True(Pad.RunUntil(() => enemy.GetHealth != enemy.GetInitialHealth, 2f));
+            Assert.Equal(enemy.GetInitialHealth + GrenadeDamage, enemy.GetHealth);
+        }
+
+        [Fact]
+        public void TheHealthBarOverTheHeroFollowsTheHitsOfTheEnemy()
+        {
+            EntityController hero = PlayLevelOne().GetCharacters[0];
+            HealthComponent health = Health(hero);
+            MeetEnemy(hero);
+
+            Assert.True(Pad.RunUntil(() => health.GetHealth < health.GetInitialHealth, 10f));
+
+            UISprite bar = (UISprite)Inspector.Get(Inspector.Get(HudView(hero), "characterGameUI"), "barSpr");
+            Assert.True(bar.enabled);
+            Assert.Equal((float)health.GetHealth / health.GetInitialHealth, bar.fillAmount, 2);
+        }
+
+        [Fact]
+        public void ARollSpendsTheStaminaBarAndTheHeroRollsAgainOnceItHasRefilled()
+        {
+            EntityController hero = PlayLevelOne().GetCharacters[0];
+            RollComponent roll = hero.GetIComponents.OfType<RollComponent>().Single();
+            UISprite stamina = (UISprite)Inspector.Get(HudView(hero), "staminaBarSpr");
+            pad.Hold(EG_Gamepad.PC_LAxisX, 1f);
+
+            pad.Press(EG_Gamepad.PC_L1);
+            Assert.False(roll.ICanExecute());
+            Assert.True(stamina.fillAmount < 1f);
+
+            // The roll's clip lasts 1 s; without the bar the roll would wait for its 3.5 s fallback.
+            Assert.True(Pad.RunUntil(roll.ICanExecute, 1.5f));
+            Assert.Equal(1f, stamina.fillAmount);
+        }
+
+        [Fact]
+        public void PauseOpensTheOptionsAndBackThenExitSavesAndReturnsToTheMenu()
+        {
+            PlayLevelOne();
+            string save = Path.Combine(dataPath, "gamedata.dat");
+            DateTime saved = File.GetLastWriteTimeUtc(save);
+
+            pad.Press(EG_Gamepad.PC_Start);
+            Pad.Run(1f);
+            Assert.True(Pad.Screen<PauseGameScreen>().IsOpen);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Pad.Run(1f);
+            OptionsScreen options = EG_Core.GetInstance().GetScreen<OptionsScreen>("OptionsInGameScreen");
+            Assert.True(options.IsOpen);
+
+            pad.Press(EG_Gamepad.PC_ButtonB);
+            Pad.Run(1f);
+            Assert.False(options.IsOpen);
+            Assert.True(Pad.Screen<PauseGameScreen>().IsOpen);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+
+            Assert.True(Pad.RunUntil(() => Pad.Screen<MenuScreen>().IsOpen, 20f));
+            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+            Assert.True(File.GetLastWriteTimeUtc(save) > saved);
+        }
+
+        [Fact]
+        public void TheCheatSequenceOnThePadTurnsCheatModeOn()
+        {
+            PlayLevelOne();
+            Assert.False(JSManager.Instance.eltadexMode);
+
+            foreach (int action in new[] { RewiredConsts.Action.JM_Down, RewiredConsts.Action.JM_Down, RewiredConsts.Action.JM_Up, RewiredConsts.Action.JM_Up,
+                RewiredConsts.Action.JM_Right, RewiredConsts.Action.JM_Left, RewiredConsts.Action.JM_Right, RewiredConsts.Action.JM_Left, RewiredConsts.Action.JM_A })
+            {
+                pad.Press(action);
+            }
+
+            Assert.True(JSManager.Instance.eltadexMode);
+        }
+
+        // From the menu into level 1 with the first hero, past the intro: the hero has the pad.
+        private GameplayController PlayLevelOne()
+        {
+            Assert.NotNull(Host.MenuScene.StartToMenu(dataPath));
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Pad.Run(1f);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Assert.True(Pad.RunUntil(() => Pad.Screen<IntroCharactersScreen>().IsOpen, 20f));
+            Pad.Run(1f);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Pad.Run(1f);
+            return Pad.Level();
+        }
+
+        // The hero walks through the spawner's trigger and stops in front of the enemy it sends out.
+        private EntityController MeetEnemy(EntityController hero)
+        {
+            Assert.True(pad.WalkTo(hero, new Vector3(0f, 0f, 6f)));
+            return UnityEngine.Object.FindObjectsOfType<EntityController>().Single(entity => entity != hero && entity.gameObject.activeInHierarchy);
+        }
+
+        private static HealthComponent Health(EntityController entity)
+        {
+            return entity.GetIComponents.OfType<HealthComponent>().Single();
+        }
+
+        private static object HudView(EntityController hero)
+        {
+            return Inspector.Get(hero.GetCharacterVisuals, "hudViewUI");
+        }
+    }
+}
