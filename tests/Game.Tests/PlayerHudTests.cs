@@ -66,12 +66,14 @@ namespace Game.Tests
             pad.Hold(EG_Gamepad.PC_LAxisX, 1f);
 
             pad.Press(EG_Gamepad.PC_L1);
-            Assert.False(roll.ICanExecute());
+            Assert.False((bool)Inspector.Get(roll, "canRoll"));
             Assert.True(stamina.fillAmount < 1f);
 
             // The roll's clip lasts 1 s; without the bar the roll would wait for its 3.5 s fallback.
-            Assert.True(Pad.RunUntil(roll.ICanExecute, 1.5f));
+            Assert.True(Pad.RunUntil(() => (bool)Inspector.Get(roll, "canRoll"), 1.5f));
             Assert.Equal(1f, stamina.fillAmount);
+            pad.Press(EG_Gamepad.PC_L1);
+            Assert.True(stamina.fillAmount < 1f);
         }
 
         [Fact]
