@@ -11,6 +11,7 @@ using welvalin.welvalin.core;
 using welvalin.welvalin.game;
 using welvalin.welvalin.ui;
 using Xunit;
+using static Game.Tests.Pad;
 
 namespace Game.Tests
 {
@@ -39,7 +40,7 @@ namespace Game.Tests
 
             Assert.Equal(2, hero.GetIComponents.OfType<CombatComponent>().Single().GetCurrentAmmoFromSecondaryWeapon());
             Assert.Equal(enemy.GetInitialHealth, enemy.GetHealth);
-            Assert.True(Pad.RunUntil(() => enemy.GetHealth != enemy.GetInitialHealth, 2f));
+            Assert.True(RunUntil(() => enemy.GetHealth != enemy.GetInitialHealth, 2f));
             Assert.Equal(enemy.GetInitialHealth + GrenadeDamage, enemy.GetHealth);
         }
 
@@ -50,7 +51,7 @@ namespace Game.Tests
             HealthComponent health = Health(hero);
             MeetEnemy(hero);
 
-            Assert.True(Pad.RunUntil(() => health.GetHealth < health.GetInitialHealth, 10f));
+            Assert.True(RunUntil(() => health.GetHealth < health.GetInitialHealth, 10f));
 
             UISprite bar = (UISprite)Inspector.Get(Inspector.Get(HudView(hero), "characterGameUI"), "barSpr");
             Assert.True(bar.enabled);
@@ -70,7 +71,7 @@ namespace Game.Tests
             Assert.True(stamina.fillAmount < 1f);
 
             // The roll's clip lasts 1 s; without the bar the roll would wait for its 3.5 s fallback.
-            Assert.True(Pad.RunUntil(() => (bool)Inspector.Get(roll, "canRoll"), 1.5f));
+            Assert.True(RunUntil(() => (bool)Inspector.Get(roll, "canRoll"), 1.5f));
             Assert.Equal(1f, stamina.fillAmount);
             pad.Press(EG_Gamepad.PC_L1);
             Assert.True(stamina.fillAmount < 1f);
@@ -84,23 +85,23 @@ namespace Game.Tests
             DateTime saved = File.GetLastWriteTimeUtc(save);
 
             pad.Press(EG_Gamepad.PC_Start);
-            Pad.Run(1f);
-            Assert.True(Pad.Screen<PauseGameScreen>().IsOpen);
+            Run(1f);
+            Assert.True(Screen<PauseGameScreen>().IsOpen);
             pad.Press(EG_Gamepad.PC_DPadDown);
             pad.Press(EG_Gamepad.PC_ButtonA);
-            Pad.Run(1f);
+            Run(1f);
             OptionsScreen options = EG_Core.GetInstance().GetScreen<OptionsScreen>("OptionsInGameScreen");
             Assert.True(options.IsOpen);
 
             pad.Press(EG_Gamepad.PC_ButtonB);
-            Pad.Run(1f);
+            Run(1f);
             Assert.False(options.IsOpen);
-            Assert.True(Pad.Screen<PauseGameScreen>().IsOpen);
+            Assert.True(Screen<PauseGameScreen>().IsOpen);
             pad.Press(EG_Gamepad.PC_DPadDown);
             pad.Press(EG_Gamepad.PC_DPadDown);
             pad.Press(EG_Gamepad.PC_ButtonA);
 
-            Assert.True(Pad.RunUntil(() => Pad.Screen<MenuScreen>().IsOpen, 20f));
+            Assert.True(RunUntil(() => Screen<MenuScreen>().IsOpen, 20f));
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
             Assert.True(File.GetLastWriteTimeUtc(save) > saved);
         }
@@ -125,13 +126,13 @@ namespace Game.Tests
         {
             Assert.NotNull(Host.MenuScene.StartToMenu(dataPath));
             pad.Press(EG_Gamepad.PC_ButtonA);
-            Pad.Run(1f);
+            Run(1f);
             pad.Press(EG_Gamepad.PC_ButtonA);
-            Assert.True(Pad.RunUntil(() => Pad.Screen<IntroCharactersScreen>().IsOpen, 20f));
-            Pad.Run(1f);
+            Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
+            Run(1f);
             pad.Press(EG_Gamepad.PC_ButtonA);
-            Pad.Run(1f);
-            return Pad.Level();
+            Run(1f);
+            return Level();
         }
 
         // The hero walks through the spawner's trigger and stops in front of the enemy it sends out.
