@@ -117,7 +117,7 @@ namespace Host
 
         // The pools: bullets and enemies are filled by the boot actions; the characters' prefabs
         // (heroes and enemies) are built from the characters data, with the weapons' prefabs that
-        // their combat attaches.
+        // their combat attaches and the prefabs of the ammo that flies as a body (grenades).
         static GameObject NewPool()
         {
             GameObject go = Scenes.NewObject("PoolGameController", typeof(PoolGameController));
@@ -131,20 +131,26 @@ namespace Host
                 }
             }
             List<GameObject> weapons = new List<GameObject>();
+            List<GameObject> bodies = new List<GameObject>();
             foreach (BaseWeapon weapon in DataDDBB.GetInstance().GetWeaponsData)
             {
                 weapons.Add(NewWeaponPrefab(weapon.WeaponStats.PrefabName));
+                PhysicalData body = weapon.AmmoPacks[weapon.CurrentPackSlot].Data.Physical;
+                if (body != null && !bodies.Exists(prefab => prefab.name == body.PrefabName))
+                {
+                    bodies.Add(NewAmmoPrefab(body.PrefabName));
+                }
             }
             PoolGameController pool = go.GetComponent<PoolGameController>();
             Inspector.Set(pool, "poolSpawnPoint", Scenes.NewChild(go, "PoolSpawnPoint").transform);
             Inspector.Set(pool, "characterPrefabs", characters.ToArray());
             Inspector.Set(pool, "prefabWeapons", weapons.ToArray());
-            Inspector.Set(pool, "secondaryAmmoPrefabs", new GameObject[0]);
+            Inspector.Set(pool, "secondaryAmmoPrefabs", bodies.ToArray());
             return go;
         }
 
-        // A character: the entity with its animator (no clips: missing art) and body on the root, its
-        // look (visuals with the body that dissolves on death, weapon pivots) on the attached child.
+        // A character: the entity with its animator (blank clips: missing art) and body on the root, its
+        // look (visuals with the body that dissolves on death, bars, weapon pivots) on the attached child.
         // A hero is on the Player layer that the level's triggers detect; an enemy's look holds the
         // obstacle that the AI steers round. Prefabs are kept as assets, registered under host paths
         // that the game never loads.
@@ -152,12 +158,18 @@ namespace Host
         {
             GameObject character = Scenes.NewObject(name, typeof(EntityController), typeof(Animator), typeof(Rigidbody), typeof(CapsuleCollider));
             character.layer = isHero ? PlayerLayer : EnemyLayer;
-            character.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
+            RuntimeAnimatorController animations = new RuntimeAnimatorController();
+            if (isHero)
+            {
+                animations.animationClips = new[] { BlankClip("Roll", 1f) };
+            }
+            character.GetComponent<Animator>().runtimeAnimatorController = animations;
             GameObject look = Scenes.NewChild(character, "Character", typeof(CharacterVisualsGameobject), typeof(CombatVisualConfigurations));
             if (!isHero)
             {
                 look.AddComponent<ObstacleAI_Sphere>();
             }
+            Inspector.Set(look.GetComponent<CharacterVisualsGameobject>(), "hudViewUI", NewHudView(look));
             Placeholders.Fill(look.GetComponent<CharacterVisualsGameobject>(), 0);
             Inspector.Set(look.GetComponent<CharacterVisualsGameobject>(), "renderers", new Renderer[] { Scenes.NewChild(look, "Body", typeof(MeshRenderer)).GetComponent<MeshRenderer>() });
             CombatVisualConfigurations pivots = look.GetComponent<CombatVisualConfigurations>();
@@ -170,6 +182,17 @@ namespace Host
             return character;
         }
 
+        // The bars over a character: its health, and the stamina that a roll spends and refills.
+        static HUDViewUI NewHudView(GameObject look)
+        {
+            HUDViewUI hud = Scenes.NewChild(look, "HUDViewUI", typeof(HUDViewUI)).GetComponent<HUDViewUI>();
+            Inspector.Set(hud, "characterGameUI", Placeholders.NewUIPart<CharacterGameUI>(hud.gameObject, "HealthBar"));
+            GameObject stamina = Scenes.NewChild(hud.gameObject, "StaminaBar", typeof(UISprite));
+            Inspector.Set(hud, "staminaBarGO", stamina);
+            Inspector.Set(hud, "staminaBarSpr", stamina.GetComponent<UISprite>());
+            return hud;
+        }
+
         static GameObject NewWeaponPrefab(string name)
         {
             GameObject weapon = Scenes.NewObject(name, typeof(WeaponGameobject));
@@ -177,6 +200,14 @@ namespace Host
             Inspector.Set(weapon.GetComponent<WeaponGameobject>(), "attackPointTR", Pivots(weapon, "AttackPoint", 1));
             StandInEngine.RegisterPrefab("Host/Weapons/" + name, weapon);
             return weapon;
+        }
+
+        // A thrown grenade is a body that the ammo moves by its velocity.
+        static GameObject NewAmmoPrefab(string name)
+        {
+            GameObject ammo = Scenes.NewObject(name, typeof(Rigidbody));
+            StandInEngine.RegisterPrefab("Host/Ammo/" + name, ammo);
+            return ammo;
         }
 
         public static Transform[] Pivots(GameObject parent, string name, int count)
@@ -300,6 +331,15 @@ namespace Host
             // The bullet atlas has 3 x 3 cells: the bullet kinds use cells up to 4.
             Inspector.Set(renderer, "textureColumns", 3);
             return renderer;
+        }
+
+        // Missing art: an animation that only carries its name and length (a hero's roll lasts as
+        // long as its clip, and its stamina bar refills over the rest of it).
+        static AnimationClip BlankClip(string name, float length)
+        {
+            AnimationClip clip = new AnimationClip { name = name };
+            clip.SetCurve("", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0f, 0f, length, 0f));
+            return clip;
         }
 
         // Missing art: a silent clip that only carries the music's name.
