@@ -31,7 +31,7 @@ namespace Game.Tests
         // intro plays to its end, the player pressing A on the intro screen.
         public EntityTests()
         {
-            Assert.NotNull(Host.MenuScene.StartToMenu(dataPath));
+            Assert.NotNull(TestCore.StartToMenu(dataPath));
             Press(EG_Gamepad.PC_ButtonA);
             Run(1f);
             Assert.True(EG_Core.GetInstance().GetScreen<CharacterSelectionScreen>().IsOpen);

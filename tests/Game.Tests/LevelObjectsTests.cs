@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
-using ValriRix;
 using welvalin;
 using welvalin.game;
 using welvalin.welvalin.core;
@@ -241,17 +240,7 @@ namespace Game.Tests
         // tutorials off did so in the options.
         private void Play(int coins = 0, bool disableTutorial = false)
         {
-            MenuScreen menu = Host.MenuScene.StartToMenu(dataPath);
-            if (coins > 0)
-            {
-                GameLogic logic = new GameLogic(coins);
-                logic.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetCurrentLevel);
-                logic.UnlockLevel();
-                DataDDBB.GetInstance().GetCurrentUserData.GetUser.UnlockSlot();
-                DataDDBB.GetInstance().SaveData(logic);
-                Singleton<DataManager>.Instance.Save();
-                menu = Host.MenuScene.StartToMenu(dataPath);
-            }
+            MenuScreen menu = coins > 0 ? TestCore.FinishLevelOneAndStartAgain(dataPath, coins, 1) : TestCore.StartToMenu(dataPath);
             if (disableTutorial)
             {
                 // The tutorial row is the seventh of the options.

@@ -1,7 +1,13 @@
-// The host's core scene for tests: EG_Core with its serialized parts, held back from booting unless asked.
+// The host's core scene for tests: EG_Core with its serialized parts, held back from booting unless asked; and new starts of the program in one test process.
+using System;
+using System.Reflection;
 using Host;
 using UnityEngine;
+using ValriRix;
 using welvalin;
+using welvalin.welvalin.data;
+using welvalin.welvalin.util;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -11,11 +17,61 @@ namespace Game.Tests
         {
             StandInEngine.Reset();
             Rewired.ReInput.Reset();
-            Scenes.ForgetLastRun();
+            ForgetLastRun();
             CoreScene.Build();
             EG_Core core = EG_Core.GetInstance();
             Inspector.Set(core, "startInCoreScene", boot);
             return core;
+        }
+
+        // What the end of level 1 saves, with the given coins (and the ammo slots found there),
+        // written to disk as the next loading screen writes it; then the game starts again on that
+        // profile.
+        public static MenuScreen FinishLevelOneAndStartAgain(string persistentDataPath, int coins, int slotsFound = 0)
+        {
+            Assert.NotNull(StartToMenu(persistentDataPath));
+            GameLogic logic = new GameLogic(coins);
+            logic.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetCurrentLevel);
+            logic.UnlockLevel();
+            for (int slot = 0; slot < slotsFound; slot++)
+            {
+                DataDDBB.GetInstance().GetCurrentUserData.GetUser.UnlockSlot();
+            }
+            DataDDBB.GetInstance().SaveData(logic);
+            Singleton<DataManager>.Instance.Save();
+            MenuScreen menu = StartToMenu(persistentDataPath);
+            Assert.NotNull(menu);
+            return menu;
+        }
+
+        // The program started from its first scene up to the main menu, as a new start of it.
+        public static MenuScreen StartToMenu(string persistentDataPath)
+        {
+            ForgetLastRun();
+            return MenuScene.StartToMenu(persistentDataPath);
+        }
+
+        // A start after another one in the same process begins as a new player would: the statics the
+        // game keeps across scenes (message observers, the loaded-save flag, the intro flag, the language) start over.
+        public static void ForgetLastRun()
+        {
+            foreach (Type type in typeof(EG_Message).Assembly.GetTypes())
+            {
+                if (typeof(EG_Message).IsAssignableFrom(type) && !type.IsAbstract && !type.IsGenericType)
+                {
+                    typeof(EG_MessagesController<>).MakeGenericType(type).GetMethod("ClearMessageTable", Type.EmptyTypes).Invoke(null, null);
+                }
+                // A quit in the last run leaves each singleton type refusing new instances.
+                Type singleton = type.BaseType;
+                if (singleton != null && singleton.IsGenericType && !singleton.ContainsGenericParameters
+                    && (singleton.GetGenericTypeDefinition() == typeof(EG_Singleton<>) || singleton.GetGenericTypeDefinition() == typeof(Singleton<>)))
+                {
+                    singleton.GetField("isAppClosing", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+                }
+            }
+            typeof(DataManager).GetField("saveDataLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            Constants.IntroGameWasPlayed = false;
+            CoreConstants.globalLanguageSelected = LanguageType.ENGLISH;
         }
 
         public static void Frames(int count, float deltaTime = 0.05f)
