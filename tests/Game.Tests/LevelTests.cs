@@ -63,7 +63,7 @@ namespace Game.Tests
         [Fact]
         public void TheFlowRunsTheIntroStepsInOrderThenChangesToThePrimaryObjectives()
         {
-            GameplayController level = PlayLevelOne();
+            GameplayController level = pad.PlayLevelOne(dataPath);
             Assert.Empty(Missions());
 
             pad.Press(EG_Gamepad.PC_ButtonA);
@@ -77,7 +77,7 @@ namespace Game.Tests
         [Fact]
         public void TheHeroMeetsTheSpawnersEnemyShootsItDeadAndTheEndPointLeadsToLevelTwoSaved()
         {
-            GameplayController level = PlayLevelOnePastTheIntro();
+            GameplayController level = pad.PlayLevelOnePastTheIntro(dataPath);
             EntityController hero = level.GetCharacters[0];
             HealthComponent health = hero.GetIComponents.OfType<HealthComponent>().Single();
             Vector3 start = hero.transform.position;
@@ -88,6 +88,10 @@ namespace Game.Tests
 
             EntityController enemy = MeetEnemy(level);
             Assert.True(RunUntil(() => health.GetHealth < health.GetInitialHealth, 10f));
+            // The health bar over the hero follows the hits.
+            UISprite bar = (UISprite)Inspector.Get(Inspector.Get(Inspector.Get(hero.GetCharacterVisuals, "hudViewUI"), "characterGameUI"), "barSpr");
+            Assert.True(bar.enabled);
+            Assert.Equal((float)health.GetHealth / health.GetInitialHealth, bar.fillAmount, 2);
             ShootDead(hero, enemy);
             Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.EndLevel, 5f));
             Assert.Equal(1u, level.GetGameLogic.GetTotalEnemiesDead);
@@ -109,7 +113,7 @@ namespace Game.Tests
         [Fact]
         public void TheHeroShotDeadByTheEnemyLeadsToGameOverAndPlayAgainRestartsTheLevel()
         {
-            GameplayController level = PlayLevelOnePastTheIntro();
+            GameplayController level = pad.PlayLevelOnePastTheIntro(dataPath);
             EntityController hero = level.GetCharacters[0];
             MeetEnemy(level);
             Assert.True(RunUntil(() => hero.IGetIsDead, 60f));
@@ -195,7 +199,7 @@ namespace Game.Tests
         [Fact]
         public void PauseStopsTheGameTimeAndContinueResumesIt()
         {
-            GameplayController level = PlayLevelOnePastTheIntro();
+            GameplayController level = pad.PlayLevelOnePastTheIntro(dataPath);
 
             pad.Press(EG_Gamepad.PC_Start);
             uint paused = GameTime(level);
@@ -271,15 +275,14 @@ namespace Game.Tests
             return DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetStoreData.GetWeaponsState.Single(weapon => weapon.Name == name);
         }
 
-        // The hero walks into the trigger of the level's spawner, which sends out its enemy, and back.
+        // The hero meets the spawner's enemy and walks back out of it.
         private EntityController MeetEnemy(GameplayController level)
         {
             EntityController hero = level.GetCharacters[0];
             Vector3 start = hero.transform.position;
-            Assert.True(pad.WalkTo(hero, UnityEngine.Object.FindObjectOfType<SpawnerEnemies>().transform.position));
-            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<EntityController>().Any(entity => entity != hero && entity.gameObject.activeInHierarchy), 2f));
+            EntityController enemy = pad.MeetEnemy(hero);
             pad.WalkTo(hero, start);
-            return UnityEngine.Object.FindObjectsOfType<EntityController>().Single(entity => entity != hero && entity.gameObject.activeInHierarchy);
+            return enemy;
         }
 
         // The right stick aims at the target while R2 is held, until the target is dead.
@@ -333,27 +336,6 @@ namespace Game.Tests
         private static string Label(EG_ScreenBase screen, string name)
         {
             return screen.GetComponentsInChildren<UILabel>().First(label => label.name == name).text;
-        }
-
-        // Plays from the menu into level 1 with the first hero, as a pad player does, up to the
-        // intro characters screen, which takes A once its dialog is shown.
-        private GameplayController PlayLevelOne()
-        {
-            MenuScreen menu = TestCore.StartToMenu(dataPath);
-            Click(menu, "ButtonPlay");
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
-            Run(1f);
-            return Level();
-        }
-
-        // The intro-characters screen waits for A; after it the hero has its controls.
-        private GameplayController PlayLevelOnePastTheIntro()
-        {
-            GameplayController level = PlayLevelOne();
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
-            return level;
         }
 
         // The units of game time that the level's clock has counted.

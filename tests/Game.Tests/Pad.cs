@@ -8,6 +8,7 @@ using welvalin;
 using welvalin.welvalin.core;
 using welvalin.welvalin.game;
 using welvalin.welvalin.ui;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -63,6 +64,36 @@ namespace Game.Tests
             Hold(EG_Gamepad.PC_LAxisY, 0f);
             Run(0.2f);
             return there;
+        }
+
+        // From the menu into level 1 with the first hero, up to the intro characters screen, which
+        // takes A once its dialog is shown.
+        public GameplayController PlayLevelOne(string dataPath)
+        {
+            Assert.NotNull(TestCore.StartToMenu(dataPath));
+            Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+            Press(EG_Gamepad.PC_ButtonA);
+            Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
+            Run(1f);
+            return Level();
+        }
+
+        // Past the intro the hero has the pad.
+        public GameplayController PlayLevelOnePastTheIntro(string dataPath)
+        {
+            GameplayController level = PlayLevelOne(dataPath);
+            Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+            return level;
+        }
+
+        // The hero walks into the trigger of the level's spawner, which sends out its enemy.
+        public EntityController MeetEnemy(EntityController hero)
+        {
+            Assert.True(WalkTo(hero, UnityEngine.Object.FindObjectOfType<SpawnerEnemies>().transform.position));
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<EntityController>().Any(entity => entity != hero && entity.gameObject.activeInHierarchy), 2f));
+            return UnityEngine.Object.FindObjectsOfType<EntityController>().Single(entity => entity != hero && entity.gameObject.activeInHierarchy);
         }
 
         // A click on a navigation item's button.

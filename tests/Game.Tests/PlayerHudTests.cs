@@ -33,8 +33,8 @@ namespace Game.Tests
         [Fact]
         public void LtThrowsAGrenadeThatExplodesAndDamagesTheEnemyNearTheHero()
         {
-            EntityController hero = PlayLevelOne().GetCharacters[0];
-            HealthComponent enemy = Health(MeetEnemy(hero));
+            EntityController hero = pad.PlayLevelOnePastTheIntro(dataPath).GetCharacters[0];
+            HealthComponent enemy = Health(pad.MeetEnemy(hero));
 
             pad.Press(EG_Gamepad.PC_L2);
 
@@ -45,23 +45,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheHealthBarOverTheHeroFollowsTheHitsOfTheEnemy()
-        {
-            EntityController hero = PlayLevelOne().GetCharacters[0];
-            HealthComponent health = Health(hero);
-            MeetEnemy(hero);
-
-            Assert.True(RunUntil(() => health.GetHealth < health.GetInitialHealth, 10f));
-
-            UISprite bar = (UISprite)Inspector.Get(Inspector.Get(HudView(hero), "characterGameUI"), "barSpr");
-            Assert.True(bar.enabled);
-            Assert.Equal((float)health.GetHealth / health.GetInitialHealth, bar.fillAmount, 2);
-        }
-
-        [Fact]
         public void ARollSpendsTheStaminaBarAndTheHeroRollsAgainOnceItHasRefilled()
         {
-            EntityController hero = PlayLevelOne().GetCharacters[0];
+            EntityController hero = pad.PlayLevelOnePastTheIntro(dataPath).GetCharacters[0];
             RollComponent roll = hero.GetIComponents.OfType<RollComponent>().Single();
             UISprite stamina = (UISprite)Inspector.Get(HudView(hero), "staminaBarSpr");
             pad.Hold(EG_Gamepad.PC_LAxisX, 1f);
@@ -80,7 +66,7 @@ namespace Game.Tests
         [Fact]
         public void PauseOpensTheOptionsAndBackThenExitSavesAndReturnsToTheMenu()
         {
-            PlayLevelOne();
+            pad.PlayLevelOnePastTheIntro(dataPath);
             string save = Path.Combine(dataPath, "gamedata.dat");
             DateTime saved = File.GetLastWriteTimeUtc(save);
 
@@ -109,7 +95,7 @@ namespace Game.Tests
         [Fact]
         public void TheCheatSequenceOnThePadTurnsCheatModeOn()
         {
-            PlayLevelOne();
+            pad.PlayLevelOnePastTheIntro(dataPath);
             Assert.False(JSManager.Instance.eltadexMode);
 
             foreach (int action in new[] { RewiredConsts.Action.JM_Down, RewiredConsts.Action.JM_Down, RewiredConsts.Action.JM_Up, RewiredConsts.Action.JM_Up,
@@ -119,27 +105,6 @@ namespace Game.Tests
             }
 
             Assert.True(JSManager.Instance.eltadexMode);
-        }
-
-        // From the menu into level 1 with the first hero, past the intro: the hero has the pad.
-        private GameplayController PlayLevelOne()
-        {
-            Assert.NotNull(Host.MenuScene.StartToMenu(dataPath));
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
-            Run(1f);
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
-            return Level();
-        }
-
-        // The hero walks through the spawner's trigger and stops in front of the enemy it sends out.
-        private EntityController MeetEnemy(EntityController hero)
-        {
-            Assert.True(pad.WalkTo(hero, new Vector3(0f, 0f, 6f)));
-            return UnityEngine.Object.FindObjectsOfType<EntityController>().Single(entity => entity != hero && entity.gameObject.activeInHierarchy);
         }
 
         private static HealthComponent Health(EntityController entity)
