@@ -37,9 +37,9 @@ namespace Host
             GameObject initPoint = NewInitLevelPoint();
             GameObject introCharacter = Scenes.NewObject("IntroLevelCharacter", typeof(IntroLevelCharacter));
             GameObject endPoint = NewEndLevelPoint();
-            bool bossFight = current is BossRushScene;
-            GameObject spawner = bossFight ? NewSpawner("MeleeBoss", GameEnums.BehaviourAITypes.MeleeBoss) : NewSpawner("HeavyBot", GameEnums.BehaviourAITypes.PatrolCloseDistance);
-            GameObject bossTrigger = bossFight ? NewBossTrigger(camera.GetComponent<CameraRelative>()) : null;
+            BossStructureJsonData boss = BossOf(sceneName);
+            GameObject spawner = boss != null ? NewBossSpawner() : NewSpawner("HeavyBot", GameEnums.BehaviourAITypes.PatrolCloseDistance);
+            GameObject bossTrigger = boss != null ? NewBossTrigger(camera.GetComponent<CameraRelative>(), boss) : null;
 
             GameObject level = Scenes.NewObject("GameplayController", typeof(GameplayController), typeof(LevelFlowLog));
             GameplayController controller = level.GetComponent<GameplayController>();
@@ -67,40 +67,6 @@ namespace Host
             return true;
         }
 
-        // Plays the game up to the menu, as a player reaches it, then starts the level (or the first
-        // boss of the boss rush, beaten or not) from there.
-        public static bool Start(string persistentDataPath, bool bossRush)
-        {
-            MenuScreen menu = MenuScene.StartToMenu(persistentDataPath);
-            if (menu == null)
-            {
-                return false;
-            }
-            Play(menu, bossRush);
-            return true;
-        }
-
-        // The game's entry to a level without the menu's choices, once the profile exists: the menu
-        // closes with no button chosen (closing runs the chosen one), then the profile's hero plays
-        // its level, or the first boss, loaded as the hero choice loads them.
-        static void Play(MenuScreen menu, bool bossRush)
-        {
-            EG_Core core = EG_Core.GetInstance();
-            ((EG_Navigation)Inspector.Get(menu, "navigation")).DeselectAllItems();
-            menu.DisableBackgrounds();
-            core.PopAllScreens();
-            core.SetLoadingScreen(bossRush ? InspectorStorage.GetInstance().GetLoadingScreen : InspectorStorage.GetInstance().GetCustomLoadingScreen);
-            core.FadeInLoadingScreen(core.GetString(Constants.NakedStrings.LoadingText), null, 0.6f, 0.1f);
-            if (bossRush)
-            {
-                BossDataProgression bosses = DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetBossProgression;
-                bosses.Set(bosses.GetAllBosses()[0]);
-                core.LoadNewScene(new BossRushScene());
-                return;
-            }
-            core.LoadNewScene(new GameplayScene());
-        }
-
         // The core scene's InspectorStorage holds a minimap prefab for each level, by level number;
         // without art a minimap is blank.
         public static GameObject[] MapPrefabs()
@@ -126,7 +92,7 @@ namespace Host
             {
                 if (!characters.Exists(character => character.NameType == data.GetPrefabName))
                 {
-                    GameObject prefab = NewCharacterPrefab(data.GetPrefabName, data.GetGroupType == GameEnums.GroupTypes.Players);
+                    GameObject prefab = NewCharacterPrefab(data.GetPrefabName, data.GetGroupType);
                     characters.Add(new PoolGameController.PrefabCharacters { NameType = data.GetPrefabName, prefab = prefab });
                 }
             }
@@ -146,10 +112,11 @@ namespace Host
         // A character: the entity with its animator (no clips: missing art) and body on the root, its
         // look (visuals with the body that dissolves on death, weapon pivots) on the attached child.
         // A hero is on the Player layer that the level's triggers detect; an enemy's look holds the
-        // obstacle that the AI steers round. Prefabs are kept as assets, registered under host paths
-        // that the game never loads.
-        static GameObject NewCharacterPrefab(string name, bool isHero)
+        // obstacle that the AI steers round, a boss's its shield. Prefabs are kept as assets,
+        // registered under host paths that the game never loads.
+        static GameObject NewCharacterPrefab(string name, GameEnums.GroupTypes group)
         {
+            bool isHero = group == GameEnums.GroupTypes.Players;
             GameObject character = Scenes.NewObject(name, typeof(EntityController), typeof(Animator), typeof(Rigidbody), typeof(CapsuleCollider));
             character.layer = isHero ? PlayerLayer : EnemyLayer;
             character.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
@@ -159,6 +126,10 @@ namespace Host
                 look.AddComponent<ObstacleAI_Sphere>();
             }
             Placeholders.Fill(look.GetComponent<CharacterVisualsGameobject>(), 0);
+            if (group == GameEnums.GroupTypes.Boss)
+            {
+                Inspector.Set(look.GetComponent<CharacterVisualsGameobject>(), "shieldVisualsGameobject", Placeholders.NewPart<ShieldVisualsGameobject>(look, "Shield"));
+            }
             Inspector.Set(look.GetComponent<CharacterVisualsGameobject>(), "renderers", new Renderer[] { Scenes.NewChild(look, "Body", typeof(MeshRenderer)).GetComponent<MeshRenderer>() });
             CombatVisualConfigurations pivots = look.GetComponent<CombatVisualConfigurations>();
             Inspector.Set(pivots, "weaponPivot", Pivots(look, "WeaponPivot", 4));
@@ -249,22 +220,36 @@ namespace Host
             return go;
         }
 
-        // The boss fight's trigger, past the spawner: it turns the camera on the boss, presents it,
-        // wakes it, and once the boss dies marks the boss being played (the boss progression's
-        // current one, numbered from 1 in the boss rush) as beaten.
-        static GameObject NewBossTrigger(CameraRelative camera)
+        // The boss that the bosses data names for the scene: by its level's number in a level, by
+        // its own level name in the boss rush; null where the scene has no boss.
+        static BossStructureJsonData BossOf(string sceneName)
+        {
+            LevelStructureJsonData level = JsonUtility.FromJson<PARSELevelStructureJsonData>(GameData.Load("Data/Levels").text).Levels.Find(data => data.LevelName == sceneName);
+            List<BossStructureJsonData> bosses = JsonUtility.FromJson<PARSEBossStructureJsonData>(GameData.Load("Data/Bosses").text).Bosses;
+            return bosses.Find(boss => boss.LevelName == sceneName || level != null && boss.LevelNumber == level.Number);
+        }
+
+        // The boss's spawner stands at the door: the boss comes out ahead while the hero walks in,
+        // so it is in the level when the mission looks for it.
+        static GameObject NewBossSpawner()
+        {
+            GameObject go = NewSpawner("MeleeBoss", GameEnums.BehaviourAITypes.MeleeBoss);
+            go.transform.position = EntryPosition;
+            ((Transform[])Inspector.Get(go.GetComponent<SpawnerEnemies>(), "exitPoints"))[0].position = new Vector3(0f, 0f, 6f);
+            return go;
+        }
+
+        // The boss fight's trigger, ahead of the walk-in: it turns the camera on the boss, presents
+        // it, wakes it, and once the boss dies marks it beaten. The boss's number counts the bosses
+        // from 1 in the order of their ids.
+        static GameObject NewBossTrigger(CameraRelative camera, BossStructureJsonData boss)
         {
             GameObject go = Scenes.NewObject("TriggerSpawnerBoss", typeof(TriggerSpawnerBoss));
             go.transform.position = new Vector3(0f, 0f, 2f);
             TriggerSpawnerBoss trigger = go.GetComponent<TriggerSpawnerBoss>();
-            BossDataProgression bosses = DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetBossProgression;
-            int index = 0;
-            while (index < bosses.GetAllBosses().Count - 1 && bosses.GetAllBosses()[index].GetNumber != bosses.GetNumber)
-            {
-                index++;
-            }
-            Inspector.Set(trigger, "bossLevelId", bosses.GetNumber);
-            Inspector.Set(trigger, "bossNumber", index + 1);
+            List<BossStructureJsonData> bosses = JsonUtility.FromJson<PARSEBossStructureJsonData>(GameData.Load("Data/Bosses").text).Bosses;
+            Inspector.Set(trigger, "bossLevelId", boss.Number);
+            Inspector.Set(trigger, "bossNumber", bosses.FindAll(other => other.Number <= boss.Number).Count);
             Inspector.Set(trigger, "detection", NewHeroTrigger(go));
             Inspector.Set(trigger, "connectedDoors", new AbstractOpenDoors[0]);
             Inspector.Set(trigger, "cameraIntroTrigger", NewCameraTrigger(go, "CameraIntro", camera));

@@ -55,6 +55,7 @@ namespace Host
             Items(hub, "TabWeaponButton", "TabAmmoButton");
             Placeholders.FillUI(hub);
             AddStoreScreens(controller, screens);
+            EndGame.Add(controller, screens);
         }
 
         // The store: the weapons (main weapon and the three to buy, two stats to upgrade, the main

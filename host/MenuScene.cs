@@ -17,7 +17,7 @@ namespace Host
 
         public static void Build()
         {
-            GameObject intro = NewIntro();
+            GameObject intro = NewIntro(typeof(IntroGame), "Data/Intro");
 
             GameObject menuIntro = Scenes.NewObject("MenuIntroGO");
             PathCreator introPath = NewPath(menuIntro, "IntroPath", new Vector3(0f, 0f, -40f), new Vector3(0f, 0f, 0f), new Vector3(0f, 10f, 60f));
@@ -60,11 +60,12 @@ namespace Host
             return null;
         }
 
-        // The intro: a fading layer with the caption, the black bars and the sequence layer with
-        // its image, and the skip prompt. Images and music are blank placeholders.
-        static GameObject NewIntro()
+        // An intro of the given kind playing the given data: a fading layer with the caption, the
+        // black bars and the sequence layer with its image, and the skip prompt. Images and music
+        // are blank placeholders.
+        public static GameObject NewIntro(Type kind, string data)
         {
-            GameObject root = Scenes.NewObject("IntroGame", typeof(IntroGame));
+            GameObject root = Scenes.NewObject(kind.Name, kind);
             GameObject fade = NewFader(root, "IntroFade", typeof(FadeItemUI));
             GameObject sequence = NewFader(fade, "SequenceFade", typeof(FadeItemUI));
             UITexture image = Scenes.NewChild(sequence, "Image0", typeof(UITexture)).GetComponent<UITexture>();
@@ -78,8 +79,8 @@ namespace Host
             GameObject skip = NewFader(root, "SkipIntro", typeof(SkipIntroUI));
             Inspector.Set(skip.GetComponent<SkipIntroUI>(), "buttonImage", Scenes.NewChild(skip, "ButtonImage", typeof(UISprite)).GetComponent<UISprite>());
 
-            IntroGame intro = root.GetComponent<IntroGame>();
-            Inspector.Set(intro, "introDataAsset", GameData.Load("Data/Intro"));
+            Component intro = root.GetComponent(kind);
+            Inspector.Set(intro, "introDataAsset", GameData.Load(data));
             Inspector.Set(intro, "poolImages", new Texture2D[0]);
             Inspector.Set(intro, "images", new[] { image });
             Inspector.Set(intro, "skipIntroUI", skip.GetComponent<SkipIntroUI>());

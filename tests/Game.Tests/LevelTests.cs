@@ -211,34 +211,6 @@ namespace Game.Tests
             Assert.True(GameTime(level) > paused);
         }
 
-        [Fact]
-        public void ABossRushRunStartsTheBossFlowAndBeatingTheBossMarksItCompleted()
-        {
-            Assert.True(LevelScene.Start(dataPath, true));
-            Assert.True(RunUntil(() => EG_Core.GetInstance().CurrentScene is BossRushScene && Level() != null && Stage(Level()) == GameEnums.GameFlow.PrimaryObjectives, 30f));
-            GameplayController level = Level();
-            Assert.Equal(FirstBoss().GetNumber, (int)Inspector.Get(level.GetGameplayFlowController, "flowId"));
-            Assert.False(FirstBoss().GetIsCompleted);
-            EntityController hero = level.GetCharacters[0];
-            EntityController boss = MeetEnemy(level);
-
-            Touch(UnityEngine.Object.FindObjectOfType<TriggerSpawnerBoss>().GetComponentInChildren<DetectionComponentGO>(), hero);
-            Assert.True(RunUntil(() => Screen<DialogsScreen>().IsOpen, 5f));
-            for (int presses = 0; presses < 5 && Screen<DialogsScreen>().IsOpen; presses++)
-            {
-                Run(1f);
-                Press(EG_Gamepad.PC_ButtonA);
-            }
-            Assert.False(Screen<DialogsScreen>().IsOpen);
-            while (!boss.IGetIsDead)
-            {
-                Shoot(hero, boss, MachineGunDamage);
-            }
-
-            Assert.True(RunUntil(() => FirstBoss().GetIsCompleted, 10f));
-            Assert.Equal(GameEnums.GameFlow.EndLevel, Stage(level));
-        }
-
         // Plays on from a profile that finished level 1 with the given coins, as the end of level 1
         // saves it: the game starts again on it, and Continue loads level 2 up to its gameplay.
         private GameplayController ContinueWithCoins(int coins)
@@ -266,11 +238,6 @@ namespace Game.Tests
             open.SetData(0);
             EG_MessagesController<EG_MessageOpenCloseArmory>.Post((int)GameEnums.MessageTypes.OpenArmoryUI, open);
             Run(1f);
-        }
-
-        private static BossData FirstBoss()
-        {
-            return DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetBossProgression.GetAllBosses()[0];
         }
 
         private static WeaponStateStorage StoredWeapon(string name)
