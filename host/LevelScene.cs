@@ -237,17 +237,17 @@ namespace Host
         {
             GameObject go = NewSpawner("MeleeBoss", GameEnums.BehaviourAITypes.MeleeBoss);
             go.transform.position = EntryPosition;
-            ((Transform[])Inspector.Get(go.GetComponent<SpawnerEnemies>(), "exitPoints"))[0].position = new Vector3(0f, 0f, 6f);
+            ((Transform[])Inspector.Get(go.GetComponent<SpawnerEnemies>(), "exitPoints"))[0].position = new Vector3(0f, 0f, 7f);
             return go;
         }
 
-        // The boss fight's trigger, ahead of the walk-in: it turns the camera on the boss, presents
+        // The boss fight's trigger, past the end point: it turns the camera on the boss, presents
         // it, wakes it, and once the boss dies marks it beaten. The boss's number counts the bosses
         // from 1 in the order of their ids.
         static GameObject NewBossTrigger(CameraRelative camera, BossStructureJsonData boss)
         {
             GameObject go = Scenes.NewObject("TriggerSpawnerBoss", typeof(TriggerSpawnerBoss));
-            go.transform.position = new Vector3(0f, 0f, 2f);
+            go.transform.position = new Vector3(0f, 0f, 3f);
             TriggerSpawnerBoss trigger = go.GetComponent<TriggerSpawnerBoss>();
             List<BossStructureJsonData> bosses = JsonUtility.FromJson<PARSEBossStructureJsonData>(GameData.Load("Data/Bosses").text).Bosses;
             Inspector.Set(trigger, "bossLevelId", boss.Number);
