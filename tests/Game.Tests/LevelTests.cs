@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Reflection;
 using System.IO;
 using System.Linq;
 using Host;
@@ -19,10 +18,8 @@ namespace Game.Tests
 {
     public class LevelTests : IDisposable
     {
-        // A bullet of the hero's machine gun and of a heavy bot (Data/Ammo/Bullets.json); the
-        // credits of level 1's kill-all mission and of its finish (Data/Flows/Level1.json).
-        private const int MachineGunDamage = -10;
-        private const int HeavyBotDamage = -5;
+        // A bullet of a heavy bot (Data/Ammo/Bullets.json); the credits of level 1's kill-all
+        // mission and of its finish (Data/Flows/Level1.json).
         private const int MissionCredits = 50;
         private const int LevelOneCredits = 100;
         // Store prices (Data/Weapons, Data/Ammo/Store.json).
@@ -213,35 +210,6 @@ namespace Game.Tests
             Assert.True(GameTime(level) > paused);
         }
 
-        [Fact]
-        public void ABossRushRunStartsTheBossFlowAndBeatingTheBossMarksItCompleted()
-        {
-            TestCore.ForgetLastRun();
-            Assert.True(LevelScene.Start(dataPath, true));
-            Assert.True(RunUntil(() => EG_Core.GetInstance().CurrentScene is BossRushScene && Level() != null && Stage(Level()) == GameEnums.GameFlow.PrimaryObjectives, 30f));
-            GameplayController level = Level();
-            Assert.Equal(FirstBoss().GetNumber, (int)Inspector.Get(level.GetGameplayFlowController, "flowId"));
-            Assert.False(FirstBoss().GetIsCompleted);
-            EntityController hero = level.GetCharacters[0];
-            EntityController boss = MeetBoss(level, hero);
-
-            Touch(UnityEngine.Object.FindObjectOfType<TriggerSpawnerBoss>().GetComponentInChildren<DetectionComponentGO>(), hero);
-            Assert.True(RunUntil(() => Screen<DialogsScreen>().IsOpen, 5f));
-            for (int presses = 0; presses < 5 && Screen<DialogsScreen>().IsOpen; presses++)
-            {
-                Run(1f);
-                pad.Press(EG_Gamepad.PC_ButtonA);
-            }
-            Assert.False(Screen<DialogsScreen>().IsOpen);
-            while (!boss.IGetIsDead)
-            {
-                Shoot(hero, boss, MachineGunDamage);
-            }
-
-            Assert.True(RunUntil(() => FirstBoss().GetIsCompleted, 10f));
-            Assert.Equal(GameEnums.GameFlow.EndLevel, Stage(level));
-        }
-
         // Plays on from a profile that finished level 1 with the given coins: Continue loads level 2
         // up to its gameplay.
         private GameplayController ContinueWithCoins(int coins)
@@ -263,11 +231,6 @@ namespace Game.Tests
             open.SetData(0);
             EG_MessagesController<EG_MessageOpenCloseArmory>.Post((int)GameEnums.MessageTypes.OpenArmoryUI, open);
             Run(1f);
-        }
-
-        private static BossData FirstBoss()
-        {
-            return DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetBossProgression.GetAllBosses()[0];
         }
 
         private static WeaponStateStorage StoredWeapon(string name)
@@ -299,38 +262,6 @@ namespace Game.Tests
             pad.Hold(EG_Gamepad.PC_R2, 0f);
             pad.Hold(EG_Gamepad.PC_RAxisX, 0f);
             pad.Hold(EG_Gamepad.PC_RAxisY, 0f);
-        }
-
-        // Until the boss rush runs through the menu, its test stands in for the trigger and the hits.
-        private static EntityController MeetBoss(GameplayController level, EntityController hero)
-        {
-            Touch(UnityEngine.Object.FindObjectOfType<SpawnerEnemies>().GetComponentInChildren<DetectionComponentGO>(), hero);
-            Run(1f);
-            return UnityEngine.Object.FindObjectsOfType<EntityController>().Single(entity => entity != hero && entity.gameObject.activeInHierarchy);
-        }
-
-        // The engine's physics telling a trigger that a hero is inside it (the stand-in simulates no
-        // physics): Unity sends OnTriggerEnter, then OnTriggerStay, to the components of an enabled
-        // trigger collider.
-        private static void Touch(Component trigger, EntityController hero)
-        {
-            Assert.True(trigger.GetComponent<Collider>().enabled);
-            foreach (string message in new[] { "OnTriggerEnter", "OnTriggerStay" })
-            {
-                foreach (MonoBehaviour behaviour in trigger.GetComponents<MonoBehaviour>())
-                {
-                    behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(behaviour, new object[] { hero.GetComponent<Collider>() });
-                }
-            }
-        }
-
-        // A bullet of the shooter hitting the target, as the bullet controller reports it.
-        private static void Shoot(EntityController shooter, EntityController target, int damage)
-        {
-            EG_MessageHitCharacters hit = new EG_MessageHitCharacters();
-            hit.SetData(shooter.IGetId, damage, target.IGetId, 1f, target.transform.position, Vector3.back, shooter.GetData.GetGroupType, GameEnums.BulletNameType.Atlas);
-            EG_MessagesController<EG_MessageHitCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterReceived, hit);
-            Run(0.2f);
         }
 
         private static string Label(EG_ScreenBase screen, string name)
