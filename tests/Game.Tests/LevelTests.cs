@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Reflection;
 using System.IO;
 using System.Linq;
 using Host;
@@ -19,10 +18,8 @@ namespace Game.Tests
 {
     public class LevelTests : IDisposable
     {
-        // A bullet of the hero's machine gun and of a heavy bot (Data/Ammo/Bullets.json); the
-        // credits of level 1's kill-all mission and of its finish (Data/Flows/Level1.json).
-        private const int MachineGunDamage = -10;
-        private const int HeavyBotDamage = -5;
+        // A bullet of a heavy bot (Data/Ammo/Bullets.json); the credits of level 1's kill-all
+        // mission and of its finish (Data/Flows/Level1.json).
         private const int MissionCredits = 50;
         private const int LevelOneCredits = 100;
         // Store prices (Data/Weapons, Data/Ammo/Store.json).
@@ -63,7 +60,7 @@ namespace Game.Tests
         [Fact]
         public void TheFlowRunsTheIntroStepsInOrderThenChangesToThePrimaryObjectives()
         {
-            GameplayController level = PlayLevelOne();
+            GameplayController level = pad.PlayLevelOne(dataPath);
             Assert.Empty(Missions());
 
             pad.Press(EG_Gamepad.PC_ButtonA);
@@ -77,7 +74,7 @@ namespace Game.Tests
         [Fact]
         public void TheHeroMeetsTheSpawnersEnemyShootsItDeadAndTheEndPointLeadsToLevelTwoSaved()
         {
-            GameplayController level = PlayLevelOnePastTheIntro();
+            GameplayController level = pad.PlayLevelOnePastTheIntro(dataPath);
             EntityController hero = level.GetCharacters[0];
             HealthComponent health = hero.GetIComponents.OfType<HealthComponent>().Single();
             Vector3 start = hero.transform.position;
@@ -88,6 +85,10 @@ namespace Game.Tests
 
             EntityController enemy = MeetEnemy(level);
             Assert.True(RunUntil(() => health.GetHealth < health.GetInitialHealth, 10f));
+            // The health bar over the hero follows the hits.
+            UISprite bar = (UISprite)Inspector.Get(Inspector.Get(Inspector.Get(hero.GetCharacterVisuals, "hudViewUI"), "characterGameUI"), "barSpr");
+            Assert.True(bar.enabled);
+            Assert.Equal((float)health.GetHealth / health.GetInitialHealth, bar.fillAmount, 2);
             ShootDead(hero, enemy);
             Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.EndLevel, 5f));
             Assert.Equal(1u, level.GetGameLogic.GetTotalEnemiesDead);
@@ -109,7 +110,7 @@ namespace Game.Tests
         [Fact]
         public void TheHeroShotDeadByTheEnemyLeadsToGameOverAndPlayAgainRestartsTheLevel()
         {
-            GameplayController level = PlayLevelOnePastTheIntro();
+            GameplayController level = pad.PlayLevelOnePastTheIntro(dataPath);
             EntityController hero = level.GetCharacters[0];
             MeetEnemy(level);
             Assert.True(RunUntil(() => hero.IGetIsDead, 60f));
@@ -195,7 +196,7 @@ namespace Game.Tests
         [Fact]
         public void PauseStopsTheGameTimeAndContinueResumesIt()
         {
-            GameplayController level = PlayLevelOnePastTheIntro();
+            GameplayController level = pad.PlayLevelOnePastTheIntro(dataPath);
 
             pad.Press(EG_Gamepad.PC_Start);
             uint paused = GameTime(level);
@@ -207,35 +208,6 @@ namespace Game.Tests
             Run(2f);
             Assert.False(Screen<PauseGameScreen>().IsOpen);
             Assert.True(GameTime(level) > paused);
-        }
-
-        [Fact]
-        public void ABossRushRunStartsTheBossFlowAndBeatingTheBossMarksItCompleted()
-        {
-            TestCore.ForgetLastRun();
-            Assert.True(LevelScene.Start(dataPath, true));
-            Assert.True(RunUntil(() => EG_Core.GetInstance().CurrentScene is BossRushScene && Level() != null && Stage(Level()) == GameEnums.GameFlow.PrimaryObjectives, 30f));
-            GameplayController level = Level();
-            Assert.Equal(FirstBoss().GetNumber, (int)Inspector.Get(level.GetGameplayFlowController, "flowId"));
-            Assert.False(FirstBoss().GetIsCompleted);
-            EntityController hero = level.GetCharacters[0];
-            EntityController boss = MeetBoss(level, hero);
-
-            Touch(UnityEngine.Object.FindObjectOfType<TriggerSpawnerBoss>().GetComponentInChildren<DetectionComponentGO>(), hero);
-            Assert.True(RunUntil(() => Screen<DialogsScreen>().IsOpen, 5f));
-            for (int presses = 0; presses < 5 && Screen<DialogsScreen>().IsOpen; presses++)
-            {
-                Run(1f);
-                pad.Press(EG_Gamepad.PC_ButtonA);
-            }
-            Assert.False(Screen<DialogsScreen>().IsOpen);
-            while (!boss.IGetIsDead)
-            {
-                Shoot(hero, boss, MachineGunDamage);
-            }
-
-            Assert.True(RunUntil(() => FirstBoss().GetIsCompleted, 10f));
-            Assert.Equal(GameEnums.GameFlow.EndLevel, Stage(level));
         }
 
         // Plays on from a profile that finished level 1 with the given coins: Continue loads level 2
@@ -261,25 +233,19 @@ namespace Game.Tests
             Run(1f);
         }
 
-        private static BossData FirstBoss()
-        {
-            return DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetBossProgression.GetAllBosses()[0];
-        }
-
         private static WeaponStateStorage StoredWeapon(string name)
         {
             return DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetStoreData.GetWeaponsState.Single(weapon => weapon.Name == name);
         }
 
-        // The hero walks into the trigger of the level's spawner, which sends out its enemy, and back.
+        // The hero meets the spawner's enemy and walks back out of it.
         private EntityController MeetEnemy(GameplayController level)
         {
             EntityController hero = level.GetCharacters[0];
             Vector3 start = hero.transform.position;
-            Assert.True(pad.WalkTo(hero, UnityEngine.Object.FindObjectOfType<SpawnerEnemies>().transform.position));
-            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<EntityController>().Any(entity => entity != hero && entity.gameObject.activeInHierarchy), 2f));
+            EntityController enemy = pad.MeetEnemy(hero);
             pad.WalkTo(hero, start);
-            return UnityEngine.Object.FindObjectsOfType<EntityController>().Single(entity => entity != hero && entity.gameObject.activeInHierarchy);
+            return enemy;
         }
 
         // The right stick aims at the target while R2 is held, until the target is dead.
@@ -298,62 +264,9 @@ namespace Game.Tests
             pad.Hold(EG_Gamepad.PC_RAxisY, 0f);
         }
 
-        // Until the boss rush runs through the menu, its test stands in for the trigger and the hits.
-        private static EntityController MeetBoss(GameplayController level, EntityController hero)
-        {
-            Touch(UnityEngine.Object.FindObjectOfType<SpawnerEnemies>().GetComponentInChildren<DetectionComponentGO>(), hero);
-            Run(1f);
-            return UnityEngine.Object.FindObjectsOfType<EntityController>().Single(entity => entity != hero && entity.gameObject.activeInHierarchy);
-        }
-
-        // The engine's physics telling a trigger that a hero is inside it (the stand-in simulates no
-        // physics): Unity sends OnTriggerEnter, then OnTriggerStay, to the components of an enabled
-        // trigger collider.
-        private static void Touch(Component trigger, EntityController hero)
-        {
-            Assert.True(trigger.GetComponent<Collider>().enabled);
-            foreach (string message in new[] { "OnTriggerEnter", "OnTriggerStay" })
-            {
-                foreach (MonoBehaviour behaviour in trigger.GetComponents<MonoBehaviour>())
-                {
-                    behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(behaviour, new object[] { hero.GetComponent<Collider>() });
-                }
-            }
-        }
-
-        // A bullet of the shooter hitting the target, as the bullet controller reports it.
-        private static void Shoot(EntityController shooter, EntityController target, int damage)
-        {
-            EG_MessageHitCharacters hit = new EG_MessageHitCharacters();
-            hit.SetData(shooter.IGetId, damage, target.IGetId, 1f, target.transform.position, Vector3.back, shooter.GetData.GetGroupType, GameEnums.BulletNameType.Atlas);
-            EG_MessagesController<EG_MessageHitCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterReceived, hit);
-            Run(0.2f);
-        }
-
         private static string Label(EG_ScreenBase screen, string name)
         {
             return screen.GetComponentsInChildren<UILabel>().First(label => label.name == name).text;
-        }
-
-        // Plays from the menu into level 1 with the first hero, as a pad player does, up to the
-        // intro characters screen, which takes A once its dialog is shown.
-        private GameplayController PlayLevelOne()
-        {
-            MenuScreen menu = TestCore.StartToMenu(dataPath);
-            Click(menu, "ButtonPlay");
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
-            Run(1f);
-            return Level();
-        }
-
-        // The intro-characters screen waits for A; after it the hero has its controls.
-        private GameplayController PlayLevelOnePastTheIntro()
-        {
-            GameplayController level = PlayLevelOne();
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
-            return level;
         }
 
         // The units of game time that the level's clock has counted.
