@@ -14,7 +14,8 @@ using Xunit;
 namespace Game.Tests
 {
     // Level 1's objects as a player uses them: the hero walks to each with the left stick from the
-    // middle of the level, where its walk-in ends, and uses it with the pad.
+    // middle of the level, where its walk-in ends, and uses it with the pad. The armory, in each
+    // level, is where a player who finished level 1 spends its coins in level 2.
     public class LevelObjectsTests : IDisposable
     {
         // Store prices (Data/Weapons, Data/Ammo/Store.json).
@@ -182,7 +183,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ArmorySellsAndUpgradesAWeaponRefusesOneWhenCoinsAreShortAndSellsAmmo()
+        public void ArmorySellsAndUpgradesAWeaponAndRefusesOneWhenCoinsAreShort()
         {
             Play(500);
             Use(UnityEngine.Object.FindObjectOfType<InteractableArmory>(), false);
