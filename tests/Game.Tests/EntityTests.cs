@@ -1,16 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Host;
 using UnityEngine;
 using welvalin;
-using welvalin.game;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
-using welvalin.welvalin.ui;
-using welvalin.welvalin.util;
 using Xunit;
 
 namespace Game.Tests

@@ -4,11 +4,9 @@ using System.Linq;
 using Host;
 using UnityEngine;
 using welvalin;
-using welvalin.game;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
-using welvalin.welvalin.ui;
 using Xunit;
 
 namespace Game.Tests
