@@ -89,15 +89,9 @@ namespace Game.Tests
             UISprite bar = (UISprite)Inspector.Get(Inspector.Get(Inspector.Get(hero.GetCharacterVisuals, "hudViewUI"), "characterGameUI"), "barSpr");
             Assert.True(bar.enabled);
             Assert.Equal((float)health.GetHealth / health.GetInitialHealth, bar.fillAmount, 2);
-            ShootDead(hero, enemy);
-            Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.EndLevel, 5f));
+            Assert.True(pad.ShootAt(hero, enemy));
+            pad.Finish(level, hero);
             Assert.Equal(1u, level.GetGameLogic.GetTotalEnemiesDead);
-            // The end point takes the hero over as it steps in.
-            pad.WalkTo(hero, level.GetEndLevelPoint.transform.position);
-            Assert.True(RunUntil(() => Screen<FinishLevelScreen>().IsOpen, 5f));
-            Run(1f);
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            pad.Press(EG_Gamepad.PC_ButtonA);
             // The next level loads; its loading screen writes the save, which the game started
             // again reads.
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Level2" && Screen<GameHudScreen>().IsOpen, 20f));
@@ -214,13 +208,8 @@ namespace Game.Tests
         // up to its gameplay.
         private GameplayController ContinueWithCoins(int coins)
         {
-            MenuScreen menu = TestCore.FinishLevelOneAndStartAgain(dataPath, coins);
-            Click(menu, "ButtonContinue");
-            Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 20f));
-            Run(1f);
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
-            return Level();
+            Click(TestCore.FinishLevelsAndStartAgain(dataPath, coins, 1), "ButtonContinue");
+            return pad.PastTheIntro();
         }
 
         // The hero uses the level's armory, which asks the HUD to open the store; the store opens
@@ -246,22 +235,6 @@ namespace Game.Tests
             EntityController enemy = pad.MeetEnemy(hero);
             pad.WalkTo(hero, start);
             return enemy;
-        }
-
-        // The right stick aims at the target while R2 is held, until the target is dead.
-        private void ShootDead(EntityController shooter, EntityController target)
-        {
-            Assert.True(RunUntil(() =>
-            {
-                Vector3 aim = (target.transform.position - shooter.transform.position).normalized;
-                pad.Hold(EG_Gamepad.PC_RAxisX, aim.x);
-                pad.Hold(EG_Gamepad.PC_RAxisY, aim.z);
-                pad.Hold(EG_Gamepad.PC_R2, 1f);
-                return target.IGetIsDead;
-            }, 30f));
-            pad.Hold(EG_Gamepad.PC_R2, 0f);
-            pad.Hold(EG_Gamepad.PC_RAxisX, 0f);
-            pad.Hold(EG_Gamepad.PC_RAxisY, 0f);
         }
 
         private static string Label(EG_ScreenBase screen, string name)

@@ -60,7 +60,7 @@ namespace Game.Tests
         {
             Assert.False(Item(menu, "ButtonContinue").activeSelf);
 
-            MenuScreen next = TestCore.FinishLevelOneAndStartAgain(dataPath, 0);
+            MenuScreen next = TestCore.FinishLevelsAndStartAgain(dataPath, 0, 1);
 
             Assert.True(Item(next, "ButtonContinue").activeSelf);
         }
@@ -77,7 +77,7 @@ namespace Game.Tests
         [Fact]
         public void PlayOnAProfileWithProgressAsksBeforeOverwriting()
         {
-            MenuScreen next = TestCore.FinishLevelOneAndStartAgain(dataPath, 0);
+            MenuScreen next = TestCore.FinishLevelsAndStartAgain(dataPath, 0, 1);
 
             Click(next, "ButtonPlay");
 

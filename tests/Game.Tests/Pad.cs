@@ -82,10 +82,49 @@ namespace Game.Tests
         // Past the intro the hero has the pad.
         public GameplayController PlayLevelOnePastTheIntro(string dataPath)
         {
-            GameplayController level = PlayLevelOne(dataPath);
+            Assert.NotNull(TestCore.StartToMenu(dataPath));
             Press(EG_Gamepad.PC_ButtonA);
             Run(1f);
-            return level;
+            Press(EG_Gamepad.PC_ButtonA);
+            return PastTheIntro();
+        }
+
+        // The level loads with the hero's walk-in and intro; A takes the intro away.
+        public GameplayController PastTheIntro()
+        {
+            Assert.True(RunUntil(() => Screen<IntroCharactersScreen>().IsOpen, 30f));
+            Run(1f);
+            Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+            return Level();
+        }
+
+        // The right stick aims at the target and R2 fires until it is dead (or the condition holds).
+        public bool ShootAt(EntityController hero, EntityController target, Func<bool> until = null)
+        {
+            bool done = RunUntil(() =>
+            {
+                Vector3 aim = (target.transform.position - hero.transform.position).normalized;
+                Hold(EG_Gamepad.PC_RAxisX, aim.x);
+                Hold(EG_Gamepad.PC_RAxisY, aim.z);
+                Hold(EG_Gamepad.PC_R2, 1f);
+                return until == null ? target.IGetIsDead : until();
+            }, 20f);
+            Hold(EG_Gamepad.PC_R2, 0f);
+            Run(0.2f);
+            return done;
+        }
+
+        // Once the objectives are done, the hero walks onto the end point, which takes it over as
+        // it steps in; A closes the finish screen.
+        public void Finish(GameplayController level, EntityController hero)
+        {
+            Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.EndLevel, 10f));
+            WalkTo(hero, level.GetEndLevelPoint.transform.position);
+            Assert.True(RunUntil(() => Screen<FinishLevelScreen>().IsOpen, 5f));
+            Run(1f);
+            Press(EG_Gamepad.PC_ButtonA);
+            Press(EG_Gamepad.PC_ButtonA);
         }
 
         // The hero walks into the trigger of the level's spawner, which sends out its enemy.

@@ -24,15 +24,24 @@ namespace Game.Tests
             return core;
         }
 
-        // What the end of level 1 saves, with the given coins, written to disk as the next loading
-        // screen writes it; then the game starts again on that profile.
-        public static MenuScreen FinishLevelOneAndStartAgain(string persistentDataPath, int coins)
+        // What the ends of the first levels (and of the first boss's fight) save, with the given
+        // coins, written to disk as the next loading screen writes it; then the game starts again on
+        // that profile.
+        public static MenuScreen FinishLevelsAndStartAgain(string persistentDataPath, int coins, int levels, bool firstBossBeaten = false)
         {
             Assert.NotNull(StartToMenu(persistentDataPath));
-            GameLogic logic = new GameLogic(coins);
-            logic.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetCurrentLevel);
-            logic.UnlockLevel();
-            DataDDBB.GetInstance().SaveData(logic);
+            UserProfile user = DataDDBB.GetInstance().GetCurrentUserData.GetUser;
+            if (firstBossBeaten)
+            {
+                user.GetBossProgression.Unlock(user.GetBossProgression.GetAllBosses()[0].GetNumber);
+            }
+            for (int i = 0; i < levels; i++)
+            {
+                GameLogic logic = new GameLogic(coins);
+                logic.Init(user.GetLevel.GetCurrentLevel);
+                logic.UnlockLevel();
+                DataDDBB.GetInstance().SaveData(logic);
+            }
             Singleton<DataManager>.Instance.Save();
             MenuScreen menu = StartToMenu(persistentDataPath);
             Assert.NotNull(menu);
