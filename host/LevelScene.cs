@@ -120,7 +120,7 @@ namespace Host
         // A hero is on the Player layer that the level's triggers detect; an enemy's look holds the
         // obstacle that the AI steers round, a boss's its shield. Prefabs are kept as assets,
         // registered under host paths that the game never loads.
-        static GameObject NewCharacterPrefab(string name, GameEnums.GroupTypes group)
+        public static GameObject NewCharacterPrefab(string name, GameEnums.GroupTypes group)
         {
             bool isHero = group == GameEnums.GroupTypes.Players;
             GameObject character = Scenes.NewObject(name, typeof(EntityController), typeof(Animator), typeof(Rigidbody), typeof(CapsuleCollider));
@@ -164,7 +164,7 @@ namespace Host
             return hud;
         }
 
-        static GameObject NewWeaponPrefab(string name)
+        public static GameObject NewWeaponPrefab(string name)
         {
             GameObject weapon = Scenes.NewObject(name, typeof(WeaponGameobject));
             Placeholders.Fill(weapon.GetComponent<WeaponGameobject>(), 0);

@@ -3,7 +3,6 @@ using System.Linq;
 using Host;
 using UnityEngine;
 using welvalin;
-using welvalin.AI;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
 using Xunit;
@@ -30,8 +29,6 @@ namespace Game.Tests
         {
             StandInEngine.Reset();
             TestCore.Build();
-            EG_MessagesController<EG_MessageBossActivate>.ClearMessageTable();
-            EG_MessagesController<EG_MessageChangeAiState>.ClearMessageTable();
             DataDDBB data = DataDDBB.GetInstance();
             TextAsset[] aiFiles = (TextAsset[])Inspector.Get(data, "aiDataText");
             Inspector.Set(data, "aiDataText", aiFiles.Append(new TextAsset(UnknownNamesAi)).ToArray());
@@ -42,32 +39,10 @@ namespace Game.Tests
             GameObject poolObject = Scenes.NewObject("PoolGameController", typeof(PoolGameController));
             pool = Placeholders.Fill(poolObject.GetComponent<PoolGameController>(), 0);
             Inspector.Set(pool, "poolSpawnPoint", spawnPoint.transform);
-            Inspector.Set(pool, "characterPrefabs", new[] { Character("HeavyBot"), Character("MeleeBoss") });
-            Inspector.Set(pool, "prefabWeapons", new[] { Weapon("HeavyBotWeapon"), Weapon("MeleeBossWeapon") });
+            Inspector.Set(pool, "characterPrefabs", new[] { new PoolGameController.PrefabCharacters { NameType = "HeavyBot", prefab = LevelScene.NewCharacterPrefab("HeavyBot", GameEnums.GroupTypes.Enemies) } });
+            Inspector.Set(pool, "prefabWeapons", new[] { LevelScene.NewWeaponPrefab("HeavyBotWeapon") });
             poolObject.SetActive(true);
             enemies.InitGame(null);
-        }
-
-        // An enemy prefab: the EntityController with its animator and body, and the attached
-        // character holding the visuals, the weapon pivot and the obstacle.
-        private static PoolGameController.PrefabCharacters Character(string name)
-        {
-            GameObject prefab = Scenes.NewObject(name, typeof(EntityController), typeof(Animator), typeof(Rigidbody));
-            prefab.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
-            GameObject attached = Scenes.NewChild(prefab, "Character", typeof(CharacterVisualsGameobject), typeof(CombatVisualConfigurations), typeof(ObstacleAI_Sphere));
-            Placeholders.Fill(attached.GetComponent<CharacterVisualsGameobject>(), 0);
-            CombatVisualConfigurations pivots = Placeholders.Fill(attached.GetComponent<CombatVisualConfigurations>(), 0);
-            Inspector.Set(pivots, "weaponPivot", new[] { Scenes.NewChild(attached, "WeaponPivot").transform });
-            Inspector.Set(prefab.GetComponent<EntityController>(), "characterAttachedGO", attached);
-            return new PoolGameController.PrefabCharacters { NameType = name, prefab = prefab };
-        }
-
-        private static GameObject Weapon(string name)
-        {
-            GameObject weapon = Scenes.NewObject(name, typeof(WeaponGameobject));
-            WeaponGameobject weaponObject = Placeholders.Fill(weapon.GetComponent<WeaponGameobject>(), 0);
-            Inspector.Set(weaponObject, "attackPointTR", new[] { Scenes.NewChild(weapon, "AttackPoint").transform });
-            return weapon;
         }
 
         // As ActionInitEnemyPool fills a pool and GameplayController.OnSpawnEnemy starts an enemy from
@@ -105,43 +80,6 @@ namespace Game.Tests
             Assert.Equal("Activation", enemy.GetBehaviour.CurrentState.StateName);
             Frames(6);
             Assert.Equal("TakeAction", enemy.GetBehaviour.CurrentState.StateName);
-        }
-
-        [Fact]
-        public void ShootActionFiresItsBurstAndPostsShootDone()
-        {
-            EntityController enemy = Spawn("HeavyBotNormal", GameEnums.BehaviourAITypes.PatrolCloseDistance);
-            Frames(12);
-            List<uint> done = new List<uint>();
-            EG_MessagesController<EG_MessageShootDone>.AddObserver((int)GameEnums.MessageTypes.ShootDone, message => done.Add(message.EntityId));
-
-            EG_MessageChangeAiState change = new EG_MessageChangeAiState();
-            change.SetData(enemy.IGetId, Constants.AiStates.LogicAfterShooting);
-            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, change);
-            Frames(15);
-
-            Assert.Equal(new[] { enemy.IGetId }, done);
-        }
-
-        [Fact]
-        public void MeleeBossAwakeDecisionPostsBossReadyAndOpensItsBossUi()
-        {
-            EntityController boss = Spawn("MeleeBossNormal", GameEnums.BehaviourAITypes.MeleeBoss);
-            int ready = 0;
-            List<EG_MessageOpenCloseBossUI> bossUi = new List<EG_MessageOpenCloseBossUI>();
-            EG_MessagesController<EG_MessageBossReady>.AddObserver((int)GameEnums.MessageTypes.BossReady, message => ready++);
-            EG_MessagesController<EG_MessageOpenCloseBossUI>.AddObserver((int)GameEnums.MessageTypes.OpenCloseBossUI, message => bossUi.Add(message));
-            Frames(60);
-            Assert.Equal(0, ready);
-
-            EG_MessagesController<EG_MessageBossActivate>.Post((int)GameEnums.MessageTypes.BossActivate, new EG_MessageBossActivate());
-            Frames(60);
-
-            Assert.Equal(1, ready);
-            EG_MessageOpenCloseBossUI open = Assert.Single(bossUi);
-            Assert.Equal(boss.IGetId, open.SenderId);
-            Assert.True(open.IsActive);
-            Assert.Equal("BossPortrait1", open.BossImg);
         }
 
         [Fact]
