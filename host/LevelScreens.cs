@@ -65,7 +65,7 @@ namespace Host
         {
             UpdateAndPurchaseWeaponScreen weapons = NewScreen<UpdateAndPurchaseWeaponScreen>(controller, screens);
             GameObject go = weapons.gameObject;
-            Inspector.Set(weapons, "panelWeaponsGO", SubPanel(weapons, "PanelWeapons"));
+            Inspector.Set(weapons, "panelWeaponsGO", MenuScreens.SubPanel(weapons, "PanelWeapons", new Vector3(0f, -800f, 0f)));
             Inspector.Set(weapons, "weaponsUI", Placeholders.NewUIParts<WeaponItemUI>(go, "Weapon", 4));
             Inspector.Set(weapons, "weaponsNavigation", NavigationItems(go, "ButtonWeapon1", "ButtonWeapon2", "ButtonWeapon3", "ButtonWeapon4"));
             StatUIElement[] stats = Placeholders.NewUIParts<StatUIElement>(go, "Stat", 2);
@@ -88,7 +88,7 @@ namespace Host
                 packs[i] = Placeholders.NewUIPart<AmmoItemUI>(go, "Ammo" + i, 3, typeof(UINavItemButtonNGUI), typeof(UIButton), typeof(ZoomAndBackFX));
             }
             Inspector.Set(ammo, "ammoItems", packs);
-            Items(ammo, packs);
+            MenuScreens.Navigate(ammo, packs);
             SlotItemUI[] slots = new SlotItemUI[Constants.MaxAmmoSlots];
             for (int i = 0; i < slots.Length; i++)
             {
@@ -104,16 +104,7 @@ namespace Host
         {
             foreach (string name in names)
             {
-                Items(screen, Placeholders.NewUIPart<UINavItemButtonNGUI>(screen.gameObject, name, 0, typeof(UIButton)));
-            }
-        }
-
-        static void Items(EG_ScreenBase screen, params Component[] parts)
-        {
-            List<EG_NavigationItem> items = (List<EG_NavigationItem>)Inspector.Get(Inspector.Get(screen, "navigation"), "items");
-            foreach (Component part in parts)
-            {
-                items.Add(part.GetComponent<EG_NavigationItem>());
+                MenuScreens.Item<UINavItemButtonNGUI>(screen, screen.gameObject, name, null);
             }
         }
 
@@ -129,20 +120,6 @@ namespace Host
             }
             Inspector.Set(stat, "statsGO", bar);
             Inspector.Set(stat, "animationStatsGO", effects);
-        }
-
-        // A part of a screen that slides in after the screen has opened: the screen takes input
-        // once it is in.
-        static GameObject SubPanel(EG_ScreenBase screen, string name)
-        {
-            GameObject panel = Scenes.NewChild(screen.gameObject, name, typeof(TweenedNGUIPositionOpenCloseFX));
-            panel.GetComponent<TweenPosition>().enabled = false;
-            TweenedNGUIPositionOpenCloseFX fx = panel.GetComponent<TweenedNGUIPositionOpenCloseFX>();
-            Inspector.Set(fx, "openTime", 0.25f);
-            Inspector.Set(fx, "closeTime", 0.25f);
-            Inspector.Set(fx, "onCloseMoveToVec", new Vector3(0f, -800f, 0f));
-            Inspector.Set(screen, "subAnimationPanelsTR", new[] { panel.transform });
-            return panel;
         }
 
         // Buttons that the gamepad moves through: each pulses when selected.

@@ -96,13 +96,7 @@ namespace Host
         static GameObject NewFader(GameObject parent, string name, Type behaviour)
         {
             GameObject go = Scenes.NewChild(parent, name, typeof(UIWidget), typeof(AlphaBlendNGUIOpenCloseFX), behaviour);
-            UIWidget widget = go.GetComponent<UIWidget>();
-            widget.alpha = 0f;
-            go.GetComponent<TweenAlpha>().enabled = false;
-            AlphaBlendNGUIOpenCloseFX fx = go.GetComponent<AlphaBlendNGUIOpenCloseFX>();
-            Inspector.Set(fx, "rootObject", widget);
-            Inspector.Set(fx, "fadeInTime", FadeTime);
-            Inspector.Set(fx, "fadeOutTime", FadeTime);
+            MenuScreens.Fade(go.GetComponent<UIWidget>(), go.GetComponent<AlphaBlendNGUIOpenCloseFX>(), "rootObject", FadeTime);
             return go;
         }
 

@@ -184,21 +184,25 @@ namespace Host
         static T NewScreen<T>(GameObject controller, string name) where T : EG_ScreenBase
         {
             GameObject go = Scenes.NewChild(controller, name, typeof(T), typeof(UIPanel), typeof(AlphaBlendNGUICanvasOpenCloseFX));
-            UIPanel panel = go.GetComponent<UIPanel>();
-            panel.alpha = 0f;
-            go.GetComponent<TweenAlpha>().enabled = false;
-            AlphaBlendNGUICanvasOpenCloseFX fx = go.GetComponent<AlphaBlendNGUICanvasOpenCloseFX>();
-            Inspector.Set(fx, "canvasGroup", panel);
-            Inspector.Set(fx, "fadeInTime", FadeTime);
-            Inspector.Set(fx, "fadeOutTime", FadeTime);
+            Fade(go.GetComponent<UIPanel>(), go.GetComponent<AlphaBlendNGUICanvasOpenCloseFX>(), "canvasGroup", FadeTime);
             T screen = go.GetComponent<T>();
             Inspector.Set(screen, "subAnimationPanelsTR", new Transform[0]);
             return screen;
         }
 
+        // A widget or panel that its effect fades in and out; it starts transparent.
+        internal static void Fade(UIRect faded, Component effect, string fadedField, float time)
+        {
+            faded.alpha = 0f;
+            faded.GetComponent<TweenAlpha>().enabled = false;
+            Inspector.Set(effect, fadedField, faded);
+            Inspector.Set(effect, "fadeInTime", time);
+            Inspector.Set(effect, "fadeOutTime", time);
+        }
+
         // A part of a screen that slides between its closed and open positions after the screen
         // has opened, and before it closes.
-        static GameObject SubPanel(EG_ScreenBase screen, string name, Vector3 closedPosition)
+        internal static GameObject SubPanel(EG_ScreenBase screen, string name, Vector3 closedPosition)
         {
             GameObject panel = Scenes.NewChild(screen.gameObject, name, typeof(TweenedNGUIPositionOpenCloseFX));
             panel.GetComponent<TweenPosition>().enabled = false;
@@ -206,14 +210,14 @@ namespace Host
             Inspector.Set(fx, "openTime", FadeTime);
             Inspector.Set(fx, "closeTime", FadeTime);
             Inspector.Set(fx, "onCloseMoveToVec", closedPosition);
-            Transform[] panels = (Transform[])Inspector.Get(screen, "subAnimationPanelsTR");
+            Transform[] panels = (Transform[])Inspector.Get(screen, "subAnimationPanelsTR") ?? new Transform[0];
             Inspector.Set(screen, "subAnimationPanelsTR", panels.Append(panel.transform).ToArray());
             return panel;
         }
 
         // A navigation item: its object's name selects the screen's method that runs, its widget
         // (button, toggle or slider) is the one the item wraps.
-        static T Item<T>(EG_ScreenBase screen, GameObject parent, string name, string labelKey) where T : EG_NavigationItem
+        internal static T Item<T>(EG_ScreenBase screen, GameObject parent, string name, string labelKey) where T : EG_NavigationItem
         {
             Type widget = typeof(T) == typeof(UINavItemToggleNGUI) ? typeof(UIToggle) : typeof(T) == typeof(UINavItemSliderNGUI) ? typeof(UISlider) : typeof(UIButton);
             GameObject go = Scenes.NewChild(parent, name, widget, typeof(T));
@@ -221,9 +225,18 @@ namespace Host
             {
                 Label(go, "Label", labelKey);
             }
-            List<EG_NavigationItem> items = (List<EG_NavigationItem>)Inspector.Get(Inspector.Get(screen, "navigation"), "items");
-            items.Add(go.GetComponent<T>());
+            Navigate(screen, go.GetComponent<T>());
             return go.GetComponent<T>();
+        }
+
+        // The screen's navigation moves through the items in this order.
+        internal static void Navigate(EG_ScreenBase screen, params Component[] parts)
+        {
+            List<EG_NavigationItem> items = (List<EG_NavigationItem>)Inspector.Get(Inspector.Get(screen, "navigation"), "items");
+            foreach (Component part in parts)
+            {
+                items.Add(part.GetComponent<EG_NavigationItem>());
+            }
         }
 
         // A label translated by key, again when the language changes.
