@@ -239,7 +239,7 @@ namespace Game.Tests
         // tutorials off did so in the options.
         private void Play(int coins = 0, bool disableTutorial = false)
         {
-            MenuScreen menu = coins > 0 ? TestCore.FinishLevelOneAndStartAgain(dataPath, coins, 1) : TestCore.StartToMenu(dataPath);
+            MenuScreen menu = coins > 0 ? TestCore.FinishLevelsAndStartAgain(dataPath, coins, 1, slotsFound: 1) : TestCore.StartToMenu(dataPath);
             if (disableTutorial)
             {
                 // The tutorial row is the seventh of the options.

@@ -24,20 +24,28 @@ namespace Game.Tests
             return core;
         }
 
-        // What the end of level 1 saves, with the given coins (and the ammo slots found there),
-        // written to disk as the next loading screen writes it; then the game starts again on that
-        // profile.
-        public static MenuScreen FinishLevelOneAndStartAgain(string persistentDataPath, int coins, int slotsFound = 0)
+        // What the ends of the first levels (and of the first boss's fight) save, with the given
+        // coins (and the ammo slots found there), written to disk as the next loading screen writes
+        // it; then the game starts again on that profile.
+        public static MenuScreen FinishLevelsAndStartAgain(string persistentDataPath, int coins, int levels, bool firstBossBeaten = false, int slotsFound = 0)
         {
             Assert.NotNull(StartToMenu(persistentDataPath));
-            GameLogic logic = new GameLogic(coins);
-            logic.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetCurrentLevel);
-            logic.UnlockLevel();
+            UserProfile user = DataDDBB.GetInstance().GetCurrentUserData.GetUser;
             for (int slot = 0; slot < slotsFound; slot++)
             {
-                DataDDBB.GetInstance().GetCurrentUserData.GetUser.UnlockSlot();
+                user.UnlockSlot();
             }
-            DataDDBB.GetInstance().SaveData(logic);
+            if (firstBossBeaten)
+            {
+                user.GetBossProgression.Unlock(user.GetBossProgression.GetAllBosses()[0].GetNumber);
+            }
+            for (int i = 0; i < levels; i++)
+            {
+                GameLogic logic = new GameLogic(coins);
+                logic.Init(user.GetLevel.GetCurrentLevel);
+                logic.UnlockLevel();
+                DataDDBB.GetInstance().SaveData(logic);
+            }
             Singleton<DataManager>.Instance.Save();
             MenuScreen menu = StartToMenu(persistentDataPath);
             Assert.NotNull(menu);
