@@ -7,6 +7,7 @@ using welvalin;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
+using welvalin.welvalin.ui;
 using Xunit;
 
 namespace Game.Tests
@@ -217,7 +218,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ArmorySellsAnAmmoPackForTheHerosSlot()
+        public void ArmorySellsAnAmmoPackForTheHerosSlotAndAsksBeforeOverwritingIt()
         {
             Play(500);
             CombatComponent combat = hero.GetIComponents.OfType<CombatComponent>().Single();
@@ -229,6 +230,16 @@ namespace Game.Tests
 
             pad.Press(EG_Gamepad.PC_ButtonA);
             Run(2f);
+            Assert.Equal("Explosive", combat.GetAmmopack(1).ClassName);
+            Assert.Equal(500 - ExplosiveCost, level.GetGameLogic.GetCoins);
+
+            // Another pack for the filled slot asks first.
+            pad.Press(EG_Gamepad.PC_DPadDown);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+            PopupScreen popup = EG_Core.GetInstance().GetScreen<PopupScreen>("PopupScreen");
+            Assert.True(popup.IsOpen);
+            Assert.Equal(EG_Core.GetInstance().GetString(Constants.NakedStrings.OverwriteAmmoPack), popup.GetComponentsInChildren<UILabel>().First(label => label.name == "Description").text);
             Assert.Equal("Explosive", combat.GetAmmopack(1).ClassName);
             Assert.Equal(500 - ExplosiveCost, level.GetGameLogic.GetCoins);
         }
