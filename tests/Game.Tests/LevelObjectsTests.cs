@@ -73,7 +73,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PickedUpKeyOpensTheKeyPanelsDoorWhichThenSlidesOpenForTheHero()
+        public void PickedUpKeyShowsOnTheHudAndOpensTheKeyPanelsDoorWhichThenSlidesOpenForTheHero()
         {
             Play();
             InteractableKeyPanel panel = UnityEngine.Object.FindObjectOfType<InteractableKeyPanel>();
@@ -84,8 +84,10 @@ namespace Game.Tests
             Assert.False(panel.GetIsInteracting);
 
             Assert.True(Visit(UnityEngine.Object.FindObjectOfType<PickableKey>()));
+            Assert.Equal(new[] { (int)door.GetKeyId }, HeldKeys());
             Use(panel);
             Assert.Equal(0u, door.GetKeyId);
+            Assert.Empty(HeldKeys());
             AssertSlidesOpen(door);
         }
 
@@ -309,6 +311,12 @@ namespace Game.Tests
             Assert.True(pad.WalkTo(hero, door.transform.position));
             Run(1.5f);
             Assert.Equal((Vector3)Inspector.Get(door, "endPositionDoor1"), ((GameObject)Inspector.Get(door, "door1GO")).transform.localPosition);
+        }
+
+        // The keys that the HUD's keys panel shows.
+        private static int[] HeldKeys()
+        {
+            return Pad.Screen<GameHudScreen>().GetComponentsInChildren<KeysPlayerUI>(true).Where(key => key.GetIsActive).Select(key => key.GetKeyNumber).ToArray();
         }
 
         private static WeaponStateStorage StoredWeapon(string name)
