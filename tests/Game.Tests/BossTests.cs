@@ -14,20 +14,10 @@ using static Game.Tests.Pad;
 
 namespace Game.Tests
 {
-    public class BossTests : IDisposable
+    public class BossTests : PlayedTest
     {
         // Where the host's levels put the boss's trigger.
         private static readonly Vector3 BossTrigger = new Vector3(0f, 0f, 2.6f);
-
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "boss-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly Pad pad = new Pad();
-
-        public void Dispose()
-        {
-            StandInEngine.Reset();
-            Rewired.ReInput.Reset();
-            Directory.Delete(dataPath, true);
-        }
 
         [Fact]
         public void LevelTwosBossFallsToTheHeroAndFinishingTheLastLevelEndsTheGameWithBossRushOpen()

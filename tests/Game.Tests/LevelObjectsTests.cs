@@ -9,31 +9,23 @@ using welvalin.welvalin.data;
 using welvalin.welvalin.game;
 using welvalin.welvalin.ui;
 using Xunit;
+using static Game.Tests.Pad;
 
 namespace Game.Tests
 {
     // Level 1's objects as a player uses them: the hero walks to each with the left stick from the
     // middle of the level, where its walk-in ends, and uses it with the pad. The armory, in each
     // level, is where a player who finished level 1 spends its coins in level 2.
-    public class LevelObjectsTests : IDisposable
+    public class LevelObjectsTests : PlayedTest
     {
         // Store prices (Data/Weapons, Data/Ammo/Store.json).
         private const int PlasmaCost = 300;
         private const int PlasmaUpdateCost = 150;
         private const int ExplosiveCost = 120;
 
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "level-objects-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly Pad pad = new Pad();
         private GameplayController level;
         private EntityController hero;
         private HealthComponent health;
-
-        public void Dispose()
-        {
-            StandInEngine.Reset();
-            Rewired.ReInput.Reset();
-            Directory.Delete(dataPath, true);
-        }
 
         [Fact]
         public void GasTrapHurtsTheHeroAndAPickedUpHealthPackHealsByItsValueOnX()
@@ -61,7 +53,7 @@ namespace Game.Tests
             int slots = combat.GetTotalSlots();
             // Taking the pack pauses the game, which stops the hero.
             Assert.False(Visit(UnityEngine.Object.FindObjectOfType<PickableAmmoPack>()));
-            Assert.True(RunUntil(() => Pad.Screen<TutorialScreen>().IsOpen, 3f));
+            Assert.True(RunUntil(() => Screen<TutorialScreen>().IsOpen, 3f));
             Run(1f);
             Assert.Equal(slots, combat.GetTotalSlots());
 
@@ -148,17 +140,17 @@ namespace Game.Tests
             Play();
             // The tutorial takes the hero's controls, which stops it.
             Assert.False(Visit(UnityEngine.Object.FindObjectOfType<TriggerTutorial>()));
-            TutorialScreen tutorial = Pad.Screen<TutorialScreen>();
+            TutorialScreen tutorial = Screen<TutorialScreen>();
             for (int tips = 0; tips < 2; tips++)
             {
                 Assert.True(RunUntil(() => tutorial.IsOpen, 3f));
-                Assert.Equal(GameEnums.GameFlow.Tutorial, Pad.Stage(level));
+                Assert.Equal(GameEnums.GameFlow.Tutorial, Stage(level));
                 Run(1.5f);
                 pad.Press(EG_Gamepad.PC_ButtonA);
                 Run(1f);
             }
             Assert.False(tutorial.IsOpen);
-            Assert.Equal(GameEnums.GameFlow.PrimaryObjectives, Pad.Stage(level));
+            Assert.Equal(GameEnums.GameFlow.PrimaryObjectives, Stage(level));
         }
 
         [Fact]
@@ -167,15 +159,15 @@ namespace Game.Tests
             Play(disableTutorial: true);
             Assert.True(Visit(UnityEngine.Object.FindObjectOfType<TriggerTutorial>()));
             Run(2f);
-            Assert.False(Pad.Screen<TutorialScreen>().IsOpen);
-            Assert.Equal(GameEnums.GameFlow.PrimaryObjectives, Pad.Stage(level));
+            Assert.False(Screen<TutorialScreen>().IsOpen);
+            Assert.Equal(GameEnums.GameFlow.PrimaryObjectives, Stage(level));
         }
 
         [Fact]
         public void PickingUpTheMissionObjectCompletesTheSecondaryMissionOnTheHud()
         {
             Play();
-            MissionItemUI mission = Pad.Screen<GameHudScreen>().GetComponentsInChildren<MissionItemUI>(true)
+            MissionItemUI mission = Screen<GameHudScreen>().GetComponentsInChildren<MissionItemUI>(true)
                 .Single(item => item.gameObject.activeSelf && ((UILabel)Inspector.Get(item, "textLbl")).text == EG_Core.GetInstance().GetString("MissionPickupItem"));
             Assert.False(((GameObject)Inspector.Get(mission, "markerCompletedGO")).activeSelf);
 
@@ -189,7 +181,7 @@ namespace Game.Tests
             Play(500);
             Use(UnityEngine.Object.FindObjectOfType<InteractableArmory>(), false);
             Run(1f);
-            Assert.True(Pad.Screen<UpdateAndPurchaseWeaponScreen>().IsOpen);
+            Assert.True(Screen<UpdateAndPurchaseWeaponScreen>().IsOpen);
 
             pad.Press(EG_Gamepad.PC_DPadDown);
             pad.Press(EG_Gamepad.PC_ButtonA);
@@ -216,7 +208,7 @@ namespace Game.Tests
             Assert.Equal(1, StoredWeapon("Plasma").GetCurrentUpdateNumber(0));
             Assert.True(StoredWeapon("Plasma").WasEquipped);
             Assert.Equal("Plasma", hero.GetIComponents.OfType<CombatComponent>().Single().GetWeapon(1).WeaponName);
-            Assert.False(Pad.Screen<HubWeaponsScreen>().IsOpen);
+            Assert.False(Screen<HubWeaponsScreen>().IsOpen);
         }
 
         [Fact]
@@ -228,7 +220,7 @@ namespace Game.Tests
             Run(1f);
             pad.Press(EG_Gamepad.PC_R1);
             Run(1f);
-            Assert.True(Pad.Screen<PurchaseAmmoScreen>().IsOpen);
+            Assert.True(Screen<PurchaseAmmoScreen>().IsOpen);
 
             pad.Press(EG_Gamepad.PC_ButtonA);
             Run(2f);
@@ -256,7 +248,7 @@ namespace Game.Tests
             if (disableTutorial)
             {
                 // The tutorial row is the seventh of the options.
-                Pad.Click(menu, "ButtonOptions");
+                Click(menu, "ButtonOptions");
                 for (int row = 0; row < 6; row++)
                 {
                     pad.Press(EG_Gamepad.PC_DPadDown);
@@ -266,20 +258,20 @@ namespace Game.Tests
                 Run(1f);
                 Assert.True(DataDDBB.GetInstance().GetDataOptions.DisableTutorial);
             }
-            Pad.Click(menu, coins > 0 ? "ButtonContinue" : "ButtonPlay");
+            Click(menu, coins > 0 ? "ButtonContinue" : "ButtonPlay");
             if (coins == 0)
             {
                 pad.Press(EG_Gamepad.PC_ButtonA);
             }
             Assert.True(RunUntil(() =>
             {
-                if (Pad.Screen<IntroCharactersScreen>().IsOpen)
+                if (Screen<IntroCharactersScreen>().IsOpen)
                 {
                     pad.Press(EG_Gamepad.PC_ButtonA);
                 }
-                level = Pad.Level();
+                level = Level();
                 hero = level?.GetCharacters.FirstOrDefault();
-                return hero != null && hero.GetIComponents.Any(component => component is EntityInputActionsComponent) && Pad.Stage(level) == GameEnums.GameFlow.PrimaryObjectives;
+                return hero != null && hero.GetIComponents.Any(component => component is EntityInputActionsComponent) && Stage(level) == GameEnums.GameFlow.PrimaryObjectives;
             }, 60f));
             Run(0.5f);
             health = hero.GetIComponents.OfType<HealthComponent>().Single();
@@ -316,22 +308,12 @@ namespace Game.Tests
         // The keys that the HUD's keys panel shows.
         private static int[] HeldKeys()
         {
-            return Pad.Screen<GameHudScreen>().GetComponentsInChildren<KeysPlayerUI>(true).Where(key => key.GetIsActive).Select(key => key.GetKeyNumber).ToArray();
+            return Screen<GameHudScreen>().GetComponentsInChildren<KeysPlayerUI>(true).Where(key => key.GetIsActive).Select(key => key.GetKeyNumber).ToArray();
         }
 
         private static WeaponStateStorage StoredWeapon(string name)
         {
             return DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetStoreData.GetWeaponsState.Single(weapon => weapon.Name == name);
-        }
-
-        private static bool RunUntil(Func<bool> condition, float maxSeconds)
-        {
-            return Pad.RunUntil(condition, maxSeconds);
-        }
-
-        private static void Run(float seconds)
-        {
-            Pad.Run(seconds);
         }
     }
 }

@@ -16,27 +16,11 @@ using static Game.Tests.Pad;
 
 namespace Game.Tests
 {
-    public class LevelTests : IDisposable
+    public class LevelTests : PlayedTest
     {
-        // A bullet of a heavy bot (Data/Ammo/Bullets.json); the credits of level 1's kill-all
-        // mission and of its finish (Data/Flows/Level1.json).
+        // The credits of level 1's kill-all mission and of its finish (Data/Flows/Level1.json).
         private const int MissionCredits = 50;
         private const int LevelOneCredits = 100;
-        // Store prices (Data/Weapons, Data/Ammo/Store.json).
-        private const int PlasmaCost = 300;
-        private const int PlasmaUpdateCost = 150;
-        private const int ExplosiveCost = 120;
-
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
-        // The player plays with a pad.
-        private readonly Pad pad = new Pad();
-
-        public void Dispose()
-        {
-            StandInEngine.Reset();
-            Rewired.ReInput.Reset();
-            Directory.Delete(dataPath, true);
-        }
 
         [Fact]
         public void ChoosingAHeroLoadsLevelOneAndItsFlowReachesTheIntroWithTheHeroInTheLevel()
@@ -124,70 +108,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BuyingAndUpgradingAWeaponSpendsCoinsRefusesWhenTheyAreShortAndEquipsIt()
-        {
-            GameplayController level = ContinueWithCoins(500);
-            OpenArmory();
-            Assert.True(Screen<UpdateAndPurchaseWeaponScreen>().IsOpen);
-
-            pad.Press(EG_Gamepad.PC_DPadDown);
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Run(3f);
-            pad.Press(EG_Gamepad.PC_DPadDown);
-            pad.Press(EG_Gamepad.PC_DPadDown);
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
-            Assert.Equal(500 - PlasmaCost, level.GetGameLogic.GetCoins);
-            Assert.False(StoredWeapon("Plasma").Locked);
-            Assert.True(StoredWeapon("HeavyPlasma").Locked);
-
-            pad.Press(EG_Gamepad.PC_DPadUp);
-            pad.Press(EG_Gamepad.PC_DPadUp);
-            pad.Press(EG_Gamepad.PC_DPadRight);
-            pad.Press(EG_Gamepad.PC_ButtonX);
-            Run(1f);
-            pad.Press(EG_Gamepad.PC_DPadLeft);
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Run(2f);
-            pad.Press(EG_Gamepad.PC_ButtonB);
-            Run(2f);
-
-            Assert.Equal(500 - PlasmaCost - PlasmaUpdateCost, level.GetGameLogic.GetCoins);
-            Assert.Equal(1, StoredWeapon("Plasma").GetCurrentUpdateNumber(0));
-            Assert.True(StoredWeapon("Plasma").WasEquipped);
-            Assert.Equal("Plasma", level.GetCharacters[0].GetIComponents.OfType<CombatComponent>().Single().GetWeapon(1).WeaponName);
-            Assert.False(Screen<HubWeaponsScreen>().IsOpen);
-        }
-
-        [Fact]
-        public void BuyingAnAmmoPackFillsASlotAndAsksBeforeOverwritingIt()
-        {
-            GameplayController level = ContinueWithCoins(500);
-            CombatComponent combat = level.GetCharacters[0].GetIComponents.OfType<CombatComponent>().Single();
-            EG_MessagePickupAmmo pickup = new EG_MessagePickupAmmo();
-            pickup.SetData(0, 1);
-            EG_MessagesController<EG_MessagePickupAmmo>.Post((int)GameEnums.MessageTypes.PickedUpAmmoPackage, pickup);
-            OpenArmory();
-            pad.Press(EG_Gamepad.PC_R1);
-            Run(1f);
-            Assert.True(Screen<PurchaseAmmoScreen>().IsOpen);
-
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Run(2f);
-            Assert.Equal("Explosive", combat.GetAmmopack(1).ClassName);
-            Assert.Equal(500 - ExplosiveCost, level.GetGameLogic.GetCoins);
-
-            pad.Press(EG_Gamepad.PC_DPadDown);
-            pad.Press(EG_Gamepad.PC_ButtonA);
-            Run(1f);
-            PopupScreen popup = EG_Core.GetInstance().GetScreen<PopupScreen>("PopupScreen");
-            Assert.True(popup.IsOpen);
-            Assert.Equal(EG_Core.GetInstance().GetString(Constants.NakedStrings.OverwriteAmmoPack), Label(popup, "Description"));
-            Assert.Equal("Explosive", combat.GetAmmopack(1).ClassName);
-            Assert.Equal(500 - ExplosiveCost, level.GetGameLogic.GetCoins);
-        }
-
-        [Fact]
         public void PauseStopsTheGameTimeAndContinueResumesIt()
         {
             GameplayController level = pad.PlayLevelOnePastTheIntro(dataPath);
@@ -202,29 +122,6 @@ namespace Game.Tests
             Run(2f);
             Assert.False(Screen<PauseGameScreen>().IsOpen);
             Assert.True(GameTime(level) > paused);
-        }
-
-        // Plays on from a profile that finished level 1 with the given coins: Continue loads level 2
-        // up to its gameplay.
-        private GameplayController ContinueWithCoins(int coins)
-        {
-            Click(TestCore.FinishLevelsAndStartAgain(dataPath, coins, 1), "ButtonContinue");
-            return pad.PastTheIntro();
-        }
-
-        // The hero uses the level's armory, which asks the HUD to open the store; the store opens
-        // on its weapons tab.
-        private static void OpenArmory()
-        {
-            EG_MessageOpenCloseArmory open = new EG_MessageOpenCloseArmory();
-            open.SetData(0);
-            EG_MessagesController<EG_MessageOpenCloseArmory>.Post((int)GameEnums.MessageTypes.OpenArmoryUI, open);
-            Run(1f);
-        }
-
-        private static WeaponStateStorage StoredWeapon(string name)
-        {
-            return DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetStoreData.GetWeaponsState.Single(weapon => weapon.Name == name);
         }
 
         // The hero meets the spawner's enemy and walks back out of it.

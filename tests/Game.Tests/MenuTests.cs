@@ -12,22 +12,14 @@ using static Game.Tests.Pad;
 
 namespace Game.Tests
 {
-    public class MenuTests : IDisposable
+    public class MenuTests : PlayedTest
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly Pad pad = new Pad();
         private readonly MenuScreen menu;
 
         public MenuTests()
         {
             menu = TestCore.StartToMenu(dataPath);
             Assert.NotNull(menu);
-        }
-
-        public void Dispose()
-        {
-            StandInEngine.Reset();
-            Directory.Delete(dataPath, true);
         }
 
         [Fact]

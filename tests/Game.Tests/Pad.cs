@@ -1,6 +1,7 @@
 // The player's side of the tests: one pad, its buttons and sticks, frames of game time, and what the screen shows.
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -12,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    internal sealed class Pad
+    public sealed class Pad
     {
         private readonly Rewired.Joystick joystick;
 
@@ -177,6 +178,20 @@ namespace Game.Tests
         public static void Run(float seconds)
         {
             Scenes.Run(seconds);
+        }
+    }
+
+    // A test played from the start with one pad, on a save folder of its own.
+    public abstract class PlayedTest : IDisposable
+    {
+        protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        protected readonly Pad pad = new Pad();
+
+        public void Dispose()
+        {
+            StandInEngine.Reset();
+            Rewired.ReInput.Reset();
+            Directory.Delete(dataPath, true);
         }
     }
 }

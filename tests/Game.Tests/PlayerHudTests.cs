@@ -15,20 +15,10 @@ using static Game.Tests.Pad;
 
 namespace Game.Tests
 {
-    public class PlayerHudTests : IDisposable
+    public class PlayerHudTests : PlayedTest
     {
         // A grenade's damage (Data/Ammo/Grenade.json) grows by a quarter when thrown.
         private const int GrenadeDamage = -25;
-
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "hud-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly Pad pad = new Pad();
-
-        public void Dispose()
-        {
-            StandInEngine.Reset();
-            Rewired.ReInput.Reset();
-            Directory.Delete(dataPath, true);
-        }
 
         [Fact]
         public void LtThrowsAGrenadeThatExplodesAndDamagesTheEnemyNearTheHero()
