@@ -1,4 +1,4 @@
-// Stand-in for Unity's AudioSource, AudioClip and AudioListener: playback state kept, nothing is heard; a clip ends after its length.
+// Stand-in for Unity's AudioSource and AudioClip: playback state kept, nothing is heard; a clip ends after its length.
 using System;
 
 namespace UnityEngine
@@ -22,10 +22,6 @@ namespace UnityEngine
         public bool UnloadAudioData() => true;
     }
 
-    public class AudioListener : Behaviour
-    {
-    }
-
     public class AudioSource : Behaviour
     {
         private float sourceVolume = 1f;
@@ -36,7 +32,6 @@ namespace UnityEngine
         [field: SerializeField] public AudioClip clip { get; set; }
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool playOnAwake { get; set; } = true;
 
         public float volume
         {

@@ -8,25 +8,10 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
 
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
-
-        public static Camera main
-        {
-            get
-            {
-                Camera best = null;
-                foreach (Camera c in Object.FindObjectsOfType<Camera>())
-                {
-                    if (c.isActiveAndEnabled && c.gameObject.tag == "MainCamera" && (best == null || c.depth < best.depth))
-                        best = c;
-                }
-                return best;
-            }
-        }
 
         private float HalfHeightAt(float z)
         {
@@ -52,11 +37,6 @@ namespace UnityEngine
         public Vector3 ViewportToScreenPoint(Vector3 position)
         {
             return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            return new Vector3(pixelWidth == 0 ? 0f : position.x / pixelWidth, pixelHeight == 0 ? 0f : position.y / pixelHeight, position.z);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));

@@ -270,18 +270,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            foreach (Entry e in entries)
-            {
-                if (!e.cancelled && ReferenceEquals(e.owner, owner) && (methodName == null || e.methodName == methodName))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         internal static void Clear()
         {
             entries.Clear();

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public enum GradientMode
     {
-        Blend = 0,
         Fixed = 1
     }
 
@@ -42,25 +41,6 @@ namespace UnityEngine
         private GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
         public GradientMode mode { get; set; }
-
-        public GradientColorKey[] colorKeys
-        {
-            get { return (GradientColorKey[])m_ColorKeys.Clone(); }
-            set { m_ColorKeys = Sorted(value, k => k.time); }
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get { return (GradientAlphaKey[])m_AlphaKeys.Clone(); }
-            set { m_AlphaKeys = Sorted(value, k => k.time); }
-        }
-
-        private static T[] Sorted<T>(T[] keys, Func<T, float> time)
-        {
-            T[] copy = keys == null ? new T[0] : (T[])keys.Clone();
-            Array.Sort(copy, (a, b) => time(a).CompareTo(time(b)));
-            return copy;
-        }
 
         public Color Evaluate(float time)
         {

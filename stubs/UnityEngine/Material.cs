@@ -56,12 +56,6 @@ namespace UnityEngine
             set { SetColor(ColorId, value); }
         }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture(MainTexId); }
-            set { SetTexture(MainTexId, value); }
-        }
-
         public Vector2 mainTextureOffset
         {
             get { return offsets.TryGetValue(MainTexId, out Vector2 v) ? v : Vector2.zero; }
@@ -79,14 +73,10 @@ namespace UnityEngine
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float v) ? v : 0f;
 
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => colors[nameID] = value;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => colors.TryGetValue(nameID, out Color c) ? c : Color.white;
 
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => textures[nameID] = value;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public Texture GetTexture(int nameID) => textures.TryGetValue(nameID, out Texture t) ? t : null;
     }
 }

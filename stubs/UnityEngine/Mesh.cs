@@ -5,11 +5,7 @@ namespace UnityEngine
 {
     public enum MeshTopology
     {
-        Triangles = 0,
-        Quads = 2,
-        Lines = 3,
-        LineStrip = 4,
-        Points = 5
+        Triangles = 0
     }
 
     public class Mesh : Object
@@ -69,16 +65,6 @@ namespace UnityEngine
     {
         [SerializeField] private Mesh current;
         [NonSerialized] private bool owned;
-
-        public Mesh sharedMesh
-        {
-            get { return current; }
-            set
-            {
-                current = value;
-                owned = false;
-            }
-        }
 
         public Mesh mesh
         {

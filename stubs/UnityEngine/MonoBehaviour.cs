@@ -32,16 +32,6 @@ namespace UnityEngine
             return CoroutineScheduler.Start(this, routine, methodName);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            CoroutineScheduler.Stop(this, routine, null, null);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            CoroutineScheduler.Stop(this, null, routine, null);
-        }
-
         public void StopCoroutine(string methodName)
         {
             CoroutineScheduler.Stop(this, null, null, methodName);
@@ -52,24 +42,9 @@ namespace UnityEngine
             InvokeScheduler.Add(this, methodName, time, -1f);
         }
 
-        public void CancelInvoke()
-        {
-            InvokeScheduler.Cancel(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             InvokeScheduler.Cancel(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return InvokeScheduler.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return InvokeScheduler.IsInvoking(this, methodName);
         }
 
         public static void print(object message)

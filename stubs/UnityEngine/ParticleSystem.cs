@@ -7,8 +7,6 @@ namespace UnityEngine
     public enum ParticleSystemCurveMode
     {
         Constant = 0,
-        Curve = 1,
-        TwoCurves = 2,
         TwoConstants = 3
     }
 
@@ -28,20 +26,6 @@ namespace UnityEngine
                 constantMin = 0f;
                 constantMax = constant;
                 curveMultiplier = 1f;
-            }
-
-            public MinMaxCurve(float min, float max)
-            {
-                mode = ParticleSystemCurveMode.TwoConstants;
-                constantMin = min;
-                constantMax = max;
-                curveMultiplier = 1f;
-            }
-
-            public float constant
-            {
-                get { return constantMax; }
-                set { constantMax = value; }
             }
 
             internal float Multiplier
@@ -79,11 +63,8 @@ namespace UnityEngine
                 set { system.duration = Math.Max(0.05f, value); }
             }
 
-            public bool loop { get { return system.loop; } set { system.loop = value; } }
             public int maxParticles { get { return system.maxParticles; } set { system.maxParticles = Math.Max(0, value); } }
-            public MinMaxCurve startDelay { get { return system.startDelay; } set { system.startDelay = value; } }
             public float startDelayMultiplier { get { return system.startDelay.Multiplier; } set { system.startDelay.Multiplier = value; } }
-            public MinMaxCurve startLifetime { get { return system.startLifetime; } set { system.startLifetime = value; } }
             public MinMaxCurve startSize { get { return system.startSize; } set { system.startSize = value; } }
         }
 
@@ -153,14 +134,6 @@ namespace UnityEngine
                 ps.playedTime = 0f;
             }
         }
-
-        public void Clear() => Clear(true);
-
-        public void Clear(bool withChildren)
-        {
-        }
-
-        public bool IsAlive() => IsAlive(true);
 
         public bool IsAlive(bool withChildren)
         {

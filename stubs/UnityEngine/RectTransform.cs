@@ -3,8 +3,5 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        protected RectTransform()
-        {
-        }
     }
 }

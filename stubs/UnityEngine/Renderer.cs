@@ -1,4 +1,4 @@
-// Stand-in for Unity's renderers (Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer, TrailRenderer): state only, nothing is drawn.
+// Stand-in for Unity's renderers (Renderer, MeshRenderer, SpriteRenderer, LineRenderer, TrailRenderer): state only, nothing is drawn.
 using System;
 using UnityEngine.Rendering;
 
@@ -46,15 +46,9 @@ namespace UnityEngine
     {
     }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-        [field: SerializeField] public Mesh sharedMesh { get; set; }
-    }
-
     public class SpriteRenderer : Renderer
     {
         [field: SerializeField] public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class LineRenderer : Renderer
@@ -73,17 +67,10 @@ namespace UnityEngine
             }
             points[index] = position;
         }
-
-        public Vector3 GetPosition(int index)
-        {
-            return index >= 0 && index < points.Length ? points[index] : Vector3.zero;
-        }
     }
 
     public class TrailRenderer : Renderer
     {
-        public float time { get; set; } = 5f;
-
         public void Clear()
         {
         }

@@ -8,10 +8,6 @@ namespace UnityEngine
         readonly byte[] data;
         string content;
 
-        public TextAsset() : this("")
-        {
-        }
-
         public TextAsset(string text)
         {
             content = text ?? "";
@@ -37,11 +33,6 @@ namespace UnityEngine
                 }
                 return content;
             }
-        }
-
-        public byte[] bytes
-        {
-            get { return data; }
         }
 
         public override string ToString()

@@ -1,6 +1,4 @@
-// Stand-in for Unity's Time: a clock advanced by StandInEngine.RunFrame, timeScale honoured.
-using System;
-
+// Stand-in for Unity's Time: a clock advanced by StandInEngine.RunFrame.
 namespace UnityEngine
 {
     public static class Time
@@ -15,19 +13,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-
-        public static float timeScale
-        {
-            get { return scale; }
-            set
-            {
-                if (value < 0f)
-                {
-                    throw new ArgumentException("Time.timeScale can't be negative.");
-                }
-                scale = value;
-            }
-        }
 
         internal static void BeginFrame(float dt)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's yield instructions: WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, WaitUntil, WaitWhile, AsyncOperation.
+// Stand-in for Unity's yield instructions: WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, AsyncOperation.
 using System;
 using System.Collections;
 
@@ -70,36 +70,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         bool allow = true;
@@ -108,8 +78,6 @@ namespace UnityEngine
 
         public float progress { get; internal set; }
 
-        public int priority { get; set; }
-
         public bool allowSceneActivation
         {
             get { return allow; }
@@ -117,22 +85,6 @@ namespace UnityEngine
         }
 
         Action<AsyncOperation> handlers;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    handlers += value;
-                }
-            }
-            remove { handlers -= value; }
-        }
 
         internal void Complete()
         {

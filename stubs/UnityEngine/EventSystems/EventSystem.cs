@@ -12,8 +12,6 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDisable()
         {
         }
-
-        public virtual bool IsActive() => isActiveAndEnabled;
     }
 
     public class EventSystem : UIBehaviour

@@ -20,11 +20,6 @@ namespace UnityEngine.Events
                 Listeners.Add(call);
         }
 
-        protected void Remove(Delegate call)
-        {
-            Listeners.RemoveAll(d => d.Equals(call));
-        }
-
         protected Delegate[] Snapshot() => Listeners.ToArray();
 
         public void RemoveAllListeners()
@@ -37,7 +32,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -50,7 +44,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {

@@ -30,21 +30,6 @@ namespace UnityEngine.SceneManagement
             get { return handle == 0 ? -1 : index; }
         }
 
-        public bool IsValid()
-        {
-            return handle != 0;
-        }
-
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a.handle == b.handle;
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return a.handle != b.handle;
-        }
-
         public override bool Equals(object other)
         {
             return other is Scene s && s.handle == handle;

@@ -80,12 +80,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            string name = NameOf(sceneBuildIndex);
-            return name == null ? null : LoadSceneAsync(name, LoadSceneMode.Single);
-        }
-
         static string NameOf(int buildIndex)
         {
             if (buildIndex < 0 || buildIndex >= buildNames.Count)

@@ -14,14 +14,6 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        private float fill = 1f;
-
         [field: SerializeField] public Sprite sprite { get; set; }
-
-        public float fillAmount
-        {
-            get { return fill; }
-            set { fill = Mathf.Clamp01(value); }
-        }
     }
 }

@@ -9,16 +9,7 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint
-        {
-            Flexible,
-            FixedColumnCount,
-            FixedRowCount
-        }
-
         private int count = 2;
-
-        public Constraint constraint { get; set; }
 
         public int constraintCount
         {

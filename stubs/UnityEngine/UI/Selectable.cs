@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's Selectable, Button and Toggle: interactable state and selection; events fire when the value changes.
+// Stand-in for Unity UI's Selectable, Button and Toggle: selection; events fire when the value changes.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -7,9 +7,6 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
-        [field: SerializeField] public Graphic targetGraphic { get; set; }
-
         public virtual void Select()
         {
             EventSystem es = EventSystem.current;

@@ -9,9 +9,7 @@ namespace UnityEngine.UI
         public enum Direction
         {
             LeftToRight,
-            RightToLeft,
-            BottomToTop,
-            TopToBottom
+            RightToLeft
         }
 
         [Serializable]
@@ -31,18 +29,6 @@ namespace UnityEngine.UI
         {
             get { return changed; }
             set { changed = value; }
-        }
-
-        public float minValue
-        {
-            get { return min; }
-            set
-            {
-                if (min == value)
-                    return;
-                min = value;
-                this.value = current;
-            }
         }
 
         public float maxValue

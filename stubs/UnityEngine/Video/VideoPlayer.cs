@@ -3,7 +3,6 @@ namespace UnityEngine.Video
 {
     public enum VideoSource
     {
-        VideoClip = 0,
         Url = 1
     }
 
@@ -12,7 +11,6 @@ namespace UnityEngine.Video
         public VideoSource source { get; set; }
         public string url { get; set; } = "";
         public bool isLooping { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
 
@@ -25,12 +23,6 @@ namespace UnityEngine.Video
         {
             isPrepared = true;
             isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-            isPrepared = false;
         }
     }
 }
