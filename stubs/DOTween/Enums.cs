@@ -23,7 +23,6 @@ namespace DG.Tweening
 
     public enum LogBehaviour
     {
-        Default, Verbose, ErrorsOnly
     }
 
     internal static class EaseCurves

@@ -9,8 +9,6 @@ public class UIProgressBar : MonoBehaviour
     {
         LeftToRight,
         RightToLeft,
-        BottomToTop,
-        TopToBottom,
     }
 
     public int numberOfSteps = 0;

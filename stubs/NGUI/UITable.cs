@@ -7,7 +7,6 @@ public class UITable : MonoBehaviour
     public enum Direction
     {
         Down,
-        Up,
     }
 
     public int columns = 0;

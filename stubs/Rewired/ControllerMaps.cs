@@ -42,7 +42,6 @@ namespace Rewired
         public int id { get; private set; }
         public int categoryId { get; private set; }
         public bool enabled { get; set; }
-        public int controllerId { get { return controller.id; } }
         public ControllerType controllerType { get { return controller.type; } }
 
         internal static ControllerMap Create(Controller controller, int categoryId)

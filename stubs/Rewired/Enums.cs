@@ -20,14 +20,11 @@ namespace Rewired
     public enum AxisRange
     {
         Full = 0,
-        Positive = 1,
-        Negative = 2
+        Positive = 1
     }
 
     public enum Pole
     {
-        Positive = 0,
-        Negative = 1
     }
 
     [Flags]

@@ -12,7 +12,6 @@ namespace Rewired
         }
 
         public int actionId { get; private set; }
-        public int playerId { get { return player.id; } }
 
         public bool IsCurrentInputSource(ControllerType controllerType)
         {

@@ -140,20 +140,9 @@ namespace Rewired
 
         #region Test input
 
-        // A change made between frames (or during one) is seen from the next frame on, as a device poll would be.
-        public void SetButton(int actionId, bool pressed, Controller source = null)
-        {
-            SetAxis(actionId, pressed ? 1f : 0f, source);
-        }
-
         public void SetButton(string actionName, bool pressed, Controller source = null)
         {
             SetAxis(ReInput.mapping.ActionId(actionName), pressed ? 1f : 0f, source);
-        }
-
-        public void SetAxis(string actionName, float value, Controller source = null)
-        {
-            SetAxis(ReInput.mapping.ActionId(actionName), value, source);
         }
 
         public void SetAxis(int actionId, float value, Controller source = null)

@@ -11,16 +11,6 @@ namespace TMPro
         [Serializable]
         public class OptionData
         {
-            public string text;
-
-            public OptionData()
-            {
-            }
-
-            public OptionData(string text)
-            {
-                this.text = text;
-            }
         }
 
         [Serializable]
