@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIGrid : MonoBehaviour
+public class UIGrid : UIWidgetContainer
 {
     public enum Arrangement
     {
@@ -16,29 +16,15 @@ public class UIGrid : MonoBehaviour
     public float cellWidth = 200f;
     public float cellHeight = 200f;
     public int maxPerLine = 0;
-    public bool hideInactive = true;
-    public bool repositionNow = false;
 
     protected virtual void Update()
     {
-        if (repositionNow)
-        {
-            repositionNow = false;
-            Reposition();
-        }
+        RepositionIfAsked();
     }
 
-    public void Reposition()
+    public override void Reposition()
     {
-        List<Transform> list = new List<Transform>();
-        for (int i = 0; i < transform.childCount; i++)
-        {
-            Transform t = transform.GetChild(i);
-            if (!hideInactive || t.gameObject.activeInHierarchy)
-            {
-                list.Add(t);
-            }
-        }
+        List<Transform> list = GetChildList();
         for (int i = 0; i < list.Count; i++)
         {
             Vector3 p = list[i].localPosition;

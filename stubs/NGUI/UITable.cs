@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UITable : MonoBehaviour
+public class UITable : UIWidgetContainer
 {
     public enum Direction
     {
@@ -12,29 +12,15 @@ public class UITable : MonoBehaviour
     public int columns = 0;
     public Direction direction = Direction.Down;
     public Vector2 padding = Vector2.zero;
-    public bool hideInactive = true;
-    public bool repositionNow = false;
 
     protected virtual void LateUpdate()
     {
-        if (repositionNow)
-        {
-            repositionNow = false;
-            Reposition();
-        }
+        RepositionIfAsked();
     }
 
-    public void Reposition()
+    public override void Reposition()
     {
-        List<Transform> list = new List<Transform>();
-        for (int i = 0; i < transform.childCount; i++)
-        {
-            Transform t = transform.GetChild(i);
-            if (!hideInactive || t.gameObject.activeInHierarchy)
-            {
-                list.Add(t);
-            }
-        }
+        List<Transform> list = GetChildList();
         if (list.Count == 0)
         {
             return;
