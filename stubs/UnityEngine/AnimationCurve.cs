@@ -26,7 +26,7 @@ namespace UnityEngine
     {
         private List<Keyframe> m_Keys = new List<Keyframe>();
 
-        public AnimationCurve(params Keyframe[] keys)
+        private AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;
         }
@@ -35,7 +35,7 @@ namespace UnityEngine
         {
         }
 
-        public Keyframe[] keys
+        private Keyframe[] keys
         {
             get { return m_Keys.ToArray(); }
             set

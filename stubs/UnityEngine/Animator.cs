@@ -82,7 +82,7 @@ namespace UnityEngine
             floatVelocities[id] = velocity;
         }
 
-        public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0f;
+        private float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0f;
 
         public void SetInteger(int id, int value) => ints[id] = value;
 
@@ -93,7 +93,7 @@ namespace UnityEngine
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => bools[id] = true;
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => bools[id] = false;
+        private void ResetTrigger(int id) => bools[id] = false;
 
         public void StopPlayback()
         {

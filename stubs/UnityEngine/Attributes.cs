@@ -16,7 +16,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
+        private readonly string header;
 
         public HeaderAttribute(string header)
         {
@@ -27,7 +27,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
+        private readonly string tooltip;
 
         public TooltipAttribute(string tooltip)
         {
@@ -38,8 +38,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min;
-        public readonly float max;
+        private readonly float min;
+        private readonly float max;
 
         public RangeAttribute(float min, float max)
         {
@@ -64,7 +64,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute
     {
-        public readonly string menuItem;
+        private readonly string menuItem;
 
         public ContextMenu(string itemName)
         {

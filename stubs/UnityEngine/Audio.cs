@@ -9,9 +9,9 @@ namespace UnityEngine
         {
         }
 
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
+        private int samples { get; set; }
+        private int channels { get; set; }
+        private int frequency { get; set; }
         public float length => frequency == 0 ? 0f : (float)samples / frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)

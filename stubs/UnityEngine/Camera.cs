@@ -6,12 +6,12 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
+        private bool orthographic { get; set; }
+        private float orthographicSize { get; set; } = 5f;
 
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
-        public float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
+        private int pixelWidth => Screen.width;
+        private int pixelHeight => Screen.height;
+        private float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
 
         private float HalfHeightAt(float z)
         {
@@ -34,7 +34,7 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
+        private Vector3 ViewportToScreenPoint(Vector3 position)
         {
             return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
         }

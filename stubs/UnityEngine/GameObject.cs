@@ -16,7 +16,7 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components)
+        private GameObject(string name, params Type[] components)
         {
             this.name = name;
             cachedTransform = Transform.Create(this);
@@ -184,7 +184,7 @@ namespace UnityEngine
             return c == null ? default(T) : (T)(object)c;
         }
 
-        public Component GetComponentInChildren(Type type, bool includeInactive)
+        private Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (!includeInactive && !IsActiveChain())
             {
@@ -228,7 +228,7 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        private void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
             CollectInChildren(this, includeInactive, results);
@@ -259,7 +259,7 @@ namespace UnityEngine
             return GetComponentInParent<T>(false);
         }
 
-        public T GetComponentInParent<T>(bool includeInactive)
+        private T GetComponentInParent<T>(bool includeInactive)
         {
             for (Transform t = transform; t != null; t = t.parentInternal)
             {

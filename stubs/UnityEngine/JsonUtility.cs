@@ -24,7 +24,7 @@ namespace UnityEngine
             return result == null ? default(T) : (T)result;
         }
 
-        public static object FromJson(string json, Type type)
+        private static object FromJson(string json, Type type)
         {
             if (string.IsNullOrEmpty(json))
             {
@@ -56,7 +56,7 @@ namespace UnityEngine
             return ToJson(obj, false);
         }
 
-        public static string ToJson(object obj, bool prettyPrint)
+        private static string ToJson(object obj, bool prettyPrint)
         {
             if (obj == null)
             {

@@ -49,7 +49,7 @@ namespace UnityEngine
             return layer >= 0 && layer < 32 ? layerNames[layer] : "";
         }
 
-        public static int NameToLayer(string layerName)
+        private static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName))
                 return -1;

@@ -48,7 +48,7 @@ namespace UnityEngine
             scales = new Dictionary<int, Vector2>(source.scales);
         }
 
-        public Shader shader { get; set; }
+        private Shader shader { get; set; }
 
         public Color color
         {
@@ -69,14 +69,14 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-        public void SetFloat(int nameID, float value) => floats[nameID] = value;
+        private void SetFloat(int nameID, float value) => floats[nameID] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float v) ? v : 0f;
+        private float GetFloat(int nameID) => floats.TryGetValue(nameID, out float v) ? v : 0f;
 
-        public void SetColor(int nameID, Color value) => colors[nameID] = value;
-        public Color GetColor(int nameID) => colors.TryGetValue(nameID, out Color c) ? c : Color.white;
+        private void SetColor(int nameID, Color value) => colors[nameID] = value;
+        private Color GetColor(int nameID) => colors.TryGetValue(nameID, out Color c) ? c : Color.white;
 
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-        public void SetTexture(int nameID, Texture value) => textures[nameID] = value;
+        private void SetTexture(int nameID, Texture value) => textures[nameID] = value;
     }
 }

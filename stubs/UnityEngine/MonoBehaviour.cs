@@ -21,7 +21,7 @@ namespace UnityEngine
             return StartCoroutine(methodName, null);
         }
 
-        public Coroutine StartCoroutine(string methodName, object value)
+        private Coroutine StartCoroutine(string methodName, object value)
         {
             IEnumerator routine = StandInEngine.CallForEnumerator(this, methodName, value);
             if (routine == null)

@@ -134,7 +134,7 @@ namespace UnityEngine
             return fields;
         }
 
-        internal static bool NotSerialized(FieldInfo f)
+        private static bool NotSerialized(FieldInfo f)
         {
             return f.IsDefined(typeof(NonSerializedAttribute), false);
         }

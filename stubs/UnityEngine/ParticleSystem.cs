@@ -20,7 +20,7 @@ namespace UnityEngine
             public float constantMax;
             public float curveMultiplier;
 
-            public MinMaxCurve(float constant)
+            private MinMaxCurve(float constant)
             {
                 mode = ParticleSystemCurveMode.Constant;
                 constantMin = 0f;
@@ -93,7 +93,7 @@ namespace UnityEngine
             lastClock = now;
         }
 
-        public bool isPlaying
+        private bool isPlaying
         {
             get
             {
@@ -126,7 +126,7 @@ namespace UnityEngine
 
         public void Stop() => Stop(true);
 
-        public void Stop(bool withChildren)
+        private void Stop(bool withChildren)
         {
             foreach (ParticleSystem ps in Targets(withChildren))
             {

@@ -19,7 +19,7 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
-        public static Object Load(string path, Type systemTypeInstance)
+        private static Object Load(string path, Type systemTypeInstance)
         {
             Object registered = StandInEngine.GetPrefab(path);
             if (registered != null)

@@ -41,7 +41,7 @@ namespace UnityEngine
             pixels = new Color[Math.Max(0, width * height)];
         }
 
-        public TextureFormat format { get; }
+        private TextureFormat format { get; }
 
         public override int width
         {

@@ -103,7 +103,7 @@ namespace UnityEngine
             return children[index];
         }
 
-        public bool IsChildOf(Transform other)
+        private bool IsChildOf(Transform other)
         {
             for (Transform t = this; t != null; t = t.parentInternal)
             {
@@ -196,7 +196,7 @@ namespace UnityEngine
             LookAt(worldPosition, Vector3.up);
         }
 
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        private void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 dir = worldPosition - position;
             if (dir.sqrMagnitude > 1e-10f)
@@ -233,7 +233,7 @@ namespace UnityEngine
             Translate(translation, Space.Self);
         }
 
-        public void Translate(Vector3 translation, Space relativeTo)
+        private void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
         }

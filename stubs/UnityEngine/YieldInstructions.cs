@@ -45,7 +45,7 @@ namespace UnityEngine
     {
         float waitUntil = -1f;
 
-        public float waitTime { get; set; }
+        private float waitTime { get; set; }
 
         public WaitForSecondsRealtime(float time)
         {

@@ -49,20 +49,20 @@ namespace UnityEngine.Networking
             public byte[] body = new byte[0];
         }
 
-        public UnityWebRequest(string url, string method)
+        private UnityWebRequest(string url, string method)
         {
             this.url = url;
             this.method = method;
             downloadHandler = new DownloadHandler();
         }
 
-        public string url { get; set; }
-        public string method { get; set; }
-        public DownloadHandler downloadHandler { get; set; }
+        private string url { get; set; }
+        private string method { get; set; }
+        private DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
-        public bool isDone { get; private set; }
+        private long responseCode { get; set; }
+        private bool isDone { get; set; }
 
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
@@ -136,7 +136,7 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        public void Abort()
+        private void Abort()
         {
             if (pending == null || cancel == null)
                 return;

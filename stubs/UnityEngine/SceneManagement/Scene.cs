@@ -9,7 +9,7 @@ namespace UnityEngine.SceneManagement
 
     public struct Scene
     {
-        internal readonly int handle;
+        private readonly int handle;
         readonly string sceneName;
         readonly int index;
 

@@ -49,7 +49,7 @@ namespace UnityEngine.SceneManagement
             LoadScene(sceneName, LoadSceneMode.Single);
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        private static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             Queue(sceneName, mode, null);
         }
@@ -59,7 +59,7 @@ namespace UnityEngine.SceneManagement
             LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         }
 
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
+        private static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
         {
             string name = NameOf(sceneBuildIndex);
             if (name != null)
