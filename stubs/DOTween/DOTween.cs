@@ -72,7 +72,7 @@ namespace DG.Tweening
             return tween;
         }
 
-        internal static Color LerpColor(Color a, Color b, float t)
+        private static Color LerpColor(Color a, Color b, float t)
         {
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }

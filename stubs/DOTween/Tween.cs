@@ -30,7 +30,7 @@ namespace DG.Tweening
 
         internal abstract void Apply(float easedPosition, int incrementalLoops);
 
-        internal bool TargetDestroyed
+        private bool TargetDestroyed
         {
             get
             {

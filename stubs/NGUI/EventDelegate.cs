@@ -18,12 +18,12 @@ public class EventDelegate
         mCallback = call;
     }
 
-    public bool isValid
+    private bool isValid
     {
         get { return mCallback != null; }
     }
 
-    public bool Execute()
+    private bool Execute()
     {
         if (mCallback == null)
         {

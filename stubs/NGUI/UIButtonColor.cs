@@ -9,7 +9,7 @@ public class UIButtonColor : MonoBehaviour
         Pressed,
     }
 
-    protected State mState = State.Normal;
+    private State mState = State.Normal;
 
     public virtual void SetState(State state, bool instant)
     {

@@ -119,7 +119,7 @@ public abstract class UITweener : MonoBehaviour
         EventDelegate.Remove(mFinishing, del);
     }
 
-    public void Sample(float factor, bool isFinished)
+    private void Sample(float factor, bool isFinished)
     {
         float val = Mathf.Clamp01(factor);
         switch (method)
@@ -153,7 +153,7 @@ public abstract class UITweener : MonoBehaviour
         return k * x * x + 0.984375f;
     }
 
-    public void Play(bool forward)
+    private void Play(bool forward)
     {
         mDirection = forward ? 1 : -1;
         if (!enabled)

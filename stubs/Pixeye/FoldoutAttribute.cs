@@ -6,8 +6,8 @@ namespace Pixeye.Unity
     [AttributeUsage(AttributeTargets.Field)]
     public class FoldoutAttribute : Attribute
     {
-        public readonly string name;
-        public readonly bool foldEverything;
+        private readonly string name;
+        private readonly bool foldEverything;
 
         public FoldoutAttribute(string name, bool foldEverything = false)
         {

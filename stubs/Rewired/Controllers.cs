@@ -81,7 +81,7 @@ namespace Rewired
             this.controllerType = controllerType;
         }
 
-        public string controllerName { get; private set; }
+        private string controllerName { get; set; }
         public int controllerId { get; private set; }
         public ControllerType controllerType { get; private set; }
     }

@@ -11,7 +11,7 @@ namespace Rewired
             this.actionId = actionId;
         }
 
-        public int actionId { get; private set; }
+        private int actionId { get; set; }
 
         public bool IsCurrentInputSource(ControllerType controllerType)
         {
