@@ -18,12 +18,12 @@ public class EventDelegate
         mCallback = call;
     }
 
-    public bool isValid
+    private bool isValid
     {
         get { return mCallback != null; }
     }
 
-    public bool Execute()
+    private bool Execute()
     {
         if (mCallback == null)
         {
@@ -82,18 +82,6 @@ public class EventDelegate
                 }
             }
         }
-    }
-
-    public static EventDelegate Set(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null)
-        {
-            return null;
-        }
-        EventDelegate del = new EventDelegate(callback);
-        list.Clear();
-        list.Add(del);
-        return del;
     }
 
     public static void Set(List<EventDelegate> list, EventDelegate del)

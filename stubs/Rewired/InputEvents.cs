@@ -11,8 +11,7 @@ namespace Rewired
             this.actionId = actionId;
         }
 
-        public int actionId { get; private set; }
-        public int playerId { get { return player.id; } }
+        private int actionId { get; set; }
 
         public bool IsCurrentInputSource(ControllerType controllerType)
         {

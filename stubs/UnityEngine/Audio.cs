@@ -1,4 +1,4 @@
-// Stand-in for Unity's AudioSource, AudioClip and AudioListener: playback state kept, nothing is heard; a clip ends after its length.
+// Stand-in for Unity's AudioSource and AudioClip: playback state kept, nothing is heard; a clip ends after its length.
 using System;
 
 namespace UnityEngine
@@ -9,9 +9,9 @@ namespace UnityEngine
         {
         }
 
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
+        private int samples { get; set; }
+        private int channels { get; set; }
+        private int frequency { get; set; }
         public float length => frequency == 0 ? 0f : (float)samples / frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
@@ -20,10 +20,6 @@ namespace UnityEngine
         }
 
         public bool UnloadAudioData() => true;
-    }
-
-    public class AudioListener : Behaviour
-    {
     }
 
     public class AudioSource : Behaviour
@@ -36,7 +32,6 @@ namespace UnityEngine
         [field: SerializeField] public AudioClip clip { get; set; }
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool playOnAwake { get; set; } = true;
 
         public float volume
         {

@@ -6,27 +6,12 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
+        private bool orthographic { get; set; }
+        private float orthographicSize { get; set; } = 5f;
 
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
-        public float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
-
-        public static Camera main
-        {
-            get
-            {
-                Camera best = null;
-                foreach (Camera c in Object.FindObjectsOfType<Camera>())
-                {
-                    if (c.isActiveAndEnabled && c.gameObject.tag == "MainCamera" && (best == null || c.depth < best.depth))
-                        best = c;
-                }
-                return best;
-            }
-        }
+        private int pixelWidth => Screen.width;
+        private int pixelHeight => Screen.height;
+        private float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
 
         private float HalfHeightAt(float z)
         {
@@ -49,14 +34,9 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
+        private Vector3 ViewportToScreenPoint(Vector3 position)
         {
             return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            return new Vector3(pixelWidth == 0 ? 0f : position.x / pixelWidth, pixelHeight == 0 ? 0f : position.y / pixelHeight, position.z);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));

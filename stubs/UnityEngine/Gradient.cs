@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public enum GradientMode
     {
-        Blend = 0,
         Fixed = 1
     }
 
@@ -41,26 +40,7 @@ namespace UnityEngine
         private GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         private GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-        public GradientMode mode { get; set; }
-
-        public GradientColorKey[] colorKeys
-        {
-            get { return (GradientColorKey[])m_ColorKeys.Clone(); }
-            set { m_ColorKeys = Sorted(value, k => k.time); }
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get { return (GradientAlphaKey[])m_AlphaKeys.Clone(); }
-            set { m_AlphaKeys = Sorted(value, k => k.time); }
-        }
-
-        private static T[] Sorted<T>(T[] keys, Func<T, float> time)
-        {
-            T[] copy = keys == null ? new T[0] : (T[])keys.Clone();
-            Array.Sort(copy, (a, b) => time(a).CompareTo(time(b)));
-            return copy;
-        }
+        private GradientMode mode { get; set; }
 
         public Color Evaluate(float time)
         {

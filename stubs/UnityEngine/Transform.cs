@@ -87,12 +87,6 @@ namespace UnityEngine
             set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
         }
 
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        }
-
         public Transform parent
         {
             get { return parentInternal; }
@@ -109,7 +103,7 @@ namespace UnityEngine
             return children[index];
         }
 
-        public bool IsChildOf(Transform other)
+        private bool IsChildOf(Transform other)
         {
             for (Transform t = this; t != null; t = t.parentInternal)
             {
@@ -197,22 +191,12 @@ namespace UnityEngine
             return Quaternion.Inverse(rotation) * d;
         }
 
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
-        }
-
         public void LookAt(Vector3 worldPosition)
         {
             LookAt(worldPosition, Vector3.up);
         }
 
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        private void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 dir = worldPosition - position;
             if (dir.sqrMagnitude > 1e-10f)
@@ -239,11 +223,6 @@ namespace UnityEngine
             }
         }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-        }
-
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
         {
             Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
@@ -254,7 +233,7 @@ namespace UnityEngine
             Translate(translation, Space.Self);
         }
 
-        public void Translate(Vector3 translation, Space relativeTo)
+        private void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
         }

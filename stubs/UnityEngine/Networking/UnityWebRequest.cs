@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -12,9 +11,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         internal byte[] bytes = new byte[0];
-
-        public byte[] data => bytes;
-        public string text => Encoding.UTF8.GetString(bytes);
 
         public void Dispose()
         {
@@ -33,8 +29,7 @@ namespace UnityEngine.Networking
             InProgress,
             Success,
             ConnectionError,
-            ProtocolError,
-            DataProcessingError
+            ProtocolError
         }
 
         private static readonly HttpClient client = new HttpClient();
@@ -54,20 +49,20 @@ namespace UnityEngine.Networking
             public byte[] body = new byte[0];
         }
 
-        public UnityWebRequest(string url, string method)
+        private UnityWebRequest(string url, string method)
         {
             this.url = url;
             this.method = method;
             downloadHandler = new DownloadHandler();
         }
 
-        public string url { get; set; }
-        public string method { get; set; }
-        public DownloadHandler downloadHandler { get; set; }
+        private string url { get; set; }
+        private string method { get; set; }
+        private DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
-        public bool isDone { get; private set; }
+        private long responseCode { get; set; }
+        private bool isDone { get; set; }
 
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
@@ -141,7 +136,7 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        public void Abort()
+        private void Abort()
         {
             if (pending == null || cancel == null)
                 return;

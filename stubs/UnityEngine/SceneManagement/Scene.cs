@@ -9,7 +9,7 @@ namespace UnityEngine.SceneManagement
 
     public struct Scene
     {
-        internal readonly int handle;
+        private readonly int handle;
         readonly string sceneName;
         readonly int index;
 
@@ -28,21 +28,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex
         {
             get { return handle == 0 ? -1 : index; }
-        }
-
-        public bool IsValid()
-        {
-            return handle != 0;
-        }
-
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a.handle == b.handle;
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return a.handle != b.handle;
         }
 
         public override bool Equals(object other)

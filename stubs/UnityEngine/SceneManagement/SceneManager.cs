@@ -49,7 +49,7 @@ namespace UnityEngine.SceneManagement
             LoadScene(sceneName, LoadSceneMode.Single);
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        private static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             Queue(sceneName, mode, null);
         }
@@ -59,7 +59,7 @@ namespace UnityEngine.SceneManagement
             LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         }
 
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
+        private static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
         {
             string name = NameOf(sceneBuildIndex);
             if (name != null)
@@ -78,12 +78,6 @@ namespace UnityEngine.SceneManagement
             AsyncOperation op = new AsyncOperation();
             Queue(sceneName, mode, op);
             return op;
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            string name = NameOf(sceneBuildIndex);
-            return name == null ? null : LoadSceneAsync(name, LoadSceneMode.Single);
         }
 
         static string NameOf(int buildIndex)
