@@ -41,6 +41,8 @@ namespace Rewired
 
         public static Joystick ConnectJoystick(string name)
         {
+            // A new session numbers its joysticks from 0.
+            Ensure();
             Joystick joystick = new Joystick(nextJoystickId++, name);
             controllers.all.Add(joystick);
             if (ControllerConnectedEvent != null)

@@ -34,7 +34,7 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
 
-        static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
+        static readonly List<(Collider, Collider)> contacts = new List<(Collider, Collider)>();
         static readonly List<RaycastHit> found = new List<RaycastHit>();
         static readonly Dictionary<(Type, string), MethodInfo> handlers = new Dictionary<(Type, string), MethodInfo>();
 
@@ -147,7 +147,7 @@ namespace UnityEngine
             {
                 bodies[i] = all[i].GetComponentInParent<Rigidbody>();
             }
-            HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+            List<(Collider, Collider)> now = new List<(Collider, Collider)>();
             for (int i = 0; i < all.Count; i++)
             {
                 for (int j = i + 1; j < all.Count; j++)
@@ -175,7 +175,7 @@ namespace UnityEngine
                 }
             }
             contacts.Clear();
-            contacts.UnionWith(now);
+            contacts.AddRange(now);
         }
 
         internal static void ClearContacts()
