@@ -140,11 +140,6 @@ namespace Rewired
 
         #region Test input
 
-        public void SetButton(string actionName, bool pressed, Controller source = null)
-        {
-            SetAxis(ReInput.mapping.ActionId(actionName), pressed ? 1f : 0f, source);
-        }
-
         public void SetAxis(int actionId, float value, Controller source = null)
         {
             if (!ReInput.mapping.HasAction(actionId))

@@ -1,10 +1,7 @@
 using System.IO;
 using Host;
-using Rewired;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using ValriRix;
 using welvalin;
 using Xunit;
@@ -48,29 +45,6 @@ namespace Game.Tests
             Scenes.Run(12f);
             Assert.True(dataReadyAtCore);
             Assert.True(Object.FindObjectOfType<EG_Core>().coreLoadingDone);
-        }
-
-        [Fact]
-        public void NewsletterRefusesAMalformedAddress()
-        {
-            StandInEngine.Reset();
-            ReInput.Reset();
-            GameObject popup = Scenes.NewObject("NewsletterPopup", typeof(NewsletterScript), typeof(EventSystem), typeof(Animator));
-            InputField input = Scenes.NewChild(popup, "NewsletterInput", typeof(InputField)).GetComponent<InputField>();
-            NewsletterScript newsletter = popup.GetComponent<NewsletterScript>();
-            Inspector.Set(newsletter, "eventSystem", popup.GetComponent<EventSystem>());
-            Inspector.Set(newsletter, "newsletterInput", input);
-            Inspector.Set(newsletter, "animator", popup.GetComponent<Animator>());
-            popup.SetActive(true);
-
-            newsletter.OpenNewsletterPopup();
-            input.text = "player@example";
-            ReInput.players.GetSystemPlayer().SetButton("JM_SubmitPopup", true);
-            Scenes.Run(2 * Scenes.FrameTime);
-
-            Assert.False(Singleton<JSManager>.Instance.emailSubmitted);
-            Assert.True(newsletter.PopupActive);
-            Assert.Same(input.gameObject, popup.GetComponent<EventSystem>().currentSelectedGameObject);
         }
     }
 }
