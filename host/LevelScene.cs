@@ -1,5 +1,4 @@
 // The host's level scenes: what a level (or boss) scene named in the levels (bosses) data holds when GameplayScene or BossRushScene loads it.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using welvalin;
@@ -9,7 +8,6 @@ using welvalin.welvalin.core;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
 using welvalin.welvalin.parsedata;
-using welvalin.welvalin.ui;
 
 namespace Host
 {
@@ -19,7 +17,7 @@ namespace Host
         const int PlayerLayer = 8;
         const int EnemyLayer = 9;
 
-        // The door is a short walk from the middle: the heroes' data speeds walk them in slowly.
+        // The door is a short walk from the middle.
         static readonly Vector3 EntryPosition = new Vector3(0f, 0f, -1f);
 
         // Builds the scene when the game is loading a level; tells whether it did.

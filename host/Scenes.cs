@@ -1,7 +1,6 @@
 // The host's scenes: what Unity's scene files would hold, built as objects when the game loads a scene by name.
 using System;
 using System.IO;
-using welvalin;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,5 +1,4 @@
 // Stand-in for NGUI's TweenAlpha: tweens the alpha of the UIRect on its object (or below it).
-using UnityEngine;
 
 public class TweenAlpha : UITweener
 {

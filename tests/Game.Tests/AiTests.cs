@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Host;
 using UnityEngine;
-using welvalin;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
 using Xunit;

@@ -1,14 +1,11 @@
-using System;
 using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
-using ValriRix;
 using welvalin;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
-using welvalin.welvalin.ui;
 using Xunit;
 using static Game.Tests.Pad;
 

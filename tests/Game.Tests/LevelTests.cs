@@ -1,11 +1,9 @@
-using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using ValriRix;
 using welvalin;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;

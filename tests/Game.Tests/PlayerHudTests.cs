@@ -3,13 +3,11 @@ using System;
 using System.IO;
 using System.Linq;
 using Host;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using ValriRix;
 using welvalin;
 using welvalin.welvalin.core;
 using welvalin.welvalin.game;
-using welvalin.welvalin.ui;
 using Xunit;
 using static Game.Tests.Pad;
 

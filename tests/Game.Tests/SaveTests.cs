@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine;
 using welvalin;
 using welvalin.welvalin.data;
 using Xunit;
