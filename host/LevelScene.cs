@@ -1,5 +1,6 @@
 // The host's level scenes: what a level (or boss) scene named in the levels (bosses) data holds when GameplayScene or BossRushScene loads it.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using welvalin;
 using welvalin.AI;
@@ -124,12 +125,7 @@ namespace Host
             bool isHero = group == GameEnums.GroupTypes.Players;
             GameObject character = Scenes.NewObject(name, typeof(EntityController), typeof(Animator), typeof(Rigidbody), typeof(CapsuleCollider));
             character.layer = isHero ? PlayerLayer : EnemyLayer;
-            RuntimeAnimatorController animations = new RuntimeAnimatorController();
-            if (isHero)
-            {
-                animations.animationClips = new[] { BlankClip("Roll", 1f) };
-            }
-            character.GetComponent<Animator>().runtimeAnimatorController = animations;
+            character.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = Clips(name) };
             GameObject look = Scenes.NewChild(character, "Character", typeof(CharacterVisualsGameobject), typeof(CombatVisualConfigurations));
             if (!isHero)
             {
@@ -172,7 +168,8 @@ namespace Host
             return weapon;
         }
 
-        // A thrown grenade is a body that the ammo moves by its velocity.
+        // A thrown grenade is a body that the ammo gives a velocity; the engine stand-in moves no body
+        // by its velocity, so the grenade explodes where it is thrown.
         static GameObject NewAmmoPrefab(string name)
         {
             GameObject ammo = Scenes.NewObject(name, typeof(Rigidbody));
@@ -317,8 +314,25 @@ namespace Host
             return renderer;
         }
 
-        // Missing art: an animation that only carries its name and length (a hero's roll lasts as
-        // long as its clip, and its stamina bar refills over the rest of it).
+        // The clips of the character's animator: those that its animations data names (a character
+        // is named after its controller), each lasting a second, so an animation ends a second
+        // after it starts, less its offset (a hero's roll lasts as long as its clip, and its stamina
+        // bar refills over the rest of it).
+        static AnimationClip[] Clips(string name)
+        {
+            List<AnimationClip> clips = new List<AnimationClip>();
+            DataDDBB data = DataDDBB.GetInstance();
+            foreach (ControllersAnimationParseJsonData controller in data.GetPlayerCharacterAnimations.Concat(data.GetEnemyCharacterAnimations))
+            {
+                if (controller.Name == name)
+                {
+                    controller.AnimationList[0].Animations.ForEach(animation => clips.Add(BlankClip(animation.ClipName, 1f)));
+                }
+            }
+            return clips.ToArray();
+        }
+
+        // Missing art: an animation that only carries its name and length.
         static AnimationClip BlankClip(string name, float length)
         {
             AnimationClip clip = new AnimationClip { name = name };

@@ -19,17 +19,37 @@ namespace Game.Tests
         private const int GrenadeDamage = -25;
 
         [Fact]
-        public void LtThrowsAGrenadeThatExplodesAndDamagesTheEnemyNearTheHero()
+        public void LtThrowsAGrenadeThatExplodesAndDamagesTheEnemyNearTheHeroThenR2AndLtActAgain()
         {
             EntityController hero = pad.PlayLevelOnePastTheIntro(dataPath).GetCharacters[0];
             HealthComponent enemy = Health(pad.MeetEnemy(hero));
 
+            CombatComponent combat = hero.GetIComponents.OfType<CombatComponent>().Single();
             pad.Press(EG_Gamepad.PC_L2);
 
-            Assert.Equal(2, hero.GetIComponents.OfType<CombatComponent>().Single().GetCurrentAmmoFromSecondaryWeapon());
+            Assert.Equal(2, combat.GetCurrentAmmoFromSecondaryWeapon());
             Assert.Equal(enemy.GetInitialHealth, enemy.GetHealth);
             Assert.True(RunUntil(() => enemy.GetHealth != enemy.GetInitialHealth, 2f));
             Assert.Equal(enemy.GetInitialHealth + GrenadeDamage, enemy.GetHealth);
+
+            // The throw ends with its animation: within 3 s R2 fires and LT throws again, until no grenade is left.
+            bool Within3Seconds(int button, Func<bool> done)
+            {
+                pad.Hold(button, 1f);
+                bool acted = RunUntil(done, 3f);
+                pad.Hold(button, 0f);
+                Run(0.1f);
+                return acted;
+            }
+            for (int left = 1; left >= 0; left--)
+            {
+                int clip = combat.GetCurrentAmmoFromWeapon();
+                Assert.True(Within3Seconds(EG_Gamepad.PC_R2, () => combat.GetCurrentAmmoFromWeapon() < clip));
+                Assert.True(Within3Seconds(EG_Gamepad.PC_L2, () => combat.GetCurrentAmmoFromSecondaryWeapon() == left));
+            }
+            Assert.False(Within3Seconds(EG_Gamepad.PC_L2, () => combat.GetCurrentAmmoFromSecondaryWeapon() != 0));
+            int lastClip = combat.GetCurrentAmmoFromWeapon();
+            Assert.True(Within3Seconds(EG_Gamepad.PC_R2, () => combat.GetCurrentAmmoFromWeapon() < lastClip));
         }
 
         [Fact]
