@@ -48,7 +48,15 @@ namespace Host
             Items(pause, "ButtonContinue", "ButtonOptions", "ButtonExit");
             Placeholders.FillUI(pause);
             Placeholders.FillUI(NewScreen<FinishLevelScreen>(controller, screens));
-            Placeholders.FillUI(NewScreen<TutorialScreen>(controller, screens));
+            // The tip panel that every tutorial tip opens (number 1): its title and its one message.
+            TutorialScreen tutorial = NewScreen<TutorialScreen>(controller, screens);
+            TutorialItemsUI tip = Placeholders.NewUIPart<TutorialItemsUI>(tutorial.gameObject, "Panel1", 0);
+            tip.panelNumber = 1;
+            tip.panelGO = tip.gameObject;
+            tip.titleLbl = MenuScreens.Text(tip.gameObject, "Title");
+            tip.messagesLbl = new[] { MenuScreens.Text(tip.gameObject, "Message") };
+            Inspector.Set(tutorial, "panelsTutorial", new[] { tip });
+            Placeholders.FillUI(tutorial);
             // The store's hub stays open under its two tabs: weapons and ammo.
             HubWeaponsScreen hub = NewScreen<HubWeaponsScreen>(controller, screens);
             Inspector.Set(hub, "cantBeClosed", true);

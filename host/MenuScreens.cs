@@ -248,7 +248,7 @@ namespace Host
         }
 
         // A label whose text the screen's code sets.
-        static UILabel Text(GameObject parent, string name)
+        internal static UILabel Text(GameObject parent, string name)
         {
             return Scenes.NewChild(parent, name, typeof(UILabel)).GetComponent<UILabel>();
         }

@@ -140,14 +140,25 @@ namespace Game.Tests
             // The tutorial takes the hero's controls, which stops it.
             Assert.False(Visit(UnityEngine.Object.FindObjectOfType<TriggerTutorial>()));
             TutorialScreen tutorial = Screen<TutorialScreen>();
+            TutorialItemsUI panel = tutorial.GetComponentsInChildren<TutorialItemsUI>(true).Single();
+            string[] titles = new string[2];
+            string[] messages = new string[2];
             for (int tips = 0; tips < 2; tips++)
             {
                 Assert.True(RunUntil(() => tutorial.IsOpen, 3f));
                 Assert.Equal(GameEnums.GameFlow.Tutorial, Stage(level));
+                Assert.True(panel.panelGO.activeSelf);
+                titles[tips] = panel.titleLbl.text;
+                messages[tips] = panel.messagesLbl.Single().text;
                 Run(1.5f);
                 pad.Press(EG_Gamepad.PC_ButtonA);
                 Run(1f);
             }
+            // The controls tip (its first message names the stick), then the tip of the trigger's step.
+            Assert.Equal(EG_Core.GetInstance().GetString("ControlsTutorial"), titles[0]);
+            Assert.Contains(EG_Core.GetInstance().GetString("TutorialControls1").Split("%s")[0], messages[0]);
+            Assert.Equal(EG_Core.GetInstance().GetString("EnemyTutorial"), titles[1]);
+            Assert.StartsWith(EG_Core.GetInstance().GetString("TutorialEnemies1"), messages[1]);
             Assert.False(tutorial.IsOpen);
             Assert.Equal(GameEnums.GameFlow.PrimaryObjectives, Stage(level));
         }
