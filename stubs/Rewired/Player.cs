@@ -23,7 +23,7 @@ namespace Rewired
         {
             this.id = id;
             isPlaying = true;
-            controllers = new ControllerHelper();
+            controllers = new ControllerHelper(this);
         }
 
         public int id { get; private set; }
@@ -164,15 +164,27 @@ namespace Rewired
             }
         }
 
+        // A controller taken from the player no longer holds its actions there: they read as let go.
+        private void Release(Controller controller)
+        {
+            foreach (KeyValuePair<int, ActionState> action in states)
+            {
+                if (action.Value.source == controller && action.Value.value != 0f)
+                    SetAxis(action.Key, 0f, controller);
+            }
+        }
+
         #endregion
 
         public class ControllerHelper
         {
+            private readonly Player player;
             private readonly List<Controller> assigned = new List<Controller>();
             internal Controller lastActive;
 
-            internal ControllerHelper()
+            internal ControllerHelper(Player player)
             {
+                this.player = player;
                 maps = new MapHelper();
             }
 
@@ -220,7 +232,10 @@ namespace Rewired
             public void RemoveController(Controller controller)
             {
                 if (controller != null && assigned.Remove(controller))
+                {
                     maps.Unload(controller);
+                    player.Release(controller);
+                }
             }
 
             public void RemoveController<T>(int controllerId) where T : Controller

@@ -31,6 +31,11 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Screen<EndGameScreen>().IsOpen, 10f));
             Assert.True(RunUntil(() => Screen<MenuScreen>().IsOpen, 30f));
 
+            // Back in the menu, A on Continue plays the campaign again from its first level.
+            Run(1f);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Assert.Equal(1, pad.PastTheIntro().GetCurrentLevelNumber);
+
             MenuScreen menu = TestCore.StartToMenu(dataPath);
             Assert.Equal(1, DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetLevelNumber);
             Click(menu, "ButtonBossRush");
