@@ -129,7 +129,7 @@ public abstract class  AbstractOpenDoors : MonoBehaviour, IRestart
 
             if(!objectsInDoorAux.isEmpty)
             {
-                if(!objectsInDoorAux.thisCollider.enabled)
+                if(objectsInDoorAux.thisCollider == null || !objectsInDoorAux.thisCollider.enabled)
                 {
                     objectsInDoorAux.isEmpty = true;
                     RemoveObjectFromDoor();
