@@ -141,6 +141,7 @@ public class AmbienceSound : MonoBehaviour, welvalin.IRestart{
 		// Stops only when the last overlapping object has left.
 		if(totalCollisions <= 0)
 		{
+			totalCollisions = 0;
 			StopSound();
 		}
 	}
