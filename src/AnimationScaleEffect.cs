@@ -18,14 +18,13 @@ public class AnimationScaleEffect : BaseFX
 	public override bool GetIsActive { get { return isActive; } }
 
 	/// <summary>
-	/// Restores the saved scale, then calls PlayEffect, which starts the pulse again instead of
-	/// leaving it stopped.
+	/// Kills the pulse, restores the saved scale and leaves the effect stopped.
 	/// </summary>
 	public void Stop()
 	{
 		tr.DOKill();
 		tr.localScale = previousScale;
-		PlayEffect(0, null);
+		isActive = false;
 	}
 
 	private void Awake()
