@@ -64,6 +64,7 @@ public class CameraAnimationRotationPositionTrigger : CameraBaseTrigger
         ()=> {
 
             RestoreCamera();
+            if(onFinishedStop != null) onFinishedStop();
         });
     }
 
