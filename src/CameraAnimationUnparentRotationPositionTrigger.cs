@@ -66,6 +66,11 @@ public class CameraAnimationUnparentRotationPositionTrigger : CameraBaseTrigger
         ()=> {
 
             RestoreCamera();
+
+            if(onFinishedStop != null)
+            {
+                onFinishedStop();
+            }
         });
     }
 
