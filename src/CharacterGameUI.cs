@@ -68,6 +68,8 @@ public class CharacterGameUI : MonoBehaviour
             if (newValueToUpdate < currentBarAmount)
             {
                 EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
+                isAnimating = false;
+                tmpCounter = (1 - barSpr.fillAmount) * animationSpeed;
                 DepleteBar();
             }
             else
