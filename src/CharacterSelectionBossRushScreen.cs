@@ -72,6 +72,7 @@ public class CharacterSelectionBossRushScreen : welvalin.welvalin.ui.EG_ScreenGa
 			characters[0].GetClassName + Constants.NakedStrings.Description);
 		
 		charactersUI[0].Init(text, desc);
+		charSelectedId = 0;
 
 		// Selection is cleared here and restored by SelectFirstItem once the open animation
 		// finishes.
