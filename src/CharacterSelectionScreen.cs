@@ -68,6 +68,7 @@ public class CharacterSelectionScreen : welvalin.welvalin.ui.EG_ScreenGamepad
 			characters[0].GetClassName + Constants.NakedStrings.Description);
 		
 		charactersUI[0].Init(text, desc);
+		charSelectedId = 0;
 
 		DeselectCurrentItem();
 	}

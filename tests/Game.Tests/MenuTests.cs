@@ -79,6 +79,26 @@ namespace Game.Tests
             Assert.Equal(2, DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetLevelNumber);
         }
 
+        [Fact]
+        public void ReopenedHeroSelectionStartsTheFirstHeroItShows()
+        {
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+            Assert.True(Screen<CharacterSelectionScreen>("CharacterSelectionScreen").IsOpen);
+            pad.Press(EG_Gamepad.PC_DPadRight);
+            pad.Press(EG_Gamepad.PC_ButtonB);
+            Run(1f);
+            Assert.True(menu.IsOpen);
+
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Run(1f);
+
+            EntityData first = DataDDBB.GetInstance().GetCharactersData.First(hero => hero.GetGroupType == GameEnums.GroupTypes.Players);
+            Assert.Equal(first.GetClassName, DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetCharacterId);
+        }
+
         private static T Screen<T>(string name) where T : EG_ScreenBase
         {
             return EG_Core.GetInstance().GetScreen<T>(name);
