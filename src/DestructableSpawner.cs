@@ -8,6 +8,7 @@ using welvalin.welvalin.util;
 using welvalin.game;
 using UnityEngine;
 using UnityEngine.AI;
+using System.Collections.Generic;
 using static Constants;
 
 /// <summary>
@@ -55,6 +56,7 @@ public class DestructableSpawner : MonoBehaviour, IHitableCharacter, IRestart
     private uint[] timerSpawnDelayed;
     private uint timerNextGroupId;
     private uint timerSpawnDelayedFX;
+    private readonly List<uint> pendingSpawnFXTimers = new List<uint>();
 
     private Vector3 targetPos = Vector3.zero;
     private Camera camera3D;
@@ -157,12 +159,18 @@ public class DestructableSpawner : MonoBehaviour, IHitableCharacter, IRestart
             EG_Core.GetInstance().StopTimerWithID(timerReactivateId);
             EG_Core.GetInstance().StopTimerWithID(timerNextGroupId);
             EG_Core.GetInstance().StopTimerWithID(timerSpawnInitialDelay);
+            EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayedFX);
+            foreach (uint fxId in pendingSpawnFXTimers)
+            {
+                EG_Core.GetInstance().StopTimerWithID(fxId);
+            }
 
             for (int i = 0; i < timerSpawnDelayed.Length; ++i)
             {
                 EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayed[i]);
             }
         }
+        pendingSpawnFXTimers.Clear();
 
         timerReactivateId = 0;
         enemyGroup = null;
@@ -355,7 +363,7 @@ public class DestructableSpawner : MonoBehaviour, IHitableCharacter, IRestart
         messageSpawnFX.SetData((int)GameEnums.MessageTypes.SpawnFX, new Vector3(position.x, position.y + 1.8f, position.z));
         EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
 
-        // Only the latest effect timer id is kept, so StopTimers can cancel only the last pending
+        // Every effect timer id is kept in pendingSpawnFXTimers, so StopTimers cancels every pending
         // spawn.
         timerSpawnDelayedFX = EG_Core.GetInstance().StartTimerId(0.6f, this, (EG_Timer cacheAction) =>
         {
@@ -363,6 +371,7 @@ public class DestructableSpawner : MonoBehaviour, IHitableCharacter, IRestart
 
             dest.SpawnDelayed(position, groupid);
         });
+        pendingSpawnFXTimers.Add(timerSpawnDelayedFX);
     }
 
     private void SpawnDelayed(Vector3 pos, int groupid)
@@ -440,6 +449,11 @@ public class DestructableSpawner : MonoBehaviour, IHitableCharacter, IRestart
         EG_Core.GetInstance().StopTimerWithID(timerReactivateId);
         EG_Core.GetInstance().StopTimerWithID(timerNextGroupId);
         EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayedFX);
+        foreach (uint fxId in pendingSpawnFXTimers)
+        {
+            EG_Core.GetInstance().StopTimerWithID(fxId);
+        }
+        pendingSpawnFXTimers.Clear();
         EG_Core.GetInstance().StopTimerWithID(timerSpawnInitialDelay);
 
         for (int i = 0; i < timerSpawnDelayed.Length; ++i)
