@@ -51,6 +51,7 @@ public class DialogsScreen : EG_ScreenGamepad
     {
         infoPanelUI.Hide();
         this.bossNumber = bossNumber;
+        actualAction = 0;
         onButtonContinuePressed = onButtonPressed;
 
         messageLbl.text = message;
@@ -172,8 +173,7 @@ public class DialogsScreen : EG_ScreenGamepad
 
         EG_Core.GetInstance().PlaySound(buttonActionTrue, buttonActionTrue.GetVolume());
         
-        // Counts presses across the screen's life. It is never reset here, so a reused instance
-        // reaches 2 on its first press.
+        // Counts presses since the last Init, which resets it. It is never reset here.
         actualAction += 1;
         
         if (actualAction >= 2)
