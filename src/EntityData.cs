@@ -29,8 +29,8 @@ public class EntityData
 	public EntityData() { }
 
 	/// <summary>
-	/// Copy constructor. weapons, attributes and componentNames get their own copies, but
-	/// secondaryWeapon is assigned straight across, so the copy shares that array with the source.
+	/// Copy constructor. weapons, secondaryWeapon, attributes and componentNames get their own
+	/// copies, so the copy shares none of those with the source.
 	/// </summary>
 	public EntityData(EntityData data)
 	{
@@ -40,7 +40,7 @@ public class EntityData
 		className = data.className;
 		prefabName = data.prefabName;
 		portraitName = data.portraitName;
-		secondaryWeapon = data.secondaryWeapon;
+		secondaryWeapon = (string[])data.secondaryWeapon.Clone();
 		classId = data.classId;
 		uniqueId = data.uniqueId;
 		gamepadId = data.gamepadId;
