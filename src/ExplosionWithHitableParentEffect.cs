@@ -124,8 +124,8 @@ public class ExplosionWithHitableParentEffect : BaseFX
             (cacheAction.Context as ExplosionWithHitableParentEffect).StopEffect();
         });
 
-        // id is never set from newId in this method, so the value cast here is whatever id held
-        // before this call.
+        // id is set from newId here, so the value cast here is the id of this play.
+        id = newId;
         explosiveObject.Init(newTransform, (uint)id, radius, damage, layerExplosion);
         // Executes the area hit around newTransform within radius on the layerExplosion layers.
         explosiveObject.Execute();
