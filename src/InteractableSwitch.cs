@@ -19,6 +19,8 @@ public class InteractableSwitch : Interactable
 
     [SerializeField]
     private AudioFile endInteractionSound;
+
+    private int pendingVisuals;
     
     
 
@@ -98,6 +100,12 @@ public class InteractableSwitch : Interactable
 
         PlayEndInteractionSound();
         // All visuals start together, and every one passes FinishedUse as its callback.
+        pendingVisuals = objectVisuals.Length;
+        if (pendingVisuals == 0)
+        {
+            base.OnEndInteraction();
+            return;
+        }
         for (int i = 0; i < objectVisuals.Length; i++)
         {
             objectVisuals[i].Use(FinishedUse);
@@ -105,12 +113,14 @@ public class InteractableSwitch : Interactable
     }
 
     /// <summary>
-    /// Called once per visual, so with several visuals the base end logic runs once for each of
-    /// them.
+    /// Called once per visual; the base end logic runs once, after the last visual has finished.
     /// </summary>
     private void FinishedUse()
     {
-        
-        base.OnEndInteraction();
+        pendingVisuals--;
+        if (pendingVisuals == 0)
+        {
+            base.OnEndInteraction();
+        }
     }
 }
