@@ -162,8 +162,8 @@ public class InteractableSwitchForDoors : Interactable
         else
         {
             
-            // With no visuals the doors are not opened; only the base end logic runs.
-            base.OnEndInteraction();
+            // With no visuals the doors are opened straight away, then the base end logic runs.
+            FinishedUse();
             
         }
     }
