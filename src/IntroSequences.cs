@@ -109,6 +109,8 @@ public class IntroSequences : MonoBehaviour
 		}
 		EG_Core.GetInstance ().SetId (music);
 		introCounter = 0;
+		currentSequenceBlock = 0;
+		skipIntro = false;
 		text.text = "";
 		for (int i = 0; i < images.Length; i++) {
 			images [i].mainTexture = null;
@@ -425,9 +427,9 @@ public class IntroSequences : MonoBehaviour
 		blackBarAnchors = new BlackBarAnchors[blackborders.Length];
 		for (int i = 0; i < blackBarAnchors.Length; i++) {
 			blackBarAnchors [i] = new BlackBarAnchors () {
-				target = new Transform[blackborders.Length],
-				relative = new float[blackborders.Length],
-				absolute = new int[blackborders.Length]
+				target = new Transform[4],
+				relative = new float[4],
+				absolute = new int[4]
 			};
 		}
 
