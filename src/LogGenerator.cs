@@ -19,6 +19,7 @@ public static class LogGenerator
 		if(streamWriter != null)
 		{
 			streamWriter.Close();
+			streamWriter = null;
 		}
 	}
 
