@@ -55,9 +55,8 @@ public class MissionItemUI : MonoBehaviour, IRestart
     }
     public void UpdateAmount( uint amount )
     {
-        // Counters with a max of 0 or 1 are never updated, so a single-step objective keeps
-        // showing "0/1" even when completed.
-        if ( maxAmount <= 1 )
+        // Counters with a max of 0 have no label, so they are never updated.
+        if ( maxAmount == 0 )
         {
             return;
         }
