@@ -119,7 +119,7 @@ public class NewsletterScript : MonoBehaviour
     private bool EmailIsValid(string email)
     {
         bool isValid = false;
-        Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+        Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
         if (regex.IsMatch(email))
         {
             isValid = true;
