@@ -29,11 +29,12 @@ public class ObjectVisualsEnableSpawner : ObjectVisualsBase
     /// <param name="oncompleteUse"> Action to do on complete. </param>
     public override void Use(Action oncompleteUse)
     {
-        // Base.Use is not called, so oncompleteUse is never stored and completion is never
-        // reported.
+        // Base.Use is not called; completion is reported directly once the spawner is enabled.
         spawnerToEnable.gameObject.SetActive(true);
 
         // The spawner is activated first so that the reset runs on an active object.
         spawnerToEnable.IOnRestart();
+
+        oncompleteUse?.Invoke();
     }
 }
