@@ -41,8 +41,9 @@ public class ObjectVisualsIndicator : ObjectVisualsBase
         // visible.
         effect.gameObject.SetActive(true);
         effect.PlayEffect(0, null);
-        // Show never invokes oncompleteShow, so a caller waiting on it is never called back.
+        // Show invokes oncompleteShow once the effect and sound have been started.
         EG_Singleton<EG_Core>.GetInstance().PlaySound(this.soundEffect, this.soundEffect.GetVolume());
+        oncompleteShow?.Invoke();
     }
 
     /// <summary>
