@@ -74,9 +74,8 @@ public class ObjectVisualsMoveBridge : ObjectVisualsBase
 	{
 		base.Use(oncompleteUse);
         cameraTrigger.Execute();
-        // Only the y of positionEnd is used; x and z come from the current world position but are
-        // passed to a local move, so they match only when the parent has no offset.
-        objToUse.transform.DOLocalMove(new Vector3(objToUse.transform.position.x, positionEnd.y, objToUse.transform.position.z), animationTime).OnComplete(OnCompleteAnimation).SetEase(easeTypeIn);
+        // Only the y of positionEnd is used; x and z come from the current local position.
+        objToUse.transform.DOLocalMove(new Vector3(objToUse.transform.localPosition.x, positionEnd.y, objToUse.transform.localPosition.z), animationTime).OnComplete(OnCompleteAnimation).SetEase(easeTypeIn);
 		// Played looped, so it keeps sounding until OnCompleteAnimation stops it.
 		EG_Singleton<EG_Core>.GetInstance().PlaySound(soundEffect, soundEffect.GetVolume(), true);
 	}
