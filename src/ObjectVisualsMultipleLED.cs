@@ -48,8 +48,7 @@ public class ObjectVisualsMultipleLED : ObjectVisualsBase
 
     public override void Finish(Action onFinished)
     {
-        // Unlike Use, this plays no sound and never invokes the finished callback stored by the
-        // base.
+        // Unlike Use, this plays no sound.
         base.Finish(onFinished);
         for (int i = 0; i < disabledGo.Length; i++)
         {
@@ -58,6 +57,10 @@ public class ObjectVisualsMultipleLED : ObjectVisualsBase
         for (int i = 0; i < enabledGo.Length; i++)
         {
             enabledGo[i].SetActive(true);
+        }
+        if (onFinished != null)
+        {
+            onFinished();
         }
     }
 
