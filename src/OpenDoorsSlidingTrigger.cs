@@ -58,8 +58,15 @@ public class OpenDoorsSlidingTrigger : AbstractOpenDoors
         StopCoroutine("AnimationRoutine");
         animationProgress = 0.0f;
 
-        door1GO.transform.localPosition = startPositionDoor1;
-        door2GO.transform.localPosition = startPositionDoor2;
+        if(door1GO != null)
+        {
+            door1GO.transform.localPosition = startPositionDoor1;
+        }
+
+        if(door2GO != null)
+        {
+            door2GO.transform.localPosition = startPositionDoor2;
+        }
     }
 
     protected override void AnimateOpen()
