@@ -1,4 +1,4 @@
-// Stand-in for DOTween's static DOTween class: init, generic To tweens, KillAll, and the hidden runner that advances tweens each frame.
+// Stand-in for DOTween's static DOTween class: init, generic To tweens, KillAll, Kill by target, and the hidden runner that advances tweens each frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -49,6 +49,11 @@ namespace DG.Tweening
             }
             tweens.RemoveAll(t => !t.active);
             return killed;
+        }
+
+        public static int Kill(object targetOrId, bool complete = false)
+        {
+            return KillTarget(targetOrId, complete);
         }
 
         internal static int KillTarget(object target, bool complete)

@@ -1,4 +1,4 @@
-// Stand-in for DOTween's chained tween settings: SetEase, SetDelay, SetLoops, OnComplete, OnUpdate.
+// Stand-in for DOTween's chained tween settings: SetEase, SetTarget, SetDelay, SetLoops, OnComplete, OnUpdate.
 namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
@@ -6,6 +6,12 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
             t.ease = ease;
+            return t;
+        }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
             return t;
         }
 

@@ -51,14 +51,16 @@ namespace PathCreation.Examples {
             // boostSpeed is a percentage of speed, so the defaults give 5 * (30 / 100) = 1.5,
             // which is the speed the ship eases down to.
             newCalculatedSpeed = speed * (boostSpeed / 100);
-            // The tween targets this field and not tr, so the tr.DOKill() calls do not stop it. It
-            // starts after delayToDecreaseSpeed and runs for totalTimeToDecreaseSpeed seconds.
-            DOTween.To(() => currentSpeed, (x) => currentSpeed = x, newCalculatedSpeed, totalTimeToDecreaseSpeed).SetDelay(delayToDecreaseSpeed).OnComplete(OnRestoreSpeed);
+            // The tween drives this field and has this follower as target, not tr, so only Stop kills
+            // it. It starts after delayToDecreaseSpeed and runs for totalTimeToDecreaseSpeed seconds.
+            DOTween.To(() => currentSpeed, (x) => currentSpeed = x, newCalculatedSpeed, totalTimeToDecreaseSpeed).SetDelay(delayToDecreaseSpeed).SetTarget(this).OnComplete(OnRestoreSpeed);
         }
 
         public void Stop()
         {
             start = false;
+            tr.DOKill();
+            DOTween.Kill(this);
             onFinished = null;
             pathCreator.path.onPathFinished = null;
             currentSpeed = speed;
