@@ -5,6 +5,7 @@ using welvalin.welvalin.data;
 using welvalin.welvalin.game;
 using welvalin.welvalin.util;
 using UnityEngine;
+using System.Collections.Generic;
 using static Constants;
 
 /// <summary>
@@ -57,11 +58,12 @@ public class SpawnerEnemies : MonoBehaviour, IRestart
 
     private uint timerReactivateId;
     /// <summary>
-    /// Only the latest delayed-spawn timer id is kept, so StopTimer cancels only the last scheduled
-    /// enemy.
+    /// Latest delayed-spawn timer id; every pending spawn timer id is also kept in pendingSpawnTimers
+    /// so StopTimer cancels all scheduled enemies.
     /// </summary>
     private uint timerSpawnDelayed;
     private uint timerSpawnDelayedFX;
+    private readonly List<uint> pendingSpawnTimers = new List<uint>();
 
     private Vector3 targetPos = Vector3.zero;
     private Camera camera3D;
@@ -111,7 +113,12 @@ public class SpawnerEnemies : MonoBehaviour, IRestart
             EG_Core.GetInstance().StopTimerWithID(timerReactivateId);
             EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayed);
             EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayedFX);
+            foreach (uint id in pendingSpawnTimers)
+            {
+                EG_Core.GetInstance().StopTimerWithID(id);
+            }
         }
+        pendingSpawnTimers.Clear();
 
         timerReactivateId = 0;
         enemyGroup = null;
@@ -234,6 +241,7 @@ public class SpawnerEnemies : MonoBehaviour, IRestart
 
                     dest.Spawn(j);
                 });
+                pendingSpawnTimers.Add(timerSpawnDelayed);
             }
             else
             {
@@ -269,6 +277,7 @@ public class SpawnerEnemies : MonoBehaviour, IRestart
 
                 dest.SpawnDelayed(pos);
             });
+            pendingSpawnTimers.Add(timerSpawnDelayedFX);
         }
         else
         {
@@ -319,6 +328,11 @@ public class SpawnerEnemies : MonoBehaviour, IRestart
         EG_Core.GetInstance().StopTimerWithID(timerReactivateId);
         EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayed);
         EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayedFX);
+        foreach (uint id in pendingSpawnTimers)
+        {
+            EG_Core.GetInstance().StopTimerWithID(id);
+        }
+        pendingSpawnTimers.Clear();
     }
     #endregion
 
