@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 using welvalin;
@@ -59,6 +60,7 @@ public class SpawnerEnemiesTrap : MonoBehaviour, IRestart
     private uint timerReactivateId = 0;
     private uint timerSpawnDelayed = 0;
     private uint timerSpawnDelayedFX = 0;
+    private List<uint> timerSpawnDelayedIds = new List<uint>();
     private EG_MessageSpawnEnemy messageSpawn = new EG_MessageSpawnEnemy();
     private EG_MessageFX messageSpawnFX = new EG_MessageFX();
     private bool reactivated;
@@ -109,7 +111,9 @@ public class SpawnerEnemiesTrap : MonoBehaviour, IRestart
             EG_Core.GetInstance().StopTimerWithID(timerReactivateId);
             EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayed);
             EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayedFX);
+            for (int i = 0; i < timerSpawnDelayedIds.Count; i++) EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayedIds[i]);
         }
+        timerSpawnDelayedIds.Clear();
 
         detection = null;
         exitPoints = null;
@@ -191,6 +195,7 @@ public class SpawnerEnemiesTrap : MonoBehaviour, IRestart
                 {
                     (cacheAction.Context as SpawnerEnemiesTrap).Spawn(position);
                 });
+                timerSpawnDelayedIds.Add(timerSpawnDelayed);
             }
             else
             {
@@ -229,6 +234,7 @@ public class SpawnerEnemiesTrap : MonoBehaviour, IRestart
         {
             (cacheAction.Context as SpawnerEnemiesTrap).SpawnDelayed(pos);
         });
+        timerSpawnDelayedIds.Add(timerSpawnDelayedFX);
     }
 
     private void SpawnDelayed(Vector3 pos)
@@ -269,6 +275,8 @@ public class SpawnerEnemiesTrap : MonoBehaviour, IRestart
         EG_Core.GetInstance().StopTimerWithID(timerReactivateId);
         EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayed);
         EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayedFX);
+        for (int i = 0; i < timerSpawnDelayedIds.Count; i++) EG_Core.GetInstance().StopTimerWithID(timerSpawnDelayedIds[i]);
+        timerSpawnDelayedIds.Clear();
         timerReactivateId = 0;
         timerSpawnDelayed = 0;
         timerSpawnDelayedFX = 0;
