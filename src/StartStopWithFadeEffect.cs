@@ -75,6 +75,9 @@ public class StartStopWithFadeEffect : BaseFX
         particlesMain.maxParticles = maxParticles;
         tmpNumberOfParticles = maxParticles;
 
+        // A fade left over from an earlier stop would lower the cap again and stop these particles.
+        EG_Core.GetInstance().StopTimerWithID(timerId);
+
         id = newId;
         isActive = true;
 
