@@ -24,6 +24,7 @@ public class StartStopWithFadeEffectAndDestroy : BaseFX
     private int tmpNumberOfParticles;
 
     private uint timerId;
+    private bool isFading;
 
     public override bool GetIsActive => isActive;
 
@@ -56,6 +57,7 @@ public class StartStopWithFadeEffectAndDestroy : BaseFX
     public override void CleanStop()
     {
         isActive = false;
+        isFading = false;
         // Puts the object back under the parent captured in Init and parks it off screen with the
         // full cap restored.
         go.transform.parent = parentTR;
@@ -71,6 +73,7 @@ public class StartStopWithFadeEffectAndDestroy : BaseFX
         ParticleSystem.MainModule particlesMain = particles.main;
         particlesMain.maxParticles = maxParticles;
         tmpNumberOfParticles = maxParticles;
+        isFading = false;
 
         id = newId;
         isActive = true;
@@ -86,6 +89,7 @@ public class StartStopWithFadeEffectAndDestroy : BaseFX
         tmpNumberOfParticles = maxParticles;
         // Cap and counter are reset first so a stop issued mid-fade starts again from the full
         // count.
+        isFading = true;
         timerId = EG_Core.GetInstance().StartTimerId(0.1f, true, this, (cacheAction) =>
         {
             (cacheAction.Context as StartStopWithFadeEffectAndDestroy).FadeParticleSystem();
@@ -103,6 +107,7 @@ public class StartStopWithFadeEffectAndDestroy : BaseFX
     {
         // Example with a cap of 10 and fadeParticlesAmount 2: caps go 8, 6, 4, 2, 0 over five
         // ticks, then the system stops. An amount of zero or less would never reach zero.
+        if (!isFading) return;
         tmpNumberOfParticles -= fadeParticlesAmount;
         ParticleSystem.MainModule particlesMain = particles.main;
         particlesMain.maxParticles = tmpNumberOfParticles;
