@@ -42,7 +42,7 @@ public class ThirdPartyLogoIntroController : MonoBehaviour
 		{
 			Debug.LogError ("COULDN'T FIND ThirdPartyScene.txt FILE IN RESOURCES. LOADING NEXT SCENE. Exception: " + e);
 			// Fallback: the scene next in build order.
-			nextScene = SceneManager.GetSceneByBuildIndex(SceneManager.GetActiveScene().buildIndex + 1).name;
+			nextScene = Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(SceneManager.GetActiveScene().buildIndex + 1));
 		}
 
         if (File.Exists(Application.streamingAssetsPath + "/" + videoFileName))

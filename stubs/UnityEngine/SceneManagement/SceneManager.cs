@@ -44,6 +44,11 @@ namespace UnityEngine.SceneManagement
             return default(Scene);
         }
 
+        internal static string PathOf(int buildIndex)
+        {
+            return buildIndex >= 0 && buildIndex < buildNames.Count ? "Assets/Scenes/" + buildNames[buildIndex] + ".unity" : "";
+        }
+
         public static void LoadScene(string sceneName)
         {
             LoadScene(sceneName, LoadSceneMode.Single);
