@@ -196,9 +196,11 @@ public class TriggerSpawnerBoss : BaseTrigger, IInit
 
         totalEnemiesDead = 0;
 
-        // dialogsScreen is assigned only in Activate, so restarting before the trigger ever fired
-        // dereferences null here.
-        dialogsScreen.CloseScreen();
+        // dialogsScreen is assigned only in Activate, so it is still null if the trigger never fired.
+        if (dialogsScreen != null)
+        {
+            dialogsScreen.CloseScreen();
+        }
 
         // Re-arms the collider that TriggerEnter disabled so the encounter can start again.
         detection.EnableCollider();
