@@ -556,11 +556,11 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 		}
 
 		// Replays the saved upgrade counts onto the live weapon. If stat j has 3 saved upgrades,
-		// UpdateWeapon(j) runs three times.
+		// UpdateWeapon(j) runs until the weapon holds three, counting upgrades it already has.
 		for(int j = 0; j < wep.GetTotalStatsUpdates; j++)
 		{
 			int numUpdates = wep.GetCurrentUpdateNumber(j);
-			for(int i = 0; i < numUpdates; i++)
+			for(int i = (int)this.currentWeapon.WeaponStats.CurrentStatsUpdates[j]; i < numUpdates; i++)
 			{
 				this.currentWeapon.UpdateWeapon(j);
 			}
@@ -586,7 +586,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 			for(int j = 0; j < wep2.GetTotalStatsUpdates; j++)
 			{
 				int numUpdates = wep2.GetCurrentUpdateNumber(j);
-				for(int i = 0; i < numUpdates; i++)
+				for(int i = (int)secondaryWeapon.WeaponStats.CurrentStatsUpdates[j]; i < numUpdates; i++)
 				{
 					secondaryWeapon.UpdateWeapon(j);
 				}
