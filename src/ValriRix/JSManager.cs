@@ -194,6 +194,7 @@ namespace ValriRix
             if (player != null && player.controllers.joystickCount > 0)
             {
                 var activeController = player.controllers.GetLastActiveController();
+                if (activeController == null) return false;
 
                 switch (activeController.type)
                 {
