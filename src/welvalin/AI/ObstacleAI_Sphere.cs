@@ -11,10 +11,10 @@ namespace welvalin.AI
             // The surface point sits half the radius in from the centre toward the agent.
             fwd = transform.position - (fwd.normalized) * (GetRadius * 0.5f);
 
-            // This points from the surface point back to the agent, opposite to dir2other.
-            // Example: agent at x=0, centre at x=10, radius 4 gives a point at 8, toOther = -8 and
+            // This points from the agent to the surface point, along dir2other.
+            // Example: agent at x=0, centre at x=10, radius 4 gives a point at 8, toOther = 8 and
             // dist2other = 64.
-            toOther = position - fwd;
+            toOther = fwd - position;
 
             dist2other = toOther.sqrMagnitude;
         }
