@@ -11,13 +11,16 @@ namespace welvalin
 	[Serializable]
 	public class ActionInitGameflow : EG_BootAction
 	{
+		private bool initDone;
+
 		//----------------------------------------------------------
 		protected override void DoStart()
 		{
+			initDone = false;
 			Setup();
 
-			// This 0.1 second completion timer runs independently of the retries, so the step may
-			// complete before Init has run.
+			// This 0.1 second completion timer is started again until Init has run, so the step
+			// completes only after Init.
 			EG_Singleton<EG_Core>.GetInstance().StartTimer(0.1F, this, delegate(EG_Timer cacheAction){
 				(cacheAction.Context as ActionInitGameflow).Wait();
 			});
@@ -60,12 +63,20 @@ namespace welvalin
 			}
 
 			gs.GameplayController.GetGameplayFlowController.Init(DataDDBB.GetInstance().GetCurrentUserData.GetUser.GetLevel.GetLevelNumber, GameEnums.GameFlow.Intro);
+			initDone = true;
 		}
 
 		//----------------------------------------------------------
 
 		private void Wait()
 		{
+			if(!initDone)
+			{
+				EG_Singleton<EG_Core>.GetInstance().StartTimer(0.1F, this, delegate(EG_Timer cacheAction){
+					(cacheAction.Context as ActionInitGameflow).Wait();
+				});
+				return;
+			}
 			this.Complete();
 		}
 	
