@@ -44,6 +44,7 @@ namespace welvalin
 
     private bool isChangingScene;
     private uint timerChangeScene = 99999999;
+    private uint timerWaitScene = 99999999;
 
     private DefaultCoreScene coreScene;
 
@@ -284,6 +285,7 @@ namespace welvalin
       if (isChangingScene && null != previousScene)
       {
         timer.StopTimerWithID(timerChangeScene);
+        timer.StopTimerWithID(timerWaitScene);
         CancelInvoke("ExitAndLaunchScene");
         isChangingScene = false;
         ExitAndLaunchScene(previousScene, isadditive);
@@ -344,7 +346,7 @@ namespace welvalin
       if (!CurrentScene.ExitCompleted)
       {
         //wait for a next frame to check again
-        timer.StartTimer(0.016f, true, this, cacheAction => (cacheAction.Context as EG_Core).WaitToExitSceneComplete(aScene, isadditive));
+        timerWaitScene = timer.StartTimerId(0.016f, true, this, cacheAction => (cacheAction.Context as EG_Core).WaitToExitSceneComplete(aScene, isadditive));
       }
       else
       {
@@ -368,7 +370,7 @@ namespace welvalin
       if (!CurrentScene.EnterCompleted)
       {
         //wait for a next frame to check again
-        timer.StartTimer(0.016f, true, this,cacheAction => (cacheAction.Context as EG_Core).WaitToLoadNewSceneComplete());
+        timerWaitScene = timer.StartTimerId(0.016f, true, this,cacheAction => (cacheAction.Context as EG_Core).WaitToLoadNewSceneComplete());
       }
       else
       {
