@@ -67,6 +67,12 @@ namespace welvalin.game
             onProgressBarEnded = null;
             progressBar = null;
             hudTextImg = null;
+            if (followProgressBar != null)
+                UnityEngine.Object.Destroy(followProgressBar.gameObject);
+            if (followTargetText != null)
+                UnityEngine.Object.Destroy(followTargetText.gameObject);
+            followProgressBar = null;
+            followTargetText = null;
         }
 
         void OnDestroy()
@@ -115,6 +121,8 @@ namespace welvalin.game
         /// </summary>
         public void UpdateProgressBar(float interactionTime, System.Action onProgressBarEnded)
         {
+            EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
+            timerId = 0;
             hudTextImg.Hide();
             this.onProgressBarEnded = onProgressBarEnded;
             this.interactionTime = interactionTime;
