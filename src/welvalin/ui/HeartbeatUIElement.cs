@@ -70,6 +70,7 @@ namespace welvalin.ui {
 
         public void DoDisableEffect(Action onCompleteAnimation = null) {
             this.onCompleteAnimation = onCompleteAnimation;
+            EG_Core.GetInstance().StopTimerWithID(timerId);
 
             EndAnimation();
         }

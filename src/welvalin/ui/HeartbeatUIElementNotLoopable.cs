@@ -71,6 +71,7 @@ namespace welvalin.ui {
 
         public void DoDisableEffect(Action onCompleteAnimation = null) {
             this.onCompleteAnimation = onCompleteAnimation;
+            EG_Core.GetInstance().StopTimerWithID(timerId);
 
             EndAnimation();
         }
