@@ -349,8 +349,8 @@ namespace welvalin.welvalin.audio {
 		}
 
 		/// <summary>
-		/// Only one fade timer is cancelled, fade-out taking precedence; the index is removed after
-		/// the loop so the list is not changed while it is walked.
+		/// Only a fade timer running on this track is cancelled, fade-out taking precedence; the
+		/// index is removed after the loop so the list is not changed while it is walked.
 		/// </summary>
 		public void StopAndDestroyMusic(uint anAudioId) {
 			if (musicActive == false) {
@@ -363,11 +363,11 @@ namespace welvalin.welvalin.audio {
 				AudioFile music = listMusicFiles[i];
 
 				if (music != null && music.GetId() == anAudioId) {
-					if (timerFadeMusicOutId != 0) {
+					if (timerFadeMusicOutId != 0 && tmpMusicFadeOut == music) {
 						EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerFadeMusicOutId);
 						timerFadeMusicOutId = 0;
 					}
-					else if (timerFadeMusicInId != 0) {
+					else if (timerFadeMusicInId != 0 && tmpMusicFadeIn == music) {
 						EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerFadeMusicInId);
 						timerFadeMusicInId = 0;
 					}
@@ -397,11 +397,11 @@ namespace welvalin.welvalin.audio {
 				return;
 			}
 
-			if (timerFadeMusicOutId != 0) {
+			if (timerFadeMusicOutId != 0 && tmpMusicFadeOut == anAudio) {
 				EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerFadeMusicOutId);
 				timerFadeMusicOutId = 0;
 			}
-			else if (timerFadeMusicInId != 0) {
+			else if (timerFadeMusicInId != 0 && tmpMusicFadeIn == anAudio) {
 				EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerFadeMusicInId);
 				timerFadeMusicInId = 0;
 			}
@@ -481,7 +481,7 @@ namespace welvalin.welvalin.audio {
 		}
 
 		/// <summary>
-		/// positionId is the index found when the fade began; sounds removed meanwhile shift it.
+		/// The sound is removed by reference, since sounds removed during the fade shift positionId.
 		/// </summary>
 		private void StopAndDestroySoundFromFade(AudioFile anAudio, int positionId) {
 			if (soundsActive == false) {
@@ -490,7 +490,7 @@ namespace welvalin.welvalin.audio {
 
 			anAudio.Stop();
 
-			listAudioFiles.RemoveAt(positionId);
+			listAudioFiles.Remove(anAudio);
 			totalSounds = listAudioFiles.Count;
 		}
 
@@ -612,8 +612,12 @@ namespace welvalin.welvalin.audio {
 			AudioFile audioTmp = listMusicFiles[idAudio];
 
 			if (audioTmp != null) {
-				audioTmp.Play();
+				if (audioTmp.IsPlaying() == false) {
+					audioTmp.Play();
+				}
 
+				EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerFadeMusicToVolumeId);
+				timerFadeMusicToVolumeId = 0;
 				tmpCounterMusicToVolume = 0.0f;
 				iteratorFadeMusicToVolume = 0.0f;
 
@@ -623,15 +627,15 @@ namespace welvalin.welvalin.audio {
 
 		/// <summary>
 		/// Called again every 0.01 s by the core timer until the elapsed time reaches totalTime.
-		/// Each step adds elapsed/total times deltaTime, so the curve is slow at first and may end
-		/// short of endVolume.
+		/// The factor is the square of elapsed/total, so the curve is slow at first and ends at
+		/// endVolume.
 		/// </summary>
 		private void InternalFadeMusicToVolume(float totalTime, AudioFile audioTmp, float startVolume, float endVolume) {
 			tmpCounterMusicToVolume = tmpCounterMusicToVolume + Time.deltaTime;
 			float tmpIntensity = tmpCounterMusicToVolume/totalTime;
+			iteratorFadeMusicToVolume = tmpIntensity*tmpIntensity;
+			audioTmp.source.volume = Mathf.Lerp(startVolume, endVolume, iteratorFadeMusicToVolume);
 			if (1.0f - tmpIntensity > 0) {
-				iteratorFadeMusicToVolume += tmpIntensity*Time.deltaTime;
-				audioTmp.source.volume = Mathf.Lerp(startVolume, endVolume, iteratorFadeMusicToVolume);
 
 				timerFadeMusicToVolumeId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.01f, this, (cacheAction) => {
 					(cacheAction.Context as EG_AudioController).InternalFadeMusicToVolume(
@@ -739,7 +743,7 @@ namespace welvalin.welvalin.audio {
 			else {
 				timerFadeMusicOutId = 0;
 				if (destroySound) {
-					StopAndDestroyMusicFromFade(tmpMusicFadeOut, audioId);
+					StopAndDestroyMusicFromFade(tmpMusicFadeOut, listMusicFiles.IndexOf(tmpMusicFadeOut));
 				}
 				else {
 					tmpMusicFadeOut.Stop();
@@ -791,8 +795,8 @@ namespace welvalin.welvalin.audio {
 		}
 
 		/// <summary>
-		/// id is the pool index, not the sound id; it is passed on to the removal at the end of the
-		/// fade.
+		/// id is the pool index, not the sound id; the removal at the end of the fade does not use
+		/// it.
 		/// </summary>
 		private void FadeOutSoundInternal(float timer, int id, AudioFile anAudio, float volume, bool destroySound) {
 			if (anAudio.IsPlaying() == false) {
@@ -807,6 +811,8 @@ namespace welvalin.welvalin.audio {
 			float to = 0.0f;
 
 
+			EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerFadeSoundOutId);
+			timerFadeSoundOutId = 0;
 			tmpSoundFadeOut = anAudio;
 			stepIteratorSoundOut = 1.0f / timer;
 			tmpCounterTimeSoundOut = 0.0f;
@@ -821,6 +827,8 @@ namespace welvalin.welvalin.audio {
 			}
 
 			float endVolume = volume;
+			EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerFadeSoundInId);
+			timerFadeSoundInId = 0;
 			tmpSoundFadeIn = anAudio;
 			stepIteratorSoundIn = 1.0f / timer;
 			tmpCounterSoundTimeIn = timer;
