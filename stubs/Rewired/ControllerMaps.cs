@@ -119,6 +119,11 @@ namespace Rewired
         {
             get { return elementMaps.FindAll(e => e.elementType == ControllerElementType.Axis); }
         }
+
+        public ActionElementMap GetFirstAxisMapWithAction(string actionName)
+        {
+            return FirstElementMap(actionName, ControllerElementType.Axis);
+        }
     }
 
     public class JoystickMap : ControllerMapWithAxes

@@ -1,6 +1,7 @@
 using Rewired;
 using UnityEngine;
 using welvalin.welvalin.core;
+using welvalin.welvalin.game;
 using Xunit;
 
 namespace Game.Tests
@@ -28,6 +29,20 @@ namespace Game.Tests
 
             ReInput.DisconnectJoystick(pad);
             Assert.Equal(0, gamepad.GetNumOfSystemJoysticksAssigned());
+        }
+    }
+
+    public class GamepadPlayedTests : PlayedTest
+    {
+        // A stick that rests a little off centre is inside the deadzone: the hero stays put.
+        [Fact]
+        public void AStickDriftingInsideTheDeadzoneLeavesTheHeroStill()
+        {
+            EntityController hero = pad.PlayLevelOnePastTheIntro(dataPath).GetCharacters[0];
+            Vector3 start = hero.transform.position;
+            pad.Hold(EG_Gamepad.PC_LAxisX, 0.05f);
+            Pad.Run(1f);
+            Assert.True(Vector3.Distance(start, hero.transform.position) < 0.1f);
         }
     }
 }

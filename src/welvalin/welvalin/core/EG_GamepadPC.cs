@@ -415,8 +415,8 @@ namespace welvalin.welvalin.core
         }
 
         /// <summary>
-        /// Takes the id of the first controller on the first slot that has any, and stores it in
-        /// currentJoystickId. It stops and returns null as soon as it meets a slot with no Player.
+        /// Takes the id of the first joystick on the first slot that has any, and stores it in
+        /// currentJoystickId. Slots with no Player are skipped.
         /// Once currentJoystickId is set it is never reset to -1 here, so later calls keep scanning
         /// with the old value.
         /// </summary>
@@ -427,13 +427,12 @@ namespace welvalin.welvalin.core
                 {
                     if (this.controllers[i].playerControls == null)
                     {
-                        return null;
+                        continue;
                     }
-                    foreach (Rewired.Controller controller in this.controllers[i].playerControls.controllers.Controllers)
+                    foreach (Rewired.Joystick controller in this.controllers[i].playerControls.controllers.Joysticks)
                     {
-                        // Only the first controller of each Player is read. Depending on
-                        // assignment order this can be a keyboard or mouse id, and GetJoystick is
-                        // then asked for that id.
+                        // Only the first joystick of each Player is read, so keyboard and mouse
+                        // ids are never passed to GetJoystick.
                         this.currentJoystickId = controller.id;
                         break;
                     }
@@ -514,7 +513,12 @@ namespace welvalin.welvalin.core
                     {
                         // The joystick is taken from CurrentJoystick, which is shared across
                         // slots, not from this slot's own joystick list.
-                        controllerid = this.CurrentJoystick.id;
+                        var joystick = this.CurrentJoystick;
+                        if (joystick == null)
+                        {
+                            return null;
+                        }
+                        controllerid = joystick.id;
                     }
                     else
                     {
@@ -901,24 +905,26 @@ namespace welvalin.welvalin.core
                             var pController = controllers[i].playerControls.controllers.Joysticks[j];
                             if (pController != null)
                             {
-                                // This Player lookup uses playerID. It must stay ahead of the
-                                // reset in the same block, because playerID becomes -1 after the
-                                // first joystick is removed.
-                                ReInput.players.GetPlayer(controllers[i].playerID).isPlaying = false;
+                                // This Player lookup uses playerID, so it runs before the slot is
+                                // reset below. A slot without a playerID has no Player to update.
+                                if (controllers[i].playerID != -1)
+                                    ReInput.players.GetPlayer(controllers[i].playerID).isPlaying = false;
                                 controllers[i].playerControls.controllers.RemoveController<Rewired.Joystick>(pController.id);
-                                controllers[i].playerControls = null;
-                                controllers[i].controllerID = -1;
-                                controllers[i].playerID = -1;
-                                controllers[i].controllerIsValid = false;
 
 
                             }
                         }
+                        // The slot is reset only after every joystick has been removed.
+                        controllers[i].playerControls = null;
+                        controllers[i].controllerID = -1;
+                        controllers[i].playerID = -1;
+                        controllers[i].controllerIsValid = false;
                         
                     }
                     else if (controllers[i].playerControls.controllers.hasKeyboard)
                     {
-                        ReInput.players.GetPlayer(controllers[i].playerID).isPlaying = false;
+                        if (controllers[i].playerID != -1)
+                            ReInput.players.GetPlayer(controllers[i].playerID).isPlaying = false;
                         // The keyboard is removed under CONTROLLERMOUSEID, the same id that
                         // AssignKeyboardToPlayer gives it.
                         controllers[i].playerControls.controllers.RemoveController<Rewired.Keyboard>(CONTROLLERMOUSEID);
@@ -1163,7 +1169,7 @@ namespace welvalin.welvalin.core
 
         /// <summary>
         /// Joystick removal runs before the device is gone. It is taken away from every Player, and
-        /// then the matching slot is freed while Rewired can still resolve its id.
+        /// then the matching slot is updated while Rewired can still resolve its id.
         /// </summary>
         private void JoystickPreDisconnected(ControllerStatusChangedEventArgs args)
         {
@@ -1178,8 +1184,8 @@ namespace welvalin.welvalin.core
                 return;
             }
 
-            // RemoveController matches by Joysticks on the slot's Player. After the removal above,
-            // that list may no longer contain this id.
+            // After the removal above the slot's Player no longer lists this joystick, so
+            // RemoveController keeps the slot on the Player's keyboard when it has one.
             RemoveController(args.controllerId);
             LastControllerDisconnected = args.controllerId;
         }
@@ -1208,9 +1214,10 @@ namespace welvalin.welvalin.core
                 return false;
 
 
-            // GetControllerMap can return null when the slot has no Player or no keyboard. The
-            // next line dereferences it without a check.
+            // GetControllerMap can return null when the slot has no Player or no keyboard.
             var controllerMap = GetControllerMap(playerIndex, category.id, Rewired.ControllerType.Keyboard);
+            if (controllerMap == null)
+                return false;
 
             var elementMap = controllerMap.GetFirstButtonMapWithAction(actionName);
             if (elementMap == null)
@@ -1243,6 +1250,8 @@ namespace welvalin.welvalin.core
 
 
             var controllerMap = GetControllerMap(playerIndex, category.id, Rewired.ControllerType.Joystick);
+            if (controllerMap == null)
+                return false;
             var elementMap = controllerMap.GetFirstButtonMapWithAction(actionName);
             if (elementMap == null)
                 return false;
@@ -1260,7 +1269,7 @@ namespace welvalin.welvalin.core
 
         /// <summary>
         /// Rebinds an axis over its full range, with optional inversion. The element map is the
-        /// first axis map for actionName in any of the slot's maps, not only in the category's map.
+        /// first axis map for actionName in the category's joystick map.
         /// </summary>
         public override bool ReplaceAxis(string actionName, string categoryName, int playerIndex, bool invertAxis)
         {
@@ -1271,8 +1280,10 @@ namespace welvalin.welvalin.core
                 return false;
 
 
-            var controllerMap = GetControllerMap(playerIndex, category.id, Rewired.ControllerType.Joystick);
-            var elementMap = controllers[playerIndex].playerControls.controllers.maps.GetFirstAxisMapWithAction(actionName, false);
+            var controllerMap = GetControllerMap(playerIndex, category.id, Rewired.ControllerType.Joystick) as ControllerMapWithAxes;
+            if (controllerMap == null)
+                return false;
+            var elementMap = controllerMap.GetFirstAxisMapWithAction(actionName);
             
             if (elementMap == null)
                 return false;
@@ -1373,8 +1384,8 @@ namespace welvalin.welvalin.core
         }
 
         /// <summary>
-        /// Returns null when neither a joystick nor a keyboard exists. The axis list always comes
-        /// from the CurrentJoystick's map with the same map id, whatever typeControl is.
+        /// Returns null when neither a joystick nor a keyboard exists. The axis list comes from the
+        /// category map for the given device type, or null when there is no such map with axes.
         /// </summary>
         public override List<string> GetAxisName(ControllerType typeControl, string categoryName, int idPlayer)
         {
@@ -1387,9 +1398,11 @@ namespace welvalin.welvalin.core
             if (category == null)
                 return null;
 
-            var controllerMap = GetControllerMap(idPlayer, category.id, (Rewired.ControllerType)typeControl);
+            var controllerMap = GetControllerMap(idPlayer, category.id, (Rewired.ControllerType)typeControl) as ControllerMapWithAxes;
+            if (controllerMap == null)
+                return null;
             List<string> result = new List<string>();
-            foreach (var axis in ((ControllerMapWithAxes)this.controllers[idPlayer].playerControls.controllers.maps.GetMap<JoystickMap>(CurrentJoystick.id, controllerMap.id)).AxisMaps)
+            foreach (var axis in controllerMap.AxisMaps)
             {
                 result.Add(axis.elementIdentifierName);
             }
@@ -1432,7 +1445,7 @@ namespace welvalin.welvalin.core
             {
                 if (!controllers[i].controllerIsValid)
                 {
-                    if(controllers[i].playerControls.controllers.Joysticks.Count > 0)
+                    if(controllers[i].playerControls != null && controllers[i].playerControls.controllers.Joysticks.Count > 0)
                     {
                         controllers[i].controllerIDPairedUSer = id;
                         controllers[i].controllerID = controllers[i].playerControls.controllers.Joysticks[0].id;
@@ -1453,7 +1466,7 @@ namespace welvalin.welvalin.core
         public override bool SetControllerToUserId(int index, ulong id)
         {
             if (index >= 1 && index < controllers.Length)
-                if (controllers[index].playerControls.controllers.Joysticks.Count > 0)
+                if (controllers[index].playerControls != null && controllers[index].playerControls.controllers.Joysticks.Count > 0)
                 {
                     controllers[index].controllerIDPairedUSer = id;
                     controllers[index].controllerID = controllers[index].playerControls.controllers.Joysticks[0].id;
@@ -1494,8 +1507,8 @@ namespace welvalin.welvalin.core
                     {
                         // The value is rescaled so it starts at 0 just past the deadzone. For
                         // example, with DEADZONEJOYSTICK at 0.1, a magnitude of 0.5 becomes (0.5 -
-                        // 0.1) / 0.78 ≈ 0.51. UpdateJoystick passes normalised vectors, so the
-                        // magnitude here is 1 for any non-zero input.
+                        // 0.1) / 0.78 ≈ 0.51. UpdateJoystick passes the raw stick vectors, so the
+                        // magnitude here reflects how far the stick is pushed.
                         analog = analog.normalized * ((analog.magnitude - DEADZONEJOYSTICK) / 0.78f);
                         ButtonAxisAction(index, analog, axisType);
 
@@ -1583,16 +1596,16 @@ namespace welvalin.welvalin.core
             analogRight.y = controllers[index].GetAxis(PC_RAxisY);
 
 
-            // Stick vectors are normalised before use, so the analog value carries direction but
-            // not how far the stick is pushed.
-            UpdateAnalogStick(index, continuousDetection, Buttons.AXISRIGHT, analogRight.normalized, iskeyboard);
+            // Stick vectors are passed unnormalised, so the analog value carries both direction
+            // and how far the stick is pushed.
+            UpdateAnalogStick(index, continuousDetection, Buttons.AXISRIGHT, analogRight, iskeyboard);
 
 
             Vector2 analogLeft;
             analogLeft.x = controllers[index].GetAxis(PC_LAxisX);
             analogLeft.y = controllers[index].GetAxis(PC_LAxisY);
 
-            UpdateAnalogStick(index, continuousDetection, Buttons.AXISLEFT, analogLeft.normalized, iskeyboard);
+            UpdateAnalogStick(index, continuousDetection, Buttons.AXISLEFT, analogLeft, iskeyboard);
             ContinousButton(index);
            
 
