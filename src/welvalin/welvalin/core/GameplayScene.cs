@@ -23,6 +23,7 @@ namespace welvalin.welvalin.core
         PathFollower pathIntro;
 
         bool introFinished = false;
+        bool actionsDone = false;
 
         /// <summary>
         /// percentageLoaded climbs 0–100 in steps of 1. percentageToIncrease is the target the bar
@@ -46,6 +47,7 @@ namespace welvalin.welvalin.core
             percentageToIncrease = 0;
             percentageLoaded = 0;
             introFinished = false;
+            actionsDone = false;
 
             menuIntro = GameObject.Find("MenuIntroGO");
             pathIntro = FindObjectOfType<PathFollower>();
@@ -126,6 +128,7 @@ namespace welvalin.welvalin.core
                 return;
             }
             gameSceneLoadingBoot.Destroy();
+            actionsDone = true;
             EG_Singleton<EG_Core>.GetInstance().SetLoadingScreen(EG_Singleton<InspectorStorage>.GetInstance().GetLoadingScreen);
 
             // A non-additive load runs the bar to 100 and starts the game. An additive load closes
@@ -197,9 +200,9 @@ namespace welvalin.welvalin.core
                 return;
             }
             introFinished = true;
-            // Before the scene has loaded, only the flag is set, and the additive branch of
+            // Before the gameplay actions have loaded, only the flag is set, and the additive branch of
             // OnActionsDone picks it up.
-            if (SceneLoaded)
+            if (actionsDone)
             {
                 onProgressCompleted = CloseLoadingScreen;
                 percentageToIncrease = 100;
