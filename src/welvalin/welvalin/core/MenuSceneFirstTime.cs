@@ -76,7 +76,7 @@ namespace welvalin.welvalin.core
         /// </summary>
         void LoadIntroMusic()
         {
-            if(Constants.IntroGameWasPlayed)
+            if(Constants.IntroGameWasPlayed || introGame == null)
             {
                 return;
             }
@@ -94,7 +94,7 @@ namespace welvalin.welvalin.core
 
             // The flag is set right after the intro starts. Later entries take the else branch,
             // which hides the intro and goes straight to menu music and MenuScreen.
-            if (!Constants.IntroGameWasPlayed)
+            if (!Constants.IntroGameWasPlayed && introGame != null)
             {
                 introGame.PlayIntro(OnIntroFinished, true);
                 Constants.IntroGameWasPlayed = true;
