@@ -146,6 +146,20 @@ namespace welvalin.welvalin.data
             timerId = 0;
             // isBusy returns to false here, so turning toward the target resumes on the next
             // entry.
+            if (isBusy)
+            {
+                movementBase.IStop();
+                attackPushGoing = false;
+
+                messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1.0f);
+                EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
+
+                for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; ++i)
+                {
+                    aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails[i].enabled = false;
+                    aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails[i].Clear();
+                }
+            }
             isBusy = false;
 
             characterAnimations.AnimIsBlocking = false;

@@ -131,6 +131,17 @@ namespace welvalin.welvalin.data
         }
         public override void OnExitState()
         {
+            if (isBusy)
+            {
+                movementBase.IStop();
+                messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1f);
+                EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
+                for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; i++)
+                {
+                    aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails[i].enabled = false;
+                    aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails[i].Clear();
+                }
+            }
             isBusy = false;
             characterAnimations.AnimIsBlocking = false;
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);

@@ -160,6 +160,17 @@ namespace welvalin.welvalin.data
             // state has been left.
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
             timerId = 0;
+            if (isBusy)
+            {
+                movementBase.IStop();
+                messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1);
+                EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
+                for (int i = 0; i < aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails.Length; i++)
+                {
+                    aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails[i].enabled = false;
+                    aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.GetTrails[i].Clear();
+                }
+            }
             isBusy = false;
             characterAnimations.onAnimationEnded -= OnAnimationEnded;
             characterAnimations.StopAllAnimationsParameters();
