@@ -331,6 +331,7 @@ namespace welvalin.welvalin.data
         }
         private void OnPartBossRestored(EG_MessagePartBossRestored messsage)
         {
+            if (!CanExecute || characterAnimations == null) { return; }
             characterAnimations.SetBool(Constants.NakedStrings.AnimationNoMovement, false);
             characterAnimations.ResetTrigger(Constants.NakedStrings.AnimationEndShoot2);
         }
