@@ -221,6 +221,7 @@ namespace welvalin.welvalin.data
 			// A stun stops whichever step is pending, and resets the blocking flag and the boost
 			// so the charge is not left running.
 			EG_Core.GetInstance().StopTimerWithID(timerId);
+			movementBase.IStop();
 			characterAnimationsBase.AnimIsBlocking = false;
 			messageSetBoostMovement.SetData(aiState.EntityBehaviour.GetEntity.IGetId, 1f);
 			EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
