@@ -315,6 +315,7 @@ namespace welvalin.welvalin.data
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
             timerId = 0;
             isBusy = true;
+            movementBase.IStop();
             attackPushGoing = false;
             characterAnimations.AnimIsBlocking = false;
             characterAnimations.ResetAllAnimationParameters();

@@ -392,6 +392,7 @@ namespace welvalin.welvalin.data
 
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
             timerId = 0;
+            movementBase.IStop();
             attackPushGoing = false;
             characterAnimations.AnimIsBlocking = false;
             characterAnimations.ResetAllAnimationParameters();
@@ -408,6 +409,11 @@ namespace welvalin.welvalin.data
 
         private void OnPartBossRestored(EG_MessagePartBossRestored messsage)
         {
+            if (!this.CanExecute)
+            {
+                return;
+            }
+
             characterAnimations.SetBool(Constants.NakedStrings.AnimationNoMovement, false);
             characterAnimations.ResetTrigger(Constants.NakedStrings.AnimationEndShoot2);
         }
