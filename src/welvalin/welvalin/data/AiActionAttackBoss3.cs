@@ -145,8 +145,8 @@ namespace welvalin.welvalin.data
 
         private void DoAttack()
         {
-            // The counter goes up before the check in EndAttack, which uses ">", so
-            // TotalAttacksGun 3 gives four volleys before the state changes.
+            // The counter goes up before the check in EndAttack, which uses ">=", so
+            // TotalAttacksGun 3 gives three volleys before the state changes.
             currentAttack++;
             ActionInProgress = true;
             animationsBoss.PlayAnimationLeft(animationAtk);
@@ -175,7 +175,7 @@ namespace welvalin.welvalin.data
 
         private void EndAttack()
         {
-            if (currentAttack > totalAttacks)
+            if (currentAttack >= totalAttacks)
             {
                 // The counter is reset so the next entry starts a full sequence again.
                 currentAttack = 0;

@@ -175,8 +175,8 @@ namespace welvalin.welvalin.data
 		{
 
 			// currentAttack is increased before this check, so with TotalAttacksGun 3 the change
-			// fires after the fourth shot, not the third.
-			if (currentAttack > totalAttacks)
+			// fires after the third shot.
+			if (currentAttack >= totalAttacks)
 			{
 				currentAttack = 0;
 

@@ -189,9 +189,9 @@ namespace welvalin.welvalin.data
 
         private void EndAttack()
         {
-            // Strict greater-than: with TotalAttacksGun = 3 the state changes only after the
-            // fourth shot.
-            if (currentAttack > totalAttacks)
+            // Greater-or-equal: with TotalAttacksGun = 3 the state changes after the
+            // third shot.
+            if (currentAttack >= totalAttacks)
             {
                 currentAttack = 0;
                 msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterShootGun");

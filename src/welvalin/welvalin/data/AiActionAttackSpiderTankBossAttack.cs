@@ -131,8 +131,8 @@ namespace welvalin.welvalin.data
 
 		private void DoAttack()
 		{
-			// Counted before firing; with the strict test in EndAttack, a total of 3 gives 4 shots
-			// before the switch.
+			// Counted before firing; with the test in EndAttack, a total of 3 gives 3 shots before
+			// the switch.
 			_currentAttack++;
 			
 			ActionInProgress = true;
@@ -164,7 +164,7 @@ namespace welvalin.welvalin.data
 		{
 			// The counter resets only here, so leaving the state early keeps the count for the
 			// next visit.
-			if (_currentAttack > _totalAttacks)
+			if (_currentAttack >= _totalAttacks)
 			{
 				_currentAttack = 0;
 				_msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterShootGun");
