@@ -96,7 +96,10 @@ namespace welvalin.welvalin.data
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerAttackId);
             timerAttackId = 0;
             combatComponent.DoStopAttack();
+            animationsMeleeBoss.AnimIsBlocking = false;
             animationsMeleeBoss.ResetAllAnimationParameters();
+            messageStopFX.SetData((int)GameEnums.MessageTypes.BuildUpCharge, handlerId);
+            EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             base.OnExitState();
         }
 
