@@ -15,10 +15,9 @@ namespace welvalin.welvalin.data
     {
         private MovementRigidbodyToDirectionComponent move;
         /// <summary>
-        /// Seconds between recomputes; an int, so the interval here is three seconds, not a
-        /// fraction.
+        /// Seconds between recomputes of direction and avoidance.
         /// </summary>
-        private readonly int frequencyUpdate = 3;
+        private readonly float frequencyUpdate = 0.1f;
         private float lastUpdate;
 
         private AvoidanceSettings avoidance;
@@ -37,9 +36,9 @@ namespace welvalin.welvalin.data
         public AiActionMoveToPathfindWithPosition() : base() { }
         public AiActionMoveToPathfindWithPosition(List<string> parameters) : base(parameters)
         {
-            // With 3, direction and avoidance refresh only when more than three seconds have
-            // passed since the last refresh.
-            frequencyUpdate = 3;
+            // With 0.1, direction and avoidance refresh on the first frame more than 0.1 seconds
+            // after the last refresh.
+            frequencyUpdate = 0.1f;
         }
 
         public override void Execute()
