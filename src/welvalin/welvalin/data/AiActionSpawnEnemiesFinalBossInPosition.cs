@@ -16,6 +16,7 @@ namespace welvalin.welvalin.data
         private MovementBaseComponent movementBase;
 
         private uint timerSpawnDelayedId;
+        private readonly List<uint> timerSpawnDelayedIds = new List<uint>();
         private uint timerSpawnAfterFXId;
         private Transform spawnerPointTR;
 
@@ -97,6 +98,11 @@ namespace welvalin.welvalin.data
 
         public override void OnExitState()
         {
+            for (int i = 0; i < this.timerSpawnDelayedIds.Count; i++)
+            {
+                EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerSpawnDelayedIds[i]);
+            }
+            this.timerSpawnDelayedIds.Clear();
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerSpawnDelayedId);
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerSpawnAfterFXId);
             this.timerSpawnDelayedId = 0;
@@ -110,6 +116,11 @@ namespace welvalin.welvalin.data
             this.movementBase = null;
             if (EG_Singleton<EG_Core>.GetInstance() != null)
             {
+                for (int i = 0; i < this.timerSpawnDelayedIds.Count; i++)
+                {
+                    EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerSpawnDelayedIds[i]);
+                }
+                this.timerSpawnDelayedIds.Clear();
                 EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerSpawnDelayedId);
                 EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerSpawnAfterFXId);
             }
@@ -150,14 +161,15 @@ namespace welvalin.welvalin.data
             for (int i = 0; i < this.totalEnemies; i++)
             {
                 // Enemy i spawns after delayBetween * i seconds, for example 0, 1.5 and 3 seconds
-                // for three enemies with 1.5. Only the last timer id is kept, so exit stops only
-                // that one.
+                // for three enemies with 1.5. Every timer id is kept, so exit stops all of
+                // them.
                 this.timerSpawnDelayedId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(delayBetween * i, this,
                     cacheAction => {
                         var self = cacheAction.Context as AiActionSpawnEnemiesFinalBossInPosition;
                         self.Spawn(spawnerPointTR.position);
                     }
                 );
+                this.timerSpawnDelayedIds.Add(this.timerSpawnDelayedId);
             }
         }
 
@@ -184,6 +196,7 @@ namespace welvalin.welvalin.data
                         self.SpawnDelayed(sp);
                     }
                 );
+                this.timerSpawnDelayedIds.Add(this.timerSpawnAfterFXId);
             }
             // Marks the gates as open so a later close message is acted on.
             this.doorsOpened = true;
