@@ -17,6 +17,8 @@ namespace welvalin.welvalin.data
         private uint timerSpawnDelayedId = 0;
         private uint timerSpawnAfterFXId = 0;
         private uint timerNextSpawnId = 0;
+        private readonly List<uint> timerSpawnDelayedIds = new List<uint>();
+        private readonly List<uint> timerSpawnAfterFXIds = new List<uint>();
         #endregion ^ RIVALS
 
         #region v RIVALS VARS
@@ -105,6 +107,16 @@ namespace welvalin.welvalin.data
                 //v RIVALS EX
                 EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerSpawnDelayedId);
                 EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerSpawnAfterFXId);
+                foreach (uint id in timerSpawnDelayedIds)
+                {
+                    EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(id);
+                }
+                foreach (uint id in timerSpawnAfterFXIds)
+                {
+                    EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(id);
+                }
+                timerSpawnDelayedIds.Clear();
+                timerSpawnAfterFXIds.Clear();
                 EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerNextSpawnId);
             }
             // Messages are reused for every post, so after this point any timer still running
@@ -158,6 +170,7 @@ namespace welvalin.welvalin.data
             for (int i = 0; i < totalEnemies; i++)
             {
                 timerSpawnDelayedId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(delayBetween * i, this, cacheAction => (cacheAction.Context as AiActionSpawnEnemiesFinalBossInPositionWithTimer).Spawn(spawnerPointTR.position));
+                timerSpawnDelayedIds.Add(timerSpawnDelayedId);
             }
             // The wave cooldown counts from the start of the wave, not from the last spawn, so a
             // cooldown shorter than the spawn spread lets waves overlap.
@@ -189,6 +202,7 @@ namespace welvalin.welvalin.data
 
                 // 0.7 seconds lets the effect play before the enemy appears at the same position.
                 timerSpawnAfterFXId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.7f, this, cacheAction => (cacheAction.Context as AiActionSpawnEnemiesFinalBossInPositionWithTimer).SpawnDelayed(toPosition));
+                timerSpawnAfterFXIds.Add(timerSpawnAfterFXId);
             }
             // Set only after a spawn, so a close-gates message before any enemy has appeared is
             // ignored.
