@@ -20,6 +20,7 @@ namespace welvalin.welvalin.data
 
         private uint timerAttackId = 0;
         private uint timerSpawnDelayed = 0;
+        private List<uint> timersSpawnDelayed = new List<uint>();
 
         #endregion ^ TIMERS
         #region v REFERENCES
@@ -77,8 +78,8 @@ namespace welvalin.welvalin.data
 
             base.OnEnterState();
 
-            // Cleared on each entry so the wave can run again; the spawned count resets only after
-            // a full wave.
+            // Cleared on each entry so the wave can run again; the spawned count resets after a
+            // full wave or on exit.
             ActionInProgress = false;
 
             // Components are searched only once; this assumes the entity has both a movement and a
@@ -119,6 +120,12 @@ namespace welvalin.welvalin.data
         {
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerAttackId);
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerSpawnDelayed);
+            for (int i = 0; i < timersSpawnDelayed.Count; i++)
+            {
+                EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timersSpawnDelayed[i]);
+            }
+            timersSpawnDelayed.Clear();
+            totalSpawned = 0;
             timerSpawnDelayed = 0;
             timerAttackId = 0;
             base.OnExitState();
@@ -131,7 +138,12 @@ namespace welvalin.welvalin.data
             {
                 EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerAttackId);
                 EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerSpawnDelayed);
+                for (int i = 0; i < timersSpawnDelayed.Count; i++)
+                {
+                    EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timersSpawnDelayed[i]);
+                }
             }
+            timersSpawnDelayed.Clear();
             messageSpawn = null;
             messageSpawnFX = null;
 
@@ -181,10 +193,19 @@ namespace welvalin.welvalin.data
                 }
                 if (!defaultPositionWasAssigned)
                 {
-                    // A skipped enemy still counts toward totalEnemies, so totalSpawned may never
-                    // reach it and EndAction would then not run.
+                    // A skipped enemy is counted as spawned so the wave can still end.
                     timerSpawnDelayed = EG_Singleton<EG_Core>.GetInstance().StartTimerId(delayBetween * i, this, cacheAction => (cacheAction.Context as AiActionSpawnEnemiesSpiderTank).Spawn(posSpawn));
+                    timersSpawnDelayed.Add(timerSpawnDelayed);
                 }
+                else
+                {
+                    totalSpawned++;
+                }
+            }
+            if (totalSpawned >= totalEnemies)
+            {
+                totalSpawned = 0;
+                EndAction();
             }
         }
         private Vector3 GetPosition()
