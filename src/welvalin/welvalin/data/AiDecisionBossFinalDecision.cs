@@ -76,7 +76,7 @@ namespace welvalin.welvalin.data
             partBossDestroyedId = message.PartId;
             // The transition runs 0.1 seconds after the message rather than at once. The instance
             // travels as the timer context and is cast back in the callback.
-            EG_Singleton<EG_Core>.GetInstance().StartTimer(0.1f, this,
+            timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.1f, this,
                 cacheAction => { (cacheAction.Context as AiDecisionBossFinalDecision).OnDelayDestroyedPart(); });
         }
 
