@@ -65,7 +65,7 @@ namespace welvalin.welvalin.data
             handlerEffectId = aiDecisionBossFinalDecision.GetHandlerId;
             
             // This flag stops a second timer from being started if the state is re-entered while
-            // one is pending. The flag is cleared only when the callback runs.
+            // one is pending. The flag is cleared when the callback runs or the state is left.
             if (!returningToStateAfterSpawnEnemies)
             {
                 returningToStateAfterSpawnEnemies = true;
@@ -77,9 +77,9 @@ namespace welvalin.welvalin.data
         public override void OnExitState()
         {
             selectedTransition = SelectedTransition.Default;
-            // Stopping the timer here leaves the flag set, so a later entry will not start a new
-            // timer.
+            // Stopping the timer here also clears the flag, so a later entry starts a new timer.
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
+            returningToStateAfterSpawnEnemies = false;
             base.OnExitState();
         }
 
