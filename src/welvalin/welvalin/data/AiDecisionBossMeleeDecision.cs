@@ -91,6 +91,7 @@ namespace welvalin.welvalin.data
             {
                 selectedTransition = SelectedTransition.Action1;
                 aiState.EntityBehaviour.StartWithState(GetNextStateToTransition);
+                return;
             }
             else
             {
@@ -109,7 +110,7 @@ namespace welvalin.welvalin.data
                 }
             }
 
-            // Runs in both branches, so on stun start StartWithState is called twice in a row.
+            // Runs on stun end only, since stun start has already changed state and returned.
             aiState.EntityBehaviour.StartWithState(GetNextStateToTransition);
         }
     }
