@@ -10,7 +10,7 @@ namespace welvalin.welvalin.data
     {
         private readonly float radius;
         /// <summary>
-        /// Never assigned, so it keeps its default of 0.
+        /// Length of the cast, set on each check to the distance from the raycast origin to the aim point.
         /// </summary>
         private float maxDistance;
         /// <summary>
@@ -57,7 +57,9 @@ namespace welvalin.welvalin.data
             {
                 aiState.EntityBehaviour.GetRaycastComponent.SetCollisionLayers(layermaskForCollisions);
                 // Aims one unit above the waypoint rather than at ground level.
-                Vector3 direction = (new Vector3(aiState.EntityBehaviour.GetCurrentWaypointPosition.x, aiState.EntityBehaviour.GetCurrentWaypointPosition.y + 1, aiState.EntityBehaviour.GetCurrentWaypointPosition.z) - aiState.EntityBehaviour.GetRaycastComponent.GetRaycastOrigin).normalized;
+                Vector3 toWaypoint = new Vector3(aiState.EntityBehaviour.GetCurrentWaypointPosition.x, aiState.EntityBehaviour.GetCurrentWaypointPosition.y + 1, aiState.EntityBehaviour.GetCurrentWaypointPosition.z) - aiState.EntityBehaviour.GetRaycastComponent.GetRaycastOrigin;
+                maxDistance = toWaypoint.magnitude;
+                Vector3 direction = toWaypoint.normalized;
 
                 // Action1 is chosen only when nothing on the collision layers blocks the way
                 // toward the waypoint.
