@@ -239,10 +239,7 @@ namespace welvalin.welvalin.data
             List<string> names = new List<string>();
             for (int i = 0; i < tempData.Components.Count; i++)
             {
-                for (int j = 0; j < tempData.Components.Count; j++)
-                {
-                    names.Add(tempData.Components[i].ClassName);
-                }
+                names.Add(tempData.Components[i].ClassName);
             }
             SetFactoryData(names);
         }
