@@ -185,7 +185,7 @@ namespace welvalin.welvalin.data
         {
             EG_Singleton<EG_Core>.GetInstance().GamePaused = true;
             initLevelPoint.DisablePoint();
-            EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.3f, true, this, (cacheAction) =>
+            timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.3f, true, this, (cacheAction) =>
             {
                 (cacheAction.Context as EndGameIntroInstruction).PlayIntro();
             });
@@ -218,7 +218,7 @@ namespace welvalin.welvalin.data
             hudScreen.ShowIntroMessage(stringLink);
             // The wait is the screen's own open delay plus TimeToWait; with 0.5 and 1.5 the screen
             // opens 2 seconds after the stage message.
-            EG_Singleton<EG_Core>.GetInstance().StartTimerId(introCharactersScreen.GetDelayOpenScreen + timeToWait, true, this, (cacheAction) =>
+            timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(introCharactersScreen.GetDelayOpenScreen + timeToWait, true, this, (cacheAction) =>
             {
                 (cacheAction.Context as EndGameIntroInstruction).StartIntroCharacterAfterDelay();
             });

@@ -149,8 +149,6 @@ namespace welvalin.welvalin.data
             gameplayController.GetGameplayCamera.SetInitialPosition();
             gameplayController.GetGameplayCamera.SetPause(false);
 
-            // Only this timer's id is kept, so this is the one timer that Destroy and OnRestart
-            // can cancel.
             timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.1f, true, this, (cacheAction) =>
             {
                 (cacheAction.Context as IntroBossInstruction).InitIntroCharacter();
@@ -183,13 +181,10 @@ namespace welvalin.welvalin.data
             introLevelCharacter.InitCharacter(gameplayController.GetCharacters[0], initLevelPoint.GetPath, FinishedCharacterIntro);
         }
 
-        /// <summary>
-        /// The completion timer's id is not stored, so OnRestart cannot stop it.
-        /// </summary>
         private void FinishedCharacterIntro()
         {
             initLevelPoint.DisablePoint();
-            EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.3f, true, this, (cacheAction) =>
+            timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.3f, true, this, (cacheAction) =>
             {
                 (cacheAction.Context as IntroBossInstruction).FinishedIntro();
             });

@@ -211,7 +211,7 @@ namespace welvalin.welvalin.data
 		{
 			EG_Core.GetInstance().GamePaused = true;
 			_initLevelPoint.DisablePoint();
-			EG_Core.GetInstance().StartTimerId(0.3f,true,this,(cacheAction) =>
+			_timerId = EG_Core.GetInstance().StartTimerId(0.3f,true,this,(cacheAction) =>
 			{
 				(cacheAction.Context as IntroLevelBossInstruction).PlayIntro();
 			});
@@ -241,7 +241,7 @@ namespace welvalin.welvalin.data
 			
 			// The wait covers the screen's open delay plus the configured TimeToWait, e.g. 0.5 +
 			// 1.5 = 2 seconds.
-			EG_Core.GetInstance().StartTimerId(_introCharactersScreen.GetDelayOpenScreen+_timeToWait,
+			_timerId = EG_Core.GetInstance().StartTimerId(_introCharactersScreen.GetDelayOpenScreen+_timeToWait,
 				true,this,(cacheAction) =>
 			{
 				(cacheAction.Context as IntroLevelBossInstruction).StartIntroCharacterAfterDelay();

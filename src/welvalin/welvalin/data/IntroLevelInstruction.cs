@@ -43,7 +43,7 @@ namespace welvalin.welvalin.data
             // so this flag holds until the flow changes it.
             gameplayController.SetGameCannotBePaused(true);
             // This timer's id is not stored, so Destroy and OnRestart cannot stop it. Only the
-            // later intro-character timer is tracked in timerId.
+            // later intro-character timers are tracked in timerId.
             EG_Singleton<EG_Core>.GetInstance().StartTimer(0.1f, true, this, cacheAction => { ((IntroLevelInstruction)cacheAction.Context).InitGame(tmpDataCharacters); });
 
             return true;
@@ -157,8 +157,7 @@ namespace welvalin.welvalin.data
             // unpaused in OnFinishedIntroCharactersScreen.
             EG_Singleton<EG_Core>.GetInstance().GamePaused = true;
             initLevelPoint.DisablePoint();
-            // This timer id is not stored, so OnRestart cannot cancel this delayed screen.
-            EG_Singleton<EG_Core>.GetInstance().StartTimerId(introCharactersScreen.GetDelayOpenScreen, true, this, cacheAction => { ((IntroLevelInstruction)cacheAction.Context).StartIntroAfterDelay(); });
+            timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(introCharactersScreen.GetDelayOpenScreen, true, this, cacheAction => { ((IntroLevelInstruction)cacheAction.Context).StartIntroAfterDelay(); });
         }
 
         private void StartIntroAfterDelay()
