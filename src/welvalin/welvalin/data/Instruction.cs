@@ -6,8 +6,8 @@ namespace welvalin.welvalin.data
 {
     /// <summary>
     /// A mission that stays dormant until a trigger action with the matching Id arrives. The
-    /// trigger registers the mission on the HUD and enables its objects. It completes once
-    /// TotalItems activation messages have matched its object ids.
+    /// trigger registers the mission on the HUD and enables its objects. It completes once each
+    /// of its TotalItems object ids has been matched by an activation message.
     /// </summary>
     [System.Serializable]
     public class MissionActivateInteractableFromTriggerInstruction : Instruction
@@ -19,6 +19,7 @@ namespace welvalin.welvalin.data
         private readonly uint credits;
         private readonly string message;
         private readonly uint[] objectIds;
+        private bool[] itemActivated;
         private bool completed = false;
         private GameHudScreen hudScreen;
 
@@ -50,6 +51,7 @@ namespace welvalin.welvalin.data
             // TotalItems 3 reads ObjId1, ObjId2 and ObjId3. With 0 the mission completes on the
             // first activation message of any kind.
             objectIds = new uint[totalItems];
+            itemActivated = new bool[totalItems];
             for (int i = 0; i < totalItems; i++)
             {
                 objectIds[i] = uint.Parse(this.parameters["ObjId" + (i + 1)].ToString());
@@ -104,18 +106,19 @@ namespace welvalin.welvalin.data
             // tracking after a restart.
             totalItemsActivated = 0;
             completed = false;
+            if (itemActivated != null) { System.Array.Clear(itemActivated, 0, itemActivated.Length); }
         }
 
         private void OnItemActivated(EG_MessageItemActivated message)
         {
             if (completed) { return; }
-            // Matched ids are not cleared. Activating the same object again counts again, so
-            // repeats can reach TotalItems. If the count passes TotalItems, the equality check
-            // below never completes the mission.
+            // Matched slots are marked in itemActivated, so activating the same object again is
+            // not counted again.
             for (int i = 0; i < objectIds.Length; i++)
             {
-                if (message.Value == objectIds[i])
+                if (message.Value == objectIds[i] && !itemActivated[i])
                 {
+                    itemActivated[i] = true;
                     totalItemsActivated++;
                     
                     // For a single-item mission the progress sent is 0, matching the 0 total given
