@@ -97,7 +97,13 @@ namespace welvalin.welvalin.data
         public override void OnRestart()
         {
             base.OnRestart();
+            if (completed)
+            {
+                EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((uint)GameEnums.MessageTypes.RemoveEnemy, this.OnRemoveEnemyBossDestroyedClbck);
+            }
             completed = false;
+            totalDead = 0;
+            lookupFinished = false;
         }
 
         public override void Init()
@@ -134,11 +140,14 @@ namespace welvalin.welvalin.data
         }
 
         /// <summary>
-        /// Each removal whose id matches a boss adds to totalDead; the count is not reset on
+        /// Each removal whose id matches a boss adds to totalDead; the count is reset on
         /// restart.
         /// </summary>
         private void OnRemoveEnemyBossDestroyedClbck(EG_MessageRemoveEnemy message)
         {            
+            if (bossIds == null)
+                return;
+
             int tmpHits = 0;
             for (int i = 0; i < bossIds.Length; ++i)
             {
