@@ -34,7 +34,7 @@ namespace welvalin.welvalin.data
 
         /// <summary>
         /// The observer is registered in the constructor, not in Init, and listens on the
-        /// remove-enemy event offset by the boss-destroyed type times ten.
+        /// remove-enemy event.
         /// </summary>
         public MissionDestroyBossRushInstruction(List<string> parameters) : base(parameters)
         {
@@ -105,6 +105,10 @@ namespace welvalin.welvalin.data
         {
             base.OnRestart();
             completed = false;
+            totalDead = 0;
+            lookupFinished = false;
+            EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyBossDestroyedClbck);
+            EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyBossDestroyedClbck);
         }
 
         public override void Init()
@@ -128,10 +132,14 @@ namespace welvalin.welvalin.data
 
         /// <summary>
         /// Every matching id adds one kill, so the same boss id arriving twice counts twice. If no
-        /// boss has been recorded yet, bossIds is null and this throws.
+        /// boss has been recorded yet, the event is ignored.
         /// </summary>
         private void OnRemoveEnemyBossDestroyedClbck(EG_MessageRemoveEnemy message)
         {
+            if (bossIds == null)
+            {
+                return;
+            }
             for (int i = 0; i < bossIds.Length; i++)
             {
                 if (message.EnemyId == bossIds[i])
@@ -140,9 +148,8 @@ namespace welvalin.welvalin.data
                 }
             }
             completed = false;
-            // If no bosses were found, Length is 0 and the first kill completes the mission at
-            // once.
-            if (totalDead < bossIds.Length)
+            // The mission completes only once at least TotalBosses recorded bosses are dead.
+            if (totalDead < Math.Max(bossIds.Length, totalBosses))
             {
                 if (totalBosses == 1)
                 {
