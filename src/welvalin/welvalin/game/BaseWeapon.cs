@@ -167,6 +167,8 @@ namespace welvalin.welvalin.game
                 if (i != 0)
                     ammoPacks.RemoveAt(i);
             }
+
+            CurrentPackSlot = 0;
         }
 
         /// <summary>
