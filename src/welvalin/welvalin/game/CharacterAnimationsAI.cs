@@ -29,7 +29,7 @@ namespace welvalin.welvalin.game
             if (ispaused)
             {
                 // Sets Movement to zero on pause so the character stops its walk animation.
-                this.SetMovement(0);
+                this.StopMovements();
             }
         }
 
@@ -71,7 +71,7 @@ namespace welvalin.welvalin.game
             base.ResetAllAnimationParameters();
             if (this.animator != null)
             {
-                this.SetMovement(0);
+                this.StopMovements();
                 this.SetMovementMultiplier(1);
                 this.ResetRotation();
             }

@@ -90,7 +90,7 @@ namespace welvalin.welvalin.game {
             base.IGamePaused(ispaused);
 
             if (ispaused)
-                SetMovement(0f);            
+                animator.SetFloat(movementsHash, 0);            
         }
 
         public override void IReset() {
@@ -238,7 +238,7 @@ namespace welvalin.welvalin.game {
         public override void SetMovement(float valueXY)
         {
             // Damped with a 0.1 s time constant, so one call only moves the value part of the way
-            // toward the target. A single call to 0 on pause does not bring the value fully to 0.
+            // toward the target.
             animator.SetFloat(movementsHash, valueXY,  0.1f, Time.deltaTime);
         }
 
@@ -265,7 +265,7 @@ namespace welvalin.welvalin.game {
 
             if (animator != null)
             {
-                SetMovement(0f);
+                animator.SetFloat(movementsHash, 0);
                 SetMovementMultiplier(1f);
                 ResetRotation();
             }

@@ -35,7 +35,7 @@ namespace welvalin.welvalin.game {
             base.IGamePaused(ispaused);
 
             if (ispaused)
-                SetMovements(0,0);           
+                StopMovements();           
         } 
 
         #endregion OVERRIDES =========================================================================
@@ -65,7 +65,7 @@ namespace welvalin.welvalin.game {
 
             if (animator != null)
             {
-                SetMovements(0f, 0f);
+                StopMovements();
                 // The pool reset sets the multiplier to 0, while StopAllAnimationsParameters sets
                 // it to 1. The character will not move in its blend tree until something sets the
                 // multiplier again.

@@ -76,7 +76,7 @@ namespace welvalin.welvalin.game
       base.IGamePaused(ispaused);
 
       if (ispaused)
-        SetMovement(0f);
+        StopMovements();
     }
 
     public override void IReset() {
@@ -238,7 +238,7 @@ namespace welvalin.welvalin.game
             base.ResetAllAnimationParameters();
 
             if (animator != null) {
-                SetMovement(0f);
+                StopMovements();
                 SetMovementMultiplier(1f);
                 ResetRotation();
             }

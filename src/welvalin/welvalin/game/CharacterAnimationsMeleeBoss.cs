@@ -84,7 +84,7 @@ namespace welvalin.welvalin.game
 			{
 				// el estado idle se basa en el valor de la variable movement, en el estado idle no actualiza el parametro
 				// si se escala en la pausa no actualizaria a 0 de ahi el setmovent 0
-				SetMovement(0);
+				StopMovements();
 			}
 		}
 
@@ -257,7 +257,7 @@ namespace welvalin.welvalin.game
 
 			if (animator != null)
 			{
-				SetMovement(0);
+				StopMovements();
 				SetMovementMultiplier(1);
 				ResetRotation();
 			}

@@ -80,7 +80,7 @@ namespace welvalin.welvalin.game
 			{
 				// el estado idle se basa en el valor de la variable movement, en el estado idle no actualiza el parametro
 				// si se escala en la pausa no actualizaria a 0 de ahi el setmovent 0
-				SetMovement(0);
+				StopMovements();
 			}
 		}
 
@@ -242,7 +242,7 @@ namespace welvalin.welvalin.game
 
 			if (animator != null)
 			{
-				SetMovement(0);
+				StopMovements();
 				SetMovementMultiplier(1);
 			}
 		}
