@@ -507,6 +507,7 @@ namespace welvalin.welvalin.game
             weaponsList.RemoveAt(1);
 
             currentWeaponSelected = 0;
+            ShowCurrentWeapon();
         }
 
         /// <summary>
@@ -1218,13 +1219,13 @@ namespace welvalin.welvalin.game
 
             finalAttackPower *= 1.25f;
 
-            secondaryWeaponsList[weaponPositionId].AmmoPacks[secondaryWeaponsList[weaponPositionId].CurrentPackSlot].Data.UpdateDamage((int)finalAttackPower, weaponsList[weaponPositionId].WeaponStats.AttackPower);
+            secondaryWeaponsList[weaponPositionId].AmmoPacks[secondaryWeaponsList[weaponPositionId].CurrentPackSlot].Data.UpdateDamage((int)finalAttackPower, secondaryWeaponsList[weaponPositionId].WeaponStats.AttackPower);
             secondaryWeaponsList[weaponPositionId].Attack(activeCamera, objToAvoid, target);
             secondaryWeaponsList[weaponPositionId].AmmoPacks[secondaryWeaponsList[weaponPositionId].CurrentPackSlot].Data.ResetDamage();
 
             DecreaseSecondaryAttack(weaponPositionId);
 
-            messageCameraShakeForcedEffect.SetData(weaponsList[weaponPositionId].ShakeDuration, weaponsList[weaponPositionId].ShakeAmount, weaponsList[weaponPositionId].DecreaseShakeFactor, 0);
+            messageCameraShakeForcedEffect.SetData(secondaryWeaponsList[weaponPositionId].ShakeDuration, secondaryWeaponsList[weaponPositionId].ShakeAmount, secondaryWeaponsList[weaponPositionId].DecreaseShakeFactor, 0);
             EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(186, messageCameraShakeForcedEffect);
         }
 
@@ -1252,13 +1253,13 @@ namespace welvalin.welvalin.game
 
             finalAttackPower *= 1.25f;
 
-            secondaryWeaponsList[weaponPositionId].AmmoPacks[secondaryWeaponsList[weaponPositionId].CurrentPackSlot].Data.UpdateDamage((int)finalAttackPower, weaponsList[weaponPositionId].WeaponStats.AttackPower);
+            secondaryWeaponsList[weaponPositionId].AmmoPacks[secondaryWeaponsList[weaponPositionId].CurrentPackSlot].Data.UpdateDamage((int)finalAttackPower, secondaryWeaponsList[weaponPositionId].WeaponStats.AttackPower);
             secondaryWeaponsList[weaponPositionId].Attack(activeCamera, objToAvoid, target);
             secondaryWeaponsList[weaponPositionId].AmmoPacks[secondaryWeaponsList[weaponPositionId].CurrentPackSlot].Data.ResetDamage();
 
             DecreaseSecondaryAttack(weaponPositionId);
 
-            messageCameraShakeForcedEffect.SetData(weaponsList[weaponPositionId].ShakeDuration, weaponsList[weaponPositionId].ShakeAmount, weaponsList[weaponPositionId].DecreaseShakeFactor, 0);
+            messageCameraShakeForcedEffect.SetData(secondaryWeaponsList[weaponPositionId].ShakeDuration, secondaryWeaponsList[weaponPositionId].ShakeAmount, secondaryWeaponsList[weaponPositionId].DecreaseShakeFactor, 0);
             EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(186, messageCameraShakeForcedEffect);
         }
 
@@ -1399,7 +1400,7 @@ namespace welvalin.welvalin.game
         {
             secondaryWeaponsList[weaponPositionId].DecreaseAmmo();
 
-            messageUpdateAmmo.SetData(entityId, (uint)GetCurrentAmmoFromSecondaryWeapon(), GetMaxAmmoAmountFromWeapon(), (uint)weaponPositionId);
+            messageUpdateAmmo.SetData(entityId, (uint)secondaryWeaponsList[weaponPositionId].AmmoPacks[secondaryWeaponsList[weaponPositionId].CurrentPackSlot].CurrentAmmo, secondaryWeaponsList[weaponPositionId].AmmoPacks[secondaryWeaponsList[weaponPositionId].CurrentPackSlot].MaxAmmo, (uint)weaponPositionId);
             EG_MessagesController<EG_MessageUpdateAmmoHud>.Post(304, messageUpdateAmmo);
         }
     }
