@@ -131,6 +131,7 @@ namespace welvalin.welvalin.game
             EG_Gamepad gamepadCC = null;
             int cached1 = -1;
             int cached2 = -1;
+            int intsRead = 0;
             bool cached3 = false;
             System.Action<EG_Gamepad.ControllerBase>[] cacheA = null;
             System.Action<EG_Gamepad.ControllerBase>[] cacheB = null;
@@ -144,19 +145,18 @@ namespace welvalin.welvalin.game
                 //Select controller
                 else if (args[i] is int)
                 {
-                    // A value of -1 counts as "not yet set", so an int argument of -1 gives no
-                    // slot and the next int fills it.
-                    if (cached1 == -1)
+                    // The first int fills the controller slot and the second the player slot,
+                    // even when a value is -1.
+                    if (intsRead++ == 0)
                     {
                         cached1 = (int)args[i];
                     }
-                    else if (cached2 == -1)
+                    else if (intsRead == 2)
                     {
                         //Player ID
                         cached2 = (int)args[i];
-                        // This reads the field playerId, not cached2, so entityId gets the player
-                        // id from before this call.
-                        entityId = (uint)playerId;
+                        // entityId takes the player id passed in this call.
+                        entityId = (uint)cached2;
                     }
                 }
                 else if (args[i] is bool)
