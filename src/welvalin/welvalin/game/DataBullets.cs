@@ -402,9 +402,8 @@ namespace welvalin.welvalin.game
 
         public override bool Shoot(AmmoData bulletdefinition, Camera camera, uint entityID, Vector3 positionToShoot, Vector3 directionShoot, GameEnums.GroupTypes group)
         {
-            // Uses the movement type already stored in ammoData, which is the previous shot's type
-            // until ShootInternal re-initialises it.
-            return ShootInternal(bulletdefinition, camera, entityID, positionToShoot, directionShoot, ammoData.TypeBullet, group);
+            // Uses the movement type of the new bullet definition.
+            return ShootInternal(bulletdefinition, camera, entityID, positionToShoot, directionShoot, bulletdefinition.TypeBullet, group);
         }
 
         public override bool Shoot(AmmoData bulletdefinition, Camera camera, uint entityID, Vector3 positionToShoot, Vector3 directionShoot, GameEnums.TypeMovementBullet typeBullet, GameEnums.GroupTypes group)
