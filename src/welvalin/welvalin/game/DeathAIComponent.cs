@@ -118,6 +118,11 @@ namespace welvalin.welvalin.game
         {
             base.IReset();
 
+            if (characterAnimationsBase != null)
+            {
+                characterAnimationsBase.onAnimationEnded -= OnAnimationHashEnded;
+            }
+
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerDisabledId);
         }

@@ -107,6 +107,11 @@ namespace welvalin.welvalin.game
         {
             base.IReset();
 
+            if (characterAnimationsBase != null)
+            {
+                characterAnimationsBase.onAnimationEnded -= OnAnimationHashEnded;
+            }
+
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
             EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerDisabledId);
             // Cleared so later stop calls do not target an ID that may have been reused by another
