@@ -87,6 +87,7 @@ namespace welvalin.welvalin.game
 		public override void ISetData(params object[] args)
 		{
 			Transform theTransform = null;
+			bool scoreRead = false;
 
 			for (int i = 0; i < args.Length; i++)
 			{
@@ -103,13 +104,12 @@ namespace welvalin.welvalin.game
 				}
 				else if (args[i] is uint)
 				{
-					// Uint arguments are told apart by order only: the first one while score is
-					// still zero becomes the score, the next ones become the id. A zero score
-					// passed first leaves score at zero, so the next uint is also read as the
-					// score.
-					if (score == 0)
+					// Uint arguments are told apart by order only: the first one in this call
+					// becomes the score, the next ones become the id.
+					if (!scoreRead)
 					{
 						this.score = (uint) args[i];
+						scoreRead = true;
 					}
 					else
 					{
