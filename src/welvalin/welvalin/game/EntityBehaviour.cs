@@ -220,8 +220,13 @@ namespace welvalin.welvalin.game
         /// </summary>
         public void StartWithState(string StateName)
         {
+            var wasInitiated = this.WasInitiated;
             this.WasInitiated = false;
             this.InitWithState(StateName);
+            if (!this.WasInitiated)
+            {
+                this.WasInitiated = wasInitiated;
+            }
         }
 
         private void CleanAllStates()
