@@ -101,8 +101,8 @@ namespace welvalin.welvalin.game
                     uIFollowTarget.target = pivotTextUI;
 
                     followHitText = topText.GetComponent<UIFollowTarget>();
-                    // The follower is kept when the pivot is destroyed, so the hit text object
-                    // outlives the character.
+                    // The follower is kept when the pivot is destroyed; the hit text object is
+                    // removed in Destroy.
                     followHitText.destroyWithTarget = false;
                     followHitText.gameCamera = gamecamera;
                 }
@@ -123,6 +123,11 @@ namespace welvalin.welvalin.game
 
         public void Destroy()
         {
+            if (followHitText != null)
+            {
+                UnityEngine.Object.Destroy(followHitText.gameObject);
+                followHitText = null;
+            }
             characterGameUI = null;
             shieldGameUI = null;
             hudText = null;
