@@ -40,14 +40,14 @@ namespace welvalin.welvalin.game
             isInteracting = false;
             canInteract = false;
             isInInteraction = 0;
-            // The loop returns as soon as the inventory is found, so an animations component
-            // listed after it is never picked up and characterBaseAnimations stays null.
+            // The loop keeps going after the inventory is found, so an animations component
+            // listed after it is still picked up.
             for (int i = 0; i < components.Count; i++)
             {
                 if (components[i] is InventoryComponent)
                 {
                     inventoryComponent = (components[i] as InventoryComponent);
-                    return;
+                    continue;
                 }
                 else if (components[i] is CharacterAnimationsBase)
                 {
@@ -127,6 +127,7 @@ namespace welvalin.welvalin.game
             else
             {
                 isInInteraction = 0;
+                canInteract = false;
             }
         }
 
