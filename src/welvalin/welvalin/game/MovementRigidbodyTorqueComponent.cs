@@ -197,7 +197,7 @@ namespace welvalin.welvalin.game
                 var speed = velocity.sqrMagnitude - sqrMaxVelocity;
                 var vel = velocity.normalized * speed;
                 rb.AddForce(new Vector3(-vel.x, Physics.gravity.y, -vel.z));
-                rb.AddTorque(new Vector3(-vel.x, 0, -vel.z));
+                rb.AddTorque(new Vector3(-vel.z, 0, vel.x));
             }
 
             movement = force * (moveSpeed * extraMovementSpeed) * Time.deltaTime;
