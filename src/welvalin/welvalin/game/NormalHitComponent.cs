@@ -97,22 +97,22 @@ namespace welvalin.welvalin.game
 
             //Refresh the data with the passed values in the message
             RefreshData(message.Hitdamage, message.PositionHit, message.NormalHit, message.BulletNameType);
-
-            // detect the different ammos that are hit
-            if (message.BulletNameType == GameEnums.BulletNameType.GrenadeAmmo)
-            {
-                // Posted for every grenade hit, before health drops, not only for kills.
-                messageAchievementUnlocked.SetData(0, Constants.NakedStrings.KillWithGrenadeAchievement, Constants.NakedStrings.None, true);
-                // Achievement messages go out on channel 5000, the same one PlayerHitComponent
-                // uses.
-                EG_MessagesController<EG_MessageAchievementUnlocked>.Post(5000, messageAchievementUnlocked);
-            }
             
             //when entities are being attacked play the hit animation and stop for a while
             entityController.CancelAttack();
 
             //substract the healthBar value with the HitValue defined in the RefreshData method
             healthComponent.SetData(HitValue);
+
+            // detect the different ammos that are hit
+            if (message.BulletNameType == GameEnums.BulletNameType.GrenadeAmmo && healthComponent.GetHealth <= 0)
+            {
+                // Posted only when a grenade hit brings health to zero.
+                messageAchievementUnlocked.SetData(0, Constants.NakedStrings.KillWithGrenadeAchievement, Constants.NakedStrings.None, true);
+                // Achievement messages go out on channel 5000, the same one PlayerHitComponent
+                // uses.
+                EG_MessagesController<EG_MessageAchievementUnlocked>.Post(5000, messageAchievementUnlocked);
+            }
 
             // Runs on every hit, so the last entity to hit gets the kill credit.
             entityController.SetKillerId(message.SenderId);           
