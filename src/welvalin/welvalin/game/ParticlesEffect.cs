@@ -23,6 +23,7 @@ namespace welvalin.welvalin.game
 
             if (EffectDuration > 0)
             {
+                EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
                 timerId = EG_Singleton<EG_Core>.GetInstance()
                     .StartTimerId(EffectDuration, this,
                         cacheAction => { (cacheAction.Context as ParticlesEffect).Hide(); });
