@@ -30,6 +30,8 @@ namespace welvalin.welvalin.game
                 particles.Play();
             }
 
+            EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
+
             // A zero or negative duration leaves the effect showing until Hide is called.
             if (EffectDuration > 0)
             {
