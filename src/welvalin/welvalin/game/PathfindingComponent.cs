@@ -88,12 +88,14 @@ namespace welvalin.welvalin.game
             if (pointGiven != null && EG_Singleton<AIHelper>.GetInstance() != null)
             {
                 EG_Singleton<AIHelper>.GetInstance().FreeSlot(pointGiven.PathPositionType, pointGiven.Id);
+                pointGiven = null;
             }
 
             if (previousPointGiven != null && EG_Singleton<AIHelper>.GetInstance() != null)
             {
                 EG_Singleton<AIHelper>.GetInstance().FreeSlot(previousPointGiven.PathPositionType,
                     previousPointGiven.Id);
+                previousPointGiven = null;
             }
         }
 
@@ -102,12 +104,14 @@ namespace welvalin.welvalin.game
             if (pointGiven != null && EG_Singleton<AIHelper>.GetInstance() != null)
             {
                 EG_Singleton<AIHelper>.GetInstance().FreeSlot(pointGiven.PathPositionType, pointGiven.Id);
+                pointGiven = null;
             }
 
             if (previousPointGiven != null && EG_Singleton<AIHelper>.GetInstance() != null)
             {
                 EG_Singleton<AIHelper>.GetInstance().FreeSlot(previousPointGiven.PathPositionType,
                     previousPointGiven.Id);
+                previousPointGiven = null;
             }
 
             // The index is reset here but not in Stop, so GetNextWaypointPosition still returns a
@@ -141,6 +145,7 @@ namespace welvalin.welvalin.game
                 {
                     EG_Singleton<AIHelper>.GetInstance()
                         .FreeSlot(previousPointGiven.PathPositionType, previousPointGiven.Id);
+                    previousPointGiven = null;
                 }
 
                 EG_Singleton<AIHelper>.GetInstance().FreeSlot(pointGiven.PathPositionType, pointGiven.Id);
@@ -153,6 +158,7 @@ namespace welvalin.welvalin.game
                 {
                     EG_Singleton<AIHelper>.GetInstance()
                         .FreeSlot(previousPointGiven.PathPositionType, previousPointGiven.Id);
+                    previousPointGiven = null;
                 }
 
                 pointGiven =
@@ -178,7 +184,19 @@ namespace welvalin.welvalin.game
             }
 
             lastDecisionsUpdate = Time.time;
-            // Previous slots are not freed on this path before the new point is requested.
+            // Previous slots are freed on this path before the new point is requested.
+            if (previousPointGiven != null)
+            {
+                EG_Singleton<AIHelper>.GetInstance()
+                    .FreeSlot(previousPointGiven.PathPositionType, previousPointGiven.Id);
+                previousPointGiven = null;
+            }
+
+            if (pointGiven != null)
+            {
+                EG_Singleton<AIHelper>.GetInstance().FreeSlot(pointGiven.PathPositionType, pointGiven.Id);
+            }
+
             pointGiven =
                 EG_Singleton<AIHelper>.GetInstance().ProcessNewDestinationToCenterPoint(destination, distance);
             if (pointGiven == null)
