@@ -544,15 +544,14 @@ namespace welvalin.welvalin.game
 
 		/// <summary>
 		/// Activating the object is what marks it as taken; it goes back to the pool when someone
-		/// deactivates it. Null slots from the oversized array would throw here if reached before a
-		/// match.
+		/// deactivates it. Null slots from the oversized array are skipped.
 		/// </summary>
 		public GameObject GetWeaponAmmoFromPool(string name)
 		{
 			for (int i=0; i<secondaryAmmoListGO.Length; i++)
 			{
 				GameObject tempList = secondaryAmmoListGO[i];
-				if (tempList.name.Equals(name))
+				if (tempList != null && tempList.name.Equals(name))
 				{
 					if (tempList.activeInHierarchy == false)
 					{
