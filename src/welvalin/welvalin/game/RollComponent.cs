@@ -117,6 +117,11 @@ namespace welvalin.welvalin.game
         {
             base.IReset();
 
+            if (canRoll == false)
+            {
+                OnRollAnimationEnded();
+            }
+
             canRoll                     = true;
 
             EG_Core.GetInstance().StopTimerWithID(timerRollAnimationId);
