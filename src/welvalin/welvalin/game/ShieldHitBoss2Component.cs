@@ -42,7 +42,7 @@ namespace welvalin.welvalin.game {
             this.shieldTmpValue = data.shieldTmpValue;
             this.shieldOriginalValue = data.shieldOriginalValue;
             this.shieldReducedValue = data.shieldReducedValue;
-            this.stunEffect = data.stunEffect;
+            this.stunEffect = new StunModifierEffect();
             this.onFinished = data.onFinished;
             this.bulletNameType = data.bulletNameType;
             this.hitDamage = data.hitDamage;
@@ -176,16 +176,17 @@ namespace welvalin.welvalin.game {
             float damagePercentageReceived = 1 - Mathf.Abs(value) / 100;
 
             // Reductions compound on shieldTmpValue, so a second -20 turns 80 into 64, not 60.
+            int previousTmpValue = this.shieldTmpValue;
             this.shieldTmpValue = (int) (this.shieldTmpValue * damagePercentageReceived);
             this.shieldReducedValue = this.shieldOriginalValue - this.shieldTmpValue;
 
-            // A full shield is capped to the new maximum. Otherwise the cumulative reduction from
-            // the original is subtracted.
+            // A full shield is capped to the new maximum. Otherwise the amount this reduction took
+            // from the maximum is subtracted.
             if (this.shieldValue > this.shieldTmpValue) {
                 this.shieldValue = this.shieldTmpValue;
             }
             else {
-                this.shieldValue -= this.shieldReducedValue;
+                this.shieldValue -= previousTmpValue - this.shieldTmpValue;
             }
 
             this.ShowShieldBar(this.shieldValue, this.shieldTmpValue);
@@ -312,7 +313,11 @@ namespace welvalin.welvalin.game {
         private void OnEffectModifierFinished() {
             // The isDead flag makes the death handling run once, even though it can be reached
             // from the stun callback, the delayed timer and both hit handlers.
-            if (this.entityController.IGetIsDead && !this.isDead) {
+            if (this.entityController.IGetIsDead) {
+                if (this.isDead) {
+                    return;
+                }
+
                 this.isDead = true;
                 this.IStop();
                 this.onFinished = null;
@@ -331,7 +336,11 @@ namespace welvalin.welvalin.game {
         }
 
         private void OnEffectModifierFinishedDelayed() {
-            if (this.entityController.IGetIsDead && !this.isDead) {
+            if (this.entityController.IGetIsDead) {
+                if (this.isDead) {
+                    return;
+                }
+
                 this.isDead = true;
                 this.IStop();
                 this.onFinished = null;

@@ -263,18 +263,19 @@ namespace welvalin.welvalin.game
             // of 100 becomes 80 and shieldReducedValue becomes 20. Repeated calls compound: 100,
             // then 80, then 64.
             float percentageReduced = 1f - Mathf.Abs(value) / 100;
+            int previousTmpValue = shieldTmpValue;
             shieldTmpValue = (int)(shieldTmpValue * percentageReduced);
             shieldReducedValue = shieldOriginalValue - shieldTmpValue;
 
             // Current shield is clamped down to the new cap. If it is already below the cap, the
-            // reduced amount is subtracted instead.
+            // amount this reduction took from the cap is subtracted instead.
             if (shieldValue > shieldTmpValue)
             {
                 shieldValue = shieldTmpValue;
             }
             else
             {
-                shieldValue -= shieldReducedValue;
+                shieldValue -= previousTmpValue - shieldTmpValue;
             }
 
             ShowShieldBar(shieldValue, shieldTmpValue);
