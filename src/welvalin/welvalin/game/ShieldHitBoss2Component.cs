@@ -78,7 +78,7 @@ namespace welvalin.welvalin.game {
             shieldOriginalValue = shieldValue;
 
             shieldTmpValue = shieldOriginalValue;
-            shieldReducedValue = shieldValue;
+            shieldReducedValue = -1;
 
             timerId = 0;
 
@@ -207,9 +207,11 @@ namespace welvalin.welvalin.game {
 
             this.shieldTmpValue = this.shieldOriginalValue;
 
-            // Gives back the cumulative reduction recorded by ReduceShieldModifier.
+            // Gives back the cumulative reduction recorded by ReduceShieldModifier, if any.
             // shieldReducedValue is cleared at the end so a second call adds nothing.
-            this.shieldValue += this.shieldReducedValue;
+            if (this.shieldReducedValue != -1) {
+                this.shieldValue += this.shieldReducedValue;
+            }
 
             this.HitValue = -1;
             this.shieldIsDown = false;

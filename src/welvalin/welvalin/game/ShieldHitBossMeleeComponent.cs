@@ -127,7 +127,7 @@ namespace welvalin.welvalin.game
             // Restores, phase changes and the shield bar all measure against this original value.
             shieldOriginalValue = shieldValue;
             shieldTmpValue = shieldOriginalValue;
-            shieldReducedValue = shieldValue;
+            shieldReducedValue = -1;
 
             timerId = 0;
             onFinished = OnEffectModifierFinished;
@@ -295,9 +295,9 @@ namespace welvalin.welvalin.game
             }
             
             shieldTmpValue = shieldOriginalValue;
-            // This adds back the amount recorded by ReduceShieldModifier. It relies on
-            // shieldReducedValue not being -1 here.
-            shieldValue += shieldReducedValue;
+            // This adds back the amount recorded by ReduceShieldModifier, if any was recorded.
+            if (shieldReducedValue != -1)
+                shieldValue += shieldReducedValue;
 
             HitValue = -1;
             shieldIsDown = false;
@@ -529,7 +529,7 @@ namespace welvalin.welvalin.game
 
             bossInPhaseModifierEffect.SetParameters(onFinished);
 
-            modifierBossInPhase.Init(modifierStun.Id, entityController.GetData.GetUniqueId,
+            modifierBossInPhase.Init(modifierBossInPhase.Id, entityController.GetData.GetUniqueId,
                 timeStunned, 0, GameEnums.AttributeFormulas.Addition,
                 GameEnums.AttributeType.StunAttr, true, bossInPhaseModifierEffect);
 

@@ -92,7 +92,7 @@ namespace welvalin.welvalin.game
             shieldValue += cacheShield;
             shieldOriginalValue = shieldValue;
             shieldTmpValue = shieldOriginalValue;
-            shieldReducedValue = shieldValue;
+            shieldReducedValue = -1;
 
             this.timerId = 0;
             onFinished = OnEffectModifierFinished;
@@ -213,7 +213,10 @@ namespace welvalin.welvalin.game
                 return;
             }
             this.shieldTmpValue = shieldOriginalValue;
-            this.shieldValue += this.shieldReducedValue;
+            if (this.shieldReducedValue != -1)
+            {
+                this.shieldValue += this.shieldReducedValue;
+            }
             HitValue = -1;
             shieldIsDown = false;
             this.handlerEffectId = -1;
