@@ -181,11 +181,11 @@ namespace welvalin.welvalin.game {
             this.shieldReducedValue = this.shieldOriginalValue - this.shieldTmpValue;
 
             // A full shield is capped to the new maximum. Otherwise the amount this reduction took
-            // from the maximum is subtracted.
+            // from the maximum is subtracted, unless that would empty it.
             if (this.shieldValue > this.shieldTmpValue) {
                 this.shieldValue = this.shieldTmpValue;
             }
-            else {
+            else if (this.shieldValue > previousTmpValue - this.shieldTmpValue) {
                 this.shieldValue -= previousTmpValue - this.shieldTmpValue;
             }
 
@@ -259,10 +259,9 @@ namespace welvalin.welvalin.game {
                     this.entityController.CancelAttack();
                     animationsBase.StopAllAnimationsParameters();
 
-                    // This timer id is not stored, so IReset and IDestroy cannot stop it. The
-                    // callback reaches the component through the cache context rather than a
-                    // captured this.
-                    EG_Core.GetInstance().StartTimer(0.4f, this, (cacheAction) => {
+                    // The id is stored so IReset and IDestroy can stop it. The callback reaches the
+                    // component through the cache context rather than a captured this.
+                    this.timerId = EG_Core.GetInstance().StartTimerId(0.4f, this, (cacheAction) => {
                         (cacheAction.Context as ShieldHitBoss2Component).LowerTheShield();
                     });
 

@@ -268,12 +268,13 @@ namespace welvalin.welvalin.game
             shieldReducedValue = shieldOriginalValue - shieldTmpValue;
 
             // Current shield is clamped down to the new cap. If it is already below the cap, the
-            // amount this reduction took from the cap is subtracted instead.
+            // amount this reduction took from the cap is subtracted instead, unless that would
+            // empty it.
             if (shieldValue > shieldTmpValue)
             {
                 shieldValue = shieldTmpValue;
             }
-            else
+            else if (shieldValue > previousTmpValue - shieldTmpValue)
             {
                 shieldValue -= previousTmpValue - shieldTmpValue;
             }
@@ -348,7 +349,7 @@ namespace welvalin.welvalin.game
 
                     // shieldIsDown is only set after this 0.4 s delay, so health cannot be hit
                     // until the stun actually begins.
-                    EG_Singleton<EG_Core>.GetInstance().StartTimer(.4f, this,
+                    timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(.4f, this,
                         cacheAction => ((ShieldHitBossMeleeComponent)cacheAction.Context).LowerTheShield());
 
                     handlerEffectId = IdGenerator.GetNewId();

@@ -182,17 +182,19 @@ namespace welvalin.welvalin.game
             // Repeated calls compound on the already reduced cap: 100, then 80, then 64 for three
             // 20% cuts.
             float total = 1 - Mathf.Abs(value) / 100;
+            int previousTmpValue = this.shieldTmpValue;
             this.shieldTmpValue = (int)(this.shieldTmpValue * total);
             this.shieldReducedValue = this.shieldOriginalValue - this.shieldTmpValue;
             // Clamps the current shield to the new cap; if it is already below the cap, it is
-            // lowered by the whole reduced amount instead.
+            // lowered by the amount this reduction took from the cap instead, unless that would
+            // empty it.
             if (this.shieldValue > this.shieldTmpValue)
             {
                 this.shieldValue = this.shieldTmpValue;
             }
-            else
+            else if (this.shieldValue > previousTmpValue - this.shieldTmpValue)
             {
-                this.shieldValue -= this.shieldReducedValue;
+                this.shieldValue -= previousTmpValue - this.shieldTmpValue;
             }
             ShowShieldBar(this.shieldValue, this.shieldTmpValue);
         }
@@ -258,7 +260,7 @@ namespace welvalin.welvalin.game
                     stunEffect.Init(this.entityController);
                     // The actual stun starts 0.4 s later in LowerTheShield. Until then hits are
                     // neither absorbed nor passed to health, because shieldIsDown is still false.
-                    EG_Singleton<EG_Core>.GetInstance().StartTimer(0.4f, this, (cacheAction) =>
+                    this.timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.4f, this, (cacheAction) =>
                     {
                         ((ShieldHitComponent)cacheAction.Context).LowerTheShield();
 
