@@ -19,6 +19,7 @@ namespace welvalin.welvalin.game
         CharacterAnimationsBase characterBaseAnimations     = null;
         MovementBaseComponent movementBaseComponent         = null;
         EntityController entityController                   = null;
+        uint timerEndShootId                                = 0;
 
         //Main component methods
         public override void InitComponent(Transform transform,
@@ -161,22 +162,24 @@ namespace welvalin.welvalin.game
 
         void EndShootingAnimation()
         {
-            EG_Core.GetInstance().StartTimer(0.06f,this,(cacheAction => { (cacheAction.Context as ShootAnimationComponent).EndShootState(); }));
+            EG_Core.GetInstance().StopTimerWithID(timerEndShootId);
+            timerEndShootId = EG_Core.GetInstance().StartTimerId(0.06f,this,(cacheAction => { (cacheAction.Context as ShootAnimationComponent).EndShootState(false); }));
         }
 
         /// <summary>
-        /// This polls every 0.03 seconds until the combat component reports attacking, then plays
-        /// the end-shoot animation. The timer chain only stops once that check becomes true.
+        /// Plays the end-shoot animation once the combat component reports attacking. After a shot
+        /// this polls every 0.03 seconds until then, one chain at a time; after a stop it checks once.
         /// </summary>
-        void EndShootState()
+        void EndShootState(bool waitForAttack = true)
         {
             if (combat.CheckIfIsAttacking() == true)
             {
                 AnimationShoot(false);
             }
-            else if (combat.CheckIfIsAttacking() == false)
+            else if (waitForAttack == true)
             {
-                EG_Core.GetInstance().StartTimer(0.03f,this,(cacheAction => { (cacheAction.Context as ShootAnimationComponent).EndShootState(); }));
+                EG_Core.GetInstance().StopTimerWithID(timerEndShootId);
+                timerEndShootId = EG_Core.GetInstance().StartTimerId(0.03f,this,(cacheAction => { (cacheAction.Context as ShootAnimationComponent).EndShootState(); }));
             }
         }
     }
