@@ -135,12 +135,9 @@ namespace welvalin.welvalin.game
 
         void ShootSecondaryDelayed()
         {
-            // Blocking is set again here only when the attack succeeds, because the animation-end
+            // Blocking is not set again here, because the animation-end
             // callback or the 0.5 second timer may already have cleared it.
-            if (combat.DoAttackSecondary(tr) == true)
-            {
-                characterBaseAnimations.AnimIsBlocking = true;
-            }
+            combat.DoAttackSecondary(tr);
         }
 
         void OnShootSecondaryDone()
@@ -166,6 +163,7 @@ namespace welvalin.welvalin.game
 
             combat.HideSecondaryWeapon();
             combat.ShowCurrentWeapon();
+            combat.ShowEffects();
 
             animationIsDelayedCallback = false;
         }
