@@ -75,7 +75,7 @@ namespace welvalin.welvalin.game
             seconds = totalTime % 60;
             miliseconds = 0;
             resultsStr.Remove(0, resultsStr.Length);
-            resultsStr.Append(string.Format("{0}:{1}", Mathf.RoundToInt(seconds), Mathf.RoundToInt(miliseconds)));
+            resultsStr.Append(string.Format("{0}:{1}:{2}", minutes, Mathf.RoundToInt(seconds), Mathf.RoundToInt(miliseconds)));
             
             hudText.SetText(resultsStr.ToString(), textColor, totalTime);
             enableTimer = true;
@@ -94,14 +94,15 @@ namespace welvalin.welvalin.game
 
                 if (miliseconds <= 0)
                 {
-                    if (seconds < 0)
+                    if (seconds <= 0)
                     {
                         if (minutes > 0)
                         {
                             minutes--;
-                            // When seconds go below zero a minute is borrowed and seconds restart
-                            // at 60.
-                            seconds = 60;
+                            // When seconds reach zero a minute is borrowed and seconds restart
+                            // at 59.
+                            seconds = 59;
+                            miliseconds = 60;
                         }
                         else
                         {
@@ -112,12 +113,12 @@ namespace welvalin.welvalin.game
                     {
                         seconds--;
                         Mathf.Clamp(seconds, 0, 60);
+                        miliseconds = 60;
                     }
-                    miliseconds = 60;
                 }
 
                 resultsStr.Remove(0, resultsStr.Length);
-                resultsStr.Append(string.Format("{0}:{1}", Mathf.RoundToInt(seconds), Mathf.RoundToInt(miliseconds)));
+                resultsStr.Append(string.Format("{0}:{1}:{2}", minutes, Mathf.RoundToInt(seconds), Mathf.RoundToInt(miliseconds)));
                 hudText.UpdateText(resultsStr.ToString());
                 
                 // Hides once every part has reached zero, which also stops further updates.
