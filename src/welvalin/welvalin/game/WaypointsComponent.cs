@@ -129,8 +129,8 @@ namespace welvalin.welvalin.game
                 }
                 case GameEnums.WaypointsPathType.PingPong:
                 {
-                    // With 3 points the order is 0,1,2,1,0,1,... A single point gives a direction
-                    // of -1 and an index of -1, which is out of range.
+                    // With 3 points the order is 0,1,2,1,0,1,... A single point keeps the index
+                    // at 0.
                     if (currentWaypointId >= points.Count - 1)
                     {
                         directionPath = -1;
@@ -139,17 +139,19 @@ namespace welvalin.welvalin.game
                     {
                         directionPath = 1;
                     }
-                    currentWaypointId += directionPath;
+                    if (points.Count > 1)
+                    {
+                        currentWaypointId += directionPath;
+                    }
                     break;
                 }
                 case GameEnums.WaypointsPathType.Straight:
                 {
                     currentWaypointId             += 1;
-                    nextWaypointId                 = currentWaypointId >= points.Count ? 0 : nextWaypointId+1;
-                    // The path ends upon reaching the second-to-last index, so the last point is
-                    // never targeted. The finish callback fires once and is then cleared, and the
-                    // path restarts from 0.
-                    if (currentWaypointId >= points.Count - 1)
+                    nextWaypointId                 = nextWaypointId + 1 >= points.Count ? 0 : nextWaypointId+1;
+                    // The path ends after the last point is reached. The finish callback fires
+                    // once and is then cleared, and the path restarts from 0.
+                    if (currentWaypointId >= points.Count)
                     {
                         currentWaypointId       = 0;
                         nextWaypointId          = 0;
