@@ -77,6 +77,8 @@ namespace welvalin.welvalin.ui
 
         public void DoDisableEffect(Action onCompleteAnimation = null)
         {
+            EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerId);
+
             // Already showing the disabled colour, so no tween is started.
             if (this.widget.color == disableColor)
             {
