@@ -72,10 +72,16 @@ namespace welvalin.welvalin.ui
         }
 
         /// <summary>
-        /// Applied at once and never delayed, so it can run before a pending delayed StartEffect,
-        /// which will then set enabledColor afterwards.
+        /// Applied at once and never delayed; a pending delayed StartEffect is stopped first.
         /// </summary>
-        public void DoDisableEffect(Action onCompleteAnimation = null) => this.widget.color = disableColor;
+        public void DoDisableEffect(Action onCompleteAnimation = null)
+        {
+            if (EG_Singleton<EG_Core>.GetInstance() != null)
+            {
+                EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerId);
+            }
+            this.widget.color = disableColor;
+        }
 
         public Vector3 GetPivotPosition() => this.pivotTransform.position;
 

@@ -72,10 +72,16 @@ namespace welvalin.welvalin.ui
         }
 
         /// <summary>
-        /// Runs immediately, so a delayed select that is still pending can later overwrite
-        /// normalDepth.
+        /// Runs immediately; a pending delayed StartEffect is stopped first.
         /// </summary>
-        public void DoDisableEffect(Action onCompleteAnimation = null) => this.widget.depth = normalDepth;
+        public void DoDisableEffect(Action onCompleteAnimation = null)
+        {
+            if (EG_Singleton<EG_Core>.GetInstance() != null)
+            {
+                EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerId);
+            }
+            this.widget.depth = normalDepth;
+        }
 
         public Vector3 GetPivotPosition() => this.pivotTransform.position;
 
