@@ -59,11 +59,11 @@ namespace welvalin.welvalin.ui
         }
 
         /// <summary>
-        /// Deselect re-activates at once, while a delayed select that is still pending will
-        /// deactivate the object when its timer fires.
+        /// Deselect re-activates at once and cancels a delayed select that is still pending.
         /// </summary>
         public void DoDisableEffect(Action onCompleteAnimation = null)
         {
+            EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerId);
             // The selection item is preferred; otherwise the pivot is used, which may be this
             // object itself.
             if (this.itemSelectionTR != null)
