@@ -68,7 +68,7 @@ namespace welvalin.welvalin.ui
 		{
 			// Clearing the old array also clears it for any caller that still holds the same
 			// array.
-			if (onActionsReceivedToLinkButtonPressed != null)
+			if (onActionsReceivedToLinkButtonPressed != null && onActionsReceivedToLinkButtonPressed != onActionsReceivedButtonPressed)
 			{
 				for (int i = 0; i < onActionsReceivedToLinkButtonPressed.Length; i++)
 				{
@@ -161,7 +161,7 @@ namespace welvalin.welvalin.ui
 			{
 				// A callback matches when its method name equals the button name, ignoring case;
 				// lambdas get generated names and will not match. Only the first match runs.
-				if (onActionsReceivedToLinkButtonPressed [i].Method.Name.Equals(buttonName, StringComparison.OrdinalIgnoreCase))
+				if (onActionsReceivedToLinkButtonPressed [i] != null && onActionsReceivedToLinkButtonPressed [i].Method.Name.Equals(buttonName, StringComparison.OrdinalIgnoreCase))
 				{
 					if (onActionsReceivedToLinkButtonPressed [i] == null)
 					{
