@@ -59,11 +59,16 @@ namespace welvalin.welvalin.ui
         }
 
         /// <summary>
-        /// Runs without the delay; a pending delayed StartEffect can re-activate the object after
-        /// this.
+        /// Runs without the delay and stops any pending delayed StartEffect so it cannot
+        /// re-activate the object after this.
         /// </summary>
         public void DoDisableEffect(Action onCompleteAnimation = null)
         {
+            if (EG_Singleton<EG_Core>.GetInstance() != null)
+            {
+                EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerId);
+            }
+
             if (this.itemSelectionTR != null)
             {
                 this.itemSelectionTR.gameObject.SetActive(false);
