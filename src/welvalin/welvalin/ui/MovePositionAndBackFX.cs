@@ -36,8 +36,8 @@ namespace welvalin.welvalin.ui
 
         private uint timerId;
         /// <summary>
-        /// Captured as a world position but later used with DOLocalMove, so the return only lands
-        /// on the start point when the parent's space matches world space.
+        /// Captured as a world position and used with DOMove, so the return lands on the start
+        /// point whatever the parent's space.
         /// </summary>
         private Vector3 moveBackTo = Vector3.zero;
         private Action onCompleteAnimation;
@@ -109,7 +109,7 @@ namespace welvalin.welvalin.ui
 
         private void OnEndAnimation()
         {
-            this.itemSelectionTR.DOLocalMove(this.moveBackTo, this.animationSpeed, false).SetEase(this.easeType).OnComplete(this.EndAnimation);
+            this.itemSelectionTR.DOMove(this.moveBackTo, this.animationSpeed, false).SetEase(this.easeType).OnComplete(this.EndAnimation);
         }
     }
 }
