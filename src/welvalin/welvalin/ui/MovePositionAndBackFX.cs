@@ -79,8 +79,11 @@ namespace welvalin.welvalin.ui
 
         public void DoDisableEffect(Action onCompleteAnimation = null)
         {
+            EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(this.timerId);
+            this.itemSelectionTR.DOKill();
             this.onCompleteAnimation = onCompleteAnimation;
-            // Snaps back at once, and the pending callback fires right away.
+            // Snaps back at once, stopping a pending or running move, and the pending callback
+            // fires right away.
             this.itemSelectionTR.position = this.moveBackTo;
             this.EndAnimation();
         }

@@ -93,14 +93,19 @@ namespace welvalin.welvalin.ui
 
 		public void DoDisableEffect(Action onCompleteAnimation = null)
 		{			
+			if (EG_Singleton<EG_Core>.GetInstance () != null)
+				EG_Singleton<EG_Core>.GetInstance ().StopTimerWithID (timerId);
+			totalRepeatedTimes = 0;
 			if (itemSelectionTR != null)
 			{
 				// Resets to zero local rotation, not to the rotation the object had before the
 				// effect.
+				itemSelectionTR.DOKill ();
 				itemSelectionTR.DOLocalRotate (Vector3.zero, animationSpeedOut, RotateMode.FastBeyond360).SetEase(Ease.InOutQuad);
 			}
 			else
 			{
+				pivotTransform.DOKill ();
 				pivotTransform.DOLocalRotate (Vector3.zero, animationSpeedOut, RotateMode.FastBeyond360).SetEase(Ease.InOutQuad);
 			}
 		}
