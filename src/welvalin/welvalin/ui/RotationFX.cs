@@ -86,6 +86,8 @@ namespace welvalin.welvalin.ui
 
 		public void DoDisableEffect(Action onCompleteAnimation = null)
 		{			
+			if (EG_Singleton<EG_Core>.GetInstance () != null)
+				EG_Singleton<EG_Core>.GetInstance ().StopTimerWithID (timerId);
 			if (itemSelectionTR != null)
 			{
 				itemSelectionTR.DOLocalRotate (Vector3.zero, animationSpeedOut, RotateMode.FastBeyond360).SetEase(Ease.InOutQuad);
