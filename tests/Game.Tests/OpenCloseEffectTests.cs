@@ -61,5 +61,19 @@ namespace Game.Tests
             Assert.Equal(1, closed);
             Assert.False(panelObject.activeSelf);
         }
+
+        // A sliding panel opened again from its own close callback ends open and calls back.
+        [Fact]
+        public void ASlidingPanelReopenedFromItsCloseCallbackOpens()
+        {
+            GameObject slide = Scenes.NewObject("Slide", typeof(TweenedNGUIPositionOpenCloseFX));
+            slide.GetComponent<TweenPosition>().enabled = false;
+            TweenedNGUIPositionOpenCloseFX move = slide.GetComponent<TweenedNGUIPositionOpenCloseFX>();
+            slide.SetActive(true);
+            move.DoCloseEffect(() => move.DoOpenEffect(() => opened++));
+            TestCore.Frames(8, 0.25f);
+            Assert.Equal(1, opened);
+            Assert.True(slide.activeSelf);
+        }
     }
 }

@@ -152,13 +152,14 @@ namespace welvalin.welvalin.ui
         }
         private void TriggerCloseFinishedEvent()
         {
-            // The callback runs while the object is still active; deactivation comes after it.
-            if (OnCloseFXFinished != null) OnCloseFXFinished();
+            // Deactivation comes before the callback, so an open started from within it keeps the object active.
+            System.Action callback = OnCloseFXFinished;
+            OnCloseFXFinished = null;
             if (withClose)
             {
                 gameObject.SetActive(false);
             }
-            OnCloseFXFinished = null;
+            if (callback != null) callback();
         }
 
         private void OnDoTweenPositionFinished()

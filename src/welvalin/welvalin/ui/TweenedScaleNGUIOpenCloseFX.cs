@@ -70,12 +70,13 @@ namespace welvalin.welvalin.ui
         onOpenFXFinished = null;
         }
         private void TriggerCloseFinishedEvent(){
-        if (onCloseFXFinished != null) onCloseFXFinished();
-        // Deactivation follows the callback, so the callback still sees an active object.
+        // Deactivation comes before the callback, so an open started from within it keeps the object active.
+        System.Action callback = onCloseFXFinished;
+        onCloseFXFinished = null;
         if (withClose) {
             gameObject.SetActive(false);
         }
-        onCloseFXFinished = null;
+        if (callback != null) callback();
         }
         private void OnDoTweenScaleFinished()
         {
