@@ -141,12 +141,12 @@ namespace welvalin.welvalin.ui {
             if (UIPopupList.isOpen)
                 return;
 
-            if (itemLeft == null) {
+            if (itemRight == null) {
                 if (itemUp != null) {
                     noNavigationDirection = false;
                 } else if (itemDown != null) {
                     noNavigationDirection = false;
-                } else if (itemRight != null) {
+                } else if (itemLeft != null) {
                     noNavigationDirection = false;
                 } else {
                     noNavigationDirection = true;
@@ -157,7 +157,7 @@ namespace welvalin.welvalin.ui {
                 indexNavigation = NavigationItemId;
             } else {
                 noNavigationDirection = false;
-                indexNavigation = itemLeft.NavigationItemId;
+                indexNavigation = itemRight.NavigationItemId;
             }
         }
 
@@ -195,10 +195,10 @@ namespace welvalin.welvalin.ui {
                 indexNavigation = NavigationItemId;
                 return;
             }
-            if (itemLeft == null) {
+            if (itemDown == null) {
                 if (itemUp != null) {
                     noNavigationDirection = false;
-                } else if (itemDown != null) {
+                } else if (itemLeft != null) {
                     noNavigationDirection = false;
                 } else if (itemRight != null) {
                     noNavigationDirection = false;
@@ -208,7 +208,7 @@ namespace welvalin.welvalin.ui {
                 indexNavigation = NavigationItemId;
             } else {
                 noNavigationDirection = false;
-                indexNavigation = itemLeft.NavigationItemId;
+                indexNavigation = itemDown.NavigationItemId;
             }
 
         }
@@ -225,10 +225,10 @@ namespace welvalin.welvalin.ui {
                 return;
             }
 
-            if (itemLeft == null) {
-                if (itemUp != null) {
+            if (itemUp == null) {
+                if (itemDown != null) {
                     noNavigationDirection = false;
-                } else if (itemDown != null) {
+                } else if (itemLeft != null) {
                     noNavigationDirection = false;
                 } else if (itemRight != null) {
                     noNavigationDirection = false;
@@ -239,7 +239,7 @@ namespace welvalin.welvalin.ui {
                 indexNavigation = NavigationItemId;
             } else {
                 noNavigationDirection = false;
-                indexNavigation = itemLeft.NavigationItemId;
+                indexNavigation = itemUp.NavigationItemId;
             }
         }
 
