@@ -126,9 +126,9 @@ namespace welvalin.welvalin.ui {
                     NavigationSubItemIndex = NumberOfSubItems;
                 }
                 // Step index over step count, rounded to one decimal: 3 of 4 steps gives 0.75,
-                // stored as 0.8. With 0 steps the division is undefined.
+                // stored as 0.8. With 0 steps the division is undefined, so no value is set.
                 double v = System.Math.Round (((float) NavigationSubItemIndex / NumberOfSubItems), 1, System.MidpointRounding.AwayFromZero);
-                SetItemValue (v);
+                if (NumberOfSubItems > 0) SetItemValue (v);
                 indexNavigation = NavigationItemId;
                 return;
             }
@@ -160,7 +160,7 @@ namespace welvalin.welvalin.ui {
                     NavigationSubItemIndex = 0;
                     // Below the first step the value is pinned to 0 rather than computed.
                     SetItemValue (0f);
-                } else {
+                } else if (NumberOfSubItems > 0) {
                     double v = System.Math.Round (((float) NavigationSubItemIndex / NumberOfSubItems), 1, System.MidpointRounding.AwayFromZero);
                     SetItemValue (v);
                 }
@@ -197,7 +197,7 @@ namespace welvalin.welvalin.ui {
                 }
 
                 double v = System.Math.Round (((float) NavigationSubItemIndex / NumberOfSubItems), 1, System.MidpointRounding.AwayFromZero);
-                SetItemValue (v);
+                if (NumberOfSubItems > 0) SetItemValue (v);
 
                 indexNavigation = NavigationItemId;
                 return;
@@ -228,7 +228,7 @@ namespace welvalin.welvalin.ui {
                 if (NavigationSubItemIndex < 0) {
                     NavigationSubItemIndex = 0;
                     SetItemValue (0f);
-                } else {
+                } else if (NumberOfSubItems > 0) {
                     double v = System.Math.Round (((float) NavigationSubItemIndex / NumberOfSubItems), 1, System.MidpointRounding.AwayFromZero);
                     SetItemValue (v);
                 }
