@@ -249,8 +249,8 @@ namespace welvalin.welvalin.ui
           if (comp3 != null)
           {
             comp3.Select();
-            // Reports 0 rather than the slider's current value.
-            this.OnSliderChangeValue(0.0f);
+            // Reports the slider's current value.
+            this.OnSliderChangeValue(comp3.value);
           }
           else
           {
