@@ -82,6 +82,7 @@ namespace welvalin.welvalin.ui {
                 // onSubmit.
                 widget.Set (widget.value, false);
                 widget.Submit ();
+                widget.isSelected = false;
             }
         }
 
