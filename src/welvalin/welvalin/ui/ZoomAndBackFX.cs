@@ -81,6 +81,8 @@ namespace welvalin.welvalin.ui
 
 		public void DoDisableEffect(Action onCompleteAnimation = null)
 		{	
+			if (EG_Singleton<EG_Core>.GetInstance () != null)
+				EG_Singleton<EG_Core>.GetInstance ().StopTimerWithID (timerId);
 			if (itemSelectionTR != null)
 			{
 				// Disabling hides the selection object by parking it at a far local offset instead

@@ -94,12 +94,16 @@ namespace welvalin.welvalin.ui
 			// The stored callback is not invoked here. It waits for a later zoom to finish, or is
 			// replaced by the next call.
 			this.onCompleteAnimation = onCompleteAnimation;
+			if (EG_Singleton<EG_Core>.GetInstance () != null)
+				EG_Singleton<EG_Core>.GetInstance ().StopTimerWithID (timerId);
 			if (itemSelectionTR != null)
 			{
+				itemSelectionTR.DOKill ();
 				itemSelectionTR.localScale = initialScaleSize;
 			}
 			else
 			{
+				pivotTransform.DOKill ();
 				pivotTransform.localScale = initialScaleSize;
 			}
 		}
