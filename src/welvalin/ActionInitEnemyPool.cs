@@ -131,7 +131,7 @@ namespace welvalin
 				// The count is posted before doubling, so listeners receive the real number of
 				// enemies.
 				messageTotalEnemies.SetData(0, (uint)enemiesFound[a].TotalToAppear);
-				EG_MessagesController<EG_MessageNumberOfEnemiesInLevel>.Post(50, messageTotalEnemies);
+				EG_MessagesController<EG_MessageNumberOfEnemiesInLevel>.Post((int)GameEnums.MessageTypes.TotalEnemies, messageTotalEnemies);
 
 				// Types whose name contains "Boss" keep their exact count; all others are doubled,
 				// so 7 gives a pool of 14.

@@ -123,14 +123,14 @@ namespace welvalin.welvalin.util
             this.numTimesCalled = 0;
             this._counterPlayer = 0;
             // 5000 is the observer key; RemoveListeners must pass the same key to detach.
-            EG_MessagesController<EG_MessageAchievementUnlocked>.AddObserver(5000, new Action<EG_MessageAchievementUnlocked>(this.OnAchievementCompletedMessage));
+            EG_MessagesController<EG_MessageAchievementUnlocked>.AddObserver((int)GameEnums.MessageTypes.AchievementUnlock, new Action<EG_MessageAchievementUnlocked>(this.OnAchievementCompletedMessage));
         }
 
         public void RemoveListeners()
         {
             // Removal happens before the null and offline checks so the observer is always
             // detached.
-            EG_MessagesController<EG_MessageAchievementUnlocked>.RemoveObserver(5000, new Action<EG_MessageAchievementUnlocked>(this.OnAchievementCompletedMessage));
+            EG_MessagesController<EG_MessageAchievementUnlocked>.RemoveObserver((int)GameEnums.MessageTypes.AchievementUnlock, new Action<EG_MessageAchievementUnlocked>(this.OnAchievementCompletedMessage));
 
             if (this.platformIndependentAchievements == null)
             {
