@@ -67,7 +67,7 @@ namespace welvalin.welvalin.game
                 // One message object is reused for every attack point, so listeners must read it
                 // during Post and not keep it.
                 message.SetData(GetCharacterId, i, objToAvoid, this, camera, AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
-                EG_MessagesController<EG_MessageShoot>.Post(1, message);
+                EG_MessagesController<EG_MessageShoot>.Post((int)GameEnums.MessageTypes.Shoot, message);
             }
 
 

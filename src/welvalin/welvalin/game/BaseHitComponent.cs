@@ -69,15 +69,15 @@ namespace welvalin.welvalin.game
             base.IStart();
             // Channel ids 21 and 20 must match the ones used in IStop, IReset and IDestroy, or the
             // handler stays registered.
-            EG_MessagesController<EG_MessageHitCharacters>.AddObserver(21, OnHitReceived);
-            EG_MessagesController<EG_MessageHitModifierCharacters>.AddObserver(20, OnHitWithModifier);
+            EG_MessagesController<EG_MessageHitCharacters>.AddObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceived);
+            EG_MessagesController<EG_MessageHitModifierCharacters>.AddObserver((int)GameEnums.MessageTypes.HitCharacterWithModifierReceived, OnHitWithModifier);
         }
 
         public override void IStop()
         {
             base.IStop();
-            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver(21, OnHitReceived);
-            EG_MessagesController<EG_MessageHitModifierCharacters>.RemoveObserver(20, OnHitWithModifier);
+            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceived);
+            EG_MessagesController<EG_MessageHitModifierCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterWithModifierReceived, OnHitWithModifier);
         }
 
         public override void InitComponent(Transform transform, EntityData data, List<BaseComponent> components, params object[] args)
@@ -131,8 +131,8 @@ namespace welvalin.welvalin.game
             }
             // Reset unsubscribes both handlers, so IStart must run again before the entity reacts
             // to hits.
-            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver(21, OnHitReceived);
-            EG_MessagesController<EG_MessageHitModifierCharacters>.RemoveObserver(20, OnHitWithModifier);
+            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceived);
+            EG_MessagesController<EG_MessageHitModifierCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterWithModifierReceived, OnHitWithModifier);
 
         }
 
@@ -149,8 +149,8 @@ namespace welvalin.welvalin.game
             movementBaseComponent = null;
             healthComponent = null;
             
-            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver(21, OnHitReceived);
-            EG_MessagesController<EG_MessageHitModifierCharacters>.RemoveObserver(20, OnHitWithModifier);
+            EG_MessagesController<EG_MessageHitCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterReceived, OnHitReceived);
+            EG_MessagesController<EG_MessageHitModifierCharacters>.RemoveObserver((int)GameEnums.MessageTypes.HitCharacterWithModifierReceived, OnHitWithModifier);
             
             base.IDestroy();
 

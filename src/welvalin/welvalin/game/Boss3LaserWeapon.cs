@@ -52,7 +52,7 @@ namespace welvalin.welvalin.game
                 // One message instance is reused across points and posted synchronously on each
                 // pass.
                 message.SetData(GetCharacterId, i, objToAvoid, this, camera, AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
-                EG_MessagesController<EG_MessageShoot>.Post(1, message);
+                EG_MessagesController<EG_MessageShoot>.Post((int)GameEnums.MessageTypes.Shoot, message);
             }
 
             return true;

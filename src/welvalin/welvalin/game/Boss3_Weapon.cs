@@ -56,7 +56,7 @@ namespace welvalin.welvalin.game
                 // The shared message object is overwritten for each point, so it must be consumed
                 // inside Post.
                 message.SetData(GetCharacterId, i, objToAvoid, this, camera, AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
-                EG_MessagesController<EG_MessageShoot>.Post(1, message);
+                EG_MessagesController<EG_MessageShoot>.Post((int)GameEnums.MessageTypes.Shoot, message);
             }
 
             return true;

@@ -79,8 +79,8 @@ namespace welvalin.welvalin.game
             secondaryAmmoBullets = (BaseAmmo[])poolGameController.GetSecondaryAmmoPool.Clone();
 
 
-            EG_MessagesController<EG_MessageShoot>.AddObserver(1, OnShootInfoReceived);
-            EG_MessagesController<EG_MessageExplosiveModifier>.AddObserver(23, OnExplosiveModifierReceived);
+            EG_MessagesController<EG_MessageShoot>.AddObserver((int)GameEnums.MessageTypes.Shoot, OnShootInfoReceived);
+            EG_MessagesController<EG_MessageExplosiveModifier>.AddObserver((int)GameEnums.MessageTypes.ExplosiveModifier, OnExplosiveModifierReceived);
 
 
             // This has to run after the pools are copied, because it writes the callbacks into the
@@ -115,8 +115,8 @@ namespace welvalin.welvalin.game
             messageEmptyHitFX = null;
             messageHitModifiers = null;
 
-            EG_MessagesController<EG_MessageShoot>.RemoveObserver(1, OnShootInfoReceived);
-            EG_MessagesController<EG_MessageExplosiveModifier>.RemoveObserver(23, OnExplosiveModifierReceived);
+            EG_MessagesController<EG_MessageShoot>.RemoveObserver((int)GameEnums.MessageTypes.Shoot, OnShootInfoReceived);
+            EG_MessagesController<EG_MessageExplosiveModifier>.RemoveObserver((int)GameEnums.MessageTypes.ExplosiveModifier, OnExplosiveModifierReceived);
 
 
             // Both pools are read with maxBullets, so the casing pool must be at least as long as
@@ -368,10 +368,10 @@ namespace welvalin.welvalin.game
                     if (bullet.Damage != 0)
                     {
                         messageHitCharacters.SetData(bullet.IdEntityWhoShoot, bullet.Damage, hitableCharacter.IGetId, bullet.ImpactForce, bullet.Hit.point, bullet.Hit.normal, bullet.Group, bullet.BulletTypeName);
-                        EG_MessagesController<EG_MessageHitCharacters>.Post(21, messageHitCharacters);
+                        EG_MessagesController<EG_MessageHitCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterReceived, messageHitCharacters);
                     }
                     messageHitModifiers.SetData(bullet.IdEntityWhoShoot, hitableCharacter.IGetId, bullet.Damage, bullet.Modifier, bullet.Group, bullet.LayerMaskValue, bullet.Radius);
-                    EG_MessagesController<EG_MessageHitModifierCharacters>.Post(20, messageHitModifiers);
+                    EG_MessagesController<EG_MessageHitModifierCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterWithModifierReceived, messageHitModifiers);
                 }
                 else
                 {
@@ -379,7 +379,7 @@ namespace welvalin.welvalin.game
                     // Without a modifier, the damage message is posted even when the damage is
                     // zero.
                     messageHitCharacters.SetData(bullet.IdEntityWhoShoot, bullet.Damage, hitableCharacter.IGetId, bullet.ImpactForce, bullet.Hit.point, bullet.Hit.normal, bullet.Group, bullet.BulletTypeName);
-                    EG_MessagesController<EG_MessageHitCharacters>.Post(21, messageHitCharacters);
+                    EG_MessagesController<EG_MessageHitCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterReceived, messageHitCharacters);
                 }
             }
             else
@@ -387,7 +387,7 @@ namespace welvalin.welvalin.game
                 //something else, send a message with the necessary information 
                 messageEmptyHitFX.SetData(bullet.Hit, bullet.Hit.point, bullet.Hit.normal, 152);
 
-                EG_MessagesController<EG_MessageHitFX>.Post(150, messageEmptyHitFX);
+                EG_MessagesController<EG_MessageHitFX>.Post((int)GameEnums.MessageTypes.HitFX, messageEmptyHitFX);
             }
         }
 
@@ -414,15 +414,15 @@ namespace welvalin.welvalin.game
                             // Area hits use the area centre as the hit point and a zero normal,
                             // since there is no ray surface.
                             messageHitCharacters.SetData(area.IdEntityWhoShoot, area.Damage, hitableCharacter.IGetId, area.ImpactForce, area.Position, Vector3.zero, area.Group, area.BulletTypeName);
-                            EG_MessagesController<EG_MessageHitCharacters>.Post(21, messageHitCharacters);
+                            EG_MessagesController<EG_MessageHitCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterReceived, messageHitCharacters);
                         }
                         messageHitModifiers.SetData(area.IdEntityWhoShoot, hitableCharacter.IGetId, area.Damage, area.Modifier, area.Group, area.LayerMaskValue, area.Radius);
-                        EG_MessagesController<EG_MessageHitModifierCharacters>.Post(20, messageHitModifiers);
+                        EG_MessagesController<EG_MessageHitModifierCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterWithModifierReceived, messageHitModifiers);
                     }
                     else
                     {
                         messageHitCharacters.SetData(area.IdEntityWhoShoot, area.Damage, hitableCharacter.IGetId, area.ImpactForce, area.Position, Vector3.zero, area.Group, area.BulletTypeName);
-                        EG_MessagesController<EG_MessageHitCharacters>.Post(21, messageHitCharacters);
+                        EG_MessagesController<EG_MessageHitCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterReceived, messageHitCharacters);
                     }
 
                     lastIdHit = hitableCharacter.IGetId;

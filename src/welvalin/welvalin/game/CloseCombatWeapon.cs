@@ -68,7 +68,7 @@ namespace welvalin.welvalin.game
                 }
 
                 message.SetData(GetCharacterId, i, objToAvoid, this, camera, AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
-                EG_MessagesController<EG_MessageShoot>.Post(1, message);
+                EG_MessagesController<EG_MessageShoot>.Post((int)GameEnums.MessageTypes.Shoot, message);
             }
 
             return true;

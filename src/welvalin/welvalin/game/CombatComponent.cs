@@ -1226,7 +1226,7 @@ namespace welvalin.welvalin.game
             DecreaseSecondaryAttack(weaponPositionId);
 
             messageCameraShakeForcedEffect.SetData(secondaryWeaponsList[weaponPositionId].ShakeDuration, secondaryWeaponsList[weaponPositionId].ShakeAmount, secondaryWeaponsList[weaponPositionId].DecreaseShakeFactor, 0);
-            EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(186, messageCameraShakeForcedEffect);
+            EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post((int)GameEnums.MessageTypes.CameraShakeEffect, messageCameraShakeForcedEffect);
         }
 
         private void FireSecondaryLogicDelayed(int weaponPositionId, Transform objToAvoid, Transform target = null)
@@ -1260,7 +1260,7 @@ namespace welvalin.welvalin.game
             DecreaseSecondaryAttack(weaponPositionId);
 
             messageCameraShakeForcedEffect.SetData(secondaryWeaponsList[weaponPositionId].ShakeDuration, secondaryWeaponsList[weaponPositionId].ShakeAmount, secondaryWeaponsList[weaponPositionId].DecreaseShakeFactor, 0);
-            EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(186, messageCameraShakeForcedEffect);
+            EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post((int)GameEnums.MessageTypes.CameraShakeEffect, messageCameraShakeForcedEffect);
         }
 
         private void FireLogic(int weaponPositionId, Transform objToAvoid, Transform target = null)
@@ -1303,7 +1303,7 @@ namespace welvalin.welvalin.game
             DecreaseAttack(weaponPositionId);
 
             messageCameraShakeForcedEffect.SetData(weaponsList[weaponPositionId].ShakeDuration, weaponsList[weaponPositionId].ShakeAmount, weaponsList[weaponPositionId].DecreaseShakeFactor, 0);
-            EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(186, messageCameraShakeForcedEffect);
+            EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post((int)GameEnums.MessageTypes.CameraShakeEffect, messageCameraShakeForcedEffect);
         }
 
         private void FireLogicDelayed(int weaponPositionId, Transform objToAvoid, Transform target = null)
@@ -1338,7 +1338,7 @@ namespace welvalin.welvalin.game
             DecreaseAttack(weaponPositionId);
 
             messageCameraShakeForcedEffect.SetData(weaponsList[weaponPositionId].ShakeDuration, weaponsList[weaponPositionId].ShakeAmount, weaponsList[weaponPositionId].DecreaseShakeFactor, 0);
-            EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(186, messageCameraShakeForcedEffect);
+            EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post((int)GameEnums.MessageTypes.CameraShakeEffect, messageCameraShakeForcedEffect);
         }
 
         /// <summary>
@@ -1361,7 +1361,7 @@ namespace welvalin.welvalin.game
             weaponsList[weaponId].ResetNextAttackTime();
 
             messageShootDone.SetData(entityId, entityId);
-            EG_MessagesController<EG_MessageShootDone>.Post(14, messageShootDone);
+            EG_MessagesController<EG_MessageShootDone>.Post((int)GameEnums.MessageTypes.ShootDone, messageShootDone);
         }
 
         /// <summary>
@@ -1380,7 +1380,7 @@ namespace welvalin.welvalin.game
             secondaryWeaponsList[weaponId].ResetNextAttackTime();
 
             messageShootSecondaryDone.SetData(entityId, entityId);
-            EG_MessagesController<EG_MessageShootSecondaryDone>.Post(15, messageShootSecondaryDone);
+            EG_MessagesController<EG_MessageShootSecondaryDone>.Post((int)GameEnums.MessageTypes.SecondaryShootDone, messageShootSecondaryDone);
         }
 
         /// <summary>
@@ -1393,7 +1393,7 @@ namespace welvalin.welvalin.game
 
             // The uint cast assumes the current ammo is not negative.
             messageUpdateAmmo.SetData(entityId, (uint)GetCurrentAmmoFromWeapon(), GetMaxAmmoAmountFromWeapon(), (uint)weaponPositionId);
-            EG_MessagesController<EG_MessageUpdateAmmoHud>.Post(303, messageUpdateAmmo);
+            EG_MessagesController<EG_MessageUpdateAmmoHud>.Post((int)GameEnums.MessageTypes.UpdateAmmoUI, messageUpdateAmmo);
         }
 
         private void DecreaseSecondaryAmmo(int weaponPositionId)
@@ -1401,7 +1401,7 @@ namespace welvalin.welvalin.game
             secondaryWeaponsList[weaponPositionId].DecreaseAmmo();
 
             messageUpdateAmmo.SetData(entityId, (uint)secondaryWeaponsList[weaponPositionId].AmmoPacks[secondaryWeaponsList[weaponPositionId].CurrentPackSlot].CurrentAmmo, secondaryWeaponsList[weaponPositionId].AmmoPacks[secondaryWeaponsList[weaponPositionId].CurrentPackSlot].MaxAmmo, (uint)weaponPositionId);
-            EG_MessagesController<EG_MessageUpdateAmmoHud>.Post(304, messageUpdateAmmo);
+            EG_MessagesController<EG_MessageUpdateAmmoHud>.Post((int)GameEnums.MessageTypes.UpdateSecondaryAmmoUI, messageUpdateAmmo);
         }
     }
 }

@@ -780,7 +780,7 @@ namespace welvalin.welvalin.game
             }
             // The explosion effect is posted even when nothing was in range.
             explosionMessage.SetData(122, tr.position, tr, 0);
-            EG_MessagesController<EG_MessageFX>.Post(120, explosionMessage);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.ExplosionsGroupFX, explosionMessage);
             AmmoDead();
         }
 

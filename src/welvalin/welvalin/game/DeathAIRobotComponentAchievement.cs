@@ -182,7 +182,7 @@ namespace welvalin.welvalin.game
             // Subscribed before the death animation starts so its end event cannot be missed.
             characterAnimationsBase.onAnimationEnded += OnAnimationHashEnded;
 
-            EG_MessagesController<EG_MessageAchievementUnlocked>.Post(5000, messageAchievementUnlocked);
+            EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked);
 
             PlayDeathAnimation();
             // Dissolve sets endDissolve to false; before this it is true, so an animation end
@@ -195,7 +195,7 @@ namespace welvalin.welvalin.game
             // The scene-removal message is posted as the animation starts, well before the final
             // removal message in MoveOutsideScreen.
             messageRemoveEnemyFromScene.SetData(entity.IGetId, entity.IGetId);
-            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post(54, messageRemoveEnemyFromScene);
+            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post((int)GameEnums.MessageTypes.RemoveEnemyFromScene, messageRemoveEnemyFromScene);
 
             // The sign of the hit normal's z component picks which death animation plays; zero
             // counts as positive for Mathf.Sign, so it selects the second animation.
@@ -214,7 +214,7 @@ namespace welvalin.welvalin.game
             characterAnimationsBase.SetBool(Constants.NakedStrings.AnimationEndShoot, false);
 
             messageRemoveEnemy.SetData(entity.IGetId, entity.IGetId, killerId, entity.GetCharacterVisuals.GetScore, countThisEnemy);
-            EG_MessagesController <EG_MessageRemoveEnemy>.Post(42, messageRemoveEnemy);
+            EG_MessagesController <EG_MessageRemoveEnemy>.Post((int)GameEnums.MessageTypes.RemoveEnemy, messageRemoveEnemy);
             healthComponent.IReset();
         }
 

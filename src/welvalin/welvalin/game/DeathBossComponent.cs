@@ -176,11 +176,11 @@ namespace welvalin.welvalin.game
         {
             messageRemoveEnemyFromScene.SetData(entity.IGetId, entity.IGetId);
             messageBossDead.SetData(entityId);
-            EG_MessagesController<EG_MessageBossDead>.Post(55, messageBossDead);
-            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post(54, messageRemoveEnemyFromScene);
+            EG_MessagesController<EG_MessageBossDead>.Post((int)GameEnums.MessageTypes.BossDead, messageBossDead);
+            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post((int)GameEnums.MessageTypes.RemoveEnemyFromScene, messageRemoveEnemyFromScene);
 
             explosionMessageFX.SetData(126, entity.IGetTransform.position, entity.IGetTransform, 0);
-            EG_MessagesController<EG_MessageFX>.Post(120, explosionMessageFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.ExplosionsGroupFX, explosionMessageFX);
         }
 
         private void PlayDeathAnimation()
@@ -194,7 +194,7 @@ namespace welvalin.welvalin.game
         private void DisableAfterTimer()
         {
             messageRemoveEnemy.SetData(entity.IGetId, entity.IGetId, killerId, entity.GetCharacterVisuals.GetScore, countThisEnemy);
-            EG_MessagesController <EG_MessageRemoveEnemy>.Post(42, messageRemoveEnemy);
+            EG_MessagesController <EG_MessageRemoveEnemy>.Post((int)GameEnums.MessageTypes.RemoveEnemy, messageRemoveEnemy);
         }
 
         /// <summary>

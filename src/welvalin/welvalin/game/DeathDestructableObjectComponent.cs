@@ -141,15 +141,15 @@ namespace welvalin.welvalin.game
                         Vector3.zero,
                         GameEnums.GroupTypes.MixedPlEne,
                         GameEnums.BulletNameType.BarrelExplosion);
-                    EG_MessagesController<EG_MessageHitCharacters>.Post(21, messageHitCharacters);
+                    EG_MessagesController<EG_MessageHitCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterReceived, messageHitCharacters);
                 }
             }
 
             explosionMessageFX.SetData(explosionEffectId, tr.position, tr, 0);
-            EG_MessagesController<EG_MessageFX>.Post(120, explosionMessageFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.ExplosionsGroupFX, explosionMessageFX);
 
             messageDeathFX.SetData(deathEffectId, tr.position, tr, 0);
-            EG_MessagesController<EG_MessageFX>.Post(180, messageDeathFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.DeathFX, messageDeathFX);
 
             // Moved off screen 0.1 s later so the effects start at the prop's position; this
             // timer's ID is not kept, so it cannot be cancelled.

@@ -161,7 +161,7 @@ namespace welvalin.welvalin.game
                             Vector3.zero,
                             GameEnums.GroupTypes.MixedPlEne,
                             GameEnums.BulletNameType.Empty);
-                        EG_MessagesController<EG_MessageHitCharacters>.Post(21, messageHitCharacters);
+                        EG_MessagesController<EG_MessageHitCharacters>.Post((int)GameEnums.MessageTypes.HitCharacterReceived, messageHitCharacters);
                     }
                 }
             }
@@ -185,7 +185,7 @@ namespace welvalin.welvalin.game
             }
 
             explosionMessageFX.SetData(explosionEffectId, tr.position, tr, 0);
-            EG_MessagesController<EG_MessageFX>.Post(120, explosionMessageFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.ExplosionsGroupFX, explosionMessageFX);
 
             timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.15f, this, delegate (EG_Timer cacheAction) {
                     (cacheAction.Context as DeathMineComponent).MoveOutsideScreen(); ;
@@ -195,14 +195,14 @@ namespace welvalin.welvalin.game
             // Scene removal is posted right away; the full remove-enemy message follows from
             // MoveOutsideScreen after the timer.
             messageRemoveEnemyFromScene.SetData(entity.IGetId, entity.IGetId);
-            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post(54, messageRemoveEnemyFromScene);
+            EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post((int)GameEnums.MessageTypes.RemoveEnemyFromScene, messageRemoveEnemyFromScene);
         }
 
         private void MoveOutsideScreen()
         {
             tr.position = Constants.Static_OutsideScreenPos;
             messageRemoveEnemy.SetData(entity.IGetId, entity.IGetId, killerId, entity.GetCharacterVisuals.GetScore, false);
-            EG_MessagesController <EG_MessageRemoveEnemy>.Post(42, messageRemoveEnemy);
+            EG_MessagesController <EG_MessageRemoveEnemy>.Post((int)GameEnums.MessageTypes.RemoveEnemy, messageRemoveEnemy);
 
             // Health is restored after the removal message is posted, so the pooled mine can be
             // reused.

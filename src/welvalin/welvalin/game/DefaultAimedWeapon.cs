@@ -62,7 +62,7 @@ namespace welvalin.welvalin.game
 
                 // One message object is reused, so listeners must copy what they need during Post.
                 message.SetData(GetCharacterId, i, objToAvoid, this, camera, AmmoPacks[CurrentPackSlot].Data.TypeBullet, Group);
-                EG_MessagesController<EG_MessageShoot>.Post(1, message);
+                EG_MessagesController<EG_MessageShoot>.Post((int)GameEnums.MessageTypes.Shoot, message);
             }
 
             return true;

@@ -209,7 +209,7 @@ namespace welvalin.welvalin.game
                 {
                     EG_MessageRemoveEnemyFromScene message = new EG_MessageRemoveEnemyFromScene();
                     message.SetData(enemiesCreated[i].IGetId, enemiesCreated[i].IGetId);
-                    EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post(54, message);
+                    EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post((int)GameEnums.MessageTypes.RemoveEnemyFromScene, message);
 
                     enemiesCreated[i].ISetIsDisabled(true);
                     enemiesCreated[i].SetDead();

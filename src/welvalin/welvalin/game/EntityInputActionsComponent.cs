@@ -145,7 +145,7 @@ namespace welvalin.welvalin.game{
 
             // Observer id 303 must match the id passed to RemoveObserver in IDestroy, or the
             // callback keeps firing after destruction.
-            EG_MessagesController<EG_MessageUpdateAmmoHud>.AddObserver(303, OnUpdateAmmo);
+            EG_MessagesController<EG_MessageUpdateAmmoHud>.AddObserver((int)GameEnums.MessageTypes.UpdateAmmoUI, OnUpdateAmmo);
         }
 
         #endregion
@@ -154,7 +154,7 @@ namespace welvalin.welvalin.game{
 
         public override void IDestroy()
         {
-            EG_MessagesController<EG_MessageUpdateAmmoHud>.RemoveObserver(303, OnUpdateAmmo);
+            EG_MessagesController<EG_MessageUpdateAmmoHud>.RemoveObserver((int)GameEnums.MessageTypes.UpdateAmmoUI, OnUpdateAmmo);
 
             if (controls != null)
             {

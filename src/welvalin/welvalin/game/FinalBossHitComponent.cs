@@ -323,7 +323,7 @@ namespace welvalin.welvalin.game
 
             messageUpdateBossHealthUi.SetData(entityController.IGetId, health, initialHealth);
 
-            EG_MessagesController<EG_MessageUpdateBossHealthUI>.Post(324, messageUpdateBossHealthUi);
+            EG_MessagesController<EG_MessageUpdateBossHealthUI>.Post((int)GameEnums.MessageTypes.UpdateBossHealthUI, messageUpdateBossHealthUi);
         }
 
         /// <summary>
@@ -372,10 +372,10 @@ namespace welvalin.welvalin.game
             Transform t = entityController.GetCharacterVisuals.GetShieldVisuals.GetPivotPartDestroyed(id);
         
         	messageFX.SetData(164, t.position, t ,handlerEffectId);
-			EG_MessagesController<EG_MessageFX>.Post(164 , messageFX);
+			EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.DestroyedPartFX , messageFX);
 
             messagePartDestroyedStunned.SetData(entityController.IGetId, true, entityController.IGetId);
-            EG_MessagesController<EG_MessagePartBossDestroyedStunned>.Post(9 , messagePartDestroyedStunned);
+            EG_MessagesController<EG_MessagePartBossDestroyedStunned>.Post((int)GameEnums.MessageTypes.PartBossDestroyedStunned , messagePartDestroyedStunned);
 
         }
 
@@ -410,7 +410,7 @@ namespace welvalin.welvalin.game
         private void SendPartDestroyed()
         {
             messagePartBossDestroyed.SetData(entityController.IGetId, partNumberDestroyed, entityController.IGetId);
-            EG_MessagesController<EG_MessagePartBossDestroyed>.Post(8 , messagePartBossDestroyed);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.Post((int)GameEnums.MessageTypes.PartBossDestroyed , messagePartBossDestroyed);
         }
 
         /// <summary>
@@ -457,7 +457,7 @@ namespace welvalin.welvalin.game
         private void OnNullEffectFinished()
         {
             messagePartBossRestored.SetData(entityController.IGetId, entityController.IGetId);
-            EG_MessagesController<EG_MessagePartBossRestored>.Post(10 , messagePartBossRestored);
+            EG_MessagesController<EG_MessagePartBossRestored>.Post((int)GameEnums.MessageTypes.PartBossRestored , messagePartBossRestored);
 
             // timerId is kept so IReset and IDestroy can cancel the delayed unpause.
             timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.1f, this, (cacheAction) => 

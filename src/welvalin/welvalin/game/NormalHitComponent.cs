@@ -111,7 +111,7 @@ namespace welvalin.welvalin.game
                 messageAchievementUnlocked.SetData(0, Constants.NakedStrings.KillWithGrenadeAchievement, Constants.NakedStrings.None, true);
                 // Achievement messages go out on channel 5000, the same one PlayerHitComponent
                 // uses.
-                EG_MessagesController<EG_MessageAchievementUnlocked>.Post(5000, messageAchievementUnlocked);
+                EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked);
             }
 
             // Runs on every hit, so the last entity to hit gets the kill credit.

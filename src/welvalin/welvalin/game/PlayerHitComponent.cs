@@ -176,7 +176,7 @@ namespace welvalin.welvalin.game
 
                 //unlock the achievement for getting killed by a barrel
                 if(message.BulletNameType == GameEnums.BulletNameType.BarrelExplosion)
-                    EG_MessagesController<EG_MessageAchievementUnlocked>.Post(5000, messageAchievementUnlocked);
+                    EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked);
 
                 // A killing blow skips the camera shake and the push.
                 return;
@@ -192,7 +192,7 @@ namespace welvalin.welvalin.game
                 messageCameraShakeForcedEffect.SetData(0.1f, 0.12f, 0.9f, 0);
 
                 // Camera shake messages go out on channel 186.
-                EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(186, messageCameraShakeForcedEffect);
+                EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post((int)GameEnums.MessageTypes.CameraShakeEffect, messageCameraShakeForcedEffect);
 
                 animationsBase.PlayAnimation(animationHit);
                 //hit back upon hit
@@ -212,7 +212,7 @@ namespace welvalin.welvalin.game
             {
                 messageCameraShakeForcedEffect.SetData(0.08f, 0.06f, 0.9f, 0);
 
-                EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post(186, messageCameraShakeForcedEffect);
+                EG_MessagesController<EG_MessageCameraShakeForcedEffect>.Post((int)GameEnums.MessageTypes.CameraShakeEffect, messageCameraShakeForcedEffect);
             }
         }
 

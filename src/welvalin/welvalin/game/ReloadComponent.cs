@@ -174,7 +174,7 @@ namespace welvalin.welvalin.game
 
             messageUpdateAmmo.SetData(entityId, (uint) combat.GetCurrentAmmoFromWeapon(), combat.GetMaxAmmoAmountFromWeapon(), (uint) combat.GetCurrentWeaponId);
             // Posted after the weapon has refilled, so the display shows the new ammo count.
-            EG_MessagesController<EG_MessageUpdateAmmoHud>.Post(300, messageUpdateAmmo);
+            EG_MessagesController<EG_MessageUpdateAmmoHud>.Post((int)GameEnums.MessageTypes.ReloadAmmoUI, messageUpdateAmmo);
 
             combat.ShowEffects();
             canReload = true;

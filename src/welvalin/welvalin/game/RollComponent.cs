@@ -88,7 +88,7 @@ namespace welvalin.welvalin.game
             if (ispaused)
             {
                 messageSetBoostMovement.SetData(entityId, 1.0f);
-                EG_MessagesController<EG_MessageSetBoostMovement>.Post(5, messageSetBoostMovement);
+                EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
             }
         }
 
@@ -163,7 +163,7 @@ namespace welvalin.welvalin.game
             EG_Core.GetInstance().StopTimerWithID(timerBackupId);
 
             messageSetBoostMovement.SetData(entityId, rollingSpeed);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post(5, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
 
             // Weapons, effects, speed and collider come back after OffsetAnimation seconds, not at
             // the end of the animation. canRoll stays false until the stamina callback.
@@ -180,7 +180,7 @@ namespace welvalin.welvalin.game
         {
             characterAnimationsBase.AnimIsBlocking = false;
             messageSetBoostMovement.SetData(entityId, 1.0f);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post(5, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
             combat.ShowCurrentWeapon();
             combat.ShowEffects();
             RestoreCollider();
@@ -198,7 +198,7 @@ namespace welvalin.welvalin.game
 
             characterAnimationsBase.AnimIsBlocking = false;
             messageSetBoostMovement.SetData(entityId, 1.0f);
-            EG_MessagesController<EG_MessageSetBoostMovement>.Post(5, messageSetBoostMovement);
+            EG_MessagesController<EG_MessageSetBoostMovement>.Post((int)GameEnums.MessageTypes.SetRollingBoostSpeed, messageSetBoostMovement);
             RestoreCollider();
             canRoll = true;
         }
