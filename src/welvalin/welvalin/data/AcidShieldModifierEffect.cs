@@ -108,7 +108,7 @@ namespace welvalin.welvalin.data
             // the same id.
             handlerId = IdGenerator.GetNewId();
             messageHitFX.SetData(116, effectPosition, entityController.IGetTransform, handlerId);
-            EG_MessagesController<EG_MessageFX>.Post(116, messageHitFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.AcidFX, messageHitFX);
         }
 
         public override void StopExecution()
@@ -120,7 +120,7 @@ namespace welvalin.welvalin.data
             if (messageStopFX != null)
             {            
                 messageStopFX.SetData(116, handlerId);
-                EG_MessagesController<EG_MessageStopFX>.Post(109, messageStopFX);
+                EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
 
             handlerId = -1;

@@ -118,7 +118,7 @@ namespace welvalin.welvalin.data
                 // A fresh id tags the cast effect so OnAttackFinish can stop this exact instance.
                 handlerId = IdGenerator.GetNewId();
                 messageHitFX.SetData((int)GameEnums.MessageTypes.BossInPhaseFX, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
-                EG_MessagesController<EG_MessageFX>.Post(118, messageHitFX);
+                EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BossInPhaseFX, messageHitFX);
 
                 canAttack = false;
                 aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.ShowBuildUpEffect();

@@ -131,7 +131,7 @@ namespace welvalin.welvalin.data
                 handlerId = IdGenerator.GetNewId();
                 messageHitFX.SetData(118, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition,
                     aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
-                EG_MessagesController<EG_MessageFX>.Post(118, messageHitFX);
+                EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BossInPhaseFX, messageHitFX);
 
                 this.canAttack = false;
                 aiState.EntityBehaviour.GetEntity.GetCharacterVisuals.ShowBuildUpEffect();
@@ -181,12 +181,12 @@ namespace welvalin.welvalin.data
             this.combatComponent.DoStopAttack();
 
             messageStopFX.SetData(118, handlerId);
-            EG_MessagesController<EG_MessageStopFX>.Post(109, messageStopFX);
+            EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             this.characterAnimationsBase.AnimIsBlocking = false;
             msgSecondaryFinished.SetData(aiState.EntityBehaviour.GetEntity.IGetId);
-            EG_MessagesController<EG_MessageBossSecondaryAttackFinished>.Post(16, msgSecondaryFinished);
+            EG_MessagesController<EG_MessageBossSecondaryAttackFinished>.Post((int)GameEnums.MessageTypes.BossSecondaryAttackDone, msgSecondaryFinished);
             msgChangeState.SetData(aiState.EntityBehaviour.GetEntity.IGetId, "LogicAfterSecondaryAttack");
-            EG_MessagesController<EG_MessageChangeAiState>.Post(17, msgChangeState);
+            EG_MessagesController<EG_MessageChangeAiState>.Post((int)GameEnums.MessageTypes.ChangeAiState, msgChangeState);
         }
     }
 }

@@ -50,7 +50,7 @@ namespace welvalin.welvalin.data
 
             // The observer is registered in the constructor and removed in OnDestroy, so gate
             // messages are handled across every state entry.
-            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.AddObserver(400, OnMessageCloseGates);
+            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.AddObserver((int)GameEnums.MessageTypes.CloseDoorsSpawner, OnMessageCloseGates);
         }
 
         public override void Execute()
@@ -112,7 +112,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.RemoveObserver(400, OnMessageCloseGates);
+            EG_MessagesController<EG_MessageCloseDoorsBossSpawner>.RemoveObserver((int)GameEnums.MessageTypes.CloseDoorsSpawner, OnMessageCloseGates);
             this.movementBase = null;
             if (EG_Singleton<EG_Core>.GetInstance() != null)
             {
@@ -182,14 +182,14 @@ namespace welvalin.welvalin.data
             {
                 Vector3 direction = aiState.EntityBehaviour.GetTarget.position - position;
                 messageSpawn.SetData(0, enemyType, aiTypes, 0.1f, position, direction, -1, true, false);
-                EG_MessagesController<EG_MessageSpawnEnemy>.Post(41, messageSpawn);
+                EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessageTypes.SpawnEnemy, messageSpawn);
             }
             else
             {
                 Vector3 sp = this.GetPosition(this.spawnerPointTR.position);
                 // The effect is raised 1.8 units above the spawn spot.
                 messageSpawnFX.SetData(114, new Vector3(sp.x, sp.y+1.8f, sp.z), null, 0);
-                EG_MessagesController<EG_MessageFX>.Post(114, messageSpawnFX);
+                EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
                 this.timerSpawnAfterFXId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.7f, this,
                     cacheAction => {
                         var self = cacheAction.Context as AiActionSpawnEnemiesFinalBossInPosition;
@@ -206,7 +206,7 @@ namespace welvalin.welvalin.data
         {
             Vector3 direction= aiState.EntityBehaviour.GetTarget.position - position;
             messageSpawn.SetData(0, enemyType, aiTypes, 0.1f, position, direction, -1, true, false);
-            EG_MessagesController<EG_MessageSpawnEnemy>.Post(41, messageSpawn);
+            EG_MessagesController<EG_MessageSpawnEnemy>.Post((int)GameEnums.MessageTypes.SpawnEnemy, messageSpawn);
         }
 
         private Vector3 GetPosition(Vector3 pivotPosition)

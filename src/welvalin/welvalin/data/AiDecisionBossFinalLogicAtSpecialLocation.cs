@@ -31,7 +31,7 @@ namespace welvalin.welvalin.data
         {
             // Registered in the parameter constructor only, so an instance built with the empty
             // constructor never hears part-destroyed messages.
-            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(8, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
 
             // Invariant culture keeps "0.5" parsing the same on every locale; a missing key throws
             // here.
@@ -68,7 +68,7 @@ namespace welvalin.welvalin.data
         {
             // Must mirror the AddObserver in the constructor, or the static message list keeps
             // this instance alive.
-            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(8, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
 
             base.OnDestroy();
         }

@@ -24,8 +24,8 @@ namespace welvalin.welvalin.data
 
         public AiDecisionBossMeleeDecision(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(8, OnPartBossDestroyedReceived);
-            EG_MessagesController<EG_MessageStunned>.AddObserver(381, OnStunnedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessageStunned>.AddObserver((int)GameEnums.MessageTypes.Stunned, OnStunnedReceived);
         }
 
         public override void OnEnterState()
@@ -48,8 +48,8 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(8, OnPartBossDestroyedReceived);
-            EG_MessagesController<EG_MessageStunned>.RemoveObserver(381, OnStunnedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessageStunned>.RemoveObserver((int)GameEnums.MessageTypes.Stunned, OnStunnedReceived);
 
             base.OnDestroy();
         }

@@ -24,7 +24,7 @@ namespace welvalin.welvalin.data
 
         public AiDecisionBossMeleeLogicAfterAttackAtDistance(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(8, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
 
             timeToWait = float.Parse(this.parameters["TimeToWait"].ToString(), CultureInfo.InvariantCulture);
         }
@@ -49,7 +49,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(8, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
 
             base.OnDestroy();
         }

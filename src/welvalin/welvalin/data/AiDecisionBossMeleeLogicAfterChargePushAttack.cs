@@ -24,7 +24,7 @@ namespace welvalin.welvalin.data
         {
             totalAttacksCharge = int.Parse(this.parameters["TotalAttacksCharge"].ToString());
 
-            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(8, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
         }
 
         public override void OnEnterState()
@@ -44,7 +44,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(8, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
 
             base.OnDestroy();
         }

@@ -28,7 +28,7 @@ namespace welvalin.welvalin.data
             totalAttacksSmash = int.Parse(this.parameters["TotalAttacksSmash"].ToString());
             chanceForStun = float.Parse(this.parameters["ChanceForStun"].ToString(), CultureInfo.InvariantCulture);
 
-            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver(8, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.AddObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
         }
 
         public override void OnEnterState()
@@ -48,7 +48,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver(8, OnPartBossDestroyedReceived);
+            EG_MessagesController<EG_MessagePartBossDestroyed>.RemoveObserver((int)GameEnums.MessageTypes.PartBossDestroyed, OnPartBossDestroyedReceived);
 
             base.OnDestroy();
         }

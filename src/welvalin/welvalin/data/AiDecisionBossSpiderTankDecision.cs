@@ -18,7 +18,7 @@ namespace welvalin.welvalin.data
         public AiDecisionBossSpiderTankDecision(List<string> parameters) : base(parameters)
         {
             // No target id check: every secondary-attack message triggers this instance.
-            EG_MessagesController<EG_MessageBossDoSecondaryAttack>.AddObserver(13, OnChangeAttackToSecondary);
+            EG_MessagesController<EG_MessageBossDoSecondaryAttack>.AddObserver((int)GameEnums.MessageTypes.BossSecondaryAttack, OnChangeAttackToSecondary);
         }
 
         public override void OnEnterState()
@@ -36,7 +36,7 @@ namespace welvalin.welvalin.data
 
         public override void OnDestroy()
         {
-            EG_MessagesController<EG_MessageBossDoSecondaryAttack>.RemoveObserver(13, OnChangeAttackToSecondary);
+            EG_MessagesController<EG_MessageBossDoSecondaryAttack>.RemoveObserver((int)GameEnums.MessageTypes.BossSecondaryAttack, OnChangeAttackToSecondary);
 
             base.OnDestroy();
         }

@@ -69,7 +69,7 @@ namespace welvalin.welvalin.data
             // action to this FX.
             int handlerId = IdGenerator.GetNewId();
             this.messageHitFX.SetData(118, this.aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, this.aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
-            EG_MessagesController<EG_MessageFX>.Post(118, this.messageHitFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BossInPhaseFX, this.messageHitFX);
 
             AiActionAttackBoss3Special bossAction = this.aiState.EntityBehaviour.GetAction("SpecialAttack", "AiActionAttackBoss3Special") as AiActionAttackBoss3Special;
             bossAction.SetHandlerId(handlerId);

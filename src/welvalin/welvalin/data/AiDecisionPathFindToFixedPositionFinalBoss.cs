@@ -72,7 +72,7 @@ namespace welvalin.welvalin.data
             // started here.
             int handlerId = IdGenerator.GetNewId();
             this.messageHitFX.SetData(118, this.aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, this.aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
-            EG_MessagesController<EG_MessageFX>.Post(118, this.messageHitFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BossInPhaseFX, this.messageHitFX);
 
             AiDecisionBossFinalDecision bossDecision = this.aiState.EntityBehaviour.GetDecision("TakeAction", "AiDecisionBossFinalDecision") as AiDecisionBossFinalDecision;
             bossDecision.SetHandlerId(handlerId);

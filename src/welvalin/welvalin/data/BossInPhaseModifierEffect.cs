@@ -104,7 +104,7 @@ namespace welvalin.welvalin.data
             wasUsed = true;
             handlerId = IdGenerator.GetNewId();
             messageHitFX.SetData(119, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
-            EG_MessagesController<EG_MessageFX>.Post(119, messageHitFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BossInvulnerableFX, messageHitFX);
 
         }
 
@@ -114,7 +114,7 @@ namespace welvalin.welvalin.data
             {
                 
                 messageStopFX.SetData(119, handlerId);
-                EG_MessagesController<EG_MessageStopFX>.Post(109, messageStopFX);
+                EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
 
             // With no entity left, only the internal state is cleared; the stop FX message has

@@ -104,7 +104,7 @@ namespace welvalin.welvalin.data
             {
                 //play fx
                 messageHitFX.SetData(124, entityController.IGetCenterTransformPosition, entityController.IGetTransform, 0);
-                EG_MessagesController<EG_MessageFX>.Post(124, messageHitFX);
+                EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.ExplosiveHitFX, messageHitFX);
             }
         }
 
@@ -148,7 +148,7 @@ namespace welvalin.welvalin.data
             explosiveCallback.TotalColliders = colliders;
             explosiveCallback.Position = entityController.IGetTransform.position;
             messageExplosive.SetData(0, explosiveCallback);
-            EG_MessagesController<EG_MessageExplosiveModifier>.Post(23, messageExplosive);
+            EG_MessagesController<EG_MessageExplosiveModifier>.Post((int)GameEnums.MessageTypes.ExplosiveModifier, messageExplosive);
         }
     }
 }

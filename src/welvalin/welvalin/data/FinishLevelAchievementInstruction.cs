@@ -90,7 +90,7 @@ namespace welvalin.welvalin.data
 
 		private void Execute()
 		{
-			EG_MessagesController<EG_MessageAchievementUnlocked>.Post(5000,_messageAchievementUnlocked);
+			EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock,_messageAchievementUnlocked);
 			_gamehudScreen.CloseScreen();
 			_finishScreen.Init(_credits,_gameplayController.
 				GetGameLogic.GetCreditsObjectives,
@@ -130,7 +130,7 @@ namespace welvalin.welvalin.data
 		{
 			EG_MessageLevelComplete _data = new EG_MessageLevelComplete();
 			_data.SetData(0);
-			EG_MessagesController<EG_MessageLevelComplete>.Post(19,_data);
+			EG_MessagesController<EG_MessageLevelComplete>.Post((int)GameEnums.MessageTypes.LevelComplete,_data);
 			_gameplayController.GetGameLogic.GetNextLevel();
 			_gameplayController.GetGameLogic.UnlockLevel();
 			EG_Core.GetInstance().SetLoadingScreen(EG_Singleton<InspectorStorage>.GetInstance().GetLoadingScreen);

@@ -119,7 +119,7 @@ namespace welvalin.welvalin.data
 		{
 			EG_MessageLevelComplete _data = new EG_MessageLevelComplete();
 			_data.SetData(0);
-			EG_MessagesController<EG_MessageLevelComplete>.Post(19,_data);
+			EG_MessagesController<EG_MessageLevelComplete>.Post((int)GameEnums.MessageTypes.LevelComplete,_data);
 			// A next level of -1 means the last level was just finished, so the ending branch runs
 			// instead of a scene load.
 			if (_gameplayController.GetGameLogic.GetNextLevel()==-1)

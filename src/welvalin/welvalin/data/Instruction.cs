@@ -37,8 +37,8 @@ namespace welvalin.welvalin.data
         {
             // The observers are registered in the parameter constructor only, so an instance made
             // with the empty constructor never listens.
-            EG_MessagesController<EG_MessageItemActivated>.AddObserver(318, OnItemActivated);
-            EG_MessagesController<EG_MessageTriggerGameAction>.AddObserver(18, OnTriggerGameAction);
+            EG_MessagesController<EG_MessageItemActivated>.AddObserver((int)GameEnums.MessageTypes.ItemActivatedUI, OnItemActivated);
+            EG_MessagesController<EG_MessageTriggerGameAction>.AddObserver((int)GameEnums.MessageTypes.TriggerGameAction, OnTriggerGameAction);
             // The parameters are parsed with uint.Parse. A missing key or a non-numeric or
             // negative value throws here, while the instruction is being built.
             id = uint.Parse(this.parameters["Id"].ToString());
@@ -91,8 +91,8 @@ namespace welvalin.welvalin.data
 
         public override void Destroy()
         {
-            EG_MessagesController<EG_MessageItemActivated>.RemoveObserver(318, OnItemActivated);
-            EG_MessagesController<EG_MessageTriggerGameAction>.RemoveObserver(18, OnTriggerGameAction);
+            EG_MessagesController<EG_MessageItemActivated>.RemoveObserver((int)GameEnums.MessageTypes.ItemActivatedUI, OnItemActivated);
+            EG_MessagesController<EG_MessageTriggerGameAction>.RemoveObserver((int)GameEnums.MessageTypes.TriggerGameAction, OnTriggerGameAction);
             messageObjectiveCompleted = null;
             messageCompletedMission = null;
             messageUpdateMission = null;
@@ -128,10 +128,10 @@ namespace welvalin.welvalin.data
                     } else {
                         messageUpdateMission.SetData(0, id, totalItemsActivated);
                     }
-                    EG_MessagesController<EG_MessageUpdateMission>.Post(319, messageUpdateMission);
+                    EG_MessagesController<EG_MessageUpdateMission>.Post((int)GameEnums.MessageTypes.MissionUpdateUI, messageUpdateMission);
 
                     messageObjectiveCompleted.SetData(0, message.Value);
-                    EG_MessagesController<EG_MessageMissionObjectiveCompleted>.Post(330, messageObjectiveCompleted);
+                    EG_MessagesController<EG_MessageMissionObjectiveCompleted>.Post((int)GameEnums.MessageTypes.MissionObjectiveCompleted, messageObjectiveCompleted);
                     break;
                 }
             }
@@ -141,7 +141,7 @@ namespace welvalin.welvalin.data
                 return;
             }
             messageCompletedMission.SetData(0, id, credits);
-            EG_MessagesController<EG_MessageCompletedMission>.Post(310, messageCompletedMission);
+            EG_MessagesController<EG_MessageCompletedMission>.Post((int)GameEnums.MessageTypes.MissionCompletedUI, messageCompletedMission);
             completed = true;
         }
 
@@ -160,7 +160,7 @@ namespace welvalin.welvalin.data
                 // A fresh message is made for each object, unlike the reused fields.
                 EG_MessageMissionObjectiveAdded messageMissionAdded = new EG_MessageMissionObjectiveAdded();
                 messageMissionAdded.SetData(0, objectIds[i]);
-                EG_MessagesController<EG_MessageMissionObjectiveAdded>.Post(329, messageMissionAdded);
+                EG_MessagesController<EG_MessageMissionObjectiveAdded>.Post((int)GameEnums.MessageTypes.MissionObjectiveAdded, messageMissionAdded);
             }
             // The rich-text closing tags depend on the opening format in Constants.GreenColor. The
             // long description key is the mission key with "Long" appended.
@@ -201,7 +201,7 @@ namespace welvalin.welvalin.data
 
         public MissionActivateInteractableInstruction(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessageItemActivated>.AddObserver(318, OnItemActivated);
+            EG_MessagesController<EG_MessageItemActivated>.AddObserver((int)GameEnums.MessageTypes.ItemActivatedUI, OnItemActivated);
             id = uint.Parse(this.parameters["Id"].ToString());
             credits = uint.Parse(this.parameters["Credits"].ToString());
             totalItems = uint.Parse(this.parameters["TotalItems"].ToString());
@@ -256,7 +256,7 @@ namespace welvalin.welvalin.data
 
         public override void Destroy()
         {
-            EG_MessagesController<EG_MessageItemActivated>.RemoveObserver(318, OnItemActivated);
+            EG_MessagesController<EG_MessageItemActivated>.RemoveObserver((int)GameEnums.MessageTypes.ItemActivatedUI, OnItemActivated);
             base.Destroy();
         }
 
@@ -286,7 +286,7 @@ namespace welvalin.welvalin.data
                     // Unlike the trigger variant, the progress is sent even for single-item
                     // missions.
                     messageUpdateMission.SetData(0, id, totalItemsActivated);
-                    EG_MessagesController<EG_MessageUpdateMission>.Post(319, messageUpdateMission);
+                    EG_MessagesController<EG_MessageUpdateMission>.Post((int)GameEnums.MessageTypes.MissionUpdateUI, messageUpdateMission);
                     break;
                 }
             }
@@ -298,7 +298,7 @@ namespace welvalin.welvalin.data
             }
             
             messageCompletedMission.SetData(0, id, credits);
-            EG_MessagesController<EG_MessageCompletedMission>.Post(310, messageCompletedMission);
+            EG_MessagesController<EG_MessageCompletedMission>.Post((int)GameEnums.MessageTypes.MissionCompletedUI, messageCompletedMission);
             completed = true;
         }
     }
@@ -329,7 +329,7 @@ namespace welvalin.welvalin.data
 
         public MissionActivateInteractableSecondaryInstruction(List<string> parameters) : base(parameters)
         {
-            EG_MessagesController<EG_MessageItemActivated>.AddObserver(318, OnItemActivated);
+            EG_MessagesController<EG_MessageItemActivated>.AddObserver((int)GameEnums.MessageTypes.ItemActivatedUI, OnItemActivated);
             id = uint.Parse(this.parameters["Id"].ToString());
             credits = uint.Parse(this.parameters["Credits"].ToString());
             totalItems = uint.Parse(this.parameters["TotalItems"].ToString());
@@ -382,7 +382,7 @@ namespace welvalin.welvalin.data
 
         public override void Destroy()
         {
-            EG_MessagesController<EG_MessageItemActivated>.RemoveObserver(318, OnItemActivated);
+            EG_MessagesController<EG_MessageItemActivated>.RemoveObserver((int)GameEnums.MessageTypes.ItemActivatedUI, OnItemActivated);
             base.Destroy();
         }
 
@@ -409,7 +409,7 @@ namespace welvalin.welvalin.data
                     // ignored.
                     tmpObjectIds[i] = 0;
                     messageUpdateMission.SetData(0, id, totalItemsActivated);
-                    EG_MessagesController<EG_MessageUpdateMission>.Post(319, messageUpdateMission);
+                    EG_MessagesController<EG_MessageUpdateMission>.Post((int)GameEnums.MessageTypes.MissionUpdateUI, messageUpdateMission);
                     break;
                 }
             }
@@ -420,7 +420,7 @@ namespace welvalin.welvalin.data
 
             messageCompletedMission.SetData(0, id, credits);
             // Secondary completions go to their own channel; primary missions post on 310.
-            EG_MessagesController<EG_MessageCompletedMission>.Post(311, messageCompletedMission);
+            EG_MessagesController<EG_MessageCompletedMission>.Post((int)GameEnums.MessageTypes.MissionSecondaryCompletedUI, messageCompletedMission);
             completed = true;
         }
     }

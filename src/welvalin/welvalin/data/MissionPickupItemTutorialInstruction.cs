@@ -35,7 +35,7 @@ namespace welvalin.welvalin.data
 			message = this.parameters["Mission"].ToString();
 			// Subscribed in the constructor rather than in Init, so a pickup made before this step
 			// executes still completes it; Destroy removes the same observer.
-			EG_MessagesController<EG_MessagePickup>.AddObserver(49, OnPickupClbck);
+			EG_MessagesController<EG_MessagePickup>.AddObserver((int)GameEnums.MessageTypes.Pickup, OnPickupClbck);
 		}
 
 		public override bool CheckInstruction()
@@ -58,7 +58,7 @@ namespace welvalin.welvalin.data
 
 		public override void Destroy()
 		{
-			EG_MessagesController<EG_MessagePickup>.RemoveObserver(49, OnPickupClbck);
+			EG_MessagesController<EG_MessagePickup>.RemoveObserver((int)GameEnums.MessageTypes.Pickup, OnPickupClbck);
 			base.Destroy();
 		}
 
@@ -118,7 +118,7 @@ namespace welvalin.welvalin.data
 				completed = true;
 				// The same message instance is reused for every post.
 				messageCompletedMission.SetData(0, id, credits);
-				EG_MessagesController<EG_MessageCompletedMission>.Post(311, messageCompletedMission);
+				EG_MessagesController<EG_MessageCompletedMission>.Post((int)GameEnums.MessageTypes.MissionSecondaryCompletedUI, messageCompletedMission);
 			}
 		}
 	}

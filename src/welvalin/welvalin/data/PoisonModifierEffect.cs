@@ -116,7 +116,7 @@ namespace welvalin.welvalin.data
 
                 //play fx
                 messageHitFX.SetData(153, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
-                EG_MessagesController<EG_MessageFX>.Post(153, messageHitFX);
+                EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.PoisonEffectFX, messageHitFX);
             }
 
             // Catches death on the first tick too, and when health already equals its starting
@@ -138,7 +138,7 @@ namespace welvalin.welvalin.data
             {
                
                 messageStopFX.SetData(153, handlerId);
-                EG_MessagesController<EG_MessageStopFX>.Post(109, messageStopFX);
+                EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
             handlerId = -1;
 

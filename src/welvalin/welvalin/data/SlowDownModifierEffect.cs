@@ -58,7 +58,7 @@ namespace welvalin.welvalin.data
 
             //play fx
             messageHitFX.SetData(110, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
-            EG_MessagesController<EG_MessageFX>.Post(110, messageHitFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.SlowDownFX, messageHitFX);
         }
 
         public override void StopExecution()
@@ -69,7 +69,7 @@ namespace welvalin.welvalin.data
             {
                
                 messageStopFX.SetData(110, handlerId);
-                EG_MessagesController<EG_MessageStopFX>.Post(109, messageStopFX);
+                EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
             handlerId = -1;
 

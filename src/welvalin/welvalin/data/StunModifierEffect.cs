@@ -98,14 +98,14 @@ namespace welvalin.welvalin.data
 
             //message 
             messageStunned.SetData(entityController.IGetId, entityController.IGetId, true);
-            EG_MessagesController<EG_MessageStunned>.Post(381, messageStunned);
+            EG_MessagesController<EG_MessageStunned>.Post((int)GameEnums.MessageTypes.Stunned, messageStunned);
 
             //bind it
             handlerId = IdGenerator.GetNewId();
 
             //play fx
             messageHitFX.SetData(115, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
-            EG_MessagesController<EG_MessageFX>.Post(115, messageHitFX);
+            EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.StunFX, messageHitFX);
 
         }
 
@@ -115,7 +115,7 @@ namespace welvalin.welvalin.data
             {
                 
                 messageStopFX.SetData(115, handlerId);
-                EG_MessagesController<EG_MessageStopFX>.Post(109, messageStopFX);
+                EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
 
             // With no entity, the unstun message is not posted; only the FX stop is sent.
@@ -150,7 +150,7 @@ namespace welvalin.welvalin.data
 
             //message 
             messageStunned.SetData(entityController.IGetId, entityController.IGetId, false); ;
-            EG_MessagesController<EG_MessageStunned>.Post(381, messageStunned);
+            EG_MessagesController<EG_MessageStunned>.Post((int)GameEnums.MessageTypes.Stunned, messageStunned);
         }
 
         public override void StopExecutionwithDestroy()

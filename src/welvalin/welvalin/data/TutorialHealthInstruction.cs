@@ -54,7 +54,7 @@ namespace welvalin.welvalin.data
 			}
 			
 			EG_MessagesController< EG_MessageSkipTutorialStep >.AddObserver(
-				6,
+				(int)GameEnums.MessageTypes.SkipTutorialStep,
 				OnMessageTutorialReceived
 			);
 		}
@@ -100,7 +100,7 @@ namespace welvalin.welvalin.data
 		public override void Destroy()
 		{
 			EG_MessagesController< EG_MessageSkipTutorialStep >.RemoveObserver(
-				6,
+				(int)GameEnums.MessageTypes.SkipTutorialStep,
 				OnMessageTutorialReceived
 			);
 			tutorialMessages = null;

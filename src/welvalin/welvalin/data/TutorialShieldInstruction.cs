@@ -45,7 +45,7 @@ namespace welvalin.welvalin.data
 			}
 			
 			EG_MessagesController< EG_MessageSkipTutorialStep >.AddObserver(
-				6,
+				(int)GameEnums.MessageTypes.SkipTutorialStep,
 				OnMessageTutorialReceived
 			);
 		}
@@ -89,7 +89,7 @@ namespace welvalin.welvalin.data
 		public override void Destroy()
 		{
 			EG_MessagesController< EG_MessageSkipTutorialStep >.RemoveObserver(
-				6,
+				(int)GameEnums.MessageTypes.SkipTutorialStep,
 				OnMessageTutorialReceived
 			);
 			tutorialMessages = null;
