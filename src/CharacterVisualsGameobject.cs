@@ -243,7 +243,7 @@ public class CharacterVisualsGameobject : MonoBehaviour, IUpdateTimedSystems {
 	public void ShowHealth() {
 		messageFX.SetData(155,
 		                  new Vector3(tr.position.x, tr.position.y + 1.5f, tr.position.z), tr);
-		EG_MessagesController<EG_MessageFX>.Post(155, messageFX);
+		EG_MessagesController<EG_MessageFX>.Post((int) MessageTypes.HealingEffectFX, messageFX);
 	}
 
 	public void ShowDisabledEffect() {

@@ -532,7 +532,7 @@ public class GameHudScreen : EG_ScreenGamepad
         // Posts an armory message with data 0 under instance 321 to announce that the armory or
         // pause overlay has closed.
         messageOpenCloseArmory.SetData(0);
-        EG_MessagesController<EG_MessageOpenCloseArmory>.Post(321, messageOpenCloseArmory);
+        EG_MessagesController<EG_MessageOpenCloseArmory>.Post((int)GameEnums.MessageTypes.CloseArmoryUI, messageOpenCloseArmory);
     }
 
     /// <summary>

@@ -824,21 +824,21 @@ public class GameplayController : MonoBehaviour
     /// </summary>
     private void RemoveMessages()
     {
-        EG_MessagesController<EG_MessageSpawnEnemy>.RemoveObserver(41, OnSpawnEnemy);
-        EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver(42, OnRemoveEnemyClbck);        
-        EG_MessagesController<EG_MessageGameover>.RemoveObserver(46, OnGameOverClbck);        
-        EG_MessagesController<EG_MessagePlayerDead>.RemoveObserver(43, OnPlayerDeadClbck);
-        EG_MessagesController<EG_MessagePlayerShoot>.RemoveObserver(52, OnPlayerShoot);
-        EG_MessagesController<EG_MessageCompletedMission>.RemoveObserver(310, OnMissionCompleted);
-        EG_MessagesController<EG_MessageCompletedMission>.RemoveObserver(311, OnMissionSecondaryCompleted);
-        EG_MessagesController<EG_MessageUpdateMission>.RemoveObserver(319, OnMissionUpdate);
-        EG_MessagesController<EG_MessageObjectives>.RemoveObserver(53, OnObjectives);
+        EG_MessagesController<EG_MessageSpawnEnemy>.RemoveObserver((int)GameEnums.MessageTypes.SpawnEnemy, OnSpawnEnemy);
+        EG_MessagesController<EG_MessageRemoveEnemy>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyClbck);        
+        EG_MessagesController<EG_MessageGameover>.RemoveObserver((int)GameEnums.MessageTypes.GameOver, OnGameOverClbck);        
+        EG_MessagesController<EG_MessagePlayerDead>.RemoveObserver((int)GameEnums.MessageTypes.PlayerDead, OnPlayerDeadClbck);
+        EG_MessagesController<EG_MessagePlayerShoot>.RemoveObserver((int)GameEnums.MessageTypes.PlayerShoot, OnPlayerShoot);
+        EG_MessagesController<EG_MessageCompletedMission>.RemoveObserver((int)GameEnums.MessageTypes.MissionCompletedUI, OnMissionCompleted);
+        EG_MessagesController<EG_MessageCompletedMission>.RemoveObserver((int)GameEnums.MessageTypes.MissionSecondaryCompletedUI, OnMissionSecondaryCompleted);
+        EG_MessagesController<EG_MessageUpdateMission>.RemoveObserver((int)GameEnums.MessageTypes.MissionUpdateUI, OnMissionUpdate);
+        EG_MessagesController<EG_MessageObjectives>.RemoveObserver((int)GameEnums.MessageTypes.Objectives, OnObjectives);
         
-        EG_MessagesController<EG_MessageEnableDisableControls>.RemoveObserver(3, OnEnableDisableControls);
-        EG_MessagesController<EG_MessageEnableDisableControls>.RemoveObserver(4, OnEnableDisableObjects);        
-        EG_MessagesController<EG_MessageRemoveEnemyFromScene>.RemoveObserver(54, OnRemoveEnemyFromScene);
-        EG_MessagesController<EG_MessagePickupAmmo>.RemoveObserver(323, OnPickUpAmmo);
-        EG_MessagesController<EG_MessageBossReady>.RemoveObserver(12, OnBossReady);
+        EG_MessagesController<EG_MessageEnableDisableControls>.RemoveObserver((int)GameEnums.MessageTypes.EnableDisableControls, OnEnableDisableControls);
+        EG_MessagesController<EG_MessageEnableDisableControls>.RemoveObserver((int)GameEnums.MessageTypes.EnableDisableObjects, OnEnableDisableObjects);        
+        EG_MessagesController<EG_MessageRemoveEnemyFromScene>.RemoveObserver((int)GameEnums.MessageTypes.RemoveEnemyFromScene, OnRemoveEnemyFromScene);
+        EG_MessagesController<EG_MessagePickupAmmo>.RemoveObserver((int)GameEnums.MessageTypes.PickedUpAmmoPackage, OnPickUpAmmo);
+        EG_MessagesController<EG_MessageBossReady>.RemoveObserver((int)GameEnums.MessageTypes.BossReady, OnBossReady);
 
     }
     /// <summary>
@@ -846,21 +846,21 @@ public class GameplayController : MonoBehaviour
     /// </summary>
     protected void AddMessages()
     {
-        EG_MessagesController<EG_MessageSpawnEnemy>.AddObserver(41, OnSpawnEnemy);
-        EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver(42, OnRemoveEnemyClbck);        
-        EG_MessagesController<EG_MessageGameover>.AddObserver(46, OnGameOverClbck);        
-        EG_MessagesController<EG_MessagePlayerDead>.AddObserver(43, OnPlayerDeadClbck);
-        EG_MessagesController<EG_MessagePlayerShoot>.AddObserver(52, OnPlayerShoot);
-        EG_MessagesController<EG_MessageCompletedMission>.AddObserver(310, OnMissionCompleted);
-        EG_MessagesController<EG_MessageCompletedMission>.AddObserver(311, OnMissionSecondaryCompleted);
-        EG_MessagesController<EG_MessageUpdateMission>.AddObserver(319, OnMissionUpdate);
-        EG_MessagesController<EG_MessageObjectives>.AddObserver(53, OnObjectives);
+        EG_MessagesController<EG_MessageSpawnEnemy>.AddObserver((int)GameEnums.MessageTypes.SpawnEnemy, OnSpawnEnemy);
+        EG_MessagesController<EG_MessageRemoveEnemy>.AddObserver((int)GameEnums.MessageTypes.RemoveEnemy, OnRemoveEnemyClbck);        
+        EG_MessagesController<EG_MessageGameover>.AddObserver((int)GameEnums.MessageTypes.GameOver, OnGameOverClbck);        
+        EG_MessagesController<EG_MessagePlayerDead>.AddObserver((int)GameEnums.MessageTypes.PlayerDead, OnPlayerDeadClbck);
+        EG_MessagesController<EG_MessagePlayerShoot>.AddObserver((int)GameEnums.MessageTypes.PlayerShoot, OnPlayerShoot);
+        EG_MessagesController<EG_MessageCompletedMission>.AddObserver((int)GameEnums.MessageTypes.MissionCompletedUI, OnMissionCompleted);
+        EG_MessagesController<EG_MessageCompletedMission>.AddObserver((int)GameEnums.MessageTypes.MissionSecondaryCompletedUI, OnMissionSecondaryCompleted);
+        EG_MessagesController<EG_MessageUpdateMission>.AddObserver((int)GameEnums.MessageTypes.MissionUpdateUI, OnMissionUpdate);
+        EG_MessagesController<EG_MessageObjectives>.AddObserver((int)GameEnums.MessageTypes.Objectives, OnObjectives);
         
-        EG_MessagesController<EG_MessageEnableDisableControls>.AddObserver(3, OnEnableDisableControls);
-        EG_MessagesController<EG_MessageEnableDisableControls>.AddObserver(4, OnEnableDisableObjects);        
-        EG_MessagesController<EG_MessageRemoveEnemyFromScene>.AddObserver(54, OnRemoveEnemyFromScene);
-        EG_MessagesController<EG_MessagePickupAmmo>.AddObserver(323, OnPickUpAmmo);
-        EG_MessagesController<EG_MessageBossReady>.AddObserver(12, OnBossReady);
+        EG_MessagesController<EG_MessageEnableDisableControls>.AddObserver((int)GameEnums.MessageTypes.EnableDisableControls, OnEnableDisableControls);
+        EG_MessagesController<EG_MessageEnableDisableControls>.AddObserver((int)GameEnums.MessageTypes.EnableDisableObjects, OnEnableDisableObjects);        
+        EG_MessagesController<EG_MessageRemoveEnemyFromScene>.AddObserver((int)GameEnums.MessageTypes.RemoveEnemyFromScene, OnRemoveEnemyFromScene);
+        EG_MessagesController<EG_MessagePickupAmmo>.AddObserver((int)GameEnums.MessageTypes.PickedUpAmmoPackage, OnPickUpAmmo);
+        EG_MessagesController<EG_MessageBossReady>.AddObserver((int)GameEnums.MessageTypes.BossReady, OnBossReady);
     }
 
     #endregion

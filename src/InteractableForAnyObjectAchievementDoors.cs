@@ -126,7 +126,7 @@ public class InteractableForAnyObjectAchievementDoors : Interactable
         hudView.UpdateProgressBar(interactionTime, OnEndInteraction);
 
         messageObjectUsed.SetData(0, (uint)uiMessageId, targetId, showMessageTime);
-        EG_MessagesController<EG_MessageObjectUsed>.Post(334, messageObjectUsed);
+        EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.GenericObjectUsed, messageObjectUsed);
         DisableVisualIndicator();
 
         PlayInteractionSound();
@@ -138,7 +138,7 @@ public class InteractableForAnyObjectAchievementDoors : Interactable
         // visuals chain plays.
         DisableCollider();
         PlayEndInteractionSound();
-        EG_MessagesController<EG_MessageAchievementUnlocked>.Post(5000, messageAchievementUnlocked);
+        EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, messageAchievementUnlocked);
 
         // With no visuals the base end and the activation message run at once; otherwise they wait
         // for the last visual.
@@ -195,6 +195,6 @@ public class InteractableForAnyObjectAchievementDoors : Interactable
     void OnVisualObjectUsed()
     {
         messageItemActivated.SetData(0, objectId);
-        EG_MessagesController<EG_MessageItemActivated>.Post(318, messageItemActivated);
+        EG_MessagesController<EG_MessageItemActivated>.Post((int)GameEnums.MessageTypes.ItemActivatedUI, messageItemActivated);
     }
 }

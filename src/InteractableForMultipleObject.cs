@@ -126,7 +126,7 @@ public class InteractableForMultipleObject : Interactable
         hudView.UpdateProgressBar(interactionTime, OnEndInteraction);
 
         messageObjectUsed.SetData(0, (uint)uiMessageId, targetId, showMessageTime);
-        EG_MessagesController<EG_MessageObjectUsed>.Post(334, messageObjectUsed);
+        EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.GenericObjectUsed, messageObjectUsed);
         DisableVisualIndicator();
 
         PlayInteractionSound();
@@ -185,7 +185,7 @@ public class InteractableForMultipleObject : Interactable
     void OnVisualObjectUsed()
     {
         messageItemActivated.SetData(0, objectId);
-        EG_MessagesController<EG_MessageItemActivated>.Post(318, messageItemActivated);
+        EG_MessagesController<EG_MessageItemActivated>.Post((int)GameEnums.MessageTypes.ItemActivatedUI, messageItemActivated);
     }
 
     /// <summary>

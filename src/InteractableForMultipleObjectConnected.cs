@@ -150,7 +150,7 @@ public class InteractableForMultipleObjectConnected : Interactable
         hudView.UpdateProgressBar(interactionTime, OnEndInteraction);
 
         messageObjectUsed.SetData(0, (uint)uiMessageId, targetId, showMessageTime);
-        EG_MessagesController<EG_MessageObjectUsed>.Post(334, messageObjectUsed);
+        EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.GenericObjectUsed, messageObjectUsed);
         DisableVisualIndicator();
 
         PlayInteractionSound();
@@ -255,6 +255,6 @@ public class InteractableForMultipleObjectConnected : Interactable
     void OnVisualObjectUsed()
     {
         messageItemActivated.SetData(0, objectId);
-        EG_MessagesController<EG_MessageItemActivated>.Post(318, messageItemActivated);
+        EG_MessagesController<EG_MessageItemActivated>.Post((int)GameEnums.MessageTypes.ItemActivatedUI, messageItemActivated);
     }
 }

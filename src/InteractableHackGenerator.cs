@@ -121,7 +121,7 @@ public class InteractableHackGenerator : Interactable
 
         // This message always sends 0 as the UI message id; no id field is set in the inspector.
         messageObjectUsed.SetData(0, (uint)0, targetId, showMessageTime);
-        EG_MessagesController<EG_MessageObjectUsed>.Post(316, messageObjectUsed);
+        EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.HackedGeneratorUI, messageObjectUsed);
         DisableVisualIndicator();
 
         PlayInteractionSound();
@@ -173,6 +173,6 @@ public class InteractableHackGenerator : Interactable
     void OnVisualObjectUsed()
     {
         messageItemActivated.SetData(0, objectId);
-        EG_MessagesController<EG_MessageItemActivated>.Post(318, messageItemActivated);
+        EG_MessagesController<EG_MessageItemActivated>.Post((int)GameEnums.MessageTypes.ItemActivatedUI, messageItemActivated);
     }
 }

@@ -61,7 +61,7 @@ public class PickableAmmoPack : Pickable
 
         messagePickup.SetData(0, customId, nameObject);
 		// Pickup is announced at once, while the slot unlock is posted only after the tip closes.
-		EG_MessagesController<EG_MessagePickedUpObject>.Post(309, messagePickup);
+		EG_MessagesController<EG_MessagePickedUpObject>.Post((int)GameEnums.MessageTypes.PickedUpObjectUI, messagePickup);
 		PlayEndInteractionSound();
 
         EG_Singleton<EG_Core>.GetInstance().GamePaused = true;
@@ -93,7 +93,7 @@ public class PickableAmmoPack : Pickable
         EG_Singleton<EG_Core>.GetInstance().GamePaused = false;
 
         messagePickupAmmo.SetData(0, slotNum);
-        EG_MessagesController<EG_MessagePickupAmmo>.Post(323, messagePickupAmmo);
+        EG_MessagesController<EG_MessagePickupAmmo>.Post((int)GameEnums.MessageTypes.PickedUpAmmoPackage, messagePickupAmmo);
 
     }
 

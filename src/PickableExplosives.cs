@@ -36,7 +36,7 @@ public class PickableExplosives : Pickable
 		base.OnEndPickup();
 
         messagePickup.SetData(0, customId, nameObject);
-		EG_MessagesController<EG_MessagePickedUpObject>.Post(309, messagePickup);
+		EG_MessagesController<EG_MessagePickedUpObject>.Post((int)GameEnums.MessageTypes.PickedUpObjectUI, messagePickup);
 		PlayEndInteractionSound();
         // The callback is cleared after one call so only the first collection is reported.
         if (OnFinishedInteractionCallback != null)

@@ -220,12 +220,12 @@ public class SpawnerEnemiesTrap : MonoBehaviour, IRestart
         {
             // The effect is placed 1.8 units above the exit point.
             messageSpawnFX.SetData(108, new Vector3(pos.x, pos.y + 1.8f, pos.z));
-            EG_MessagesController<EG_MessageFX>.Post(114u, messageSpawnFX);
+            EG_MessagesController<EG_MessageFX>.Post((uint)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
         }
         else
         {
             messageSpawnFX.SetData(114, new Vector3(pos.x, pos.y + 1.8f, pos.z));
-            EG_MessagesController<EG_MessageFX>.Post(114u, messageSpawnFX);
+            EG_MessagesController<EG_MessageFX>.Post((uint)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
         }
 
         // Enemy i appears delayBetween*i + delayToSpawnEnemies after the trigger, e.g. 0.5*2 +
@@ -252,7 +252,7 @@ public class SpawnerEnemiesTrap : MonoBehaviour, IRestart
                                 angle,
                                 -1,
                                 enabledOnSpawn);
-        EG_MessagesController<EG_MessageSpawnEnemy>.Post(41u, messageSpawn);//Messages.MESSAGE_SPAWN_ENEMY
+        EG_MessagesController<EG_MessageSpawnEnemy>.Post((uint)GameEnums.MessageTypes.SpawnEnemy, messageSpawn);//Messages.MESSAGE_SPAWN_ENEMY
     }
 
     private void Reactivate()

@@ -53,11 +53,11 @@ public class TutorialScreen : EG_ScreenGamepad
         navigationGamepad.SetNavigationExclusive( true, EG_Core.GetInstance().GetGamepad().GetFirstActiveControllerId() );
         // The same observer is removed both on close and in Destroy, so each Init needs a matching
         // close or destroy to avoid a stale subscription.
-        EG_MessagesController<EG_MessageControllerChangedState>.AddObserver( 4995, OnControllerChangeState );
+        EG_MessagesController<EG_MessageControllerChangedState>.AddObserver( (int)GameEnums.MessageTypes.ControllerStateChanged, OnControllerChangeState );
     }
     public override void Destroy()
     {
-        EG_MessagesController<EG_MessageControllerChangedState>.RemoveObserver( 4995, OnControllerChangeState );
+        EG_MessagesController<EG_MessageControllerChangedState>.RemoveObserver( (int)GameEnums.MessageTypes.ControllerStateChanged, OnControllerChangeState );
         panelsTutorial = null;
         base.Destroy();
     }
@@ -78,7 +78,7 @@ public class TutorialScreen : EG_ScreenGamepad
     }
     protected override void OnCloseFinished()
     {
-        EG_MessagesController<EG_MessageControllerChangedState>.RemoveObserver( 4995, OnControllerChangeState );
+        EG_MessagesController<EG_MessageControllerChangedState>.RemoveObserver( (int)GameEnums.MessageTypes.ControllerStateChanged, OnControllerChangeState );
         // Clearing the callback here means a press arriving after close does nothing.
         onButtonContinuePressed = null;
         if ( onScreenCloseDoneCustomAction != null )

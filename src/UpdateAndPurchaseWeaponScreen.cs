@@ -275,7 +275,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 
 			this.messageUpdateAmmo.SetData(this.entityController.IGetId, (uint)this.combatComp.GetCurrentAmmoFromWeapon(),
 				this.combatComp.GetMaxAmmoAmountFromWeapon(), (uint)this.combatComp.GetCurrentWeaponId);
-			EG_MessagesController<EG_MessageUpdateAmmoHud>.Post(300, this.messageUpdateAmmo);
+			EG_MessagesController<EG_MessageUpdateAmmoHud>.Post((int)GameEnums.MessageTypes.ReloadAmmoUI, this.messageUpdateAmmo);
 
 			this.entityController.GetData.AddWeapon(this.secondaryWeapon.WeaponName);
 			EG_Singleton<DataDDBB>.GetInstance().GetCurrentUserData.GetUser.GetStoreData.Equip(this.secondaryWeapon.WeaponName, true);
@@ -284,7 +284,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 				(uint)this.secondaryWeapon.AmmoPacks[secondaryWeapon.CurrentPackSlot].MaxAmmo,
 				this.secondaryWeapon.AmmoPacks[secondaryWeapon.CurrentPackSlot].InfiniteAmmo);
 
-			EG_MessagesController<EG_MessageChangeWeaponUI>.Post(312, this.messageChangeWeaponUi);
+			EG_MessagesController<EG_MessageChangeWeaponUI>.Post((int)GameEnums.MessageTypes.ChangeWeaponUI, this.messageChangeWeaponUi);
 
 		}
 		else if(this.secondaryWeaponWasModified)
@@ -305,7 +305,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 
 			this.messageUpdateAmmo.SetData(this.entityController.IGetId, (uint)this.combatComp.GetCurrentAmmoFromWeapon(),
 				this.combatComp.GetMaxAmmoAmountFromWeapon(), (uint)this.combatComp.GetCurrentWeaponId);
-			EG_MessagesController<EG_MessageUpdateAmmoHud>.Post(300, this.messageUpdateAmmo);
+			EG_MessagesController<EG_MessageUpdateAmmoHud>.Post((int)GameEnums.MessageTypes.ReloadAmmoUI, this.messageUpdateAmmo);
 
 			this.entityController.GetData.AddWeapon(this.secondaryWeapon.WeaponName);
 			EG_Singleton<DataDDBB>.GetInstance().GetCurrentUserData.GetUser.GetStoreData.Equip(this.secondaryWeapon.WeaponName, true);
@@ -314,7 +314,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 				(uint)this.secondaryWeapon.AmmoPacks[secondaryWeapon.CurrentPackSlot].MaxAmmo,
 				this.secondaryWeapon.AmmoPacks[secondaryWeapon.CurrentPackSlot].InfiniteAmmo);
 
-			EG_MessagesController<EG_MessageChangeWeaponUI>.Post(312, this.messageChangeWeaponUi);
+			EG_MessagesController<EG_MessageChangeWeaponUI>.Post((int)GameEnums.MessageTypes.ChangeWeaponUI, this.messageChangeWeaponUi);
 		}
 	}
 
@@ -880,7 +880,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 		// Other UI controls are blocked until AnimateEquipWeaponCompleted posts the matching
 		// enable message.
 		this.messageDisableControlsUi.SetData(0, false);
-		EG_MessagesController<EG_MessageDisableControlsUI>.Post(317, this.messageDisableControlsUi);
+		EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)GameEnums.MessageTypes.DisableControlsUI, this.messageDisableControlsUi);
 
 		// This keeps a reference to the screen's copy, not a clone. It is cloned when the screen
 		// closes.
@@ -916,7 +916,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 		this.gameLogic.Buy(this.weapons[index].Cost);
 
 		this.messageDisableControlsUi.SetData(0, false);
-		EG_MessagesController<EG_MessageDisableControlsUI>.Post(317, this.messageDisableControlsUi);
+		EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)GameEnums.MessageTypes.DisableControlsUI, this.messageDisableControlsUi);
 
 		EG_Singleton<DataDDBB>.GetInstance().GetCurrentUserData.GetUser.GetStoreData.Purchase(this.weapons[index].WeaponName);
 		this.dataWasUpdated = true;
@@ -929,7 +929,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 	private void IncreaseAttribute(int value, int statNumber)
 	{
 		// Posted on every upgrade, not only the first.
-		EG_MessagesController<EG_MessageAchievementUnlocked>.Post(5000, this.messageAchievementUnlocked);
+		EG_MessagesController<EG_MessageAchievementUnlocked>.Post((int)GameEnums.MessageTypes.AchievementUnlock, this.messageAchievementUnlocked);
 		
 		this.gameLogic.Buy(value);
 		this.lastStatSelectedId = statNumber;
@@ -1005,7 +1005,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 		// taken at purchase.
 		this.weaponsUI[this.weaponPurchaseSelectedId].Unlock();
 		this.messageUpdateUI.SetData(0, this.weapons[this.weaponPurchaseSelectedId].Cost);
-		EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.Post(302, this.messageUpdateUI);
+		EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.Post((int)GameEnums.MessageTypes.UpdateCoinsUI, this.messageUpdateUI);
 		this.weaponsUI[this.weaponPurchaseSelectedId].GetMoneyLabel.text  = "";
 		this.weaponsUI[this.weaponPurchaseSelectedId].GetMoneyLabel.color = Color.white;
 		this.weaponsUI[this.weaponPurchaseSelectedId].DisableMoney();
@@ -1023,7 +1023,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 		this.UpdatePackInfo(this.weaponPurchaseSelectedId);
 		this.UpdateButtonInfo(this.weaponPurchaseSelectedId);
 		this.messageDisableControlsUi.SetData(0, true);
-		EG_MessagesController<EG_MessageDisableControlsUI>.Post(317, this.messageDisableControlsUi);
+		EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)GameEnums.MessageTypes.DisableControlsUI, this.messageDisableControlsUi);
 	}
 
 	private void AnimateEquipWeapon()
@@ -1045,7 +1045,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 		this.UpdatePackInfo(this.lastWeaponSelectedId);
 		this.UpdateButtonInfo(this.lastWeaponSelectedId);
 		this.messageDisableControlsUi.SetData(0, true);
-		EG_MessagesController<EG_MessageDisableControlsUI>.Post(317, this.messageDisableControlsUi);
+		EG_MessagesController<EG_MessageDisableControlsUI>.Post((int)GameEnums.MessageTypes.DisableControlsUI, this.messageDisableControlsUi);
 		this.EnableControls();
 
 		// The HUD is told about the new weapon right away. The player's actual loadout changes
@@ -1054,7 +1054,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 			(uint)this.secondaryWeapon.AmmoPacks[secondaryWeapon.CurrentPackSlot].MaxAmmo,
 			this.secondaryWeapon.AmmoPacks[secondaryWeapon.CurrentPackSlot].InfiniteAmmo);
 
-		EG_MessagesController<EG_MessageChangeWeaponUI>.Post(312, this.messageChangeWeaponUi);
+		EG_MessagesController<EG_MessageChangeWeaponUI>.Post((int)GameEnums.MessageTypes.ChangeWeaponUI, this.messageChangeWeaponUi);
 	}
 
 	private void AnimateStatMoney()
@@ -1078,7 +1078,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 		this.statsUI[this.lastStatSelectedId].GetCostLabel.cachedTransform.position = this.statMoneyInitialPosition;
 		// The currency UI update is posted with the weapon's current upgrade cost.
 		this.messageUpdateUI.SetData(0, this.currentWeapon.UpdateCost);
-		EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.Post(302, this.messageUpdateUI);
+		EG_MessagesController<EG_MessageUpdateStoreCurrencyUI>.Post((int)GameEnums.MessageTypes.UpdateCoinsUI, this.messageUpdateUI);
 		this.EnableControls();
 	}
 }
