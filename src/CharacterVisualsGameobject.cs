@@ -241,7 +241,7 @@ public class CharacterVisualsGameobject : MonoBehaviour, IUpdateTimedSystems {
 	/// on every call.
 	/// </summary>
 	public void ShowHealth() {
-		messageFX.SetData(155,
+		messageFX.SetData((int) MessageTypes.HealingEffectFX,
 		                  new Vector3(tr.position.x, tr.position.y + 1.5f, tr.position.z), tr);
 		EG_MessagesController<EG_MessageFX>.Post((int) MessageTypes.HealingEffectFX, messageFX);
 	}

@@ -219,12 +219,12 @@ public class SpawnerEnemiesTrap : MonoBehaviour, IRestart
         if (silentSpawn)
         {
             // The effect is placed 1.8 units above the exit point.
-            messageSpawnFX.SetData(108, new Vector3(pos.x, pos.y + 1.8f, pos.z));
+            messageSpawnFX.SetData((int)GameEnums.MessageTypes.SpawnFXSilent, new Vector3(pos.x, pos.y + 1.8f, pos.z));
             EG_MessagesController<EG_MessageFX>.Post((uint)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
         }
         else
         {
-            messageSpawnFX.SetData(114, new Vector3(pos.x, pos.y + 1.8f, pos.z));
+            messageSpawnFX.SetData((int)GameEnums.MessageTypes.SpawnFX, new Vector3(pos.x, pos.y + 1.8f, pos.z));
             EG_MessagesController<EG_MessageFX>.Post((uint)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
         }
 

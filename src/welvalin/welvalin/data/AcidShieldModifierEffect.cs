@@ -107,7 +107,7 @@ namespace welvalin.welvalin.data
             // The new handler id ties this FX instance to the later stop message, which must carry
             // the same id.
             handlerId = IdGenerator.GetNewId();
-            messageHitFX.SetData(116, effectPosition, entityController.IGetTransform, handlerId);
+            messageHitFX.SetData((int)GameEnums.MessageTypes.AcidFX, effectPosition, entityController.IGetTransform, handlerId);
             EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.AcidFX, messageHitFX);
         }
 
@@ -119,7 +119,7 @@ namespace welvalin.welvalin.data
             // id of the playing effect.
             if (messageStopFX != null)
             {            
-                messageStopFX.SetData(116, handlerId);
+                messageStopFX.SetData((int)GameEnums.MessageTypes.AcidFX, handlerId);
                 EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
 

@@ -129,7 +129,7 @@ namespace welvalin.welvalin.data
                 // A fresh handler id ties this effect to the later stop message, so only this
                 // attack's effect is stopped.
                 handlerId = IdGenerator.GetNewId();
-                messageHitFX.SetData(118, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition,
+                messageHitFX.SetData((int)GameEnums.MessageTypes.BossInPhaseFX, aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition,
                     aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
                 EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BossInPhaseFX, messageHitFX);
 
@@ -180,7 +180,7 @@ namespace welvalin.welvalin.data
             this.canAttack = false;
             this.combatComponent.DoStopAttack();
 
-            messageStopFX.SetData(118, handlerId);
+            messageStopFX.SetData((int)GameEnums.MessageTypes.BossInPhaseFX, handlerId);
             EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             this.characterAnimationsBase.AnimIsBlocking = false;
             msgSecondaryFinished.SetData(aiState.EntityBehaviour.GetEntity.IGetId);

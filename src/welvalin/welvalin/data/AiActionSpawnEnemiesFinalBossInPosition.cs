@@ -188,7 +188,7 @@ namespace welvalin.welvalin.data
             {
                 Vector3 sp = this.GetPosition(this.spawnerPointTR.position);
                 // The effect is raised 1.8 units above the spawn spot.
-                messageSpawnFX.SetData(114, new Vector3(sp.x, sp.y+1.8f, sp.z), null, 0);
+                messageSpawnFX.SetData((int)GameEnums.MessageTypes.SpawnFX, new Vector3(sp.x, sp.y+1.8f, sp.z), null, 0);
                 EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.SpawnFX, messageSpawnFX);
                 this.timerSpawnAfterFXId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(0.7f, this,
                     cacheAction => {

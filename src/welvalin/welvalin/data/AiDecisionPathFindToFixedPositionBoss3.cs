@@ -68,7 +68,7 @@ namespace welvalin.welvalin.data
             // The same id goes to the FX message and to the SpecialAttack action, which ties that
             // action to this FX.
             int handlerId = IdGenerator.GetNewId();
-            this.messageHitFX.SetData(118, this.aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, this.aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
+            this.messageHitFX.SetData((int)GameEnums.MessageTypes.BossInPhaseFX, this.aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, this.aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
             EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BossInPhaseFX, this.messageHitFX);
 
             AiActionAttackBoss3Special bossAction = this.aiState.EntityBehaviour.GetAction("SpecialAttack", "AiActionAttackBoss3Special") as AiActionAttackBoss3Special;

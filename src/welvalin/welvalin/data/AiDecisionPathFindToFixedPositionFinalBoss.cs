@@ -71,7 +71,7 @@ namespace welvalin.welvalin.data
             // The FX handler id is shared with the final boss decision so it can refer to the FX
             // started here.
             int handlerId = IdGenerator.GetNewId();
-            this.messageHitFX.SetData(118, this.aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, this.aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
+            this.messageHitFX.SetData((int)GameEnums.MessageTypes.BossInPhaseFX, this.aiState.EntityBehaviour.GetEntity.IGetCenterTransformPosition, this.aiState.EntityBehaviour.GetEntity.IGetTransform, handlerId);
             EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BossInPhaseFX, this.messageHitFX);
 
             AiDecisionBossFinalDecision bossDecision = this.aiState.EntityBehaviour.GetDecision("TakeAction", "AiDecisionBossFinalDecision") as AiDecisionBossFinalDecision;

@@ -103,7 +103,7 @@ namespace welvalin.welvalin.data
             }
             wasUsed = true;
             handlerId = IdGenerator.GetNewId();
-            messageHitFX.SetData(119, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
+            messageHitFX.SetData((int)GameEnums.MessageTypes.BossInvulnerableFX, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
             EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.BossInvulnerableFX, messageHitFX);
 
         }
@@ -113,7 +113,7 @@ namespace welvalin.welvalin.data
             if (messageStopFX != null)
             {
                 
-                messageStopFX.SetData(119, handlerId);
+                messageStopFX.SetData((int)GameEnums.MessageTypes.BossInvulnerableFX, handlerId);
                 EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
 

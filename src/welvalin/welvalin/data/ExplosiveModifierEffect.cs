@@ -103,7 +103,7 @@ namespace welvalin.welvalin.data
             if (messageHitFX != null)
             {
                 //play fx
-                messageHitFX.SetData(124, entityController.IGetCenterTransformPosition, entityController.IGetTransform, 0);
+                messageHitFX.SetData((int)GameEnums.MessageTypes.ExplosiveHitFX, entityController.IGetCenterTransformPosition, entityController.IGetTransform, 0);
                 EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.ExplosiveHitFX, messageHitFX);
             }
         }

@@ -115,7 +115,7 @@ namespace welvalin.welvalin.data
                 handlerId = IdGenerator.GetNewId();
 
                 //play fx
-                messageHitFX.SetData(153, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
+                messageHitFX.SetData((int)GameEnums.MessageTypes.PoisonEffectFX, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
                 EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.PoisonEffectFX, messageHitFX);
             }
 
@@ -137,7 +137,7 @@ namespace welvalin.welvalin.data
             if (messageStopFX != null)
             {
                
-                messageStopFX.SetData(153, handlerId);
+                messageStopFX.SetData((int)GameEnums.MessageTypes.PoisonEffectFX, handlerId);
                 EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
             handlerId = -1;

@@ -57,7 +57,7 @@ namespace welvalin.welvalin.data
             handlerId = IdGenerator.GetNewId();
 
             //play fx
-            messageHitFX.SetData(110, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
+            messageHitFX.SetData((int)GameEnums.MessageTypes.SlowDownFX, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
             EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.SlowDownFX, messageHitFX);
         }
 
@@ -68,7 +68,7 @@ namespace welvalin.welvalin.data
             if (messageStopFX != null)
             {
                
-                messageStopFX.SetData(110, handlerId);
+                messageStopFX.SetData((int)GameEnums.MessageTypes.SlowDownFX, handlerId);
                 EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
             handlerId = -1;

@@ -104,7 +104,7 @@ namespace welvalin.welvalin.data
             handlerId = IdGenerator.GetNewId();
 
             //play fx
-            messageHitFX.SetData(115, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
+            messageHitFX.SetData((int)GameEnums.MessageTypes.StunFX, entityController.IGetCenterTransformPosition, entityController.IGetTransform, handlerId);
             EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.StunFX, messageHitFX);
 
         }
@@ -114,7 +114,7 @@ namespace welvalin.welvalin.data
             if (messageStopFX != null)
             {
                 
-                messageStopFX.SetData(115, handlerId);
+                messageStopFX.SetData((int)GameEnums.MessageTypes.StunFX, handlerId);
                 EG_MessagesController<EG_MessageStopFX>.Post((int)GameEnums.MessageTypes.StopFx, messageStopFX);
             }
 

@@ -779,7 +779,7 @@ namespace welvalin.welvalin.game
                 }                
             }
             // The explosion effect is posted even when nothing was in range.
-            explosionMessage.SetData(122, tr.position, tr, 0);
+            explosionMessage.SetData((int)GameEnums.MessageTypes.ExplosionNormalFX, tr.position, tr, 0);
             EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.ExplosionsGroupFX, explosionMessage);
             AmmoDead();
         }

@@ -179,7 +179,7 @@ namespace welvalin.welvalin.game
             EG_MessagesController<EG_MessageBossDead>.Post((int)GameEnums.MessageTypes.BossDead, messageBossDead);
             EG_MessagesController<EG_MessageRemoveEnemyFromScene>.Post((int)GameEnums.MessageTypes.RemoveEnemyFromScene, messageRemoveEnemyFromScene);
 
-            explosionMessageFX.SetData(126, entity.IGetTransform.position, entity.IGetTransform, 0);
+            explosionMessageFX.SetData((int)GameEnums.MessageTypes.ExplosionMultiple, entity.IGetTransform.position, entity.IGetTransform, 0);
             EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.ExplosionsGroupFX, explosionMessageFX);
         }
 

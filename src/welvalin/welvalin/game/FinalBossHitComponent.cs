@@ -371,7 +371,7 @@ namespace welvalin.welvalin.game
             handlerEffectId = IdGenerator.GetNewId();
             Transform t = entityController.GetCharacterVisuals.GetShieldVisuals.GetPivotPartDestroyed(id);
         
-        	messageFX.SetData(164, t.position, t ,handlerEffectId);
+        	messageFX.SetData((int)GameEnums.MessageTypes.DestroyedPartFX, t.position, t ,handlerEffectId);
 			EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.DestroyedPartFX , messageFX);
 
             messagePartDestroyedStunned.SetData(entityController.IGetId, true, entityController.IGetId);

@@ -195,7 +195,7 @@ namespace welvalin.welvalin.game
 		private void Explosion()
 		{
 			if(tr != null) {
-				explosionMessage.SetData(121, tr.position, tr, 0);
+				explosionMessage.SetData((int)GameEnums.MessageTypes.ExplosionBigFX, tr.position, tr, 0);
 				EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.Fx, explosionMessage);
 			}
 		}

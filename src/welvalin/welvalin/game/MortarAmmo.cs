@@ -186,7 +186,7 @@ namespace welvalin.welvalin.game
 			}
 			// The effect is posted after the damage callback so listeners see the shell at its
 			// impact position before AmmoDead moves it away.
-			explosionMessage.SetData(121, tr.position, tr, 0);
+			explosionMessage.SetData((int)GameEnums.MessageTypes.ExplosionBigFX, tr.position, tr, 0);
 			EG_MessagesController<EG_MessageFX>.Post((int)GameEnums.MessageTypes.Fx, explosionMessage);
 			AmmoDead();
 		}
