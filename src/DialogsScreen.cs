@@ -14,7 +14,7 @@ using UnityEngine;
 /// </summary>
 public class DialogsScreen : EG_ScreenGamepad
 {
-    private const int ControllerChangedStateMessageId = 4995;
+    private const int ControllerChangedStateMessageId = (int)GameEnums.MessageTypes.ControllerStateChanged;
 
     [SerializeField] private UISprite[] portraitImgs;
     [SerializeField] private UILabel messageLbl;

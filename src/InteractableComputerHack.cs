@@ -161,7 +161,7 @@ public class InteractableComputerHack : Interactable
         hudView.UpdateProgressBar(interactionTime, OnEndInteraction);
 
         // Send a message to the ui to show a specific text image and synchronizate with the ui progress bar.
-        messageObjectUsed.SetData(0, 314, targetId, showMessageTime);
+        messageObjectUsed.SetData(0, (uint)GameEnums.MessageTypes.HackedComputerUI, targetId, showMessageTime);
         // The message carries showMessageTime so the UI text stays in step with the progress bar.
         EG_MessagesController<EG_MessageObjectUsed>.Post((int)GameEnums.MessageTypes.GenericObjectUsed, messageObjectUsed);
 
