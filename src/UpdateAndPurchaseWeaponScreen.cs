@@ -560,7 +560,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 		for(int j = 0; j < wep.GetTotalStatsUpdates; j++)
 		{
 			int numUpdates = wep.GetCurrentUpdateNumber(j);
-			for(int i = (int)this.currentWeapon.WeaponStats.CurrentStatsUpdates[j]; i < numUpdates; i++)
+			for(int i = this.currentWeapon.WeaponStats.CurrentStatsUpdates[j]; i < numUpdates; i++)
 			{
 				this.currentWeapon.UpdateWeapon(j);
 			}
@@ -586,7 +586,7 @@ public class UpdateAndPurchaseWeaponScreen : EG_ScreenGamepad
 			for(int j = 0; j < wep2.GetTotalStatsUpdates; j++)
 			{
 				int numUpdates = wep2.GetCurrentUpdateNumber(j);
-				for(int i = (int)secondaryWeapon.WeaponStats.CurrentStatsUpdates[j]; i < numUpdates; i++)
+				for(int i = secondaryWeapon.WeaponStats.CurrentStatsUpdates[j]; i < numUpdates; i++)
 				{
 					secondaryWeapon.UpdateWeapon(j);
 				}

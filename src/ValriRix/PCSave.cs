@@ -96,7 +96,7 @@ namespace ValriRix
         {
             MemoryStream memStream = new MemoryStream(arrBytes);
             BinaryFormatter binForm = new BinaryFormatter();
-            System.Object obj = (System.Object)binForm.Deserialize(memStream);
+            System.Object obj = binForm.Deserialize(memStream);
 
             return obj;
         }

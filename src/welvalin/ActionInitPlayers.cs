@@ -24,7 +24,7 @@ namespace welvalin {
             // Cloned so per-level changes to the character do not alter the shared data entry.
             EntityData character = EG_Singleton<DataDDBB>.GetInstance().GetCharacterData(EG_Singleton<DataDDBB>.GetInstance().GetCurrentUserData.GetUser.GetCharacterId).Clone();
 
-            GameObject charObject = GameObject.Instantiate(poolGameController.GetPrefabCharacter(character.GetPrefabName)) as GameObject;
+            GameObject charObject = GameObject.Instantiate(poolGameController.GetPrefabCharacter(character.GetPrefabName));
             charObject.transform.position = gameplayScene.GameplayController.GetSpawnPointGO.transform.position;
             // Rotation is copied into localRotation; this matches the spawn point's world rotation
             // only while the new object has no parent.

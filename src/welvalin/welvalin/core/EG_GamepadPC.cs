@@ -253,8 +253,8 @@ namespace welvalin.welvalin.core
         {
             base.Init();
 
-            controllers = new Controller[(int)MAXCONTROLLERS];
-            for (int i = 0; i < (int)MAXCONTROLLERS; i++)
+            controllers = new Controller[MAXCONTROLLERS];
+            for (int i = 0; i < MAXCONTROLLERS; i++)
             {
                 controllers[i] = new Controller();
                 controllers[i].Init();
@@ -344,7 +344,7 @@ namespace welvalin.welvalin.core
             
             // All slots are cleared before slot 0 is bound again. Player slots keep their
             // playerControls reference but are marked invalid.
-            for (int i = 0; i<(int)MAXCONTROLLERS; i++)
+            for (int i = 0; i<MAXCONTROLLERS; i++)
             {
                 controllers[i].playerID = -1;
                 controllers[i].controllerID = -1;
@@ -374,7 +374,7 @@ namespace welvalin.welvalin.core
                     controllers[0].playerControls.AddInputEventDelegate(controllers[0].OnInputUpdate, UpdateLoopType.Update);
                     // Keyboard-driven slots use the fixed id CONTROLLERMOUSEID rather than the
                     // Rewired keyboard id.
-                    controllers[0].controllerID = (int)CONTROLLERMOUSEID;
+                    controllers[0].controllerID = CONTROLLERMOUSEID;
                     controllers[0].controllerIsValid = true;
                     controllers[0].isKeyboard = true;
                 }
@@ -1357,7 +1357,7 @@ namespace welvalin.welvalin.core
         {
 
             keyInfo = new ControllerPollingInfo();
-            keyInfo =controllers[playerId].playerControls.controllers.polling.PollControllerForFirstElementDown(Rewired.ControllerType.Joystick, (int)currentJoystickId);
+            keyInfo =controllers[playerId].playerControls.controllers.polling.PollControllerForFirstElementDown(Rewired.ControllerType.Joystick, currentJoystickId);
             if(keyInfo.success)
                 return keyInfo.elementIdentifierName;
             else return string.Empty;
@@ -1426,7 +1426,7 @@ namespace welvalin.welvalin.core
 
         public override int GetControllerIdUser(int index)
         {
-            return (int)this.controllers[index].controllerID;
+            return this.controllers[index].controllerID;
         }
 
         public override void SetControllerIdUser(ulong id)
@@ -2434,8 +2434,8 @@ namespace welvalin.welvalin.core
                 controllers[index].analogAxisYValue     = axis.y;   
                 controllers[index].pressed              = true;
                 // The held time of a stick is the sum of the raw active times of its X and Y axes.
-                double value = axistype == Buttons.AXISLEFT ? controllers[index].playerControls.GetAxisRawTimeActive((int)PC_LAxisX) + controllers[index].playerControls.GetAxisRawTimeActive((int)PC_LAxisY) :
-                                                              controllers[index].playerControls.GetAxisRawTimeActive((int)PC_RAxisX) + controllers[index].playerControls.GetAxisRawTimeActive((int)PC_RAxisY);
+                double value = axistype == Buttons.AXISLEFT ? controllers[index].playerControls.GetAxisRawTimeActive(PC_LAxisX) + controllers[index].playerControls.GetAxisRawTimeActive(PC_LAxisY) :
+                                                              controllers[index].playerControls.GetAxisRawTimeActive(PC_RAxisX) + controllers[index].playerControls.GetAxisRawTimeActive(PC_RAxisY);
                 controllers[index].axisPressedTime  = value;
 
                 onButtonPressed(controllers[index]);

@@ -54,7 +54,7 @@ namespace welvalin.welvalin.game
                     characterBaseAnimations = (components[i] as CharacterAnimationsBase);
                     if (this.animationInteractionData == null)
                     {
-                        this.animationInteractionData = ((CharacterAnimationsBase)characterBaseAnimations).GetAnimationByVariableName(NakedStrings.AnimationInteraction);
+                        this.animationInteractionData = characterBaseAnimations.GetAnimationByVariableName(NakedStrings.AnimationInteraction);
                     }
                 }
             }

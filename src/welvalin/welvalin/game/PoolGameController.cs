@@ -367,7 +367,7 @@ namespace welvalin.welvalin.game
 		        			{
 		        				// Spawned far off screen and then deactivated so the first
 		        				// activation does not flash inside the scene.
-		        				GameObject cacheGO = UnityEngine.Object.Instantiate(secondaryAmmoPrefabs[j], new Vector3(-5000f, -5000f, -5000f), Quaternion.identity) as GameObject;
+		        				GameObject cacheGO = UnityEngine.Object.Instantiate(secondaryAmmoPrefabs[j], new Vector3(-5000f, -5000f, -5000f), Quaternion.identity);
 			        			cacheGO.name = tempMainWeaponData.AmmoPacks[tempMainWeaponData.CurrentPackSlot].Data.Physical.PrefabName;
 			        			secondaryAmmoListGO[ctrSecondaryPhysical] = cacheGO;
 			        			cacheGO.transform.parent = poolSpawnPoint;		        				

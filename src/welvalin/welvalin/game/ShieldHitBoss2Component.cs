@@ -443,7 +443,7 @@ namespace welvalin.welvalin.game {
 
             this.entityController.SetKillerId(message.SenderId);
             this.healthComponent.SetData(this.HitValue);
-            this.ShowHealthBar((int) this.healthComponent.GetHealth, (int) this.healthComponent.GetInitialHealth,
+            this.ShowHealthBar(this.healthComponent.GetHealth, this.healthComponent.GetInitialHealth,
                 this.HitValue);
         }
 

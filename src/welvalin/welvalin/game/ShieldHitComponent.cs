@@ -162,7 +162,7 @@ namespace welvalin.welvalin.game
             this.bulletNameType = bulletNameType;
             // Overwrites rather than accumulates; SetDamage only ever sees the damage of the
             // current hit.
-            totalDamageReceived = (int)hitDamage;
+            totalDamageReceived = hitDamage;
             SetDamage(this.bulletNameType);
         }
         /// <summary>
@@ -239,7 +239,7 @@ namespace welvalin.welvalin.game
             // LowerTheShield, and during the stun itself.
             if (this.shieldValue > 0 && !effectInProgress)
             {
-                this.shieldValue -= Mathf.Abs((int)totalDamageReceived);
+                this.shieldValue -= Mathf.Abs(totalDamageReceived);
                 HitValue = -1;
                 if (this.shieldValue <= 0)
                 {
@@ -278,8 +278,8 @@ namespace welvalin.welvalin.game
             }
             else if (shieldIsDown)
             {
-                HitValue = (int)totalDamageReceived;
-                ShowHitBar((int)totalDamageReceived);
+                HitValue = totalDamageReceived;
+                ShowHitBar(totalDamageReceived);
             }
             SetHitEffect(bulletNameType);
         }
