@@ -55,14 +55,11 @@ public class TriggerSpawnerBoss : BaseTrigger, IInit
 
     public void Init()
     {
-        AudioFile auxTriggerSound = triggerSound as AudioFile;
-        EG_Core.GetInstance().SetId(auxTriggerSound);
+        EG_Core.GetInstance().SetId(triggerSound);
 
-        AudioFile auxTriggerSound2 = triggerSound2 as AudioFile;
-        EG_Core.GetInstance().SetId(auxTriggerSound2);
+        EG_Core.GetInstance().SetId(triggerSound2);
 
-        AudioFile auxTriggerSoundEnd = triggerSoundEnd as AudioFile;
-        EG_Core.GetInstance().SetId(auxTriggerSoundEnd);
+        EG_Core.GetInstance().SetId(triggerSoundEnd);
     }
 
     /// <summary>
