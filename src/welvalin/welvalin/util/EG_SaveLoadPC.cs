@@ -115,8 +115,7 @@ namespace welvalin.welvalin.util
                     file.Close();
                 }
 
-                T result3 = JsonUtility.FromJson<T>(CryptoString.Decrypt(encriptedString3));
-                return result3;
+                return JsonUtility.FromJson<T>(CryptoString.Decrypt(encriptedString3));
             }
 
             return default(T);
