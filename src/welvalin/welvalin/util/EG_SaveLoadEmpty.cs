@@ -87,7 +87,7 @@ namespace welvalin.welvalin.util
             if (File.Exists(Application.dataPath + "/" + filename))
             {
                 FileStream file = File.Open(Application.dataPath + "/" + filename, FileMode.Open);
-                string encriptedString3 = "";
+                string encriptedString = "";
                 try
                 {
                     BinaryReader reader = new BinaryReader(file);
@@ -101,11 +101,11 @@ namespace welvalin.welvalin.util
                     {
                         // Skips the Int32 written before the string.
                         reader.ReadInt32();
-                        encriptedString3 = reader.ReadString();
+                        encriptedString = reader.ReadString();
                     }
                     else if (record == 10)
                     {
-                        encriptedString3 = null;
+                        encriptedString = null;
                     }
                     else
                     {
@@ -119,7 +119,7 @@ namespace welvalin.welvalin.util
                     file.Close();
                 }
 
-                return JsonUtility.FromJson<T>(CryptoString.Decrypt(encriptedString3));
+                return JsonUtility.FromJson<T>(CryptoString.Decrypt(encriptedString));
             }
 
             return default(T);

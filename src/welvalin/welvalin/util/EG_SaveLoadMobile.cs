@@ -85,7 +85,7 @@ namespace welvalin.welvalin.util
             if (File.Exists(Application.persistentDataPath + "/" + filename))
             {
                 FileStream file = File.Open(Application.persistentDataPath + "/" + filename, FileMode.Open);
-                string encriptedString3 = "";
+                string encriptedString = "";
                 try
                 {
                     BinaryReader reader = new BinaryReader(file);
@@ -98,11 +98,11 @@ namespace welvalin.welvalin.util
                     {
                         // Discards the Int32 that Save writes before the string.
                         reader.ReadInt32();
-                        encriptedString3 = reader.ReadString();
+                        encriptedString = reader.ReadString();
                     }
                     else if (record == 10)
                     {
-                        encriptedString3 = null;
+                        encriptedString = null;
                     }
                     else
                     {
@@ -116,7 +116,7 @@ namespace welvalin.welvalin.util
                     file.Close();
                 }
 
-                return JsonUtility.FromJson<T>(CryptoString.Decrypt(encriptedString3));
+                return JsonUtility.FromJson<T>(CryptoString.Decrypt(encriptedString));
             }
 
             return default(T);
