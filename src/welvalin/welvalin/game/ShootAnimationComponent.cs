@@ -34,15 +34,15 @@ namespace welvalin.welvalin.game
 
             for (int i = 0; i < components.Count; i++)
             {
-                BaseComponent component1 = components[i];
+                BaseComponent component = components[i];
 
-                if (component1 is MovementBaseComponent)
+                if (component is MovementBaseComponent)
                 {
-                    movementBaseComponent = component1 as MovementBaseComponent;
+                    movementBaseComponent = component as MovementBaseComponent;
                 }
-                if (component1 is CharacterAnimationsBase)
+                if (component is CharacterAnimationsBase)
                 {
-                    characterBaseAnimations = component1 as CharacterAnimationsBase;
+                    characterBaseAnimations = component as CharacterAnimationsBase;
                 }
             }
         }
