@@ -185,17 +185,17 @@ namespace welvalin.welvalin.ui
     /// </summary>
     public override T GetValue<T>()
     {
-      Slider comp1 = widget.GetComponent<Slider>();
-      if (comp1 != null)
-        return (T) System.Convert.ChangeType(comp1.value, typeof (T));
-      Toggle comp2 = widget.GetComponent<Toggle>();
-      if (comp2 != null)
-        return (T) System.Convert.ChangeType(comp2.isOn, typeof (T));
-      TMP_Dropdown comp3 = widget.GetComponent<TMP_Dropdown>();
-      if (comp3 != null)
-        return (T) System.Convert.ChangeType(comp3.value, typeof (T));
-      TMP_InputField comp4 = widget.GetComponent<TMP_InputField>();
-      return comp4 != null ? (T) System.Convert.ChangeType(comp4.text, typeof (T)) : default (T);
+      Slider slider = widget.GetComponent<Slider>();
+      if (slider != null)
+        return (T) System.Convert.ChangeType(slider.value, typeof (T));
+      Toggle toggle = widget.GetComponent<Toggle>();
+      if (toggle != null)
+        return (T) System.Convert.ChangeType(toggle.isOn, typeof (T));
+      TMP_Dropdown dropdown = widget.GetComponent<TMP_Dropdown>();
+      if (dropdown != null)
+        return (T) System.Convert.ChangeType(dropdown.value, typeof (T));
+      TMP_InputField inputField = widget.GetComponent<TMP_InputField>();
+      return inputField != null ? (T) System.Convert.ChangeType(inputField.text, typeof (T)) : default (T);
     }
 
     public override Vector3 GetPivotPosition()
@@ -229,50 +229,50 @@ namespace welvalin.welvalin.ui
     public override void DoAction(int idAction)
     {
       this.idAction = idAction;
-      Button comp1 = widget.GetComponent<Button>();
-      if (comp1 != null)
+      Button button = widget.GetComponent<Button>();
+      if (button != null)
       {
-        comp1.Select();
+        button.Select();
         this.OnClickDefault();
       }
       else
       {
-        Toggle comp2 = widget.GetComponent<Toggle>();
-        if (comp2 != null)
+        Toggle toggle = widget.GetComponent<Toggle>();
+        if (toggle != null)
         {
-          comp2.Select();
-          comp2.isOn = !comp2.isOn;
+          toggle.Select();
+          toggle.isOn = !toggle.isOn;
         }
         else
         {
-          Slider comp3 = widget.GetComponent<Slider>();
-          if (comp3 != null)
+          Slider slider = widget.GetComponent<Slider>();
+          if (slider != null)
           {
-            comp3.Select();
+            slider.Select();
             // Reports the slider's current value.
-            this.OnSliderChangeValue(comp3.value);
+            this.OnSliderChangeValue(slider.value);
           }
           else
           {
-            TMP_Dropdown comp4 = widget.GetComponent<TMP_Dropdown>();
-            if (comp4 != null)
+            TMP_Dropdown dropdown = widget.GetComponent<TMP_Dropdown>();
+            if (dropdown != null)
             {
-              comp4.Select();
-              comp4.Show();
+              dropdown.Select();
+              dropdown.Show();
               // Reports the current selection right after opening the list, before the user picks
               // anything.
-              this.OnDropdownChangeValue(comp4.value);
+              this.OnDropdownChangeValue(dropdown.value);
             }
             else
             {
-              TMP_InputField comp5 = widget.GetComponent<TMP_InputField>();
-              if (comp5 == null)
+              TMP_InputField inputField = widget.GetComponent<TMP_InputField>();
+              if (inputField == null)
                 return;
-              comp5.Select();
-              comp5.ActivateInputField();
+              inputField.Select();
+              inputField.ActivateInputField();
               // Reports the current text on activation. The edited text is reported later through
               // onEndEdit.
-              this.OnInputfieldChangeValue(comp5.text);
+              this.OnInputfieldChangeValue(inputField.text);
             }
           }
         }
@@ -291,43 +291,43 @@ namespace welvalin.welvalin.ui
       }
       else
       {
-        Button comp1 = widget.GetComponent<Button>();
-        if (comp1 != null)
+        Button button = widget.GetComponent<Button>();
+        if (button != null)
         {
-          comp1.onClick.RemoveAllListeners();
-          comp1.onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClickDefault));
+          button.onClick.RemoveAllListeners();
+          button.onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClickDefault));
         }
         else
         {
-          Toggle comp2 = widget.GetComponent<Toggle>();
-          if (comp2 != null)
+          Toggle toggle = widget.GetComponent<Toggle>();
+          if (toggle != null)
           {
-            comp2.onValueChanged.RemoveAllListeners();
-            comp2.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<bool>(this.OnSetToggleValue));
+            toggle.onValueChanged.RemoveAllListeners();
+            toggle.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<bool>(this.OnSetToggleValue));
           }
           else
           {
-            Slider comp3 = widget.GetComponent<Slider>();
-            if (comp3 != null)
+            Slider slider = widget.GetComponent<Slider>();
+            if (slider != null)
             {
-              comp3.onValueChanged.RemoveAllListeners();
-              comp3.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<float>(this.OnSliderChangeValue));
+              slider.onValueChanged.RemoveAllListeners();
+              slider.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<float>(this.OnSliderChangeValue));
             }
             else
             {
-              TMP_Dropdown comp4 = widget.GetComponent<TMP_Dropdown>();
-              if (comp4 != null)
+              TMP_Dropdown dropdown = widget.GetComponent<TMP_Dropdown>();
+              if (dropdown != null)
               {
-                comp4.onValueChanged.RemoveAllListeners();
-                comp4.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<int>(this.OnDropdownChangeValue));
+                dropdown.onValueChanged.RemoveAllListeners();
+                dropdown.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<int>(this.OnDropdownChangeValue));
               }
               else
               {
-                TMP_InputField comp5 = widget.GetComponent<TMP_InputField>();
-                if (comp5 == null)
+                TMP_InputField inputField = widget.GetComponent<TMP_InputField>();
+                if (inputField == null)
                   return;
-                comp5.onEndEdit.RemoveAllListeners();
-                comp5.onEndEdit.AddListener(new UnityEngine.Events.UnityAction<string>(this.OnInputfieldChangeValue));
+                inputField.onEndEdit.RemoveAllListeners();
+                inputField.onEndEdit.AddListener(new UnityEngine.Events.UnityAction<string>(this.OnInputfieldChangeValue));
               }
             }
           }
@@ -343,38 +343,38 @@ namespace welvalin.welvalin.ui
       }
       else
       {
-        Button comp1 = widget.GetComponent<Button>();
-        if (comp1 != null)
+        Button button = widget.GetComponent<Button>();
+        if (button != null)
         {
-          comp1.onClick.RemoveAllListeners();
+          button.onClick.RemoveAllListeners();
         }
         else
         {
-          Toggle comp2 = widget.GetComponent<Toggle>();
-          if (comp2 != null)
+          Toggle toggle = widget.GetComponent<Toggle>();
+          if (toggle != null)
           {
-            comp2.onValueChanged.RemoveAllListeners();
+            toggle.onValueChanged.RemoveAllListeners();
           }
           else
           {
-            Slider comp3 = widget.GetComponent<Slider>();
-            if (comp3 != null)
+            Slider slider = widget.GetComponent<Slider>();
+            if (slider != null)
             {
-              comp3.onValueChanged.RemoveAllListeners();
+              slider.onValueChanged.RemoveAllListeners();
             }
             else
             {
-              TMP_Dropdown comp4 = widget.GetComponent<TMP_Dropdown>();
-              if (comp4 != null)
+              TMP_Dropdown dropdown = widget.GetComponent<TMP_Dropdown>();
+              if (dropdown != null)
               {
-                comp4.onValueChanged.RemoveAllListeners();
+                dropdown.onValueChanged.RemoveAllListeners();
               }
               else
               {
-                TMP_InputField comp5 = widget.GetComponent<TMP_InputField>();
-                if (comp5 == null)
+                TMP_InputField inputField = widget.GetComponent<TMP_InputField>();
+                if (inputField == null)
                   return;
-                comp5.onEndEdit.RemoveAllListeners();
+                inputField.onEndEdit.RemoveAllListeners();
               }
             }
           }
