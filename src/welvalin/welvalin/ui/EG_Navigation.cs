@@ -45,8 +45,8 @@ namespace welvalin.welvalin.ui
           this.items[index].Destroy();
         this.items.Clear();
       }
-      this.onActionDoneByItem = (Action<int, object[]>) null;
-      this.onSelectedItem = (Action<int>) null;
+      this.onActionDoneByItem = null;
+      this.onSelectedItem = null;
     }
 
     public void SetActionsListener(Action<int, object[]> callback)
@@ -77,7 +77,7 @@ namespace welvalin.welvalin.ui
     {
       for (int index = 0; index < this.items.Count; ++index)
       {
-        if ((UnityEngine.Object) item == (UnityEngine.Object) this.items[index])
+        if (item == this.items[index])
         {
           this.items[index].Destroy();
           // The ids are renumbered so that each still matches its list index.
@@ -107,12 +107,12 @@ namespace welvalin.welvalin.ui
 
     public EG_NavigationItem GetCurrentSelectedItem()
     {
-      return this.indexSelected == -1 ? (EG_NavigationItem) null : this.items[this.indexSelected];
+      return this.indexSelected == -1 ? null : this.items[this.indexSelected];
     }
 
     public EG_NavigationItem GetItem(int index)
     {
-      return index > -1 && index < this.items.Count ? this.items[index] : (EG_NavigationItem) null;
+      return index > -1 && index < this.items.Count ? this.items[index] : null;
     }
 
     /// <summary>
@@ -121,7 +121,7 @@ namespace welvalin.welvalin.ui
     /// </summary>
     public EG_NavigationItem GetItem(string name)
     {
-      EG_NavigationItem egNavigationItem = (EG_NavigationItem) null;
+      EG_NavigationItem egNavigationItem = null;
       for (int index = 0; index < this.items.Count; ++index)
       {
         egNavigationItem = this.items[index];

@@ -45,7 +45,7 @@ namespace welvalin.welvalin.ui
     {
       get
       {
-        return this.itemLeft != (UnityEngine.Object) null;
+        return this.itemLeft != null;
       }
     }
 
@@ -53,7 +53,7 @@ namespace welvalin.welvalin.ui
     {
       get
       {
-        return this.itemRight != (UnityEngine.Object) null;
+        return this.itemRight != null;
       }
     }
 
@@ -61,7 +61,7 @@ namespace welvalin.welvalin.ui
     {
       get
       {
-        return this.itemUp != (UnityEngine.Object) null;
+        return this.itemUp != null;
       }
     }
 
@@ -69,7 +69,7 @@ namespace welvalin.welvalin.ui
     {
       get
       {
-        return this.itemDown != (UnityEngine.Object) null;
+        return this.itemDown != null;
       }
     }
 
@@ -97,12 +97,12 @@ namespace welvalin.welvalin.ui
     {
       this.RemoveListener();
       this.totalNavigationPoints = 0;
-      this.itemDown = (EG_NavigationItem) null;
-      this.itemUp = (EG_NavigationItem) null;
-      this.itemRight = (EG_NavigationItem) null;
-      this.itemLeft = (EG_NavigationItem) null;
-      this.onActionDone = (Action<int, int, object[]>) null;
-      this.onSelected = (Action<int>) null;
+      this.itemDown = null;
+      this.itemUp = null;
+      this.itemRight = null;
+      this.itemLeft = null;
+      this.onActionDone = null;
+      this.onSelected = null;
     }
 
     public virtual void Init()
@@ -113,7 +113,7 @@ namespace welvalin.welvalin.ui
         return;
       this.navigationItemEffects = this.GetComponents<INavigationItemEffect>();
       // Effects run in ascending GetId order.
-      Array.Sort<INavigationItemEffect>(this.navigationItemEffects, (Comparison<INavigationItemEffect>) ((q1, q2) => q1.GetId.CompareTo(q2.GetId)));
+      Array.Sort<INavigationItemEffect>(this.navigationItemEffects, (q1, q2) => q1.GetId.CompareTo(q2.GetId));
       for (int index = 0; index < this.navigationItemEffects.Length; ++index)
         this.navigationItemEffects[index].Init();
     }
@@ -135,8 +135,8 @@ namespace welvalin.welvalin.ui
 
     public virtual void Destroy()
     {
-      this.onActionDone = (Action<int, int, object[]>) null;
-      this.onSelected = (Action<int>) null;
+      this.onActionDone = null;
+      this.onSelected = null;
       this.RemoveListener();
     }
 
@@ -177,7 +177,7 @@ namespace welvalin.welvalin.ui
 
     public virtual Transform GetPivotTransform(int index)
     {
-      return (Transform) null;
+      return null;
     }
 
     public abstract void SelectItem();
