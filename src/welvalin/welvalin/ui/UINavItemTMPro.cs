@@ -115,10 +115,9 @@ namespace welvalin.welvalin.ui
         {
           try
           {
-            bool flag = System.Convert.ToBoolean((object) _value);
             // Setting isOn fires onValueChanged, so a listener added by SetListener reports this
             // change as a user action.
-            comp.isOn = flag;
+            comp.isOn = System.Convert.ToBoolean((object) _value);
           }
           catch (System.FormatException)
           {
@@ -133,10 +132,9 @@ namespace welvalin.welvalin.ui
         {
           try
           {
-            float single = System.Convert.ToSingle((object) _value);
             // Unity clamps this to the slider's min and max range, and it also fires
             // onValueChanged.
-            comp.value = single;
+            comp.value = System.Convert.ToSingle((object) _value);
           }
           catch (System.FormatException)
           {
@@ -151,8 +149,7 @@ namespace welvalin.welvalin.ui
         {
           try
           {
-            int int32 = System.Convert.ToInt32((object) _value);
-            comp.value = int32;
+            comp.value = System.Convert.ToInt32((object) _value);
           }
           catch (System.FormatException)
           {
@@ -169,8 +166,7 @@ namespace welvalin.welvalin.ui
         {
           try
           {
-            string str = System.Convert.ToString((object) _value);
-            comp.text = str;
+            comp.text = System.Convert.ToString((object) _value);
           }
           catch (System.FormatException)
           {
