@@ -173,7 +173,7 @@ public class DialogsScreen : EG_ScreenGamepad
 
         EG_Core.GetInstance().PlaySound(buttonActionTrue, buttonActionTrue.GetVolume());
         
-        // Counts presses since the last Init, which resets it. It is never reset here.
+        // Counts presses since the last Init, which resets it.
         actualAction += 1;
         
         if (actualAction >= 2)
