@@ -200,8 +200,7 @@ namespace Host
         }
 
         // Where the hero enters: a door that opens, the entry trigger, and the walk-in path from the
-        // door (the spawn point) to the middle of the level; a straight path ends one point before
-        // its last, which only gives the way on.
+        // door (the spawn point) to the middle of the level, where it stops.
         static GameObject NewInitLevelPoint()
         {
             GameObject go = Scenes.NewObject("InitLevelPoint", typeof(InitLevelPoint));
@@ -213,7 +212,6 @@ namespace Host
             path.PathType = GameEnums.WaypointsPathType.Straight;
             path.WaypointsPath.Add(NewWaypoint(path.gameObject, 0, EntryPosition));
             path.WaypointsPath.Add(NewWaypoint(path.gameObject, 1, Vector3.zero));
-            path.WaypointsPath.Add(NewWaypoint(path.gameObject, 2, -EntryPosition));
             Inspector.Set(point, "path", path);
             Inspector.Set(point, "entryCollider", Scenes.NewChild(go, "EntryCollider", typeof(BoxCollider)).GetComponent<BoxCollider>());
             return go;
