@@ -256,12 +256,14 @@ namespace Host
             return bosses.Find(boss => boss.LevelName == sceneName || level != null && boss.LevelNumber == level.Number);
         }
 
-        // The boss's spawner stands at the door: the boss comes out ahead while the hero walks in,
-        // so it is in the level when the mission looks for it.
+        // The boss's spawner watches the whole level: the boss comes out ahead while the hero walks
+        // in, so it is in the level when the mission looks for it, and again after a restart,
+        // wherever the hero stands.
         static GameObject NewBossSpawner()
         {
             GameObject go = NewSpawner("MeleeBoss", GameEnums.BehaviourAITypes.MeleeBoss);
             go.transform.position = EntryPosition;
+            go.GetComponentInChildren<BoxCollider>(true).size = new Vector3(40f, 4f, 40f);
             ((Transform[])Inspector.Get(go.GetComponent<SpawnerEnemies>(), "exitPoints"))[0].position = new Vector3(0f, 0f, 7f);
             return go;
         }

@@ -6,6 +6,7 @@ using welvalin;
 using welvalin.welvalin.core;
 using welvalin.welvalin.data;
 using welvalin.welvalin.game;
+using welvalin.welvalin.ui;
 using Xunit;
 using static Game.Tests.Pad;
 
@@ -57,9 +58,35 @@ namespace Game.Tests
             Assert.Equal(1u, level.GetGameLogic.GetTotalObjectivesCompleted);
         }
 
-        // The hero walks into the boss's trigger, reads the boss's dialog through, takes a hit once
-        // the boss wakes, and shoots it dead; its health bar falls on the HUD.
-        private void Fight(EntityController hero, EntityController boss)
+        [Fact]
+        public void LevelTwosBossKillsTheHeroAndPlayAgainBringsTheBossBackToFightAgain()
+        {
+            Click(TestCore.FinishLevelsAndStartAgain(dataPath, 0, 1), "ButtonContinue");
+            GameplayController level = pad.PastTheIntro();
+            EntityController hero = level.GetCharacters[0];
+            MeetBoss(hero);
+            // The hero walks on towards the boss, past its trigger, and falls there.
+            Run(1f);
+            pad.WalkTo(hero, new Vector3(0f, 0f, 5f), 0.3f, 3f);
+            Assert.True(RunUntil(() => hero.IGetIsDead, 60f));
+            Assert.True(RunUntil(() => EG_Core.GetInstance().GetScreen<PopupScreen>("PopupScreen").IsOpen, 10f));
+            Run(0.5f);
+            pad.Press(EG_Gamepad.PC_ButtonA);
+            Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.Restart, 5f));
+            Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.PrimaryObjectives, 10f));
+
+            EntityController boss = Assert.Single(level.GetEnemiesController.GetAllEnemyByType(GameEnums.GroupTypes.Boss));
+            Assert.Equal(boss.GetIComponents.OfType<HealthComponent>().Single().GetInitialHealth, Health(boss));
+            // Back in the boss's trigger the fight starts again, without the dialog.
+            pad.WalkTo(hero, BossTrigger);
+            int health = Health(hero);
+            Assert.True(RunUntil(() => Health(hero) < health, 20f));
+            Assert.True(pad.ShootAt(hero, boss));
+            Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.EndLevel, 10f));
+        }
+
+        // The hero walks into the boss's trigger and reads the boss's dialog through.
+        private void MeetBoss(EntityController hero)
         {
             pad.WalkTo(hero, BossTrigger);
             Assert.True(RunUntil(() => Screen<DialogsScreen>().IsOpen, 10f));
@@ -69,6 +96,13 @@ namespace Game.Tests
                 pad.Press(EG_Gamepad.PC_ButtonA);
             }
             Assert.False(Screen<DialogsScreen>().IsOpen);
+        }
+
+        // The hero meets the boss, takes a hit once the boss wakes, and shoots it dead; its health
+        // bar falls on the HUD.
+        private void Fight(EntityController hero, EntityController boss)
+        {
+            MeetBoss(hero);
             int health = Health(hero);
             Assert.True(RunUntil(() => Health(hero) < health, 20f));
             UISprite bar = (UISprite)Inspector.Get(Inspector.Get(((BossMultipleGameUI[])Inspector.Get(Inspector.Get(Screen<GameHudScreen>(), "bossGameUi"), "bossMultipleGameUis"))[0], "characterGameUI"), "barSpr");
