@@ -65,7 +65,7 @@ namespace Game.Tests
             GameplayController level = pad.PastTheIntro();
             EntityController hero = level.GetCharacters[0];
             MeetBoss(hero);
-            // The hero walks on towards the boss, past its trigger, and falls there.
+            // Once the boss wakes, the hero walks on towards it, past its trigger, and falls there.
             Run(1f);
             pad.WalkTo(hero, new Vector3(0f, 0f, 5f), 0.3f, 3f);
             Assert.True(RunUntil(() => hero.IGetIsDead, 60f));

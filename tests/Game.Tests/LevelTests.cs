@@ -72,7 +72,8 @@ namespace Game.Tests
             Assert.True(bar.enabled);
             Assert.Equal((float)health.GetHealth / health.GetInitialHealth, bar.fillAmount, 2);
             Assert.True(pad.ShootAt(hero, enemy));
-            // Where the walk-in stopped, the end point is still ahead: only stepping onto it ends the level.
+            // Where the walk-in stopped, the end point is still ahead: only stepping onto it ends
+            // the level.
             pad.WalkTo(hero, start);
             Assert.True(RunUntil(() => Stage(level) == GameEnums.GameFlow.EndLevel, 10f));
             Run(1f);
