@@ -95,8 +95,13 @@ namespace Game.Tests
             GameplayController level = pad.PlayLevelOnePastTheIntro(dataPath);
             EntityController hero = level.GetCharacters[0];
             MeetEnemy(level);
+            // The hero dies firing: the game over waits for the death animation (a second), not
+            // for the end of the shot animation that was still running.
+            pad.Hold(EG_Gamepad.PC_R2, 1f);
             Assert.True(RunUntil(() => hero.IGetIsDead, 60f));
+            pad.Hold(EG_Gamepad.PC_R2, 0f);
             Assert.False(hero.IsAlive);
+            Assert.False(RunUntil(() => Stage(level) == GameEnums.GameFlow.Gameover, 1f));
             PopupScreen popup = EG_Core.GetInstance().GetScreen<PopupScreen>("PopupScreen");
             Assert.True(RunUntil(() => popup.IsOpen, 10f));
             Assert.Equal(GameEnums.GameFlow.Gameover, Stage(level));

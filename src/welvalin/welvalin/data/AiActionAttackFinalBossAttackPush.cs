@@ -332,7 +332,7 @@ namespace welvalin.welvalin.data
         }
         private void OnPartBossRestored(EG_MessagePartBossRestored messsage)
         {
-            if (!CanExecute || characterAnimations == null) { return; }
+            if (!CanExecute || characterAnimations == null || aiState.EntityBehaviour.GetEntity.IGetId != messsage.TargetId) { return; }
             characterAnimations.SetBool(Constants.NakedStrings.AnimationNoMovement, false);
             characterAnimations.ResetTrigger(Constants.NakedStrings.AnimationEndShoot2);
         }

@@ -414,6 +414,11 @@ namespace welvalin.welvalin.data
                 return;
             }
 
+            if (aiState.EntityBehaviour.GetEntity.IGetId != messsage.TargetId)
+            {
+                return;
+            }
+
             characterAnimations.SetBool(Constants.NakedStrings.AnimationNoMovement, false);
             characterAnimations.ResetTrigger(Constants.NakedStrings.AnimationEndShoot2);
         }

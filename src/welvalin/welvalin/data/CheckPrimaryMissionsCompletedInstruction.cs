@@ -8,7 +8,7 @@ namespace welvalin.welvalin.data
 {
     /// <summary>
     /// Completes once the number of completed-mission messages equals InitialNumberMissions.
-    /// Completions of secondary missions are counted too, since every message adds one.
+    /// Secondary missions post their completion as another message type, so they are not counted.
     /// </summary>
     [System.Serializable]
     public class CheckPrimaryMissionsCompletedInstruction : Instruction

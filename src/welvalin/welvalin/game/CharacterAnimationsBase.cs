@@ -242,13 +242,14 @@ namespace welvalin.welvalin.game {
     {
       // Only bool parameters are cleared. Triggers, ints and floats keep their values, apart from
       // the movement values reset above.
+      keyValuePair.Value.AnimationIsPlaying = false;
       if (animator.GetBool(keyValuePair.Value.Hash))
         animator.SetBool(keyValuePair.Value.Hash, false);
     }
 
         onPlayAnimationFinished = null;
         // Stops the pending finish timer, so neither onAnimationEnded nor the finish callback
-        // fires, and the playing flag of that animation stays true.
+        // fires; the playing flags were cleared above.
         EG_Singleton<EG_Core>.GetInstance().StopTimerWithID(timerId);
         timerId         = 0;
     }
@@ -488,14 +489,14 @@ namespace welvalin.welvalin.game {
         {
             // The delay is clip length minus offset, so a positive offset ends the animation
             // early. For example, length 1.2 and offset 0.2 finish after 1.0 seconds. timerId is
-            // overwritten without stopping the previous timer.
+            // overwritten without stopping the previous timer, which still ends its own animation.
             timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(anim.AnimationLength - anim.OffsetAnimation, this,
             (cacheAction) => {
-                (cacheAction.Context as CharacterAnimationsBase).OnAnimationEndedCallback(anim.Hash);
+                (cacheAction.Context as CharacterAnimationsBase).OnAnimationEndedCallback(anim.Hash, cacheAction.GetTimerID());
             });
         }
 
-      private void OnAnimationEndedCallback(int hash)
+      private void OnAnimationEndedCallback(int hash, uint endedTimerId)
         {
             // The playing flag is cleared before the listeners run, so a listener that restarts
             // the same animation sees it as not playing.
@@ -504,12 +505,14 @@ namespace welvalin.welvalin.game {
             if (onAnimationEnded != null)
                 onAnimationEnded(hash);
 
-            if (onPlayAnimationFinished != null)
+            // Only the timer of the last play runs the finish callback, which belongs to that play.
+            if (endedTimerId == timerId && onPlayAnimationFinished != null)
             {
-                onPlayAnimationFinished();
-                // Cleared after the call. A callback that starts a new play with its own callback
-                // gets that new callback wiped here.
+                // Cleared before the call, so a callback that starts a new play keeps that play's
+                // own callback.
+                Action onFinished = onPlayAnimationFinished;
                 onPlayAnimationFinished = null;
+                onFinished();
             }
         }
 

@@ -222,6 +222,7 @@ namespace welvalin.welvalin.game {
         // belong to the other animator.
         for(int j = 0; j < secondaryAnimators.Count; j++) {
             foreach(var secondaryKeyValuePair in secondaryAnimationStates) {
+                secondaryKeyValuePair.Value.AnimationIsPlaying = false;
                 if(secondaryAnimators[j].GetBool(secondaryKeyValuePair.Value.Hash))
                     secondaryAnimators[j].SetBool(secondaryKeyValuePair.Value.Hash,false);
             }
@@ -305,21 +306,22 @@ namespace welvalin.welvalin.game {
         {
             timerId = EG_Singleton<EG_Core>.GetInstance().StartTimerId(anim.AnimationLength - anim.OffsetAnimation, this,
             (cacheAction) => {
-                (cacheAction.Context as CharacterAnimationsBoss3).OnAnimationEndedCallback(anim.Hash);
+                (cacheAction.Context as CharacterAnimationsBoss3).OnAnimationEndedCallback(anim.Hash, cacheAction.GetTimerID());
             });
         }
 
-        private void OnAnimationEndedCallback(int hash)
+        private void OnAnimationEndedCallback(int hash, uint endedTimerId)
         {
             SetAnimationIsPlaying(hash, false);
 
             if (onAnimationEnded != null)
                 onAnimationEnded(hash);
 
-            if (onPlayAnimationFinished != null)
+            if (endedTimerId == timerId && onPlayAnimationFinished != null)
             {
-                onPlayAnimationFinished();
+                Action onFinished = onPlayAnimationFinished;
                 onPlayAnimationFinished = null;
+                onFinished();
             }
         }
 

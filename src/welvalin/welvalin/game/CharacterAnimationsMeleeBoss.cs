@@ -211,6 +211,7 @@ namespace welvalin.welvalin.game
 			{
 				foreach (var key in secondaryAnimationStates.Keys)
 				{
+					secondaryAnimationStates[key].AnimationIsPlaying = false;
 					if (secondaryAnimators[i].GetBool(secondaryAnimationStates[key].Hash))
 					{
 						secondaryAnimators[i].SetBool(secondaryAnimationStates[key].Hash, false);
@@ -300,11 +301,11 @@ namespace welvalin.welvalin.game
 			timerId =
 				EG_Singleton<EG_Core>.GetInstance().StartTimerId(anim.AnimationLength - anim.OffsetAnimation, this, cacheAction =>
 					{
-						(cacheAction.Context as CharacterAnimationsMeleeBoss).OnAnimationEndedCallback(anim.Hash);
+						(cacheAction.Context as CharacterAnimationsMeleeBoss).OnAnimationEndedCallback(anim.Hash, cacheAction.GetTimerID());
 					});
 		}
 
-		private void OnAnimationEndedCallback(int hash)
+		private void OnAnimationEndedCallback(int hash, uint endedTimerId)
 		{
 			SetAnimationIsPlaying(hash, false);
 
@@ -314,10 +315,11 @@ namespace welvalin.welvalin.game
 			}
 
 			// Runs once and is then cleared, while onAnimationEnded stays subscribed.
-			if (onPlayAnimationFinished != null)
+			if (endedTimerId == timerId && onPlayAnimationFinished != null)
 			{
-				onPlayAnimationFinished();
+				Action onFinished = onPlayAnimationFinished;
 				onPlayAnimationFinished = null;
+				onFinished();
 			}
 		}
 	}

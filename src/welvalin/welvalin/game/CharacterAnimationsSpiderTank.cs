@@ -209,6 +209,7 @@ namespace welvalin.welvalin.game
 				// are not touched.
 				foreach (var key in secondaryAnimationStates.Keys)
 				{
+					secondaryAnimationStates[key].AnimationIsPlaying = false;
 					if (secondaryAnimators[i].GetBool(secondaryAnimationStates[key].Hash))
 					{
 						secondaryAnimators[i].SetBool(secondaryAnimationStates[key].Hash, false);
@@ -288,11 +289,11 @@ namespace welvalin.welvalin.game
 			timerId =
 				EG_Singleton<EG_Core>.GetInstance().StartTimerId(anim.AnimationLength - anim.OffsetAnimation, this, cacheAction =>
 					{
-						(cacheAction.Context as CharacterAnimationsSpiderTank).OnAnimationEndedCallback(anim.Hash);
+						(cacheAction.Context as CharacterAnimationsSpiderTank).OnAnimationEndedCallback(anim.Hash, cacheAction.GetTimerID());
 					});
 		}
 
-		private void OnAnimationEndedCallback(int hash)
+		private void OnAnimationEndedCallback(int hash, uint endedTimerId)
 		{
 			SetAnimationIsPlaying(hash, false);
 
@@ -303,10 +304,11 @@ namespace welvalin.welvalin.game
 
 			// Invoked once and then cleared. onAnimationEnded remains attached for later
 			// animations.
-			if (onPlayAnimationFinished != null)
+			if (endedTimerId == timerId && onPlayAnimationFinished != null)
 			{
-				onPlayAnimationFinished();
+				Action onFinished = onPlayAnimationFinished;
 				onPlayAnimationFinished = null;
+				onFinished();
 			}
 		}
 	}

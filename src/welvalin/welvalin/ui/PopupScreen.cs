@@ -137,10 +137,9 @@ namespace welvalin.welvalin.ui
 
 			if(icon != null)
 			{
-				// The inspector sprite is enabled before the field is replaced, so the passed
-				// icon's own enabled state is left as it was.
-				iconImg.enabled = true;
+				// The passed icon replaces the inspector sprite and is shown.
 				iconImg = icon;
+				iconImg.enabled = true;
 			}
 			else if(iconImg != null)
 			{

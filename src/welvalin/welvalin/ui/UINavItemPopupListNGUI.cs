@@ -61,11 +61,11 @@ namespace welvalin.welvalin.ui {
         }
 
         /// <summary>
-        /// IndexOf returns -1 when the current value is not one of the entries, and indexing with
-        /// it then throws.
+        /// A current value that is not one of the entries gives the type's default.
         /// </summary>
         public override T GetValue<T> () {
             int index = widget.items.IndexOf (widget.value);
+            if (index == -1) return default (T);
             return ((T)System.Convert.ChangeType (widget.items[index], typeof (T)));
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace welvalin.welvalin.util
 {
@@ -146,9 +147,8 @@ namespace welvalin.welvalin.util
                 this.previousState = this.currentState;
             }
 
-            // Type.GetType needs the full type name and can return null, which makes the lookup
-            // throw.
-            Type newType = Type.GetType(name);
+            // Looked up among the added states by the same short name, ignoring case.
+            Type newType = states.Keys.First(type => type.Name.Equals(name, StringComparison.CurrentCultureIgnoreCase));
             this.currentState = states[newType];
             this.currentState.Enter();
 
