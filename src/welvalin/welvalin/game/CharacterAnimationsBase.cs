@@ -240,9 +240,9 @@ namespace welvalin.welvalin.game {
 
         foreach( var keyValuePair in animationStates)
     {
+      keyValuePair.Value.AnimationIsPlaying = false;
       // Only bool parameters are cleared. Triggers, ints and floats keep their values, apart from
       // the movement values reset above.
-      keyValuePair.Value.AnimationIsPlaying = false;
       if (animator.GetBool(keyValuePair.Value.Hash))
         animator.SetBool(keyValuePair.Value.Hash, false);
     }
